@@ -1,0 +1,433 @@
+using EPiServer;
+using EPiServer.Commerce.Catalog;
+using EPiServer.Commerce.Catalog.ContentTypes;
+using EPiServer.Commerce.Catalog.Linking;
+using EPiServer.Core;
+using EPiServer.Core.Html.StringParsing;
+using EPiServer.DataAbstraction;
+using EPiServer.ServiceLocation;
+using EPiServer.Web;
+using EPiServer.Web.Routing;
+using Braverio.SeoManager.Commerce.Logic.Common;
+using Braverio.SeoManager.Commerce.Models;
+using Braverio.SeoManager.Logic.Common;
+using Braverio.SeoManager.Logic.Core;
+using Braverio.SeoManager.Logic.Data;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+
+namespace Braverio.SeoManager.Commerce.Logic.Common
+{
+    /// <summary>
+    /// Records URL entries for catalogue content so that old addresses keep resolving after an item
+    /// is renamed, moved or removed.
+    /// </summary>
+    public class CommerceEventHandler : IEventHandler
+    {
+        private readonly IContentRepository _contentRepository;
+        IUrlProvider _urlProvider;
+        IUrlRepository _urlRepository;
+        private readonly IContentService _contentService;
+        private readonly ISiteProvider _siteProvider;
+        IRelationRepository _relationRepository;
+
+        public CommerceEventHandler(IContentRepository contentRepository, IUrlProvider urlProvider, IContentService contentService, ISiteProvider siteProvider, IUrlRepository urlRepository, IRelationRepository relationRepository)
+          
+        {
+            _contentRepository = contentRepository;
+            _urlProvider = urlProvider;
+            _contentService = contentService;
+            _siteProvider = siteProvider;
+            this._urlRepository = urlRepository;
+            this._relationRepository = relationRepository;
+
+        }
+
+        /// <summary>
+        /// Marks the item and all its descendants as gone (410). Existing entries are archived
+        /// first so the new 410 entries replace them rather than sit beside them.
+        /// </summary>
+        public void ArchivePage( ContentReference contentLink)
+        {
+            IEnumerable<ContentReference> allChildren = _contentRepository.GetDescendents( contentLink);
+            // The item itself is appended after its descendants. Later code treats the last entry
+            // as the parent, so this order matters.
+            allChildren = allChildren.Add(contentLink);          
+            foreach (var node in allChildren)
+            {
+                var urlsToArchive = _urlRepository.GetUrlDatas(new SearchUrlRequest
+                {
+                    NodeId = node.ID.ToString(),
+                    SpecifyPageProvider =true,
+                    PageProvider = "CatalogContent"
+                }).ToList();
+                _urlProvider.ArchiveUrls(urlsToArchive);
+            }
+            var alllPages = new List<IContent>();
+            foreach (var nodeReference in allChildren)
+            {
+                alllPages.AddRange(_contentService.GetContentLanguageVersions(nodeReference));
+            }
+            // The sequence is lazy and is enumerated more than once (save, then the category
+            // pass), so each pass calls the content service again.
+            IEnumerable<UrlData> allChildUrls = CreateUrlDatasForPages(alllPages, 410, true);
+            _urlProvider.SaveUrlDatas(allChildUrls,false,true);           
+            // Adds 410 entries for the item's addresses under its other categories. With no new
+            // segment, no redirect target is set.
+            CreateMultipleUrlDatasForNode(_contentRepository.Get<IContent>(contentLink), 410,null, allChildUrls);
+        }
+
+        /// <summary>
+        /// Yields one entry per language version for its master URL and, when addSeoUri is set, a
+        /// second entry for its SEO URI. Only the SEO URI entry is flagged CanBeRedirected, and the
+        /// category pass skips entries with that flag.
+        /// </summary>
+        IEnumerable<UrlData> CreateUrlDatasForPages(IEnumerable<IContent> allPages, int httpStatus, bool addSeoUri)
+        {
+
+            foreach (var pageVersion in allPages)
+            {
+                LanguageBranch lang = _contentService.GetLanguageBranch(pageVersion);
+
+                string masterUrl = _contentService.GetContentMasterUrl(pageVersion.ContentLink, lang.LanguageID);
+
+                UrlData urlData = new UrlData
+                {
+                    SiteId = _siteProvider.GetSiteDefinition(pageVersion.ContentLink).Name,
+                    NodeId = pageVersion.ContentLink.ID.ToString(),
+                    Language = lang.LanguageID,
+                    RequestUrl = CleanUrl(masterUrl),
+                    HttpStatus=httpStatus,
+                    PageProvider = "CatalogContent",
+                    IsMaster = false
+                };
+                yield return urlData;
+
+                if (addSeoUri)
+                {
+                    // A version that is not CatalogContentBase makes this cast yield null, and
+                    // GetSeoUri is then called on that null.
+                    string SeoUri = (pageVersion as CatalogContentBase).GetSeoUri();
+                    // An empty SEO URI gets no entry. A null one is not caught by this check.
+                    if (SeoUri != "")
+                    {
+                        urlData = new UrlData
+                        {
+                            SiteId = _siteProvider.GetSiteDefinition(pageVersion.ContentLink).Name,
+                            NodeId = pageVersion.ContentLink.ID.ToString(),
+                            Language = lang.LanguageID,
+                            RequestUrl = CleanUrl(SeoUri.StartsWith("/") ? SeoUri : "/" + SeoUri),
+                            HttpStatus = httpStatus,
+                            PageProvider = "CatalogContent",
+                            IsMaster = false,
+                            CanBeRedirected = true
+                        };
+                        yield return urlData;
+                    }
+                }
+
+            }
+            
+        }
+
+        public string CleanUrl(string originalURL)
+        {
+            if (!string.IsNullOrWhiteSpace(originalURL))
+            {
+                var protocalIndex = originalURL.IndexOf("://");
+                if (protocalIndex > -1)
+                {
+                    originalURL = originalURL.Substring(originalURL.IndexOf("/", protocalIndex + 3)); // strip protocol and domain
+                }
+                return originalURL.Replace("//", "/"); // only single slash in url path
+            }
+            else
+                return originalURL;
+        }
+
+
+        /// <summary>
+        /// On publish, compares the new content against the latest published version in the same
+        /// language. If the route segment changed, it writes 301 entries for the item and its
+        /// subtree. If the SEO URI changed, it writes a 301 entry for the previous SEO URI.
+        /// </summary>
+        public void PublishObject(ContentReference contentReference, IContent content)
+        {
+            if (!ContentReference.IsNullOrEmpty(contentReference))
+            {
+                var contentLoader = ServiceLocator.Current.GetInstance<EPiServer.IContentLoader>();
+                if (!(content is CatalogContentBase newContent)) return;
+                // Taking the last published version gives the version being replaced, so content2
+                // holds the old segment and old SEO URI.
+                var updatedVersion = ServiceLocator.Current.GetInstance<IContentVersionRepository>().List(contentReference).Where(p => p.Status == VersionStatus.Published && p.LanguageBranch == newContent.Language.Name).LastOrDefault();
+                if (updatedVersion != null)
+                {
+                    if (contentLoader.Get<IContent>(updatedVersion.ContentLink) is CatalogContentBase content2)
+                    {
+                        if (newContent.RouteSegment != content2.RouteSegment)
+                        {
+
+                            var allChildren = _contentRepository.GetDescendents(content2.ContentLink);
+                            allChildren = allChildren.Add(content2.ContentLink);
+                            LanguageSelector languageLoaderOption = new LanguageSelector(updatedVersion.LanguageBranch);
+                            List<IContent> contents = new List<IContent>();
+                            foreach (var node in allChildren)
+                            {
+                                contents.Add(contentLoader.Get<IContent>(node,languageLoaderOption));
+                            }
+                            // The item itself is last in the list. For entries, its ParentLink is
+                            // set to the first relation parent, so its URLs are built from that
+                            // category.
+                            if (contents.Count > 0 && contents[contents.Count - 1] is EntryContentBase)
+                            {
+                                GetParentID(contents[contents.Count - 1] as CatalogContentBase, true);
+                            }
+                            IEnumerable<UrlData> childUrls = CreateUrlDatasForPages(contents, 301, false);
+                            _urlProvider.SaveUrlDatas(childUrls, false, true);
+
+                            // newContent.RouteSegment is passed as the new segment, so the
+                            // category addresses redirect to the renamed path.
+                            CreateMultipleUrlDatasForNode(content2, 301,newContent.RouteSegment,childUrls);
+                        }
+                        if (newContent.GetSeoUri() != content2.GetSeoUri())
+                        {
+                            // The old SEO URI is recorded, and CanBeRedirected marks it as a
+                            // redirectable entry.
+                            string newUri = "/" + content2.GetSeoUri();
+                            UrlData data = new UrlData
+                            {
+                                SiteId = _siteProvider.GetSiteDefinition(content2.ContentLink).Name,
+                                NodeId = content2.ContentLink.ID.ToString(),
+                                Language = content2.Language.Name,
+                                RequestUrl = CleanUrl(newUri),
+                                HttpStatus = 301,
+                                PageProvider = "CatalogContent",
+                                IsMaster = false,
+                                CanBeRedirected = true
+                            };
+                            _urlProvider.SaveUrlDatas(new List<UrlData> { data }, false, true);
+                        }
+                    }
+
+
+                }
+            }
+        }
+
+
+        /// <summary>
+        /// After a move, records 301 entries for the old URLs of each language version and its
+        /// subtree. No redirect target is set here.
+        /// </summary>
+        public void MoveObject(ContentReference contentReference)
+        {
+          if (!ContentReference.IsNullOrEmpty(contentReference))
+            {
+               List<IContent> llist = _contentService.GetContentLanguageVersions(contentReference).ToList();
+                var contentLoader = ServiceLocator.Current.GetInstance<EPiServer.IContentLoader>();
+                foreach(var content in llist)
+                {
+                    var allChildren = _contentRepository.GetDescendents(content.ContentLink);
+                    allChildren = allChildren.Add(content.ContentLink);
+                    LanguageSelector languageLoaderOption = new LanguageSelector((content as CatalogContentBase).Language.Name);
+                    List<IContent> contents = new List<IContent>();
+                    foreach (var node in allChildren)
+                    {
+                        contents.Add(contentLoader.Get<IContent>(node, languageLoaderOption));
+                    }
+
+                    IEnumerable<UrlData> childUrls = CreateUrlDatasForPages(contents, 301, false);
+                    _urlProvider.SaveUrlDatas(childUrls, false, true);
+                }
+            }
+        }
+        /// <summary>
+        /// Writes entries for the item's addresses under its other categories (not the primary
+        /// parent) and for its descendants beneath those addresses. For 301, it also rewrites the
+        /// last segment of earlier redirect targets.
+        /// </summary>
+        private void CreateMultipleUrlDatasForNode(IContent node, int  httpStatus, string newSegment, IEnumerable<UrlData> childUrls)
+        {
+            if (node == null || ContentReference.IsNullOrEmpty(node.ContentLink)) return;
+           
+
+            var nodeContent = node as NodeContent;
+            var entryContent = node as EntryContentBase;
+            IEnumerable<ContentReference> categories = null;
+            int parentID = 0;
+            if (nodeContent != null)
+            {
+                categories = nodeContent.GetCategories();
+                parentID = nodeContent.ParentLink.ID;
+            }
+            else if (entryContent != null)
+            {
+                categories = entryContent.GetCategories();
+                // Entries have no single tree parent, so the first relation parent is treated as
+                // the primary category and skipped in the loop below.
+                parentID = GetParentID(entryContent);
+            }
+
+            if (node is CatalogContentBase content && content.RouteSegment !=null && categories != null && categories.Count() > 0)
+            {
+                if (newSegment != null) newSegment = newSegment.ToLower();
+
+                List<UrlData> datas = new List<UrlData>();
+                string oldSegment = content.RouteSegment.ToLower();
+                foreach (var r in categories)
+                {
+                    // Catalog Entries are linked to Virtual folder for Entries, thus it should not be treated here 
+                    if (r == null) { continue; }
+                    // The primary parent's URL is already covered by the entries passed in as
+                    // childUrls.
+                    if (r.ID == parentID) { continue; }
+                    LanguageSelector languageOption = new LanguageSelector(content.Language.Name);
+                    if (languageOption == null) { continue; }
+                    IContent c = ServiceLocator.Current.GetInstance<EPiServer.IContentLoader>().Get<IContent>(r, languageOption);
+                    if (c == null) { continue; }
+
+                    var parentdUrl = _contentService.GetContentMasterUrl(c.ContentLink, languageOption.LanguageBranch);
+                    if (parentdUrl == null) { continue; }
+                 
+
+                    var site = _siteProvider.GetSiteDefinition(node.ContentLink);
+                    if (site == null) { continue; }
+
+                    UrlData redirect301Data = new UrlData
+                    {
+                        SiteId = site.Name,
+                        NodeId = node.ContentLink.ID.ToString(),
+                        Language = languageOption.LanguageBranch,
+                        RequestUrl = CleanUrl(parentdUrl.EndsWith("/") ? parentdUrl + oldSegment : parentdUrl + "/" + oldSegment),
+                        HttpStatus = httpStatus,
+                        PageProvider = "CatalogContent",
+                        IsMaster = false,
+                        RedirectUrl = CleanUrl(newSegment !=null ? (parentdUrl.EndsWith("/") ? parentdUrl + newSegment : parentdUrl + "/" + newSegment):null)
+
+                    };
+                    datas.Add(redirect301Data);
+                    // childUrls must end with the item's own entry, which is how the callers order
+                    // them. Everything before it is a descendant.
+                    if (childUrls != null && childUrls.Count() > 1)
+                    {
+                        var parentUrl= childUrls.Count() - 1;
+                        UrlData oldParentUrl = childUrls.ElementAt(parentUrl);
+                        if (oldParentUrl !=null && oldParentUrl.RequestUrl !=null)
+                        {
+                            for (int i = 0; i < parentUrl; i++)
+                            {
+                                UrlData childData = childUrls.ElementAt(i);
+                                // SEO URI entries are not path-based, so prefix replacement does
+                                // not apply to them.
+                                if (childData != null && ( childData.CanBeRedirected || childData.RequestUrl ==null))
+                                { continue; }
+                                datas.Add(new UrlData
+                                {
+                                    SiteId = childData.SiteId,
+                                    NodeId = childData.NodeId,
+                                    Language = childData.Language,
+                                    RequestUrl = CleanUrl(ReplaceUrls(childData.RequestUrl, oldParentUrl.RequestUrl, redirect301Data.RequestUrl)),
+                                    HttpStatus = httpStatus,
+                                    PageProvider = "CatalogContent",
+                                    IsMaster = false,
+                                    RedirectUrl = redirect301Data.RedirectUrl == null ? null : CleanUrl(ReplaceUrls(childData.RequestUrl, oldParentUrl.RequestUrl, redirect301Data.RedirectUrl))
+                                });
+                            }
+                        }
+
+                    }
+
+
+                }
+                _urlProvider.SaveUrlDatas(datas, false, true);
+            }
+
+            // Earlier 301 entries for this node still point to the previous segment. Their last
+            // path segment is replaced with the new one, and a trailing slash is kept.
+            if (httpStatus == 301) // when moving record, we need to offset previously moved url
+            {
+                List<UrlData> datas = _urlRepository.GetUrlDatas(new SearchUrlRequest
+                {
+                    NodeId = node.ContentLink.ID.ToString(),
+                    HttpStatus = 301,
+                    SpecifyPageProvider = true,
+                    PageProvider = "CatalogContent"
+                }).ToList();
+                foreach (var data in datas)
+                {
+                    if (data != null && !string.IsNullOrWhiteSpace(data.RedirectUrl))
+                    {
+                        if (data.RedirectUrl.EndsWith("/"))
+                        {
+                            if (!data.RedirectUrl.EndsWith(newSegment + "/"))
+                            {
+                                data.RedirectUrl = Regex.Replace(data.RedirectUrl, @"/[^/]+/$", "/" + newSegment + "/");
+                                _urlProvider.SaveUrlData(data);
+                            }
+                        }
+                        else
+                        {
+                            if (!data.RedirectUrl.EndsWith(newSegment))
+                            {
+                                data.RedirectUrl = Regex.Replace(data.RedirectUrl, @"/[^/]+$", "/" + newSegment);
+                                _urlProvider.SaveUrlData(data);
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+            /// <summary>
+            /// Replaces prefix s2 with s3 inside s1, with s3's trailing slash adjusted to match
+            /// s2's. For example, ("/a/b/c", "/a/b", "/x/y/") gives "/x/y/c".
+            /// </summary>
+            public static string ReplaceUrls (string s1, string s2, string s3)
+             {
+             if(s2.EndsWith("/"))
+             {
+                 if (s3.EndsWith("/")) return s1.Replace(s2, s3);
+                 else return s1.Replace(s2, s3+"/");
+
+             } else
+             {
+                    if (s3.EndsWith("/")) return s1.Replace(s2, s3.Substring(0, s3.Length - 1));
+                    else return s1.Replace(s2, s3);
+                }
+            }
+
+        /// <summary>
+        /// Returns the ID of the first relation parent, or 0 when there is none. When
+        /// changeParentID is set, the content's ParentLink ID is changed in place.
+        /// </summary>
+        public int GetParentID(CatalogContentBase content, bool changeParentID = false)
+        {
+            if (content != null)
+            {
+                var rlinks = _relationRepository.GetChildren<Relation>(content.ContentLink);
+                if (rlinks.Any())
+                {
+
+                    var relation = rlinks.FirstOrDefault();
+                    if (relation != null)
+                    {
+                        var entry = _contentRepository.Get<IContent>(relation.Parent);
+                        if (entry != null)
+                        {
+                            if (changeParentID)
+                            {
+                                content.ParentLink.ID = entry.ContentLink.ID;
+                            }
+                            return entry.ContentLink.ID;
+                        }
+
+                    }
+                }
+            }
+            return 0;
+           
+        }
+    }
+}

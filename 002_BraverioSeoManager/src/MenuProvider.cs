@@ -1,0 +1,59 @@
+using System;
+using System.Collections.Generic;
+using EPiServer.Security;
+using EPiServer.Shell;
+using EPiServer.Shell.Navigation;
+using Microsoft.AspNetCore.Http;
+
+namespace Braverio.SeoManager
+{
+    [MenuProvider]
+    public class MenuProvider : IMenuProvider
+    {
+        readonly IPrincipalAccessor _principalAccessor;
+
+        public MenuProvider(IPrincipalAccessor principalAccessor)
+        {
+            _principalAccessor = principalAccessor;
+        }
+
+        public IEnumerable<MenuItem> GetMenuItems()
+        {
+            List<MenuItem> addProducts = new List<MenuItem>();
+
+            // Evaluated once per call, so the lambda below reports the roles of the user at the
+            // time the menu was built.
+            var menuVisible = _principalAccessor.Principal.IsInRole("SEOGroup") || _principalAccessor.Principal.IsInRole("CmsAdmins");
+            // The sort index places the entry near the end of the global menu, and visibility
+            // follows the role check above.
+            MyUrlMenuItem urlProducts = new MyUrlMenuItem("SEO Toolbox", "/global/cms/admin/scheduledjobs/seotoolbox", Paths.ToResource(GetType(), "Start")) { SortIndex = 100099, IsAvailable = e => menuVisible };
+            addProducts.Add(urlProducts);
+
+            return addProducts;
+        }
+    }
+
+    public class MyUrlMenuItem : UrlMenuItem
+    {
+        public MyUrlMenuItem(string text, string path, string url) : base(text, path, url) { }
+
+        /// <summary>
+        /// Marks the item selected for any request path containing the package prefix, compared
+        /// without regard to case.
+        /// </summary>
+        public override bool IsSelected(HttpContext requestContext)
+        {
+            if (!String.IsNullOrEmpty(Url))
+            {
+                string _currentUrl = requestContext.Request?.Path.Value;
+                // If the request has no path value this is null, and the call throws instead of
+                // returning false.
+                return _currentUrl.Contains("/Braverio.Seo", StringComparison.OrdinalIgnoreCase);
+            }
+            else
+            {
+                return false;
+            }
+        }
+    }
+}

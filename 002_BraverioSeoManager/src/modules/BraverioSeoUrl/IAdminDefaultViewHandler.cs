@@ -1,0 +1,51 @@
+using EPiServer;
+using EPiServer.ServiceLocation;
+using Braverio.SeoManager.Logic;
+using Braverio.SeoManager.Models.Domain;
+using EPiServer.Cms.Shell.UI.Rest;
+using EPiServer.Cms.Shell.UI.Rest.Models;
+using EPiServer.Web;
+using Braverio.SeoManager.Helper;
+using Braverio.SeoManager.Logic.Helper;
+using System.Xml.Serialization;
+using Braverio.SeoManager.Logic.Data;
+using Braverio.SeoManager.Logic.Core;
+using Braverio.SeoManager.Logic.Presentation;
+using Braverio.SeoManager.Logic.Core.Domain;
+using Braverio.SeoManager.Logic.Core.Extensions;
+using Braverio.SeoManager.MVC.HandlerViews;
+using Braverio.SeoManager.Logic.Core.EPiServerProvider;
+using Braverio.SeoManager.Logic.Managers;
+using Braverio.SeoManager.Logic.Licensing;
+using Braverio.SeoManager.Logic.Devices;
+using Braverio.SeoManager.Logic.Constants;
+
+namespace Braverio.SeoManager.modules.BraverioSeoUrl
+{
+	/// <summary>
+	/// Landing view of the admin area; callers check the licence redirect before building the
+	/// default model.
+	/// </summary>
+	public interface IAdminDefaultViewHandler
+    {
+        AdminDefaultViewModel GetDefaultViewModel();
+
+        /// <summary>
+        /// True when the editor must be sent to licence and settings before other tabs are usable.
+        /// </summary>
+        bool ShouldRedirectToLicenseAndSettings();
+
+        /// <summary>
+        /// Returns whether site tree addresses were deleted, so the caller can report failure
+        /// without an exception.
+        /// </summary>
+        bool DeleteSiteTreeUrls();
+
+        /// <summary>
+        /// Total stored addresses across all kinds, used for counts shown on the landing view.
+        /// </summary>
+        int GetAllUrlsCount();
+
+        void ActivateSeoManager();
+    }
+}

@@ -1,0 +1,18 @@
+using EPiServer;
+using EPiServer.ServiceLocation;
+using Braverio.SeoManager.Logic;
+using Braverio.SeoManager.Logic.Core;
+using Braverio.SeoManager.Logic.Core.Domain;
+
+namespace Braverio.SeoManager.modules.BraverioSeoUrl.UserControls
+{
+    public interface ITabNavigationViewHandler
+    {
+        string Name { get; }
+
+        /// <summary>
+        /// language chooses the text of the tab labels.
+        /// </summary>
+        TabNavigationViewModel GetDefaultViewModel(string language, SelectedTab selectedTab);
+    }
+}
