@@ -8,7 +8,6 @@ namespace Braverio.SeoManager.Controllers
     using EPiServer.Web.Routing;
 
     using Braverio.SeoManager.Logic.Common;
-    using Braverio.SeoManager.Logic.Common.Constants;
     using Braverio.SeoManager.Logic.Core;
     using Braverio.SeoManager.Logic.Data;
     using Braverio.SeoManager.Logic.Presentation;

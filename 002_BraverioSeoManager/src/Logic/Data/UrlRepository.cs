@@ -8,7 +8,7 @@ using EPiServer.Logging;
 using EPiServer.ServiceLocation;
 using Microsoft.Data.SqlClient;
 using Microsoft.Extensions.Configuration;
-using Braverio.SeoManager.Logic.Common.Constants;
+using static Braverio.SeoManager.Logic.Common.Constants;
 
 namespace Braverio.SeoManager.Logic.Data
 {
@@ -671,8 +671,8 @@ namespace Braverio.SeoManager.Logic.Data
             {
                 // Extensions are loaded only for 404 and 410 records. All others keep whatever
                 // UrlDataExtensions they already held.
-                if (urlData.HttpStatus == (int) HttpStatus.NotFound ||
-                    urlData.HttpStatus == (int)HttpStatus.Gone)
+                if (urlData.HttpStatus == NOT_FOUND_404 ||
+                    urlData.HttpStatus == GONE_410)
                 {
                     urlData.UrlDataExtensions = GetUrlDataExtensions(urlData.ObjectId);
                 }                

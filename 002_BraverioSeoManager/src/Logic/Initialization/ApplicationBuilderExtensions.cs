@@ -1,5 +1,5 @@
 using Microsoft.AspNetCore.Builder;
-using Braverio.SeoManager.Logic.Common.Constants;
+using Braverio.SeoManager.Logic.Core;
 
 namespace Braverio.SeoManager.Logic.Initialization
 {

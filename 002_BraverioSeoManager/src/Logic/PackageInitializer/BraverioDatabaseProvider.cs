@@ -9,7 +9,7 @@ using EPiServer.Logging;
 using EPiServer.ServiceLocation;
 using Braverio.SeoManager.Logic.Common.Configuration.Global;
 using Braverio.SeoManager.Logic.Common.Configuration.UrlRewriter;
-using Braverio.SeoManager.Logic.Common.Constants;
+using static Braverio.SeoManager.Logic.Common.Constants;
 using Braverio.SeoManager.Logic.Core;
 using Braverio.SeoManager.Logic.Data;
 

@@ -3,7 +3,7 @@ using EPiServer.Data.Dynamic;
 using EPiServer.ServiceLocation;
 using Braverio.SeoManager.Common;
 using Braverio.SeoManager.Logging;
-using Braverio.SeoManager.Logic.Common.Constants;
+using static Braverio.SeoManager.Logic.Common.Constants;
 using Braverio.SeoManager.Logic.Common.Configuration.Global;
 using Braverio.SeoManager.Logic.Common.Configuration.UrlRewriter;
 using System;

@@ -1,7 +1,8 @@
 using System;
 using System.IO;
-using System.Web;
 using EPiServer.Logging;
+using EPiServer.ServiceLocation;
+using Microsoft.AspNetCore.Hosting;
 using Braverio.SeoManager.Logic.Common.Configuration.Global;
 
 namespace Braverio.SeoManager.Logic.PackageInitializer
@@ -11,6 +12,11 @@ namespace Braverio.SeoManager.Logic.PackageInitializer
         private readonly ILogger _log;
 
         public string SeoManagerPath { get; set; }
+
+        private static string SiteRoot
+        {
+            get { return ServiceLocator.Current.GetInstance<IWebHostEnvironment>().ContentRootPath.TrimEnd('/'); }
+        }
 
         public FileProvider()
         {
@@ -33,7 +39,7 @@ namespace Braverio.SeoManager.Logic.PackageInitializer
         /// <summary>
         /// File.Copy does not overwrite, so a file already in the site root makes the copy fail and
         /// this returns false. Only IOException is caught; other failures, such as access errors or
-        /// a missing HttpContext, reach the caller.
+        /// a missing site root, reach the caller.
         /// </summary>
         private bool CopyFileFromModuleToRoot(string fileName)
         {
@@ -42,7 +48,7 @@ namespace Braverio.SeoManager.Logic.PackageInitializer
             try
             {
                 string sourcePath = $"{SeoManagerPath}\\{fileName}";
-                string destinationPath = $"{HttpContext.Current.Server.MapPath("~/")}/{fileName}";
+                string destinationPath = $"{SiteRoot}/{fileName}";
                 _log.Debug($"Copying file to site root, from: {sourcePath} to {destinationPath}");
                 File.Copy(sourcePath, destinationPath);
                 ret = true;
@@ -62,7 +68,7 @@ namespace Braverio.SeoManager.Logic.PackageInitializer
         public bool DeleteProtectedFilesFromRoot()
         {
             bool ret = false;
-            string serverPath = HttpContext.Current.Server.MapPath("~/");
+            string serverPath = SiteRoot + "/";
 
             try
             {

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Web;
 using EPiServer.Data.Dynamic;
 using EPiServer.Framework;
 using EPiServer.Framework.Initialization;
@@ -11,7 +10,7 @@ using EPiServer.Packaging.Configuration;
 using EPiServer.ServiceLocation;
 using EPiServer.Web;
 using Braverio.SeoManager.Logic.Common.Configuration;
-using Braverio.SeoManager.Logic.Common.Constants;
+using static Braverio.SeoManager.Logic.Common.Constants;
 using Braverio.SeoManager.Logic.Core;
 using Braverio.SeoManager.Logic.Data;
 

@@ -1,4 +1,5 @@
 using System.Xml.Linq;
+using EPiServer.Packaging.Configuration;
 
 namespace Braverio.SeoManager.Logic.Common.Configuration
 {
@@ -12,5 +13,9 @@ namespace Braverio.SeoManager.Logic.Common.Configuration
 		XDocument GetBraverioConfigurationXDocument();
 
 		string GetSeoManagerPath();
+
+		IPackagingConfiguration PackagingConfiguration { get; set; }
+
+		string GetLocalRepositoryPath();
 	}
 }

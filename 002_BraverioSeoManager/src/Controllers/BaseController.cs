@@ -1,0 +1,67 @@
+using System;
+using EPiServer.ServiceLocation;
+using Microsoft.AspNetCore.Mvc;
+using Braverio.SeoManager.Logic.Data;
+using Braverio.SeoManager.modules.BraverioSeoUrl.Helper;
+
+namespace Braverio.SeoManager.Controllers
+{
+    /// <summary>
+    /// Base of the admin screens' controllers: the user's selections and rights, and the URL check.
+    /// </summary>
+    public abstract class BaseController : Controller
+    {
+        private SessionHandler _sessionHandler;
+        private IWebControlsHelper _webControlsHelper;
+
+        protected BaseController()
+        {
+        }
+
+        protected BaseController(IWebControlsHelper webControlsHelper)
+        {
+            _webControlsHelper = webControlsHelper;
+        }
+
+        public SessionHandler SessionHandler
+        {
+            get { return _sessionHandler ??= new SessionHandler(HttpContext); }
+        }
+
+        public IWebControlsHelper WebControlsHelper
+        {
+            get { return _webControlsHelper ??= ServiceLocator.Current.GetInstance<IWebControlsHelper>(); }
+        }
+
+        /// <summary>
+        /// True unless the signed-in user, or one of the user's roles, has been given the right to the page.
+        /// </summary>
+        public bool NotHaveRights(string pageName)
+        {
+            try
+            {
+                if (User?.Identity == null || !User.Identity.IsAuthenticated) return true;
+                foreach (var accessRight in AccessRightsHandler.GetAccessRightsForPage(pageName))
+                {
+                    if (accessRight.UserType == UserType.GROUP)
+                    {
+                        if (User.IsInRole(accessRight.UserOrGroupName)) return false;
+                    }
+                    else if (User.Identity.Name.Equals(accessRight.UserOrGroupName, StringComparison.InvariantCultureIgnoreCase))
+                    {
+                        return false;
+                    }
+                }
+            }
+            catch
+            {
+            }
+            return true;
+        }
+
+        public bool UrlExist(string url, string siteId, string language, bool ignoreExpired = false)
+        {
+            return WebControlsHelper.UrlExist(url, siteId, language, ignoreExpired);
+        }
+    }
+}

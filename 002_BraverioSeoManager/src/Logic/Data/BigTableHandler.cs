@@ -1,0 +1,72 @@
+using System.Collections.Generic;
+using System.Linq;
+using EPiServer.ServiceLocation;
+using Microsoft.Data.SqlClient;
+using Microsoft.Extensions.Configuration;
+using static Braverio.SeoManager.Logic.Common.Constants;
+
+namespace Braverio.SeoManager.Logic.Data
+{
+    /// <summary>
+    /// Bulk changes made with SQL straight on the rows of the SeoManagerUrlDatas store in tblBigTable.
+    /// </summary>
+    public static class BigTableHandler
+    {
+        private static SqlConnection Connection()
+        {
+            return new SqlConnection(ServiceLocator.Current.GetInstance<IConfiguration>().GetConnectionString("EPiServerDB"));
+        }
+
+        private static string Column(string propertyName)
+        {
+            return DDSMapper.GetBigTableColumnName(propertyName);
+        }
+
+        /// <summary>
+        /// Sets or clears "preserve query strings" (a LanguageSegment of "1") on the site's URLs with the
+        /// given status: only custom ones if asked, only in the language if given, only the listed
+        /// object ids ("'12','15'") if given.
+        /// </summary>
+        public static void UpdatePreservingOfQueryStrings(string siteId, bool preserve, bool onlyCustom, int httpStatus, string language, string objectIds)
+        {
+            using (var conn = Connection())
+            {
+                var cmd = new SqlCommand("", conn);
+                string sql = "UPDATE tblBigTable SET " + Column(DynamicDataStoreSettings.UrlDatasFieldKeys.LanguageSegment) + " = @preserve"
+                    + " WHERE StoreName = @storeName AND " + Column(DynamicDataStoreSettings.UrlDatasFieldKeys.SiteId) + " = @siteId"
+                    + " AND " + Column(DynamicDataStoreSettings.UrlDatasFieldKeys.HttpStatus) + " = @httpStatus";
+                cmd.Parameters.AddWithValue("@preserve", preserve ? "1" : "0");
+                cmd.Parameters.AddWithValue("@storeName", DynamicDataStoreSettings.UrlDatasStoreKey);
+                cmd.Parameters.AddWithValue("@siteId", siteId);
+                cmd.Parameters.AddWithValue("@httpStatus", httpStatus);
+                if (onlyCustom)
+                {
+                    sql += " AND " + Column(DynamicDataStoreSettings.UrlDatasFieldKeys.CustomSetting) + " = 1";
+                }
+                if (language != null)
+                {
+                    sql += " AND " + Column(DynamicDataStoreSettings.UrlDatasFieldKeys.LanguageId) + " = @language";
+                    cmd.Parameters.AddWithValue("@language", language);
+                }
+                if (objectIds != null)
+                {
+                    List<string> ids = objectIds.Split(',').Select(id => id.Trim().Trim('\'')).Where(id => id != "").ToList();
+                    if (ids.Count == 0)
+                    {
+                        return;
+                    }
+                    sql += " AND " + Column(DynamicDataStoreSettings.UrlDatasFieldKeys.ObjectId) + " IN ("
+                        + string.Join(",", ids.Select((id, i) => "@id" + i)) + ")";
+                    for (int i = 0; i < ids.Count; i++)
+                    {
+                        cmd.Parameters.AddWithValue("@id" + i, int.Parse(ids[i]));
+                    }
+                }
+                cmd.CommandText = sql;
+                conn.Open();
+                cmd.ExecuteNonQuery();
+                conn.Close();
+            }
+        }
+    }
+}
