@@ -110,19 +110,21 @@ namespace EPiServer.Web
         public static Hashtable URLCharacterMap { get; } = new Hashtable { { '&', '-' }, { '+', '-' } };
     }
 
-    /// <summary>Makes a URL segment: mapped characters replaced, characters outside ValidCharacters removed, runs of dashes collapsed.</summary>
+    /// <summary>Makes a URL segment: accents dropped ("ö" -> "o"), mapped characters replaced, characters outside ValidCharacters removed, runs of dashes collapsed.</summary>
     [ServiceConfiguration(typeof(IUrlSegmentGenerator), Lifecycle = ServiceInstanceScope.Singleton)]
     public class UrlSegmentGenerator : IUrlSegmentGenerator
     {
         public string Create(string proposedSegment, UrlSegmentOptions options)
         {
             options ??= new UrlSegmentOptions();
+            var valid = new Regex("^[" + options.ValidCharacters + "]$");
             var sb = new StringBuilder();
-            foreach (var c in (proposedSegment ?? "").Trim())
+            foreach (var c in (proposedSegment ?? "").Trim().Normalize(NormalizationForm.FormC))
             {
                 if (char.IsWhiteSpace(c)) sb.Append(options.SpaceReplacement);
                 else if (UrlSegment.URLCharacterMap.ContainsKey(c)) sb.Append(UrlSegment.URLCharacterMap[c]);
-                else sb.Append(c);
+                else if (valid.IsMatch(c.ToString())) sb.Append(c);
+                else sb.Append(c.ToString().Normalize(NormalizationForm.FormD).Where(d => CharUnicodeInfo.GetUnicodeCategory(d) != UnicodeCategory.NonSpacingMark).ToArray());
             }
             var segment = Regex.Replace(sb.ToString(), "[^" + options.ValidCharacters + "]", "");
             segment = Regex.Replace(segment, "-{2,}", "-");
