@@ -175,6 +175,8 @@ namespace EPiServer
         ContentReference Move(ContentReference contentLink, ContentReference destination, AccessLevel requiredSourceAccess, AccessLevel requiredDestinationAccess);
         void MoveToWastebasket(ContentReference contentLink);
         void MoveToWastebasket(ContentReference contentLink, string deletedBy);
+        /// <summary>The editor's Restore: moves an item from the wastebasket back under the parent it was deleted from.</summary>
+        ContentReference Restore(ContentReference contentLink);
         void Delete(ContentReference contentLink, bool forceDelete);
         void Delete(ContentReference contentLink, bool forceDelete, AccessLevel access);
         void DeleteLanguageBranch(ContentReference contentLink, string languageBranch);

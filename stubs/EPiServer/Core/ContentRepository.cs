@@ -7,6 +7,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Threading;
 using EPiServer.DataAbstraction;
 using EPiServer.Security;
 using EPiServer.ServiceLocation;
@@ -46,6 +47,8 @@ namespace EPiServer.Core.Internal
             public readonly Dictionary<string, IContent> Branches = new Dictionary<string, IContent>(StringComparer.OrdinalIgnoreCase);
             public readonly List<Version> Versions = new List<Version>();
             public Dictionary<string, string[]> LanguageSettings;
+            /// <summary>Where the item was when it was moved to the wastebasket.</summary>
+            public int RestoreParentId;
             public bool Localizable => Branches.Values.FirstOrDefault() is PageData;
         }
 
@@ -302,7 +305,7 @@ namespace EPiServer.Core.Internal
             if (isNew && parent == null) throw new InvalidOperationException("New content needs an existing parent");
             if (isNew)
             {
-                var id = ++_lastId;
+                var id = Interlocked.Increment(ref _lastId);
                 content.ContentLink = Reference(id, content);
                 if (content.ContentGuid == Guid.Empty) content.ContentGuid = Guid.NewGuid();
                 CreatingContent?.Invoke(this, new ContentEventArgs(content.ContentLink, content) { Action = action });
@@ -380,7 +383,11 @@ namespace EPiServer.Core.Internal
             var args = content is PageData ? new MovePageEventArgs(link, content, targetLink, original) : new MoveContentEventArgs(link, content, targetLink, original);
             args.Descendents = GetDescendents(link).ToList();
             MovingContent?.Invoke(this, args);
-            lock (_lock) entry.ParentId = target.Id;
+            lock (_lock)
+            {
+                if (target.Id == ContentReference.WasteBasket.ID) entry.RestoreParentId = entry.ParentId;
+                entry.ParentId = target.Id;
+            }
             _segmentCache.Clear();
             content.ParentLink = targetLink;
             content.IsDeleted = IsUnder(entry.Id, ContentReference.WasteBasket.ID);
@@ -390,6 +397,14 @@ namespace EPiServer.Core.Internal
 
         public void MoveToWastebasket(ContentReference contentLink) => Move(contentLink, ContentReference.WasteBasket);
         public void MoveToWastebasket(ContentReference contentLink, string deletedBy) => MoveToWastebasket(contentLink);
+
+        public ContentReference Restore(ContentReference contentLink)
+        {
+            var entry = Require(contentLink);
+            if (entry.ParentId != ContentReference.WasteBasket.ID || At(entry.RestoreParentId) == null)
+                throw new InvalidOperationException("Content " + contentLink + " is not in the wastebasket or its original parent is gone");
+            return Move(contentLink, new ContentReference(entry.RestoreParentId));
+        }
 
         private bool IsSystem(int id) =>
             id == ContentReference.RootPage.ID || id == ContentReference.WasteBasket.ID
