@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml.Linq;
 using EPiServer.ServiceLocation;
 using Microsoft.Data.SqlClient;
 using Microsoft.Extensions.Configuration;
@@ -67,6 +69,37 @@ namespace Braverio.SeoManager.Logic.Data
                 cmd.ExecuteNonQuery();
                 conn.Close();
             }
+        }
+
+        /// <summary>
+        /// Adds the rows of a quick export (the URL view as FOR XML RAW ('UrlData'), ROOT('UrlDatas'))
+        /// straight into the store's table; returns the number of rows added.
+        /// </summary>
+        public static int QuickImport(string xml)
+        {
+            var rows = XDocument.Parse(xml).Root.Elements().ToList();
+            using (var conn = Connection())
+            {
+                conn.Open();
+                foreach (var row in rows)
+                {
+                    var values = row.Attributes().Where(a => DDSMapper.Columns.ContainsKey(a.Name.LocalName)).ToList();
+                    var cmd = new SqlCommand("INSERT INTO tblBigTable (StoreName, ItemType, ExternalId"
+                        + string.Concat(values.Select(a => ", " + Column(a.Name.LocalName)))
+                        + ") VALUES (@storeName, @itemType, @externalId"
+                        + string.Concat(values.Select((a, i) => ", @v" + i)) + ")", conn);
+                    cmd.Parameters.AddWithValue("@storeName", DynamicDataStoreSettings.UrlDatasStoreKey);
+                    cmd.Parameters.AddWithValue("@itemType", (object)row.Attribute("ItemType")?.Value ?? DBNull.Value);
+                    cmd.Parameters.AddWithValue("@externalId", Guid.NewGuid().ToString());
+                    for (int i = 0; i < values.Count; i++)
+                    {
+                        cmd.Parameters.AddWithValue("@v" + i, values[i].Value);
+                    }
+                    cmd.ExecuteNonQuery();
+                }
+                conn.Close();
+            }
+            return rows.Count;
         }
     }
 }
