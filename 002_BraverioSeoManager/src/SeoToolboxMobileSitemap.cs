@@ -81,7 +81,7 @@ namespace Braverio.SeoManager
             var _onlyThisLanguages = String.IsNullOrWhiteSpace(_configuration["OnlyThisLanguagesInSitemap"]) ? null : (_configuration["OnlyThisLanguagesInSitemap"]).Split(',').ToList();
             var _urlData = _urlProvider.GetMobileSitemap(_siteId, _onlyVisibleInMenu, _onlyThisLanguages);
 
-            var _useHttps = _configuration["UseHttpsInSitemap"] == "1" || request.Scheme.Equals("https", StringComparison.InvariantCultureIgnoreCase) || request.Query["https"] != null || String.Equals(request.Headers["X-Forwarded-Proto"], "https", StringComparison.OrdinalIgnoreCase) || String.Equals(request.Headers["HTTP_X_FORWARDED_PROTO"], "https", StringComparison.OrdinalIgnoreCase) || String.Equals(request.Headers["HTTP_CLUSTER_HTTPS"], "on", StringComparison.OrdinalIgnoreCase);
+            var _useHttps = _configuration["UseHttpsInSitemap"] == "1" || request.Scheme.Equals("https", StringComparison.InvariantCultureIgnoreCase) || (string)request.Query["https"] != null || String.Equals(request.Headers["X-Forwarded-Proto"], "https", StringComparison.OrdinalIgnoreCase) || String.Equals(request.Headers["HTTP_X_FORWARDED_PROTO"], "https", StringComparison.OrdinalIgnoreCase) || String.Equals(request.Headers["HTTP_CLUSTER_HTTPS"], "on", StringComparison.OrdinalIgnoreCase);
 
             // Unlike the commerce variants, a failure here is not caught and propagates to the
             // caller.

@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Data.SqlClient;
 using Braverio.SeoManager.modules.BraverioSeoUrl;
-using Braverio.SeoManager.modules.BraverioSeoUrl.Util;
 
 namespace Braverio.SeoManager.Controllers
 {

@@ -1,6 +1,5 @@
 using EPiServer.Framework;
 using EPiServer.Framework.Initialization;
-using Braverio.SeoManager.Logging;
 using Braverio.SeoManager.Licensing;
 using EPiServer.DataAbstraction;
 using EPiServer.Web;

@@ -1,7 +1,6 @@
 using EPiServer.Framework;
 using EPiServer.Framework.Initialization;
 using EPiServer.ServiceLocation;
-using Braverio.SeoManager.Logging;
 
 namespace Braverio.SeoManager.Initialization
 {

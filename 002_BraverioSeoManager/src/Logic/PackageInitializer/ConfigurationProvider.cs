@@ -1,8 +1,6 @@
 using EPiServer.Logging;
 using EPiServer.Data.Dynamic;
 using EPiServer.ServiceLocation;
-using Braverio.SeoManager.Common;
-using Braverio.SeoManager.Logging;
 using static Braverio.SeoManager.Logic.Common.Constants;
 using Braverio.SeoManager.Logic.Common.Configuration.Global;
 using Braverio.SeoManager.Logic.Common.Configuration.UrlRewriter;

@@ -5,18 +5,14 @@ using EPiServer.Shell;
 using EPiServer.ServiceLocation;
 using EPiServer.Web;
 using Microsoft.AspNetCore.Mvc.Rendering;
-using Braverio.SeoManager.Common;
 using Braverio.SeoManager.Logic.Core;
 using Braverio.SeoManager.Logic.Data;
-using Braverio.SeoManager.Logic.Models.Gones;
-using Braverio.SeoManager.Logic.Models.Nodes;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 using Microsoft.AspNetCore.Http;
 using System.Web;
-using Braverio.SeoManager.Logic.Models.Aliases;
 using Microsoft.Extensions.DependencyInjection;
 using EPiServer.Data;
 using Braverio.SeoManager.Logic.Presentation;

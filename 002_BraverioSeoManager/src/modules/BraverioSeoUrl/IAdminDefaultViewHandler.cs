@@ -5,20 +5,10 @@ using Braverio.SeoManager.Models.Domain;
 using EPiServer.Cms.Shell.UI.Rest;
 using EPiServer.Cms.Shell.UI.Rest.Models;
 using EPiServer.Web;
-using Braverio.SeoManager.Helper;
-using Braverio.SeoManager.Logic.Helper;
 using System.Xml.Serialization;
 using Braverio.SeoManager.Logic.Data;
 using Braverio.SeoManager.Logic.Core;
 using Braverio.SeoManager.Logic.Presentation;
-using Braverio.SeoManager.Logic.Core.Domain;
-using Braverio.SeoManager.Logic.Core.Extensions;
-using Braverio.SeoManager.MVC.HandlerViews;
-using Braverio.SeoManager.Logic.Core.EPiServerProvider;
-using Braverio.SeoManager.Logic.Managers;
-using Braverio.SeoManager.Logic.Licensing;
-using Braverio.SeoManager.Logic.Devices;
-using Braverio.SeoManager.Logic.Constants;
 
 namespace Braverio.SeoManager.modules.BraverioSeoUrl
 {

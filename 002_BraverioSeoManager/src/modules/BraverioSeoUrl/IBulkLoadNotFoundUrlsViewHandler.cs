@@ -4,12 +4,7 @@ using EPiServer.ServiceLocation;
 using EPiServer.Web;
 using Braverio.SeoManager.Logic;
 using Braverio.SeoManager.Logic.Core;
-using Braverio.SeoManager.Logic.Core.Domain;
-using Braverio.SeoManager.Logic.Core.Extensions;
 using Braverio.SeoManager.Logic.Data;
-using Braverio.SeoManager.Logic.Devices;
-using Braverio.SeoManager.Logic.Exceptions;
-using Braverio.SeoManager.MVC.HandlerViews;
 
 namespace Braverio.SeoManager.modules.BraverioSeoUrl
 {

@@ -1,12 +1,8 @@
 using EPiServer.Web.Routing;
 using EPiServer.ServiceLocation;
 using EPiServer;
-using Braverio.SeoManager.Devices;
-using Braverio.SeoManager.Logic.Devices;
 using Braverio.SeoManager.Logic.Data;
 using Braverio.SeoManager.modules;
-using Braverio.SeoManager.Logic.Core.EPiServerProvider;
-using Braverio.SeoManager.Logic.Managers;
 
 namespace Braverio.SeoManager.modules.BraverioSeoUrl
 {

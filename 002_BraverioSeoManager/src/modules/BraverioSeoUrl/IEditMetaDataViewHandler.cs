@@ -1,11 +1,7 @@
 using EPiServer;
 using EPiServer.ServiceLocation;
 using Braverio.SeoManager.Logic.Core;
-using Braverio.SeoManager.Logic.Core.Domain;
 using Braverio.SeoManager.Logic.Data;
-using Braverio.SeoManager.Logic.Devices;
-using Braverio.SeoManager.MVC.HandlerViews;
-using Braverio.SeoManager.Logic.Core.EPiServerProvider;
 
 namespace Braverio.SeoManager.modules.BraverioSeoUrl
 {

@@ -1,14 +1,9 @@
 using EPiServer;
 using EPiServer.Core;
 using EPiServer.ServiceLocation;
-using Braverio.SeoManager.Devices;
 using Braverio.SeoManager.Logic.Core;
-using Braverio.SeoManager.Logic.Core.Domain;
 using Braverio.SeoManager.Logic.Data;
-using Braverio.SeoManager.Logic.Devices;
-using Braverio.SeoManager.Logic.Managers;
 using Braverio.SeoManager.Logic.Presentation;
-using Braverio.SeoManager.MVC.HandlerViews;
 
 namespace Braverio.SeoManager.modules.BraverioSeoUrl
 {

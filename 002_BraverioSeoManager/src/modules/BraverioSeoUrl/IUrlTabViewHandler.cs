@@ -2,9 +2,7 @@ using EPiServer;
 using EPiServer.Core;
 using EPiServer.ServiceLocation;
 using Braverio.SeoManager.Logic.Core;
-using Braverio.SeoManager.Logic.Core.Domain;
 using Braverio.SeoManager.Logic.Data;
-using Braverio.SeoManager.MVC.HandlerViews;
 
 namespace Braverio.SeoManager.modules.BraverioSeoUrl
 {

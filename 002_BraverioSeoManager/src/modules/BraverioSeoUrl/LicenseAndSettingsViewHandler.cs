@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Braverio.SeoManager.Logic.Common.Configuration.Global;
 using Braverio.SeoManager.Logic.Common.Configuration.UrlRewriter;
-using Braverio.SeoManager.Logic.Common.Eventing;
 using EPiServer.ServiceLocation;
 using Braverio.SeoManager.Logic.Core;
 using Braverio.SeoManager.Logic.Data;

@@ -2,8 +2,6 @@ using EPiServer;
 using EPiServer.ServiceLocation;
 using Braverio.SeoManager.Logic;
 using Braverio.SeoManager.Logic.Core;
-using Braverio.SeoManager.Logic.Core.Domain;
-using Braverio.SeoManager.MVC.HandlerViews;
 
 namespace Braverio.SeoManager.modules.BraverioSeoUrl.UserControls
 {

@@ -2,7 +2,6 @@ using EPiServer;
 using EPiServer.ServiceLocation;
 using Braverio.SeoManager.Logic;
 using Braverio.SeoManager.Logic.Core;
-using Braverio.SeoManager.Logic.Core.Domain;
 
 namespace Braverio.SeoManager.modules.BraverioSeoUrl.UserControls
 {
