@@ -8,7 +8,6 @@ namespace EPiServer.Data.Dynamic
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct, Inherited = false)]
     public class EPiServerDataStoreAttribute : Attribute
     {
-        public bool AutomaticallyCreateStore { get; set; }
         public bool AutomaticallyRemapStore { get; set; }
         public string StoreName { get; set; }
     }

@@ -32,8 +32,9 @@ namespace EPiServer.Data.Dynamic
         public const string DateTimeFormat = "yyyy-MM-dd HH:mm:ss.FFFFFFF";
 
         private static readonly object SchemaLock = new object();
+        private static readonly HashSet<string> SchemaReady = new HashSet<string>();
+        private static IConfiguration _configuration;
         private static string _connectionString;
-        private static bool _schemaReady;
 
         /// <summary>Base number of columns of each kind created with the table; more are added when a store needs them.</summary>
         private static readonly Dictionary<string, int> InitialColumns = new Dictionary<string, int>
@@ -45,23 +46,31 @@ namespace EPiServer.Data.Dynamic
 
         private static readonly JsonSerializerOptions Json = new JsonSerializerOptions { ReferenceHandler = ReferenceHandler.IgnoreCycles };
 
-        /// <summary>The SQLite connection string of ConnectionStrings:EPiServerDB, with the file path made absolute.</summary>
+        /// <summary>
+        /// The SQLite connection string of ConnectionStrings:EPiServerDB, with the file path made absolute; resolved again
+        /// when the application's configuration changes (another host started in the same process).
+        /// </summary>
         public static string ConnectionString
         {
             get
             {
-                if (_connectionString != null) return _connectionString;
+                var configuration = ServiceLocator.Current.GetInstance<IConfiguration>();
                 lock (SchemaLock)
                 {
-                    if (_connectionString == null) _connectionString = Resolve();
+                    if (!ReferenceEquals(configuration, _configuration))
+                    {
+                        _connectionString = Resolve(configuration);
+                        _configuration = configuration;
+                        // A new host may start on a fresh (deleted) file under the same path.
+                        SchemaReady.Remove(_connectionString);
+                    }
+                    return _connectionString;
                 }
-                return _connectionString;
             }
         }
 
-        private static string Resolve()
+        private static string Resolve(IConfiguration configuration)
         {
-            var configuration = ServiceLocator.Current.GetInstance<IConfiguration>();
             string root = null;
             try { root = ServiceLocator.Current.GetInstance<IWebHostEnvironment>().ContentRootPath; }
             catch (Exception) { }
@@ -87,18 +96,12 @@ namespace EPiServer.Data.Dynamic
 
         public static SqliteConnection Open()
         {
-            var connection = new SqliteConnection(ConnectionString);
+            var connectionString = ConnectionString;
+            var connection = new SqliteConnection(connectionString);
             connection.Open();
-            if (!_schemaReady)
+            lock (SchemaLock)
             {
-                lock (SchemaLock)
-                {
-                    if (!_schemaReady)
-                    {
-                        CreateSchema(connection);
-                        _schemaReady = true;
-                    }
-                }
+                if (SchemaReady.Add(connectionString)) CreateSchema(connection);
             }
             return connection;
         }
