@@ -21,8 +21,10 @@ namespace Braverio.SeoManager.Logic.Common.Configuration.Global
                 if (settings == null)
                 {
                     var store = DynamicDataStoreFactory.Instance.GetStore(DynamicDataStoreSettings.SeoManagerGlobalSettingsStoreKey);
-                    settings = store?.LoadAll<GlobalSettingsDds>().FirstOrDefault() ?? new GlobalSettingsDds();
+                    settings = store?.LoadAll<GlobalSettingsDds>().FirstOrDefault();
+                    // Nothing is kept until the store holds the settings, so the first read after seeding finds them.
                     _settings = settings;
+                    settings = settings ?? new GlobalSettingsDds();
                 }
                 return settings;
             }

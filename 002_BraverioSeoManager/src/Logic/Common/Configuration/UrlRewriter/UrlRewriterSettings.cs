@@ -20,8 +20,10 @@ namespace Braverio.SeoManager.Logic.Common.Configuration.UrlRewriter
                 if (settings == null)
                 {
                     var store = DynamicDataStoreFactory.Instance.GetStore(DynamicDataStoreSettings.UrlRewriterSettingStoreKey);
-                    settings = store?.LoadAll<UrlRewriterSettingsDds>().FirstOrDefault() ?? new UrlRewriterSettingsDds();
+                    settings = store?.LoadAll<UrlRewriterSettingsDds>().FirstOrDefault();
+                    // Nothing is kept until the store holds the settings, so the first read after seeding finds them.
                     _settings = settings;
+                    settings = settings ?? new UrlRewriterSettingsDds();
                 }
                 return settings;
             }
