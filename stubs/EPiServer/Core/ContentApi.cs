@@ -135,6 +135,14 @@ namespace EPiServer.Core
         public virtual string MasterLanguage(ContentReference contentLink) => (Load(contentLink, null) as ILocale)?.Language?.Name;
         public virtual IEnumerable<string> Languages(ContentReference contentLink) =>
             (Load(contentLink, null) as ILocalizable)?.ExistingLanguages?.Select(c => c.Name) ?? Enumerable.Empty<string>();
+        /// <summary>The item's URL path below the language segment (e.g. "catalog/clothes/shirt/"), or null when it has no URL.</summary>
+        public virtual string GetRoutePath(ContentReference contentLink, string language) => null;
+        /// <summary>The item that a URL path below the language segment addresses in the language, or null.</summary>
+        public virtual ContentReference Route(IList<string> segments, string language) => null;
+        /// <summary>Whether IContentRepository.Move may move the item to the destination (checked before the move events).</summary>
+        public virtual bool CanMove(ContentReference contentLink, ContentReference destination) => false;
+        public virtual void Move(ContentReference contentLink, ContentReference destination) =>
+            throw new NotSupportedException("Provider '" + ProviderKey + "' does not move content");
     }
 }
 

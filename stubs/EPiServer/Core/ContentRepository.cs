@@ -131,8 +131,10 @@ namespace EPiServer.Core.Internal
         }
 
         private ContentProvider Provider(ContentReference link) =>
-            _services.GetServices<ContentProvider>().FirstOrDefault(p => string.Equals(p.ProviderKey, link.ProviderName, StringComparison.OrdinalIgnoreCase))
+            Providers().FirstOrDefault(p => string.Equals(p.ProviderKey, link.ProviderName, StringComparison.OrdinalIgnoreCase))
             ?? throw new ContentNotFoundException(link, "No content provider is registered for '" + link.ProviderName + "'");
+
+        internal IEnumerable<ContentProvider> Providers() => _services.GetServices<ContentProvider>();
 
         /// <summary>The content, or null when it (or the selected language branch) does not exist.</summary>
         private IContent Find(ContentReference link, LanguageSelector selector)
@@ -371,6 +373,7 @@ namespace EPiServer.Core.Internal
 
         public ContentReference Move(ContentReference contentLink, ContentReference destination, AccessLevel requiredSourceAccess, AccessLevel requiredDestinationAccess)
         {
+            if (!string.IsNullOrEmpty(contentLink?.ProviderName)) return MoveInProvider(contentLink, destination);
             var entry = Require(contentLink);
             var target = Require(destination);
             if (target.Id == entry.Id || IsUnder(target.Id, entry.Id)) throw new InvalidOperationException("Content cannot be moved below itself");
@@ -391,6 +394,23 @@ namespace EPiServer.Core.Internal
             _segmentCache.Clear();
             content.ParentLink = targetLink;
             content.IsDeleted = IsUnder(entry.Id, ContentReference.WasteBasket.ID);
+            MovedContent?.Invoke(this, args);
+            return link;
+        }
+
+        /// <summary>A move of another provider's content: the same events as for pages, the move itself by the provider.</summary>
+        private ContentReference MoveInProvider(ContentReference contentLink, ContentReference destination)
+        {
+            var provider = Provider(contentLink);
+            var content = Find(contentLink.ToReferenceWithoutVersion(), LanguageSelector.AutoDetect()) ?? throw new ContentNotFoundException(contentLink);
+            if (destination is null || !string.Equals(destination.ProviderName, contentLink.ProviderName, StringComparison.OrdinalIgnoreCase)
+                || !provider.CanMove(content.ContentLink, destination))
+                throw new InvalidOperationException("Content " + contentLink + " cannot be moved to " + destination);
+            var link = content.ContentLink;
+            var args = new MoveContentEventArgs(link, content, destination, content.ParentLink) { Descendents = GetDescendents(link).ToList() };
+            MovingContent?.Invoke(this, args);
+            provider.Move(link, destination);
+            content.ParentLink = destination;
             MovedContent?.Invoke(this, args);
             return link;
         }

@@ -142,7 +142,7 @@ namespace EPiServer.Web.Routing
 
         private string GetUrl(ContentReference contentLink, string language, int depth)
         {
-            if (ContentReference.IsNullOrEmpty(contentLink) || !string.IsNullOrEmpty(contentLink.ProviderName) || depth > 5) return null;
+            if (ContentReference.IsNullOrEmpty(contentLink) || depth > 5) return null;
             var selector = string.IsNullOrEmpty(language) ? LanguageSelector.AutoDetect() : new LanguageSelector(language);
             if (!_content.TryGet<IContent>(contentLink.ToReferenceWithoutVersion(), selector, out var content) || content.IsDeleted) return null;
             if (content is PageData page)
@@ -155,7 +155,8 @@ namespace EPiServer.Web.Routing
                 }
             }
             var lang = (content as ILocale)?.Language?.Name;
-            var path = VirtualPath(content, lang, out var site);
+            SiteDefinition site = null;
+            var path = string.IsNullOrEmpty(content.ContentLink.ProviderName) ? VirtualPath(content, lang, out site) : ProviderPath(content, lang);
             if (path == null) return null;
             var current = CurrentSite();
             var url = new UrlBuilder(site != null && current != null && site.Id != current.Id ? site.SiteUrl.GetLeftPart(UriPartial.Authority) + path : path);
@@ -208,6 +209,16 @@ namespace EPiServer.Web.Routing
             return null;
         }
 
+        /// <summary>Another provider's content: "/{language}/" and the provider's path, as pages of the current site.</summary>
+        private string ProviderPath(IContent content, string language)
+        {
+            var path = _content.Providers().FirstOrDefault(p => string.Equals(p.ProviderKey, content.ContentLink.ProviderName, StringComparison.OrdinalIgnoreCase))
+                ?.GetRoutePath(content.ContentLink, language);
+            if (path == null) return null;
+            var site = CurrentSite();
+            return (site != null && Equals(HostLanguage(site)?.Name, language) ? "/" : "/" + LanguageSegment(language) + "/") + path;
+        }
+
         private string Segment(int id, string language) =>
             (_content.TryGet<IContent>(new ContentReference(id), LanguageSelector.Fallback(language, true), out var c) ? c as IRoutable : null)?.RouteSegment;
 
@@ -236,7 +247,18 @@ namespace EPiServer.Web.Routing
             var language = segments.Count > 0 ? _sites.ListEnabled().FirstOrDefault(l => string.Equals(l.URLSegment, segments[0], StringComparison.OrdinalIgnoreCase))?.LanguageID : null;
             if (language != null) segments.RemoveAt(0);
             else language = SiteRepository.HostLanguage(site, host)?.Name ?? (segments.Count == 0 ? _content.Load(site.StartPage.ID)?.MasterLanguage : null);
-            return language == null ? null : Walk(site.StartPage, segments, language);
+            return language == null ? null : Walk(site.StartPage, segments, language) ?? RouteProviders(segments, language);
+        }
+
+        /// <summary>The first other provider's content that the path addresses in the language.</summary>
+        private IContent RouteProviders(IList<string> segments, string language)
+        {
+            foreach (var provider in _content.Providers())
+            {
+                var link = provider.Route(segments, language);
+                if (link != null && _content.TryGet<IContent>(link, new LanguageSelector(language), out var content) && !content.IsDeleted) return content;
+            }
+            return null;
         }
 
         private IContent Walk(ContentReference from, IEnumerable<string> segments, string language)

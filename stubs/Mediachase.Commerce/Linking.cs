@@ -1,0 +1,29 @@
+// Stand-in for the EPiServer Commerce catalogue relations (EPiServer.Commerce.Catalog.Linking): the links
+// between entries and the nodes they are in, read from the catalogue data.
+using System.Collections.Generic;
+using EPiServer.Core;
+
+namespace EPiServer.Commerce.Catalog.Linking
+{
+    /// <summary>A link between a node (Parent) and an entry in it (Child).</summary>
+    public class Relation
+    {
+        public ContentReference Parent { get; set; }
+        public ContentReference Child { get; set; }
+        /// <summary>The older name of Parent: the node that a relation of an entry points to.</summary>
+        public ContentReference Target => Parent;
+    }
+
+    public interface IRelationRepository
+    {
+        /// <summary>The relations whose Parent is the given content (the entries in a node).</summary>
+        IEnumerable<T> GetChildren<T>(ContentReference parentLink) where T : Relation;
+    }
+
+    /// <summary>The older relation API.</summary>
+    public interface ILinksRepository
+    {
+        /// <summary>The relations from the given content (its Child side) to the nodes it is in.</summary>
+        IEnumerable<Relation> GetRelationsBySource(ContentReference source);
+    }
+}
