@@ -3,6 +3,8 @@ using Braverio.SeoManager.Logic.Common.Configuration.Global;
 using Braverio.SeoManager.Logic.Core;
 using Braverio.SeoManager.Logic.Data;
 using EPiServer.Data.Dynamic;
+using EPiServer.Framework.Initialization;
+using Braverio.SeoManager.Logic.PackageInitializer;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
@@ -15,8 +17,11 @@ namespace Braverio.SeoManager.Tests
         private readonly IUrlProvider _urls;
         private readonly IUrlRepository _repository;
 
+        private readonly SiteFactory _site;
+
         public StorageTests(SiteFactory site)
         {
+            _site = site;
             site.Client();
             _urls = site.Services.GetRequiredService<IUrlProvider>();
             _repository = site.Services.GetRequiredService<IUrlRepository>();
@@ -34,6 +39,15 @@ namespace Braverio.SeoManager.Tests
         {
             foreach (var store in new[] { "SeoManagerUrlDatas", "SeoManagerUrlDataExtensions", "SeoManagerGlobalSettings", "SeoManagerUrlRewriterSettings" })
                 Assert.NotNull(DynamicDataStoreFactory.Instance.GetStore(store));
+            Assert.Equal("/en/not-found/", GlobalSettings.FileNotFound);
+        }
+
+        [Fact]
+        public void A_second_start_finds_the_stores_and_keeps_their_rows()
+        {
+            Save("/storage-restart", 301);
+            new SeoManagerInitializer().Initialize(_site.Services.GetRequiredService<InitializationEngine>());
+            Assert.Contains(_urls.GetAll(), u => u.RequestUrl == "/storage-restart");
             Assert.Equal("/en/not-found/", GlobalSettings.FileNotFound);
         }
 

@@ -125,15 +125,15 @@ namespace EPiServer.Packaging
 
     /// <summary>
     /// Base of an add-on's package initializer. The hooks are called by the package manager when it
-    /// installs, updates or removes the package; this host has no package manager, so they run only
-    /// when the add-on itself calls them (e.g. AfterInstall on first start).
+    /// installs, updates or removes the package; this host has no package manager, so every start runs
+    /// AfterUpdate, and the others run only when the add-on itself calls them (e.g. AfterInstall on first start).
     /// </summary>
     public abstract class PackageInitializer : IInitializableModule
     {
         public virtual void AfterInstall() { }
         public virtual void AfterUpdate() { }
         public virtual void BeforeUninstall() { }
-        public virtual void Initialize(InitializationEngine context) { }
+        public virtual void Initialize(InitializationEngine context) { AfterUpdate(); }
         public virtual void Uninitialize(InitializationEngine context) { }
     }
 }
