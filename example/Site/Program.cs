@@ -1,3 +1,4 @@
+using Braverio.SeoManager.Logic.Initialization;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -10,6 +11,7 @@ app.UseStaticFiles();
 app.UseRouting();
 app.UseAuthentication();
 app.UseAuthorization();
+app.UseSEOToolbox();
 app.MapContent();
 app.Run();
 

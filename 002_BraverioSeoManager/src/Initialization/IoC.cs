@@ -1,5 +1,7 @@
 using Microsoft.Extensions.DependencyInjection;
 using Braverio.SeoManager.Logic.Core;
+using Braverio.SeoManager.Logic.Core.Routing;
+using Braverio.SeoManager.Logic.Core.Routing.RoutingRules;
 using Braverio.SeoManager.Logic.PackageInitializer;
 
 namespace Braverio.SeoManager.Initialization
@@ -13,6 +15,16 @@ namespace Braverio.SeoManager.Initialization
         {
             services.AddTransient<IFileProvider, FileProvider>();
             services.AddSingleton<HostLanguageResolver>();
+            services.AddTransient<SeoToolboxRoute>();
+            // The routing rules of each stage, in the order they are tried.
+            services.AddKeyedTransient<IRoutingRule, HandleCustom301UrlRule>(RoutingConstants.LastRouteRules);
+            services.AddKeyedTransient<IRoutingRule, HandleDeletedPageRule>(RoutingConstants.LastRouteRules);
+            services.AddKeyedTransient<IRoutingRule, HandleNotFoundUrlRule>(RoutingConstants.LastRouteRules);
+            services.AddKeyedTransient<IRoutingRule, HandleSimpleAddressRule>(RoutingConstants.LastRouteRules);
+            services.AddKeyedTransient<IRoutingRule, HandleRegExRule>(RoutingConstants.LastRouteRules);
+            services.AddKeyedTransient<IRoutingRule, HandleDefaultLanguage301Rule>(RoutingConstants.RoutedEventRules);
+            services.AddKeyedTransient<IRoutingRule, ExistingEPiPagesRule>(RoutingConstants.RoutedEventRules);
+            services.AddKeyedTransient<IRoutingRule, FormatVirtualPathRule>(RoutingConstants.VirtualPathCreatedRules);
         }
     }
 }

@@ -160,7 +160,10 @@ namespace EPiServer.Web.Routing
             var current = CurrentSite();
             var url = new UrlBuilder(site != null && current != null && site.Id != current.Id ? site.SiteUrl.GetLeftPart(UriPartial.Authority) + path : path);
             var values = new RouteValueDictionary { [RoutingConstants.NodeKey] = content.ContentLink, [RoutingConstants.LanguageRouteKey] = lang };
+            // Handlers see the virtual path (no leading slash), as routing builds it; the slash comes back after.
+            url.Path = url.Path.TrimStart('/');
             _events.RaiseCreatedVirtualPath(this, new UrlBuilderEventArgs(url, values, _http.HttpContext, ContextMode.Default));
+            if (!url.Path.StartsWith('/')) url.Path = "/" + url.Path;
             return url.ToString();
         }
 
@@ -313,10 +316,10 @@ namespace EPiServer.Web.Routing
             var typed = "~/Views/Shared/" + page.PageTypeName + ".cshtml";
             var viewName = !string.IsNullOrEmpty(page.PageTypeName) && engine.GetView(null, typed, true).Success ? typed : DefaultView;
             var metadata = context.RequestServices.GetRequiredService<IModelMetadataProvider>();
+            // The status is left as it is: 200, or the error status of a request rewritten to an error page.
             var result = new ViewResult
             {
                 ViewName = viewName,
-                StatusCode = StatusCodes.Status200OK,
                 ViewData = new ViewDataDictionary<PageData>(metadata, new ModelStateDictionary()) { Model = page }
             };
             await result.ExecuteResultAsync(actionContext);

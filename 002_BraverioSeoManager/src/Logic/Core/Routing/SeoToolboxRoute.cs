@@ -2,38 +2,37 @@ using EPiServer;
 using EPiServer.Logging;
 using EPiServer.ServiceLocation;
 using EPiServer.Web;
-using EPiServer.Web.Routing;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Routing;
 using Braverio.SeoManager.Logic.Common.Configuration.Global;
+using Braverio.SeoManager.Models.Domain;
 using System;
-using System.Web;
-using System.Web.Routing;
 
 namespace Braverio.SeoManager.Logic.Core.Routing
 {
 	/// <summary>
 	/// Checks to see if we've received a request that matches a URL entry in our store.
 	/// If so, redirects to the desired destination, based on the type of redirect - see RedirectMode.
+	/// SEOToolboxMiddleware asks it about each request that ended in 404.
 	/// </summary>
-	public class SeoManagerRoute : RouteBase
+	public class SeoToolboxRoute
 	{
 		private readonly ILogger _log;
 		private readonly IRoutingService _routingService;
-		private readonly IRouteHandler _routeHandler;
 
 		/// <summary>
 		/// Constructor
 		/// </summary>
-		public SeoManagerRoute()
+		public SeoToolboxRoute()
 		{
-			_log = LogManager.GetLogger(typeof(SeoManagerRoute));
+			_log = LogManager.GetLogger(typeof(SeoToolboxRoute));
 			_routingService = ServiceLocator.Current.GetInstance<IRoutingService>();
-			_routeHandler = ServiceLocator.Current.GetInstance<IRouteHandler>();
 		}
 
 		/// <summary>
-		/// occurrs on every single request
+		/// occurrs on every request that ended in 404; null when there is nothing to do
 		/// </summary>
-		public override RouteData GetRouteData(HttpContextBase context)
+		public RouteData GetRouteData(HttpContext context)
 		{
 			RouteData result = null;
 
@@ -44,12 +43,11 @@ namespace Braverio.SeoManager.Logic.Core.Routing
 					return null;
 				}
 
-				var contextMode = context.Request.RequestContext.GetContextMode();
-				
+				var baseUrl = context.Request.Scheme + "://" + context.Request.Host.Value;
 				var urlRequest = new UrlRequest
 				{
-					ContextMode = contextMode,
-					Url = new UrlBuilder(context.Request.Url),
+					BaseUrl = baseUrl,
+					Url = new UrlBuilder(baseUrl + context.Request.PathBase + context.Request.Path + context.Request.QueryString),
 					Site = SiteDefinition.Current
 				};
 
@@ -59,17 +57,16 @@ namespace Braverio.SeoManager.Logic.Core.Routing
 				{
 					// The route data carries the recommended action for the route handler to act
 					// on.
-					result = new RouteData(this, _routeHandler);
+					result = new RouteData();
 					result.DataTokens[RoutingConstants.SEOManagerRecommendedAction] = urlRecommendedResponse;
-					// Status Unused with a target page means serve that page under this URL in
+					// Status 200 with a target page means serve that page under this URL in
 					// place of redirecting. The node, language and "index" action are set as if
 					// the content route had matched.
-					if (urlRecommendedResponse.Target.HttpStatus == HttpStatusCode.Unused && urlRecommendedResponse.Target.Page != null)
+					if (urlRecommendedResponse.Target.HttpStatus == HttpStatus.Status200 && urlRecommendedResponse.Target.Page != null)
 					{
 						result.DataTokens[EPiServer.Web.Routing.RoutingConstants.NodeKey] = urlRecommendedResponse.Target.Page;
-						result.Values[EPiServer.Web.Routing.RoutingConstants.LanguageKey] = urlRecommendedResponse.Target.Language;
+						result.Values[EPiServer.Web.Routing.RoutingConstants.LanguageRouteKey] = urlRecommendedResponse.Target.Language;
 						result.Values[EPiServer.Web.Routing.RoutingConstants.ActionKey] = "index";
-						result.DataTokens["RoutingCancelled"] = true;
 					}
 				}
 			}
@@ -79,14 +76,6 @@ namespace Braverio.SeoManager.Logic.Core.Routing
 			}
 
 			return result;
-		}
-
-		/// <summary>
-		/// occurrs when a URL is being built, and is here for completeness sake
-		/// </summary>
-		public override VirtualPathData GetVirtualPath(RequestContext requestContext, RouteValueDictionary values)
-		{
-			return null;
 		}
 	}
 }
