@@ -145,7 +145,8 @@ namespace Braverio.SeoManager.Logic.Core
         }
 
         /// <summary>
-        /// The site's published pages that have a template, in each of the languages asked for.
+        /// The site's published pages that have a template and are not excluded from the sitemap,
+        /// in each of the languages asked for.
         /// </summary>
         public IEnumerable<PageData> GetSiteMapNodes(SiteDefinition siteDefinition, bool includeRoot, bool onlyVisibleInMenu, List<string> onlyThisLanguages)
         {
@@ -153,7 +154,7 @@ namespace Braverio.SeoManager.Logic.Core
             return GetDescendents(siteDefinition.StartPage, includeRoot).OfType<PageData>()
                 .Where(p => onlyThisLanguages == null || onlyThisLanguages.Count == 0 || onlyThisLanguages.Contains(p.Language.Name))
                 .Where(p => !onlyVisibleInMenu || p.VisibleInMenu)
-                .Where(p => p.HasTemplate() && !published.ShouldFilter(p));
+                .Where(p => p.HasTemplate() && !published.ShouldFilter(p) && !p.ShouldBeExcludedFromSitemap());
         }
 
         public IEnumerable<PageData> GetMobileSiteMapNodes(SiteDefinition siteDefinition, bool includeRoot, bool onlyVisibleInMenu, List<string> onlyThisLanguages)
