@@ -33,10 +33,7 @@ namespace AspNetCore
     using Braverio.SeoManager.Logic.Data;
     using Braverio.SeoManager.modules.BraverioSeoUrl;
     using Braverio.SeoManager.modules.BraverioSeoUrl.BasePage;
-    using Braverio.SeoManager.modules.BraverioSeoUrl.RequestUrlInfo;
     using Braverio.SeoManager.Logic.Presentation;
-    using Braverio.SeoManager.Logic.Presentation.Custom;
-    using Braverio.SeoManager.Logic.Presentation.AMP;
     #line default
 
     [global::Microsoft.AspNetCore.Razor.Hosting.RazorSourceChecksumAttribute(@"SHA1", @"c34703a789f85553484df0f5dae4ac354bd9ecae", @"/Braverio.Seo.Manager.Package.Views/Views/TempUrls/Index.cshtml")]

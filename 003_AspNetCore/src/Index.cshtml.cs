@@ -62,12 +62,10 @@ namespace AspNetCore
     #line default
     #line hidden
     #line 7 "C:\w\a3e7f997\0357a03d\source\Braverio.Seo.Manager.Package.Views\Views\_ViewImports.cshtml"
-    using Braverio.SeoManager.modules.BraverioSeoUrl.GenericPage;
     
     #line default
     #line hidden
     #line 8 "C:\w\a3e7f997\0357a03d\source\Braverio.Seo.Manager.Package.Views\Views\_ViewImports.cshtml"
-    using Braverio.SeoManager.modules.BraverioSeoUrl.RedirectUrl;
     
     #line default
     #line hidden

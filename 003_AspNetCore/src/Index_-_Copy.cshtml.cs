@@ -12,10 +12,7 @@ namespace AspNetCore
     using Braverio.SeoManager.modules.BraverioSeoUrl;
     using Braverio.SeoManager.modules.BraverioSeoUrl.BasePage;
     using Braverio.SeoManager.Logic.Presentation;
-    using Braverio.SeoManager.Logic.Entities;
-    using Braverio.SeoManager.Logic.Exceptions;
     using Braverio.SeoManager.Logic.Data;
-    using Braverio.SeoManager.Views;
     using EPiServer.Shell.Navigation;
     using Microsoft.AspNetCore.Mvc.Razor;
 

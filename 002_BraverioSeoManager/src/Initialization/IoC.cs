@@ -1,6 +1,8 @@
+using Microsoft.AspNetCore.Mvc.Razor;
 using Microsoft.Extensions.DependencyInjection;
 using Braverio.SeoManager.Logic.Core;
 using Braverio.SeoManager.Logic.PackageInitializer;
+using Braverio.SeoManager.Logic.Presentation;
 
 namespace Braverio.SeoManager.Initialization
 {
@@ -13,6 +15,7 @@ namespace Braverio.SeoManager.Initialization
         {
             services.AddTransient<IFileProvider, FileProvider>();
             services.AddSingleton<HostLanguageResolver>();
+            services.Configure<RazorViewEngineOptions>(o => o.ViewLocationExpanders.Add(new IndexViewLocationExpander()));
         }
     }
 }
