@@ -1,6 +1,8 @@
 using Microsoft.AspNetCore.Mvc.Razor;
 using Microsoft.Extensions.DependencyInjection;
 using Braverio.SeoManager.Logic.Core;
+using Braverio.SeoManager.Logic.Core.Routing;
+using Braverio.SeoManager.Logic.Core.Routing.RoutingRules;
 using Braverio.SeoManager.Logic.PackageInitializer;
 using Braverio.SeoManager.Logic.Presentation;
 
@@ -15,6 +17,16 @@ namespace Braverio.SeoManager.Initialization
         {
             services.AddTransient<IFileProvider, FileProvider>();
             services.AddSingleton<HostLanguageResolver>();
+            services.AddTransient<SeoToolboxRoute>();
+            // The routing rules of each stage, in the order they are tried.
+            services.AddKeyedTransient<IRoutingRule, HandleCustom301UrlRule>(RoutingConstants.LastRouteRules);
+            services.AddKeyedTransient<IRoutingRule, HandleDeletedPageRule>(RoutingConstants.LastRouteRules);
+            services.AddKeyedTransient<IRoutingRule, HandleNotFoundUrlRule>(RoutingConstants.LastRouteRules);
+            services.AddKeyedTransient<IRoutingRule, HandleSimpleAddressRule>(RoutingConstants.LastRouteRules);
+            services.AddKeyedTransient<IRoutingRule, HandleRegExRule>(RoutingConstants.LastRouteRules);
+            services.AddKeyedTransient<IRoutingRule, HandleDefaultLanguage301Rule>(RoutingConstants.RoutedEventRules);
+            services.AddKeyedTransient<IRoutingRule, ExistingEPiPagesRule>(RoutingConstants.RoutedEventRules);
+            services.AddKeyedTransient<IRoutingRule, FormatVirtualPathRule>(RoutingConstants.VirtualPathCreatedRules);
             services.Configure<RazorViewEngineOptions>(o => o.ViewLocationExpanders.Add(new IndexViewLocationExpander()));
         }
     }
