@@ -1,8 +1,10 @@
+using Microsoft.AspNetCore.Mvc.Razor;
 using Microsoft.Extensions.DependencyInjection;
 using Braverio.SeoManager.Logic.Core;
 using Braverio.SeoManager.Logic.Core.Routing;
 using Braverio.SeoManager.Logic.Core.Routing.RoutingRules;
 using Braverio.SeoManager.Logic.PackageInitializer;
+using Braverio.SeoManager.Logic.Presentation;
 
 namespace Braverio.SeoManager.Initialization
 {
@@ -25,6 +27,7 @@ namespace Braverio.SeoManager.Initialization
             services.AddKeyedTransient<IRoutingRule, HandleDefaultLanguage301Rule>(RoutingConstants.RoutedEventRules);
             services.AddKeyedTransient<IRoutingRule, ExistingEPiPagesRule>(RoutingConstants.RoutedEventRules);
             services.AddKeyedTransient<IRoutingRule, FormatVirtualPathRule>(RoutingConstants.VirtualPathCreatedRules);
+            services.Configure<RazorViewEngineOptions>(o => o.ViewLocationExpanders.Add(new IndexViewLocationExpander()));
         }
     }
 }
