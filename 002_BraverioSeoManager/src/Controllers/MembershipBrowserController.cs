@@ -52,10 +52,10 @@ namespace Braverio.SeoManager.Controllers
               (await _securityEntityProvider.SearchUsersByEmailAsync(name))
                               .Select(u => u.Name);
 
-            var intersectUser =
-              usersByName.Intersect(usersByEmail);
+            var users =
+              usersByName.Union(usersByEmail);
 
-            return intersectUser;
+            return users;
         }
 
         private async Task<System.Collections.Generic.IEnumerable<string>>

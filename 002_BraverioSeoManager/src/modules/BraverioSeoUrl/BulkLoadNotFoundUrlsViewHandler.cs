@@ -327,6 +327,11 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
 
         public bool uploadViewVisible { get; set; }
 
+        /// <summary>
+        /// The store id of the uploaded file's pairs, kept between the preview and the commit.
+        /// </summary>
+        public string BulkLoadId { get; set; }
+
         #endregion
     }
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using EPiServer.ServiceLocation;
 using Braverio.SeoManager.Logic.Core;
 using Braverio.SeoManager.Logic.Data;
@@ -153,14 +154,20 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
         /// <summary>
         /// Both queries run before the gone entry is saved, so their results come from the node's
         /// state before the change. Redirects are fetched with the status the new ones will get,
-        /// and masters with status 200.
+        /// and masters with status 200. A gone entry without a node has no such entries (a search
+        /// without a node would find those of every node).
         /// </summary>
         public void Redirect410Url(UrlData goneMasterUrlData, string redirectNodeId, string redirectUrl)
         {
-            //Get the redirects
-            var redirectUrlsToSave = UrlProvider.GetUrlData(new SearchUrlRequest {NodeId = goneMasterUrlData.NodeId ,HttpStatus = HttpContextHelper.Current.Request.Query["status"] == "302" ? 302 : 301 });
-            //Get the masters
-            var masterUrlsToSave = UrlProvider.GetUrlData(new SearchUrlRequest { NodeId = goneMasterUrlData.NodeId, HttpStatus = 200 });
+            var redirectUrlsToSave = new List<UrlData>();
+            var masterUrlsToSave = new List<UrlData>();
+            if (!string.IsNullOrEmpty(goneMasterUrlData.NodeId))
+            {
+                //Get the redirects
+                redirectUrlsToSave = UrlProvider.GetUrlData(new SearchUrlRequest {NodeId = goneMasterUrlData.NodeId ,HttpStatus = HttpContextHelper.Current.Request.Query["status"] == "302" ? 302 : 301 }).ToList();
+                //Get the masters
+                masterUrlsToSave = UrlProvider.GetUrlData(new SearchUrlRequest { NodeId = goneMasterUrlData.NodeId, HttpStatus = 200 }).ToList();
+            }
 
             //Remember to do the gone url!
             TransformToUrl(goneMasterUrlData, redirectNodeId, redirectUrl);

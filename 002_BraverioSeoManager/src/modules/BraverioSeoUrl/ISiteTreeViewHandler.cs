@@ -25,9 +25,9 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
         SiteTreeViewModel ClearSelectedNode(SiteTreeViewModel model);
 
         /// <summary>
-        /// Takes a node id, so removal is by page, not by single address record.
+        /// Deletes one stored URL of the selected node, by its record id.
         /// </summary>
-        void DeleteUrlData(int nodeId);
+        void DeleteUrlData(int urlId);
 
         string TranslateKeyword(string keyword);
     }

@@ -147,12 +147,12 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
         }
 
         /// <summary>
-        /// Delete all URLs registed for a node.
+        /// Delete one URL registered for a node.
         /// </summary>
-        /// <param name="nodeId">Node to delete Urls for.</param>
-        public void DeleteUrlData(int nodeId)
+        /// <param name="urlId">Id of the URL to delete.</param>
+        public void DeleteUrlData(int urlId)
         {
-            this.UrlProvider.DeleteUrlData(nodeId);
+            this.UrlProvider.DeleteUrlData(urlId);
         }
 
     }

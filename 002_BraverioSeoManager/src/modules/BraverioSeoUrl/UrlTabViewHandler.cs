@@ -214,9 +214,9 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
 
             try
             {
-                // The redirect target is the master entry when one is set, otherwise the URL data
-                // looked up by the node id.
-                UrlData canurlData = urldata.MasterId > 0 ? UrlProvider.GetUrlData(urldata.MasterId) : UrlProvider.GetUrlData(Convert.ToInt32(urldata.NodeId));
+                // The redirect target is the master entry when one is set, otherwise the node's own
+                // address in the URL's language.
+                UrlData canurlData = urldata.MasterId > 0 ? UrlProvider.GetUrlData(urldata.MasterId) : UrlProvider.GetMasterUrlData(new ContentReference(Convert.ToInt32(urldata.NodeId)), urldata.Language, new UrlDataLoadOptions(), urldata.PageProvider);
 
                 // If no target is found, the status still becomes 301 and any existing redirect
                 // URL is kept.
