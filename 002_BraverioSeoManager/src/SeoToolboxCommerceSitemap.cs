@@ -122,7 +122,9 @@ namespace Braverio.SeoManager
                     _strSiteMap.AppendFormat("<loc>{0}{1}</loc>", _domainUrl, WebUtility.HtmlEncode(_url.RequestUrl));
                 }
 
-                var _alternateLanguageUrls = _urlProvider.GetAlternateLanguageUrlsForSitemap(_url.NodeId);
+                // The alternates are looked up for the CMS pages' entries only: an entry of another
+                // content provider (the catalogue's) carries that provider's id, which is no page.
+                var _alternateLanguageUrls = string.IsNullOrEmpty(_url.PageProvider) ? _urlProvider.GetAlternateLanguageUrlsForSitemap(_url.NodeId) : new List<UrlData>();
                 // Links are written only when at least two language versions exist, since a single
                 // version has no alternates.
                 if (_alternateLanguageUrls.Any() && _alternateLanguageUrls.Count() > 1)

@@ -5,10 +5,13 @@ using EPiServer.ServiceLocation;
 using EPiServer.Web.Routing;
 using Microsoft.Extensions.DependencyInjection;
 using Braverio.SeoManager.Commerce.Logic.Common;
+using Braverio.SeoManager.Commerce.Logic.Core.Routing.RoutingRules;
 using Braverio.SeoManager.Initialization;
 using Braverio.SeoManager.Licensing;
 using Braverio.SeoManager.Logic.Common;
 using Braverio.SeoManager.Logic.Core;
+using RoutingConstants = Braverio.SeoManager.Logic.Core.Routing.RoutingConstants;
+using Braverio.SeoManager.Logic.Core.Routing.RoutingRules;
 using Braverio.SeoManager.modules.BraverioSeoUrl;
 using Braverio.SeoManager.modules.BraverioSeoUrl.UserControls;
 
@@ -62,6 +65,11 @@ namespace Braverio.SeoManager.Commerce.Initialization
             container.AddTransient<ITreeNodesHandler, CommerceTreeNodesHandler>();
             container.AddTransient<IEventHandler, CommerceEventHandler>();
             container.AddTransient<ISitemapProvider, CommerceSitemapProvider>();
+            // The catalogue's routing rules: the 301/410 one goes ahead of the core rules of the
+            // stage (tried in registration order), since the core 301 rule does not look at the
+            // row's provider and would otherwise answer catalogue rows first.
+            container.Insert(0, ServiceDescriptor.KeyedTransient<IRoutingRule, HandleCommerceCustom301UrlRule>(RoutingConstants.LastRouteRules));
+            container.AddKeyedTransient<IRoutingRule, HandleCommerceSimpleAddressRule>(RoutingConstants.LastRouteRules);
         }
     }
 

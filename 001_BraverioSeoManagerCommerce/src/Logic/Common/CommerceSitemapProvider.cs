@@ -43,7 +43,8 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
                 Language = page.Language.Name,
                 RequestUrl = UrlResolver.Current.GetUrl(page.ContentLink, page.Language.Name),
                 ModifiedAt = page.StartPublish ?? DateTime.MinValue,
-                NodeId = page.ContentLink.ID.ToString(CultureInfo.InvariantCulture)
+                NodeId = page.ContentLink.ID.ToString(CultureInfo.InvariantCulture),
+                PageProvider = Name
             } 
                
                 

@@ -61,9 +61,9 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
 			// carries " class=\"selected\"" and the rest are empty.
 			switch(selectedTab)
 			{
-				// Licenses marks the Start tab as selected, not LicenseSettings; LicenseSelected
+				// Start marks the Start tab as selected, not LicenseAndSettings; LicenseSelected
 				// stays false.
-				case SelectedTab.Licenses:
+				case SelectedTab.Start:
 					model.ViewSelected = false;
 					model.ViewSelectedHtml = "";
 					model.CustomSelected = false;
@@ -80,7 +80,7 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
 					model.StartSelectedHtml = " class=\"selected\"";
 					break;
 					
-				// View, like the other cases except Licenses, leaves StartSelected and
+				// View, like the other cases except Start, leaves StartSelected and
 				// StartSelectedHtml at their defaults.
 				case SelectedTab.View:
 					model.ViewSelected = true;
@@ -157,7 +157,7 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
 					model.LicenseSettingsSelectedHtml = string.Empty;
 					break;
 					
-				case SelectedTab.LicenseSettings:
+				case SelectedTab.LicenseAndSettings:
 					model.ViewSelected = false;
 					model.ViewSelectedHtml = string.Empty;
 					model.CustomSelected = false;

@@ -4,6 +4,7 @@ using Braverio.SeoManager.Logic.Common.Configuration.Global;
 using Braverio.SeoManager.Logic.Core;
 using Braverio.SeoManager.Logic.Core.Routing;
 using Braverio.SeoManager.Logic.Core.Routing.RoutingRules;
+using Braverio.SeoManager.Models.Domain;
 using System;
 
 namespace Braverio.SeoManager.Commerce.Logic.Core.Routing.RoutingRules
@@ -34,7 +35,7 @@ namespace Braverio.SeoManager.Commerce.Logic.Core.Routing.RoutingRules
 
       if (foundUrl.HttpStatus == 301)
       {
-        recommendedResponse.Target.HttpStatus = Models.Domain.HttpStatus.Http301MovedPermanently;
+        recommendedResponse.Target.HttpStatus = HttpStatus.Status301;
         // A target equal to the request path, ignoring case, is skipped so the rule never
         // redirects a page to itself.
         if (!string.IsNullOrEmpty(foundUrl.RedirectUrl) &&
@@ -72,7 +73,7 @@ namespace Braverio.SeoManager.Commerce.Logic.Core.Routing.RoutingRules
       //410 Content gone
       if (foundUrl.HttpStatus == 410)
       {
-        recommendedResponse.Target.HttpStatus = Models.Domain.HttpStatus.Gone;
+        recommendedResponse.Target.HttpStatus = HttpStatus.Status410;
         recommendedResponse.Target.Url = new UrlBuilder(GlobalSettings.FileGone);
         recommendedResponse.ActionIsNeeded = true;
         recommendedResponse.RequestHasBeenResolved = true;

@@ -9,6 +9,7 @@ using Braverio.SeoManager.Logic.Core;
 using Braverio.SeoManager.Logic.Core.Routing;
 using Braverio.SeoManager.Logic.Core.Routing.RoutingRules;
 using Braverio.SeoManager.Logic.Data;
+using Braverio.SeoManager.Models.Domain;
 
 namespace Braverio.SeoManager.Commerce.Logic.Core.Routing.RoutingRules
 {
@@ -46,7 +47,7 @@ namespace Braverio.SeoManager.Commerce.Logic.Core.Routing.RoutingRules
             if (page == null || !(page is CatalogContentBase)) return recommendedResponse;
             var simpleAddressPage = page as CatalogContentBase;
             recommendedResponse.ActionIsNeeded = true;
-            recommendedResponse.Target.HttpStatus = Models.Domain.HttpStatus.Http200OK;
+            recommendedResponse.Target.HttpStatus = HttpStatus.Status200;
             recommendedResponse.Target.Page = simpleAddressPage.ContentLink;
             recommendedResponse.Target.Language = simpleAddressPage.Language.Name;
             recommendedResponse.RequestHasBeenResolved = true;
