@@ -122,9 +122,9 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
 
         public void DeleteAllCustom301URLsInSelectedLanguage(string pageProvider, string language, string siteId = null)
         {
-            // Same status and provider as the method above, but limited to one language. The
-            // trailing arguments are passed as they stand to the provider.
-            UrlProvider.DeleteUrls(301, pageProvider, language, siteId, 1, true);
+            // Same status and provider as the method above, but limited to one language: only
+            // custom entries (1), and false so the language is not widened to all languages.
+            UrlProvider.DeleteUrls(301, pageProvider, language, siteId, 1, false);
         }
 
         #endregion
