@@ -176,11 +176,7 @@ namespace Braverio.SeoManager.Controllers
 
 			UrlProvider.ClearCacheForUrlProvider();
 
-			// redirect
-			string path = this.Request.GetTypedHeaders().Referer.ToString();
-			int index = path.IndexOf("/GoneUrls/", StringComparison.InvariantCultureIgnoreCase);
-			if (index >= 0) path = path.Substring(0, index + numberOfHits);
-			return this.Redirect(path);
+			return RedirectToReferer();
 		}
 
 		/// <summary>
@@ -192,10 +188,7 @@ namespace Braverio.SeoManager.Controllers
 			string val = (string)this.Request.Query["pn"];
 			ViewHandler.DeleteAll410URLsInSelectedLanguage(val, SessionHandler.SelectedLanguage, SessionHandler.SelectedSite);
 
-			string path = this.Request.GetTypedHeaders().Referer.ToString();
-			int index = path.IndexOf("/GoneUrls/", StringComparison.InvariantCultureIgnoreCase);
-			if (index >= 0) path = path.Substring(0, index + numberOfHits);
-			return this.Redirect(path);
+			return RedirectToReferer();
 		}
 
 		/// <summary>
@@ -207,10 +200,7 @@ namespace Braverio.SeoManager.Controllers
 			string val = (string)this.Request.Query["pn"];
 			ViewHandler.DeleteAll410URLs(val, SessionHandler.SelectedSite);
 
-			string path = this.Request.GetTypedHeaders().Referer.ToString();
-			int index = path.IndexOf("/GoneUrls/", StringComparison.InvariantCultureIgnoreCase);
-			if (index >= 0) path = path.Substring(0, index + numberOfHits);
-			return this.Redirect(path);
+			return RedirectToReferer();
 		}
 
 		/// <summary>
@@ -294,6 +284,19 @@ namespace Braverio.SeoManager.Controllers
         #endregion
 
         #region Helpers
+
+		/// <summary>
+		/// Back to the screen the form was posted from (its Index), or to Index without a local referer.
+		/// </summary>
+		private ActionResult RedirectToReferer()
+		{
+			Uri refererUri = this.Request.GetTypedHeaders().Referer;
+			string path = refererUri == null ? "" : refererUri.IsAbsoluteUri ? refererUri.PathAndQuery : refererUri.ToString();
+			int index = path.IndexOf("/GoneUrls/", StringComparison.InvariantCultureIgnoreCase);
+			if (index >= 0) path = path.Substring(0, index + 10);
+			if (!this.Url.IsLocalUrl(path)) return this.RedirectToAction("Index");
+			return this.Redirect(path);
+		}
 
         /// <summary>
         /// Initializes the default values for the view controls.
