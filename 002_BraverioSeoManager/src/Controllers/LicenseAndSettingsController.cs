@@ -168,7 +168,7 @@ namespace Braverio.SeoManager.Controllers
                 RobotsTxtHandler.SetContent(SiteDefinition.Current.Id, this.ViewModel.tbRobotsText);
                 this.Init();
                 this.ViewModel.lblRobMessageText = this.ViewModel.RobUpdated;
-                this.ViewModel.lblRobMessageForeColor = System.Drawing.Color.Green;
+                this.ViewModel.lblRobMessageForeColor = System.Drawing.Color.Green.Name;
                 this.ViewModel.btnCreateRobotsText = this.ViewModel.UpdatBtn;
             }
             catch (Exception ex)
@@ -176,7 +176,7 @@ namespace Braverio.SeoManager.Controllers
                 // Init also runs on failure, so the page still renders with fresh data next to the
                 // error.
                 this.Init();
-                this.ViewModel.lblRobMessageForeColor = System.Drawing.Color.Red;
+                this.ViewModel.lblRobMessageForeColor = System.Drawing.Color.Red.Name;
                 this.ViewModel.lblRobMessageText = this.ViewModel.RobError + ex.Message;
             }
             return View(this.ViewModel);
@@ -431,7 +431,7 @@ namespace Braverio.SeoManager.Controllers
         {
             this.Init();
             this.ViewModel.lblMessageText = "";
-            this.ViewModel.lblMessageForeColor = System.Drawing.Color.Black;
+            this.ViewModel.lblMessageForeColor = System.Drawing.Color.Black.Name;
 
             // check file was submitted
             if (fileUpload != null && fileUpload.Length > 0)
@@ -465,14 +465,14 @@ namespace Braverio.SeoManager.Controllers
                 catch (Exception ex)
                 {
                     this.ViewModel.lblMessageText = string.Format(this.ViewModel.ImportWarning, ex.Message);
-                    this.ViewModel.lblMessageForeColor = System.Drawing.Color.Red;
+                    this.ViewModel.lblMessageForeColor = System.Drawing.Color.Red.Name;
                 }
 
             }
             else
             {
                 this.ViewModel.lblMessageText = this.ViewModel.PleaseSelect;
-                this.ViewModel.lblMessageForeColor = System.Drawing.Color.Red;
+                this.ViewModel.lblMessageForeColor = System.Drawing.Color.Red.Name;
             }
 
             return View(this.ViewModel);
@@ -483,7 +483,7 @@ namespace Braverio.SeoManager.Controllers
         {
             this.Init();
             this.ViewModel.lblMessageText = "";
-            this.ViewModel.lblMessageForeColor = System.Drawing.Color.Black;
+            this.ViewModel.lblMessageForeColor = System.Drawing.Color.Black.Name;
 
             // check file was submitted
             if (fileUpload != null && fileUpload.Length > 0)
@@ -510,7 +510,7 @@ namespace Braverio.SeoManager.Controllers
                 catch (Exception ex)
                 {
                     this.ViewModel.lblMessageText = string.Format(this.ViewModel.ImportWarning, ex.Message);
-                    this.ViewModel.lblMessageForeColor = System.Drawing.Color.Red;
+                    this.ViewModel.lblMessageForeColor = System.Drawing.Color.Red.Name;
                 }
 
             }
@@ -606,7 +606,7 @@ namespace Braverio.SeoManager.Controllers
         /// Adds a redirect rule that is marked as a custom setting, with the language fixed to
         /// "en". The regex cache for the site is cleared afterwards so the new rule takes effect.
         /// </summary>
-        public void AddUrlData(string requestUrl, string redirectUrl, string siteId, int status)
+        private void AddUrlData(string requestUrl, string redirectUrl, string siteId, int status)
         {
             var urlData = new UrlData()
             {
@@ -624,7 +624,7 @@ namespace Braverio.SeoManager.Controllers
             provider.ClearSettingsRegexesCache(siteId);
         }
 
-        public void UpdateUrlData(int urlId, string requestUrl, string redirectUrl, int status)
+        private void UpdateUrlData(int urlId, string requestUrl, string redirectUrl, int status)
         {
             var provider = ServiceLocator.Current.GetInstance<IUrlProvider>();
             // Nothing is saved when the id no longer exists.
@@ -713,7 +713,7 @@ namespace Braverio.SeoManager.Controllers
                 try
                 {
                     string[] cur = part[i].Split(new string[] { "|||" }, StringSplitOptions.RemoveEmptyEntries);
-                    SeoManagerAccessRight right = AccessRightsHandler.AddNewAccessRight(myAccRight.pageName, cur[0], cur[1] == "1" ? UserType.Group : UserType.User);
+                    SeoManagerAccessRight right = AccessRightsHandler.AddNewAccessRight(myAccRight.pageName, cur[0], cur[1] == "1" ? UserType.GROUP : UserType.USER);
                     // A null result is left out, so the JSON lists only the rights that were
                     // created.
                     if (right != null)

@@ -72,12 +72,12 @@ namespace Braverio.SeoManager.Logic.Data
         }
 
         /// <summary>
-        /// Adds the rows of a quick export (the URL view as FOR XML RAW ('UrlData'), ROOT('UrlDatas'))
-        /// straight into the store's table; returns the number of rows added.
+        /// Adds the UrlData rows of a quick export (the URL view as FOR XML RAW ('UrlData'), as it is or
+        /// wrapped in a UrlDataBackup root) straight into the store's table; returns the number of rows added.
         /// </summary>
         public static int QuickImport(string xml)
         {
-            var rows = XDocument.Parse(xml).Root.Elements().ToList();
+            var rows = XDocument.Parse(xml).Descendants("UrlData").ToList();
             using (var conn = Connection())
             {
                 conn.Open();
