@@ -231,6 +231,7 @@ namespace Braverio.SeoManager.Tests
             await Post("CreateRobotsTxt", form);
 
             Assert.Equal("User-agent: *\nDisallow: /settings-private/", (await Form())["tbRobotsText"]);
+            Assert.Equal("User-agent: *\nDisallow: /settings-private/", await _site.Client().GetStringAsync("/robots.txt"));
         }
 
         [Fact]

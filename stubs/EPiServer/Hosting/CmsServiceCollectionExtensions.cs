@@ -12,6 +12,7 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Controllers;
 using Microsoft.AspNetCore.Routing;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.FileProviders;
 using Microsoft.Extensions.Options;
 
 namespace Microsoft.Extensions.DependencyInjection
@@ -68,6 +69,13 @@ namespace Microsoft.Extensions.DependencyInjection
                 ServiceLocator.SetServiceProvider(app.ApplicationServices);
                 EPiServer.Logging.LogManager.SetFactory(app.ApplicationServices.GetService<Microsoft.Extensions.Logging.ILoggerFactory>());
                 _engine.Initialize();
+                // The protected modules' own files (scripts, images) from modules/_protected/{module}/ beside the application.
+                foreach (var module in app.ApplicationServices.GetRequiredService<IOptions<ProtectedModuleOptions>>().Value.Items)
+                {
+                    var folder = Path.Combine(AppContext.BaseDirectory, "modules", "_protected", module.Name);
+                    if (Directory.Exists(folder))
+                        app.UseStaticFiles(new StaticFileOptions { RequestPath = "/EPiServer/" + module.Name, FileProvider = new PhysicalFileProvider(folder) });
+                }
                 app.UseAuthentication();
                 next(app);
             };
