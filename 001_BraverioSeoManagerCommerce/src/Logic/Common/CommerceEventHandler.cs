@@ -54,7 +54,7 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
             IEnumerable<ContentReference> allChildren = _contentRepository.GetDescendents( contentLink);
             // The item itself is appended after its descendants. Later code treats the last entry
             // as the parent, so this order matters.
-            allChildren = allChildren.Append(contentLink);          
+            allChildren = allChildren.Add(contentLink);          
             foreach (var node in allChildren)
             {
                 var urlsToArchive = _urlRepository.GetUrlDatas(new SearchUrlRequest
@@ -170,7 +170,7 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
                         {
 
                             var allChildren = _contentRepository.GetDescendents(content2.ContentLink);
-                            allChildren = allChildren.Append(content2.ContentLink);
+                            allChildren = allChildren.Add(content2.ContentLink);
                             LanguageSelector languageLoaderOption = new LanguageSelector(updatedVersion.LanguageBranch);
                             List<IContent> contents = new List<IContent>();
                             foreach (var node in allChildren)
@@ -230,7 +230,7 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
                 foreach(var content in llist)
                 {
                     var allChildren = _contentRepository.GetDescendents(content.ContentLink);
-                    allChildren = allChildren.Append(content.ContentLink);
+                    allChildren = allChildren.Add(content.ContentLink);
                     LanguageSelector languageLoaderOption = new LanguageSelector((content as CatalogContentBase).Language.Name);
                     List<IContent> contents = new List<IContent>();
                     foreach (var node in allChildren)
