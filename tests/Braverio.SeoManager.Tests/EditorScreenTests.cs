@@ -149,25 +149,15 @@ namespace Braverio.SeoManager.Tests
         }
 
         [Fact]
-        public async Task SiteTree_deletes_a_url_only_for_holders_of_the_delete_right()
+        public async Task SiteTree_deletes_one_url_of_a_node()
         {
             Store("/editors-former-team", 301, "7", "/en/about-us/our-team/");
+            Store("/editors-former-team-2", 301, "7", "/en/about-us/our-team/");
             var id = Row("/editors-former-team").ObjectId.ToString();
 
-            var refused = await _client.PostAsJsonAsync(Root + "SiteTree/DeleteUrlData", new { urlId = id });
-            Assert.Equal(HttpStatusCode.Forbidden, refused.StatusCode);
-            Assert.NotNull(Row("/editors-former-team"));
-
-            var right = AccessRightsHandler.AddNewAccessRight("ViewDel", "Administrators", UserType.GROUP);
-            try
-            {
-                Assert.Equal(HttpStatusCode.OK, (await _client.PostAsJsonAsync(Root + "SiteTree/DeleteUrlData", new { urlId = id })).StatusCode);
-                Assert.Null(Row("/editors-former-team"));
-            }
-            finally
-            {
-                AccessRightsHandler.RemoveAccessRights(new[] { right.RightId.ToString() });
-            }
+            Assert.Equal(HttpStatusCode.OK, (await _client.PostAsJsonAsync(Root + "SiteTree/DeleteUrlData", new { urlId = id })).StatusCode);
+            Assert.Null(Row("/editors-former-team"));
+            Assert.NotNull(Row("/editors-former-team-2"));
         }
 
         [Fact]

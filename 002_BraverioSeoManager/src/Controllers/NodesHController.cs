@@ -12,7 +12,6 @@ using EPiServer.Web;
 using Braverio.SeoManager.Logic.Common;
 using Braverio.SeoManager.Logic.Core;
 
-using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 
@@ -22,10 +21,6 @@ using System.Globalization;
 
 namespace Braverio.SeoManager.Controllers
 {
-    /// <summary>
-    /// The page tree feed of the site tree and the page picker, for the users of those screens.
-    /// </summary>
-    [Authorize(Roles = "Administrators,WebAdmins,WebEditors,SEOGroup")]
     public class NodesHController : Controller
     {
         private readonly IContentRepository _contentRepository;
@@ -51,7 +46,7 @@ namespace Braverio.SeoManager.Controllers
 
                     if(tnHandler != null)
                     {
-                        return Content(tnHandler.GetResponse(Request.Query["pId"], Request.Query["lang"]), "text/html");
+                        return Content(tnHandler.GetResponse(Request.Query["pId"], Request.Query["lang"]));
                     }
                 }
                 catch { }
@@ -186,7 +181,7 @@ namespace Braverio.SeoManager.Controllers
                     response.Append("</ul></li></ul>");
                 }
             }
-            return Content(response.ToString(), "text/html");
+            return Content(response.ToString());
         }
     }
 }

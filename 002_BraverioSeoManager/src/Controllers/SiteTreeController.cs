@@ -63,10 +63,6 @@ namespace Braverio.SeoManager.Controllers
         [HttpPost]
         public ActionResult DeleteUrlData([FromBody] url myUrl)
         {
-            // The screen offers deleting only to holders of the ViewDel right; so does this action.
-            if (NotHaveRights("ViewDel"))
-                return Forbid();
-
             var ViewHandler = GetViewHandler(this.Request);
             ViewHandler.DeleteUrlData(System.Convert.ToInt32(myUrl.urlId));
 

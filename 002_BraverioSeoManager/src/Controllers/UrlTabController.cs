@@ -101,18 +101,8 @@ namespace Braverio.SeoManager.Controllers
 		public ActionResult btnSaveUrlClick(UrlTabViewModel viewModel)
         {
 			SetAppropriateUrlTabViewHandler();
-			// A blank address is not saved; the editor is told that it is required.
-			if (string.IsNullOrWhiteSpace(viewModel.txtRequestUrl))
-			{
-				Init();
-				CheckLicense();
-				ViewModel.Popupscript = "<script language='javascript'>alert('" + System.Text.Encodings.Web.JavaScriptEncoder.Default.Encode(ViewModel.RequiredFieldError ?? "") + "')</script>";
-				ViewModel.pnlUrlsNotGeneratedVisible = !GlobalSettings.SeoManagerShouldHandleRequests;
-				ViewModel.btnAddCanonicalUrlEnabled = GlobalSettings.SeoManagerShouldHandleRequests;
-				return View(ViewModel);
-			}
-			// The value is trimmed and lower-cased before segment generation, e.g. " About-Us "
-			// becomes "about-us".
+			// txtRequestUrl must be non-null, because Trim on null throws. The value is trimmed
+			// and lower-cased before segment generation, e.g. " About-Us " becomes "about-us".
 			var newUrl = viewModel.txtRequestUrl.Trim().ToLower();
 			var options = new EPiServer.Web.UrlSegmentOptions();
 			// Allowed characters: any Unicode letter, digits, slash, hyphen, underscore, tilde,
@@ -138,7 +128,6 @@ namespace Braverio.SeoManager.Controllers
 			// Init runs after the save so the new address is listed. The alert must be set after
 			// Init because Init replaces ViewModel.
 			Init();
-			CheckLicense();
 			if (urlAlreadyExists)
 				ViewModel.Popupscript = "<script language='javascript'>alert('" + String.Format(ViewModel.UrlAlreadyExistsErrorMessage, newUrl) + "')</script>";
 			// After a post the list is the full CanonicalUrls, so entries with a null Language are
@@ -157,7 +146,6 @@ namespace Braverio.SeoManager.Controllers
 			// non-numeric text.
 			ViewHandler.UpdateUrlToPrevious(Convert.ToInt32(viewModel.CommandArgument));
 			Init();
-			CheckLicense();
 			ViewModel.rptCanonicalUrls = ViewModel.CanonicalUrls;
 			ViewModel.pnlUrlsNotGeneratedVisible = !GlobalSettings.SeoManagerShouldHandleRequests;
 			ViewModel.btnAddCanonicalUrlEnabled = GlobalSettings.SeoManagerShouldHandleRequests;

@@ -25,9 +25,9 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
         SiteTreeViewModel ClearSelectedNode(SiteTreeViewModel model);
 
         /// <summary>
-        /// Deletes one stored URL of the selected node, by its record id.
+        /// Takes a node id, so removal is by page, not by single address record.
         /// </summary>
-        void DeleteUrlData(int urlId);
+        void DeleteUrlData(int nodeId);
 
         string TranslateKeyword(string keyword);
     }

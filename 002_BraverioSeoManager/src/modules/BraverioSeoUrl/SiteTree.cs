@@ -147,12 +147,12 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
         }
 
         /// <summary>
-        /// Delete one URL registered for a node.
+        /// Delete all URLs registed for a node.
         /// </summary>
-        /// <param name="urlId">Id of the URL to delete.</param>
-        public void DeleteUrlData(int urlId)
+        /// <param name="nodeId">Node to delete Urls for.</param>
+        public void DeleteUrlData(int nodeId)
         {
-            this.UrlProvider.DeleteUrlData(urlId);
+            this.UrlProvider.DeleteUrlData(nodeId);
         }
 
     }
