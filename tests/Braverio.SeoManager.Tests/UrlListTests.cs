@@ -139,7 +139,7 @@ namespace Braverio.SeoManager.Tests
             Assert.False(Exists(sv[3]));
             Assert.True(Exists(en));
 
-            var all = await _client.PostAsync(Root + screen + "/btnDeleteAll_Click", null); // no Referer sent
+            var all = await Post(screen, "/btnDeleteAll_Click");
             Assert.Equal(HttpStatusCode.Redirect, all.StatusCode);
             Assert.False(Exists(en));
         });

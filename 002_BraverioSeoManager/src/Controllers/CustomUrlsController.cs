@@ -130,8 +130,6 @@ namespace Braverio.SeoManager.Controllers
         private ActionResult RedirectToReferer()
         {
             Uri refererUri = this.Request.GetTypedHeaders().Referer;
-            if (refererUri == null)
-                return this.RedirectToAction("Index");
             string referer = refererUri.IsAbsoluteUri ? refererUri.PathAndQuery : refererUri.ToString();
             int i = referer.IndexOf("/CustomUrls/", StringComparison.InvariantCultureIgnoreCase);
             if (i >= 0)

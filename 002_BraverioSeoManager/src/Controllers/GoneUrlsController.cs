@@ -176,7 +176,11 @@ namespace Braverio.SeoManager.Controllers
 
 			UrlProvider.ClearCacheForUrlProvider();
 
-			return RedirectToReferer();
+			// redirect
+			string path = this.Request.GetTypedHeaders().Referer.ToString();
+			int index = path.IndexOf("/GoneUrls/", StringComparison.InvariantCultureIgnoreCase);
+			if (index >= 0) path = path.Substring(0, index + numberOfHits);
+			return this.Redirect(path);
 		}
 
 		/// <summary>
@@ -188,7 +192,10 @@ namespace Braverio.SeoManager.Controllers
 			string val = (string)this.Request.Query["pn"];
 			ViewHandler.DeleteAll410URLsInSelectedLanguage(val, SessionHandler.SelectedLanguage, SessionHandler.SelectedSite);
 
-			return RedirectToReferer();
+			string path = this.Request.GetTypedHeaders().Referer.ToString();
+			int index = path.IndexOf("/GoneUrls/", StringComparison.InvariantCultureIgnoreCase);
+			if (index >= 0) path = path.Substring(0, index + numberOfHits);
+			return this.Redirect(path);
 		}
 
 		/// <summary>
@@ -200,7 +207,10 @@ namespace Braverio.SeoManager.Controllers
 			string val = (string)this.Request.Query["pn"];
 			ViewHandler.DeleteAll410URLs(val, SessionHandler.SelectedSite);
 
-			return RedirectToReferer();
+			string path = this.Request.GetTypedHeaders().Referer.ToString();
+			int index = path.IndexOf("/GoneUrls/", StringComparison.InvariantCultureIgnoreCase);
+			if (index >= 0) path = path.Substring(0, index + numberOfHits);
+			return this.Redirect(path);
 		}
 
 		/// <summary>
@@ -284,19 +294,6 @@ namespace Braverio.SeoManager.Controllers
         #endregion
 
         #region Helpers
-
-		/// <summary>
-		/// Back to the screen the form was posted from (its Index), or to Index without a local referer.
-		/// </summary>
-		private ActionResult RedirectToReferer()
-		{
-			Uri refererUri = this.Request.GetTypedHeaders().Referer;
-			string path = refererUri == null ? "" : refererUri.IsAbsoluteUri ? refererUri.PathAndQuery : refererUri.ToString();
-			int index = path.IndexOf("/GoneUrls/", StringComparison.InvariantCultureIgnoreCase);
-			if (index >= 0) path = path.Substring(0, index + 10);
-			if (!this.Url.IsLocalUrl(path)) return this.RedirectToAction("Index");
-			return this.Redirect(path);
-		}
 
         /// <summary>
         /// Initializes the default values for the view controls.

@@ -164,7 +164,12 @@ namespace Braverio.SeoManager.Controllers
 
             UrlProvider.ClearCacheForUrlProvider();
 
-            return RedirectToReferer();
+            var urlReference = Request.GetTypedHeaders().Referer.ToString();
+
+            var idx = urlReference.IndexOf("/NotFoundUrls/", StringComparison.InvariantCultureIgnoreCase);
+            if (idx >= 0) urlReference = urlReference.Substring(0, idx + 14);
+
+            return this.Redirect(urlReference);
         }
 
         [HttpPost]
@@ -175,7 +180,12 @@ namespace Braverio.SeoManager.Controllers
                 DeleteAll404URLsInSelectedLanguage((String)this.Request.Query["pn"],
                     SessionHandler.SelectedLanguage, SessionHandler.SelectedSite);
 
-            return RedirectToReferer();
+            var urlReference = Request.GetTypedHeaders().Referer.ToString();
+
+            var idx = urlReference.IndexOf("/NotFoundUrls/", StringComparison.InvariantCultureIgnoreCase);
+            if (idx >= 0) urlReference = urlReference.Substring(0, idx + 14);
+
+            return this.Redirect(urlReference);
         }
 
         [HttpPost]
@@ -183,7 +193,12 @@ namespace Braverio.SeoManager.Controllers
         {
             ViewHandler.DeleteAll404URLs((String)this.Request.Query["pn"], SessionHandler.SelectedSite);
 
-            return RedirectToReferer();
+            var urlReference = Request.GetTypedHeaders().Referer.ToString();
+
+            var idx = urlReference.IndexOf("/NotFoundUrls/", StringComparison.InvariantCultureIgnoreCase);
+            if (idx >= 0) urlReference = urlReference.Substring(0, idx + 14);
+
+            return this.Redirect(urlReference);
         }
 
         [HttpPost]
@@ -249,18 +264,6 @@ namespace Braverio.SeoManager.Controllers
             var buffer = Encoding.UTF8.GetBytes(csv.ToString());
             return File(buffer, "text/csv");
 
-        }
-
-        private ActionResult RedirectToReferer()
-        {
-            var refererUri = Request.GetTypedHeaders().Referer;
-            var urlReference = refererUri == null ? "" : refererUri.IsAbsoluteUri ? refererUri.PathAndQuery : refererUri.ToString();
-
-            var idx = urlReference.IndexOf("/NotFoundUrls/", StringComparison.InvariantCultureIgnoreCase);
-            if (idx >= 0) urlReference = urlReference.Substring(0, idx + 14);
-
-            if (!Url.IsLocalUrl(urlReference)) return RedirectToAction("Index");
-            return this.Redirect(urlReference);
         }
 
         private void InitializeDefaultView()
