@@ -168,7 +168,7 @@ namespace Braverio.SeoManager.Controllers
                 RobotsTxtHandler.SetContent(SiteDefinition.Current.Id, this.ViewModel.tbRobotsText);
                 this.Init();
                 this.ViewModel.lblRobMessageText = this.ViewModel.RobUpdated;
-                this.ViewModel.lblRobMessageForeColor = System.Drawing.Color.Green.Name;
+                this.ViewModel.lblRobMessageForeColor = System.Drawing.Color.Green;
                 this.ViewModel.btnCreateRobotsText = this.ViewModel.UpdatBtn;
             }
             catch (Exception ex)
@@ -176,7 +176,7 @@ namespace Braverio.SeoManager.Controllers
                 // Init also runs on failure, so the page still renders with fresh data next to the
                 // error.
                 this.Init();
-                this.ViewModel.lblRobMessageForeColor = System.Drawing.Color.Red.Name;
+                this.ViewModel.lblRobMessageForeColor = System.Drawing.Color.Red;
                 this.ViewModel.lblRobMessageText = this.ViewModel.RobError + ex.Message;
             }
             return View(this.ViewModel);
@@ -431,7 +431,7 @@ namespace Braverio.SeoManager.Controllers
         {
             this.Init();
             this.ViewModel.lblMessageText = "";
-            this.ViewModel.lblMessageForeColor = System.Drawing.Color.Black.Name;
+            this.ViewModel.lblMessageForeColor = System.Drawing.Color.Black;
 
             // check file was submitted
             if (fileUpload != null && fileUpload.Length > 0)
@@ -465,14 +465,14 @@ namespace Braverio.SeoManager.Controllers
                 catch (Exception ex)
                 {
                     this.ViewModel.lblMessageText = string.Format(this.ViewModel.ImportWarning, ex.Message);
-                    this.ViewModel.lblMessageForeColor = System.Drawing.Color.Red.Name;
+                    this.ViewModel.lblMessageForeColor = System.Drawing.Color.Red;
                 }
 
             }
             else
             {
                 this.ViewModel.lblMessageText = this.ViewModel.PleaseSelect;
-                this.ViewModel.lblMessageForeColor = System.Drawing.Color.Red.Name;
+                this.ViewModel.lblMessageForeColor = System.Drawing.Color.Red;
             }
 
             return View(this.ViewModel);
@@ -483,7 +483,7 @@ namespace Braverio.SeoManager.Controllers
         {
             this.Init();
             this.ViewModel.lblMessageText = "";
-            this.ViewModel.lblMessageForeColor = System.Drawing.Color.Black.Name;
+            this.ViewModel.lblMessageForeColor = System.Drawing.Color.Black;
 
             // check file was submitted
             if (fileUpload != null && fileUpload.Length > 0)
@@ -510,7 +510,7 @@ namespace Braverio.SeoManager.Controllers
                 catch (Exception ex)
                 {
                     this.ViewModel.lblMessageText = string.Format(this.ViewModel.ImportWarning, ex.Message);
-                    this.ViewModel.lblMessageForeColor = System.Drawing.Color.Red.Name;
+                    this.ViewModel.lblMessageForeColor = System.Drawing.Color.Red;
                 }
 
             }

@@ -96,9 +96,9 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
         public string LaunchSEOManagerText { get; set; }
         public string lbDelOnClientClick { get; set; }
         public string lbDelText { get; set; }
-        public string lblMessageForeColor { get; set; }
+        public LabelColor lblMessageForeColor { get; set; }
         public string lblMessageText { get; set; }
-        public string lblRobMessageForeColor { get; set; }
+        public LabelColor lblRobMessageForeColor { get; set; }
         public string lblRobMessageText { get; set; }
         public string LicenseHeading { get; set; }
         public string LicenseTabText { get; set; }
@@ -179,5 +179,28 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
         public string ViewDel { get; set; }
         public string XDefaultLanguageLabel { get; set; }
         public string XDefaultLanguageValue { get; set; }
+    }
+
+    /// <summary>
+    /// A message label's colour, written into the page's style by its name (e.g. "Red").
+    /// </summary>
+    public struct LabelColor
+    {
+        private readonly System.Drawing.Color _color;
+
+        private LabelColor(System.Drawing.Color color)
+        {
+            _color = color;
+        }
+
+        public static implicit operator LabelColor(System.Drawing.Color color)
+        {
+            return new LabelColor(color);
+        }
+
+        public override string ToString()
+        {
+            return _color.IsEmpty ? "" : _color.Name;
+        }
     }
 }
