@@ -113,7 +113,7 @@ namespace Braverio.SeoManager.Controllers
                 newRequestUrl = true;
                 if (UrlExist(requestUrl, SessionHandler.SelectedSite, _lang, true))
                 {
-                    ViewModel.StartupScript = "<script language='javascript'>alert('" + System.Text.Encodings.Web.JavaScriptEncoder.Default.Encode(ViewModel.UrlAlreadyExistsErrorMessage ?? "") + "')</script>";
+                    ViewModel.StartupScript = "<script language='javascript'>alert('" + ViewModel.UrlAlreadyExistsErrorMessage + "')</script>";
                     return View(ViewModel);
                 }
             }
