@@ -22,7 +22,6 @@ namespace Braverio.SeoManager.Initialization
 	{
 		private static ILogger _log;
 		private IRoutingService _routingService;
-		private IContentService _contentService;
 
 		public void ConfigureContainer(ServiceConfigurationContext context)
 		{
@@ -32,7 +31,6 @@ namespace Braverio.SeoManager.Initialization
 		{
 			_log = LogManager.GetLogger(typeof(UrlRewriteEventModule));
 			_routingService = context.Locate.Advanced.GetInstance<IRoutingService>();
-			_contentService = context.Locate.Advanced.GetInstance<IContentService>();
 
 			_log.Debug("UrlRewriteEventModule constructor successfully executed.");
 
