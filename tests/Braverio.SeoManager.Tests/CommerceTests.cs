@@ -218,5 +218,12 @@ namespace Braverio.SeoManager.Tests
             Assert.DoesNotContain("<div id=\"piMenu\">", html);
             Assert.DoesNotContain(">Commerce</a>", html);
         }
+
+        [Fact]
+        public async Task Url_tab_of_catalogue_content_falls_back_to_the_default_handler()
+        {
+            var html = await _site.Client("seo").GetStringAsync("/EPiServer/Braverio.Seo.Manager.Package/UrlTab?id=1000001__CatalogContent");
+            Assert.Contains("licenseMessage", html);
+        }
     }
 }

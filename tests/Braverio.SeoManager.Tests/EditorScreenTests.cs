@@ -87,6 +87,18 @@ namespace Braverio.SeoManager.Tests
         }
 
         [Fact]
+        public async Task Empty_address_boxes_give_the_screen_again_with_nothing_stored()
+        {
+            int before = Urls.GetAllCustomUrlDatas("Example", 301).Count();
+            var form = new[] { ("txthidSelectedUrlIdValue", ""), ("txtRequestUrlValue", ""), ("txtRedirectedUrlValue", "/en/products/"), ("SelectedLanguage", "en") };
+            await Post("EditCustomAddress/btnRedirectClick?urlid=0", form);
+            Assert.Equal(before, Urls.GetAllCustomUrlDatas("Example", 301).Count());
+
+            await Post("UrlTab/btnSaveUrlClick?id=9", ("txtRequestUrl", "   "), ("SelectedLanguage", "en"));
+            Assert.Null(Row("/"));
+        }
+
+        [Fact]
         public async Task EditMetaData_saves_two_rows_on_a_404_row_and_deletes_one()
         {
             var created = await Post("EditMetaData/SaveChanges?urlid=0&urltype=404&lang=en", ("UrlDataItemId", "0"), ("UrlType", "404"),

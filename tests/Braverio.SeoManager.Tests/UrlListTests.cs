@@ -144,6 +144,41 @@ namespace Braverio.SeoManager.Tests
             Assert.False(Exists(en));
         });
 
+        /// <summary>Follows the edit link of a listed row and saves the form as it opens, with the given target.</summary>
+        private async Task<string> SaveFromEditLink(string list, int id, string requestUrl, string redirectUrl, string language)
+        {
+            string link = WebUtility.HtmlDecode(Regex.Match(list, "EditCustomAddress\\?urlid=" + id + "[^\"]*").Value);
+            string form = await (await _client.GetAsync(Root + link)).Content.ReadAsStringAsync();
+            var response = await _client.PostAsync(Root + link.Replace("EditCustomAddress", "EditCustomAddress/btnRedirectClick"), new FormUrlEncodedContent(new Dictionary<string, string> {
+                ["txthidSelectedUrlIdValue"] = id.ToString(), ["txtRequestUrlDisabled"] = "true", ["txtRequestUrlValue"] = requestUrl,
+                ["txtRedirectedUrlValue"] = redirectUrl, ["SelectedLanguage"] = language }));
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            return form;
+        }
+
+        [Fact]
+        public async Task Edit_link_of_a_301_row_opens_with_its_addresses_and_saving_it_unchanged_keeps_them()
+        {
+            var row = new UrlData { RequestUrl = "/lists-old-shop", RedirectUrl = "https://shop.example.org/start", HttpStatus = 301, SiteId = "Example", Language = "sv", CustomSetting = true };
+            _urls.SaveUrlData(row);
+            string list = await Page("CustomUrls", "/btnFilter_OnClick", ("SelectedLanguage", "sv"), ("txtFilter", "/lists-old-shop"));
+
+            string form = await SaveFromEditLink(list, row.ObjectId, "/lists-old-shop", "https://shop.example.org/start", "sv");
+            Assert.Contains("value=\"/lists-old-shop\"", form);
+            Assert.Contains("value=\"https://shop.example.org/start\"", form);
+            Assert.Equal("https://shop.example.org/start", _urls.GetUrlData(row.ObjectId).RedirectUrl);
+        }
+
+        [Fact]
+        public async Task A_302_edited_from_the_list_after_a_filter_stays_a_302()
+        {
+            int id = Save("/lists-302-edited", 302, "sv");
+            string list = await Page("TempUrls", "/btnFilter_OnClick", ("SelectedLanguage", "sv"), ("txtFilter", "/lists-302-edited"));
+
+            await SaveFromEditLink(list, id, "/lists-302-edited", "/en/about-us/", "sv");
+            Assert.Equal(302, _urls.GetUrlData(id).HttpStatus);
+        }
+
         [Theory]
         [InlineData("CustomUrls", 301)]
         [InlineData("TempUrls", 302)]

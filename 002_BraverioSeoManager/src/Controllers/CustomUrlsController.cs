@@ -175,7 +175,7 @@ namespace Braverio.SeoManager.Controllers
         [HttpPost]
         public ActionResult lbUpdate_Click(CustomUrlsViewModel viewModel)
         {
-            if (viewModel.SelectedPreserve != "")
+            if (!string.IsNullOrEmpty(viewModel.SelectedPreserve))
             {
                 int pageSize = DDSMapper.Columns.Count;
                 int urlType = 301;

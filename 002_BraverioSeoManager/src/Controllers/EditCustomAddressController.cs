@@ -142,7 +142,7 @@ namespace Braverio.SeoManager.Controllers
             if (this.ViewModel.txtRequestUrlDisabled && this.UpdateMode)
             {
                 this.ViewModel.txtRedirectedUrlValue =
-                    this.ViewModel.txtRedirectedUrlValue.Trim();
+                    (this.ViewModel.txtRedirectedUrlValue ?? "").Trim();
 
                 string redirectToUrl =
                     this.AdminManager.HandleUrlStrings(
@@ -206,7 +206,7 @@ namespace Braverio.SeoManager.Controllers
             else
             {
                 this.ViewModel.txtRequestUrlValue =
-                    this.ViewModel.txtRequestUrlValue.Trim();
+                    (this.ViewModel.txtRequestUrlValue ?? "").Trim();
 
                 string tempStr =
                     this.AdminManager.HandleUrlStrings(
@@ -224,7 +224,7 @@ namespace Braverio.SeoManager.Controllers
                 {
 
                     this.ViewModel.txtRedirectedUrlValue =
-                        this.ViewModel.txtRedirectedUrlValue.Trim();
+                        (this.ViewModel.txtRedirectedUrlValue ?? "").Trim();
 
                     string redirectUrl =
                         this.AdminManager.HandleUrlStrings(

@@ -101,9 +101,9 @@ namespace Braverio.SeoManager.Controllers
 		public ActionResult btnSaveUrlClick(UrlTabViewModel viewModel)
         {
 			SetAppropriateUrlTabViewHandler();
-			// txtRequestUrl must be non-null, because Trim on null throws. The value is trimmed
+			// An empty box binds as null and is taken as "". The value is trimmed
 			// and lower-cased before segment generation, e.g. " About-Us " becomes "about-us".
-			var newUrl = viewModel.txtRequestUrl.Trim().ToLower();
+			var newUrl = (viewModel.txtRequestUrl ?? "").Trim().ToLower();
 			var options = new EPiServer.Web.UrlSegmentOptions();
 			// Allowed characters: any Unicode letter, digits, slash, hyphen, underscore, tilde,
 			// dot and dollar. This is wider than Constants.UrlRegex, which admits only ASCII
@@ -128,6 +128,7 @@ namespace Braverio.SeoManager.Controllers
 			// Init runs after the save so the new address is listed. The alert must be set after
 			// Init because Init replaces ViewModel.
 			Init();
+			CheckLicense();
 			if (urlAlreadyExists)
 				ViewModel.Popupscript = "<script language='javascript'>alert('" + String.Format(ViewModel.UrlAlreadyExistsErrorMessage, newUrl) + "')</script>";
 			// After a post the list is the full CanonicalUrls, so entries with a null Language are
@@ -146,6 +147,7 @@ namespace Braverio.SeoManager.Controllers
 			// non-numeric text.
 			ViewHandler.UpdateUrlToPrevious(Convert.ToInt32(viewModel.CommandArgument));
 			Init();
+			CheckLicense();
 			ViewModel.rptCanonicalUrls = ViewModel.CanonicalUrls;
 			ViewModel.pnlUrlsNotGeneratedVisible = !GlobalSettings.SeoManagerShouldHandleRequests;
 			ViewModel.btnAddCanonicalUrlEnabled = GlobalSettings.SeoManagerShouldHandleRequests;
@@ -186,9 +188,8 @@ namespace Braverio.SeoManager.Controllers
 				try
 				{
 					IUrlTabViewHandler pageProvider = tabViewHandlers.FirstOrDefault(s => s.Name == CurrentContentLink.ProviderName);
-					// When no handler matches the provider name, ViewHandler keeps its previous
-					// value, which is null on a new controller.
-					if (pageProvider != null) ViewHandler = pageProvider;
+					// When no handler matches the provider name, the handler with an empty Name is used.
+					ViewHandler = pageProvider ?? tabViewHandlers.FirstOrDefault(s => s.Name == "");
 				}
 				catch
 				{

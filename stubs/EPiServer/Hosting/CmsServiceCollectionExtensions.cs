@@ -107,7 +107,7 @@ namespace Microsoft.AspNetCore.Builder
 {
     public static class CmsEndpointRouteBuilderExtensions
     {
-        /// <summary>Maps the protected modules' controllers at /EPiServer/{module}/{controller}/{action} and the content routes.</summary>
+        /// <summary>Maps the protected modules' controllers at /EPiServer/{module}/{controller}/{action}, the shell's menu at /EPiServer/ and the content routes.</summary>
         public static IEndpointRouteBuilder MapContent(this IEndpointRouteBuilder endpoints)
         {
             var options = endpoints.ServiceProvider.GetRequiredService<IOptions<ProtectedModuleOptions>>().Value;
@@ -123,6 +123,7 @@ namespace Microsoft.AspNetCore.Builder
                 endpoints.MapControllerRoute(module.Name, "EPiServer/" + module.Name + "/{controller}/{action=Index}/{id?}",
                     null, new { controller = "^(" + string.Join("|", controllers) + ")$" });
             }
+            EPiServer.Shell.Navigation.ShellMenu.Map(endpoints);
             EPiServer.Web.Routing.ContentEndpoints.Map(endpoints);
             return endpoints;
         }

@@ -1,6 +1,10 @@
 // Stand-in for the CMS shell (EPiServer.Shell.*): protected modules, resource paths, the admin menu,
 // the IFrame component attribute and the JSON result the add-on's controllers return.
 using System;
+using System.Text.Encodings.Web;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Routing;
+using Microsoft.Extensions.DependencyInjection;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -46,8 +50,23 @@ namespace EPiServer.Shell.Modules
 
 namespace EPiServer.Shell.Navigation
 {
+    /// <summary>Registers the class as one of the shell's menu providers.</summary>
     [AttributeUsage(AttributeTargets.Class)]
-    public class MenuProviderAttribute : Attribute { }
+    public class MenuProviderAttribute : ServiceLocation.ServiceConfigurationAttribute
+    {
+        public MenuProviderAttribute() : base(typeof(IMenuProvider)) { }
+    }
+
+    /// <summary>The shell's page at /EPiServer/: the menu items of all providers that the signed-in user may see, as links.</summary>
+    internal static class ShellMenu
+    {
+        public static void Map(IEndpointRouteBuilder endpoints) =>
+            endpoints.MapGet("EPiServer", (HttpContext context) => Results.Content("<!DOCTYPE html><html><body><ul>"
+                + string.Concat(context.RequestServices.GetServices<IMenuProvider>().SelectMany(p => p.GetMenuItems())
+                    .Where(i => i.Url != null && i.IsAvailable(context)).OrderBy(i => i.SortIndex)
+                    .Select(i => $"<li><a href=\"{HtmlEncoder.Default.Encode(i.Url)}\">{HtmlEncoder.Default.Encode(i.Text)}</a></li>"))
+                + "</ul></body></html>", "text/html")).RequireAuthorization();
+    }
 
     public interface IMenuProvider
     {

@@ -80,7 +80,7 @@ namespace Braverio.SeoManager.Logic.Presentation
             if (!string.IsNullOrWhiteSpace(urlData.RequestUrl))
             {
                 editUrl.QueryCollection.Add(
-                    Common.Constants.QuerystringParameterKeys.EditCustomAddress.RequestUrl, HttpUtility.UrlEncode(urlData.RequestUrl));
+                    Common.Constants.QuerystringParameterKeys.EditCustomAddress.RequestUrl, urlData.RequestUrl);
             }
 
             if (!string.IsNullOrWhiteSpace(urlData.RedirectUrl))
@@ -92,21 +92,19 @@ namespace Braverio.SeoManager.Logic.Presentation
                     // The part before the last '#' is sent as the redirect address and the
                     // fragment goes in its own parameter.
                     string redirecturl = urlData.RedirectUrl.Substring(0, symbolIndex);
-                    // The hash value leaves out the last character after the '#' as well as the
-                    // '#' itself, e.g. "/a#b1x" gives the hash "b1". A '#' as the last character
-                    // makes the length -1 and throws.
-                    string hash = urlData.RedirectUrl.Substring(symbolIndex + 1, urlData.RedirectUrl.Length - symbolIndex - 2);
+                    // The hash value is everything after the '#', e.g. "/a#b1x" gives the hash "b1x".
+                    string hash = urlData.RedirectUrl.Substring(symbolIndex + 1, urlData.RedirectUrl.Length - symbolIndex - 1);
                     editUrl.QueryCollection.Add(
                    Common.Constants.QuerystringParameterKeys.EditCustomAddress.HashId,
                    hash);
 
                     editUrl.QueryCollection.Add(
-                                    Common.Constants.QuerystringParameterKeys.EditCustomAddress.RedirectUrl, HttpUtility.UrlEncode(redirecturl));
+                                    Common.Constants.QuerystringParameterKeys.EditCustomAddress.RedirectUrl, redirecturl);
                 }
                 else
                 {
                     editUrl.QueryCollection.Add(
-                                    Common.Constants.QuerystringParameterKeys.EditCustomAddress.RedirectUrl, HttpUtility.UrlEncode(urlData.RedirectUrl));
+                                    Common.Constants.QuerystringParameterKeys.EditCustomAddress.RedirectUrl, urlData.RedirectUrl);
                 }
             }
 
@@ -124,9 +122,9 @@ namespace Braverio.SeoManager.Logic.Presentation
                 editUrl.QueryCollection.Add("pn", pagingPath);
             }
 
-            // Lists served under a path ending in "TempUrls" open the editor preset to a 302
-            // status.
-            if (HttpContextHelper.Current.Request.Path.ToString().EndsWith("TempUrls", StringComparison.InvariantCultureIgnoreCase))
+            // Lists served by the TempUrls controller, whatever its action, open the editor preset
+            // to a 302 status.
+            if ("TempUrls".Equals(HttpContextHelper.Current.Request.RouteValues["controller"] as string, StringComparison.InvariantCultureIgnoreCase))
             {
                 editUrl.QueryCollection.Add("status", "302");
             }
