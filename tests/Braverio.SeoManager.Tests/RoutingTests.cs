@@ -1,16 +1,17 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Net.Http;
 using System.Threading.Tasks;
 using Braverio.SeoManager.Logic.Common.Configuration.Global;
 using Braverio.SeoManager.Logic.Core;
 using Braverio.SeoManager.Logic.Core.Routing;
 using Braverio.SeoManager.Logic.Data;
 using EPiServer;
-using EPiServer.Core;
 using EPiServer.Web;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
@@ -38,11 +39,11 @@ namespace Braverio.SeoManager.Tests
         }
 
         /// <summary>A request of the example site, made the current one.</summary>
-        private HttpContext Request(string path, string host = "localhost")
+        private HttpContext Request(string path)
         {
             var context = new DefaultHttpContext { RequestServices = _site.Services };
             context.Request.Scheme = "http";
-            context.Request.Host = new HostString(host);
+            context.Request.Host = new HostString("localhost");
             context.Request.Path = path;
             _site.Services.GetRequiredService<IHttpContextAccessor>().HttpContext = context;
             return context;
@@ -137,22 +138,62 @@ namespace Braverio.SeoManager.Tests
             Assert.InRange(canonical, 0, body.IndexOf("</head>", StringComparison.Ordinal));
         }
 
+        /// <summary>
+        /// Requests a page through the site while RoutedContent stores the recommendation as
+        /// UrlRewriteEventModule.RoutedContent does behind its licence check.
+        /// </summary>
+        private async Task<HttpResponseMessage> GetRouted(string url)
+        {
+            EventHandler<EPiServer.Web.Routing.RoutingEventArgs> routed = (_, e) =>
+            {
+                var recommendation = Routing.GetActionsForRoutedEvent(new UrlRequest
+                {
+                    BaseUrl = e.RoutingSegmentContext.RequestUrl.GetComponents(UriComponents.SchemeAndServer, UriFormat.Unescaped),
+                    Url = new UrlBuilder(e.RoutingSegmentContext.RequestUrl.PathAndQuery), Site = SiteDefinition.Current, ContentLink = e.RoutingSegmentContext.RoutedContentLink
+                });
+                if (recommendation.ActionIsNeeded)
+                    e.RoutingSegmentContext.SetCustomRouteData(RoutingConstants.SEOManagerRecommendedAction, recommendation);
+            };
+            var events = _site.Services.GetRequiredService<EPiServer.Web.Routing.IContentRouteEvents>();
+            events.RoutedContent += routed;
+            try { return await _site.Client().GetAsync(url); }
+            finally { events.RoutedContent -= routed; }
+        }
+
         [Fact]
         public async Task Routed_page_in_the_hosts_default_language_redirects_without_the_language_segment()
         {
-            var context = Request("/en/about-us/", "www.example.com");
             DefaultUrlFormat(false);
+            HttpResponseMessage response, miscased;
             try
             {
-                Handle(context, Routing.GetActionsForRoutedEvent(new UrlRequest
-                {
-                    BaseUrl = "http://www.example.com", Url = new UrlBuilder("/en/about-us/"), Site = SiteDefinition.Current, ContentLink = new ContentReference(6)
-                }));
+                response = await GetRouted("http://www.example.com/en/about-us/");
+                miscased = await GetRouted("/en/About-Us/");
             }
             finally { DefaultUrlFormat(true); }
 
-            Assert.Equal(301, context.Response.StatusCode);
-            Assert.Equal("/about-us", context.Response.Headers.Location.ToString());
+            Assert.Equal(HttpStatusCode.MovedPermanently, response.StatusCode);
+            Assert.Equal("/about-us", response.Headers.Location.ToString());
+            Assert.Equal("no-cache", response.Headers.CacheControl.ToString());
+            Assert.Equal(HttpStatusCode.MovedPermanently, miscased.StatusCode);
+            Assert.Equal("/en/about-us", miscased.Headers.Location.ToString());
+        }
+
+        [Fact]
+        public async Task Routed_swedish_page_has_absolute_hreflang_links_and_its_own_canonical_in_head()
+        {
+            var unlicensed = await _site.Client().GetStringAsync("/sv/om-oss/");
+            var configuration = _site.Services.GetRequiredService<IConfiguration>();
+            configuration["SEOAlwCan"] = "1";
+            string body;
+            try { body = await (await GetRouted("/sv/om-oss/")).Content.ReadAsStringAsync(); }
+            finally { configuration["SEOAlwCan"] = null; }
+
+            Assert.DoesNotContain("<link", unlicensed);
+            var head = body.Substring(0, body.IndexOf("</head>", StringComparison.Ordinal));
+            Assert.Contains("<link rel=\"canonical\" href=\"http://localhost/sv/om-oss/\" />", head);
+            Assert.Contains("<link rel=\"alternate\" hreflang=\"en\" href=\"http://localhost/en/about-us/\" />", head);
+            Assert.Contains("<link rel=\"alternate\" hreflang=\"sv\" href=\"http://localhost/sv/om-oss/\" />", head);
         }
 
         [Fact]

@@ -11,6 +11,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Controllers;
 using Microsoft.AspNetCore.Routing;
+using Microsoft.AspNetCore.Routing.Matching;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.FileProviders;
 using Microsoft.Extensions.Options;
@@ -33,6 +34,7 @@ namespace Microsoft.Extensions.DependencyInjection
             services.AddSingleton(engine);
             engine.ConfigureContainer(services);
             services.AddTransient<IStartupFilter, CmsStartupFilter>();
+            services.AddSingleton<MatcherPolicy, EPiServer.Web.Routing.ContentMatcherPolicy>();
             return services;
         }
 

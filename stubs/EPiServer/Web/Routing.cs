@@ -21,6 +21,7 @@ using Microsoft.AspNetCore.Mvc.ModelBinding;
 using Microsoft.AspNetCore.Mvc.ViewEngines;
 using Microsoft.AspNetCore.Mvc.ViewFeatures;
 using Microsoft.AspNetCore.Routing;
+using Microsoft.AspNetCore.Routing.Matching;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace EPiServer.Web.Routing
@@ -289,10 +290,14 @@ namespace EPiServer.Web.Routing
             var content = Route(url, ContextMode.Default);
             if (content == null) return null;
             var requestUrl = new Uri(request.Scheme + "://" + request.Host.Value + url);
+            // The route data is the request's own from here on, so what handlers keep in it stays for the rest of the request.
+            httpContext.Features.Set<IRoutingFeature>(new RoutingFeature { RouteData = httpContext.GetRouteData() });
             var context = new SegmentContext(httpContext, requestUrl, httpContext.GetRouteData())
             {
                 RoutedContentLink = content.ContentLink, Language = (content as ILocale)?.Language?.Name
             };
+            // The routed language is the current content language when RoutedContent is raised.
+            httpContext.Items[RoutingConstants.LanguageKey] = context.Language;
             _events.RaiseRoutedContent(this, new RoutingEventArgs(context));
             if (ContentReference.IsNullOrEmpty(context.RoutedContentLink)) return null;
             var selector = context.Language == null ? LanguageSelector.AutoDetect() : new LanguageSelector(context.Language);
@@ -301,38 +306,59 @@ namespace EPiServer.Web.Routing
             httpContext.Items[RoutingConstants.RoutedContentKey] = page;
             httpContext.Items[RoutingConstants.RoutedContentLinkKey] = page.ContentLink;
             httpContext.Items[RoutingConstants.LanguageKey] = page.Language.Name;
-            CultureInfo.CurrentUICulture = page.Language;
             return page;
         }
     }
 
     /// <summary>
+    /// Routes content while UseRouting chooses the endpoint, when the content endpoint is the one chosen, so the
+    /// request is routed and RoutedContent raised before the middleware behind UseRouting runs.
+    /// </summary>
+    internal class ContentMatcherPolicy : MatcherPolicy, IEndpointSelectorPolicy
+    {
+        public override int Order => int.MaxValue;
+
+        public bool AppliesToEndpoints(IReadOnlyList<Endpoint> endpoints) => endpoints.Any(e => e.DisplayName == ContentEndpoints.DisplayName);
+
+        public Task ApplyAsync(HttpContext httpContext, CandidateSet candidates)
+        {
+            var chosen = Enumerable.Range(0, candidates.Count).Where(candidates.IsValidCandidate).Select(i => candidates[i].Endpoint).FirstOrDefault();
+            if (chosen?.DisplayName == ContentEndpoints.DisplayName)
+                httpContext.Items[ContentEndpoints.RoutedKey] = (httpContext.Request.Path, httpContext.RequestServices.GetRequiredService<UrlResolver>().RouteRequest(httpContext));
+            return Task.CompletedTask;
+        }
+    }
+
+    /// <summary>
     /// The content endpoint that MapContent() adds: a catch-all of the lowest priority, so every request that
-    /// no other endpoint takes comes here. It routes from Request.Path each time it runs (middleware may
-    /// rewrite the path and run the pipeline again) and renders the page with the view
-    /// ~/Views/Shared/{PageTypeName}.cshtml or ~/Views/Shared/Page.cshtml; otherwise it ends with 404 and
+    /// no other endpoint takes comes here. It takes the page routed while the endpoint was chosen, or routes
+    /// anew when middleware has rewritten the path and runs the pipeline again, and renders the page with the
+    /// view ~/Views/Shared/{PageTypeName}.cshtml or ~/Views/Shared/Page.cshtml; otherwise it ends with 404 and
     /// an empty body.
     /// </summary>
     public static class ContentEndpoints
     {
         public const int Order = 1000000;
         public const string DefaultView = "~/Views/Shared/Page.cshtml";
+        internal const string DisplayName = "CMS content", RoutedKey = "EPiServer:RoutedPathAndPage";
 
         public static void Map(IEndpointRouteBuilder endpoints)
         {
             var builder = endpoints.Map("{**path}", Handle);
             builder.Add(b => ((RouteEndpointBuilder)b).Order = Order);
-            builder.WithDisplayName("CMS content");
+            builder.WithDisplayName(DisplayName);
         }
 
         private static async Task Handle(HttpContext context)
         {
-            var page = context.RequestServices.GetRequiredService<UrlResolver>().RouteRequest(context);
+            var page = context.Items[RoutedKey] is ValueTuple<PathString, PageData> routed && routed.Item1 == context.Request.Path
+                ? routed.Item2 : context.RequestServices.GetRequiredService<UrlResolver>().RouteRequest(context);
             if (page == null)
             {
                 context.Response.StatusCode = StatusCodes.Status404NotFound;
                 return;
             }
+            CultureInfo.CurrentUICulture = page.Language;
             var actionContext = new ActionContext(context, context.GetRouteData(), new ActionDescriptor());
             var engine = context.RequestServices.GetRequiredService<ICompositeViewEngine>();
             var typed = "~/Views/Shared/" + page.PageTypeName + ".cshtml";

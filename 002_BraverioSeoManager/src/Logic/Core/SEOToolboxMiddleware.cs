@@ -21,6 +21,12 @@ namespace Braverio.SeoManager.Logic.Core
         /// </summary>
         public async Task InvokeAsync(HttpContext context, SeoToolboxRoute seoToolboxRoute)
         {
+            // The CMS has routed the request by now; what RoutedContent recommended for the routed
+            // page is acted on first, and a redirect answers without the page.
+            SeoToolboxRouteHandler.HandleRequest(context);
+            if (context.Response.StatusCode is StatusCodes.Status301MovedPermanently or StatusCodes.Status302Found)
+                return;
+
             await _next(context);
 
             // Only responses that ended in "not found" are checked against the redirect table.

@@ -13,7 +13,7 @@ namespace Braverio.SeoManager.Logic.Core.Routing
     public static class SeoToolboxRouteHandler
     {
         /// <summary>
-        /// Acts on the recommendation SeoToolboxRoute put in the route data. Redirects answer at
+        /// Acts on the recommendation SeoToolboxRoute or RoutedContent put in the route data. Redirects answer at
         /// once; a page to serve (200 with a page or URL) and the 404 and 410 targets rewrite the
         /// request to that address and record the original in Items["SEO:OldURL"] and
         /// Items["SEO:OldQS"], so SEOToolboxMiddleware runs the pipeline again to render it under
