@@ -119,6 +119,7 @@ namespace Braverio.SeoManager.Tests
                 Assert.Equal("sv", GlobalSettings.XDefaultLanguage);
                 Assert.Equal(allowAbsolute, GlobalSettings.AllowAbsoluteURLs);
                 Assert.Equal("[^a-z0-9-]", UrlRewriterSettings.InvalidCharsRegexPattern);
+                Assert.Equal("-", UrlRewriterSettings.ReplacementChar);
                 Assert.Equal("/en/settings-gone/", FormOf(page)["fileGoneTextBoxText"]);
             }
             finally
@@ -199,6 +200,7 @@ namespace Braverio.SeoManager.Tests
         public async Task Delete_all_empties_the_store_and_a_quick_import_restores_it()
         {
             SaveRedirect("/settings-quick/");
+            _urls.SaveUrlData(new UrlData { RequestUrl = "^/settings-quick-rule/(.*)", RedirectUrl = "/en/$1", HttpStatus = 1301, CustomSetting = true, SiteId = "Example", Language = "" });
             var before = _urls.GetAll().Count();
             var backup = await _admin.GetByteArrayAsync(Screen + "btnExport_OnClick");
             var xml = await _admin.GetByteArrayAsync(Screen + "btnExportQuick_OnClick");
@@ -207,10 +209,12 @@ namespace Braverio.SeoManager.Tests
                 var page = await Post("DeleteSiteUrls", await Form());
                 Assert.Empty(_urls.GetAll());
                 Assert.Contains("<td>0</td><td>0</td><td>0</td><td>0</td><td>0</td>", page);
+                Assert.DoesNotContain("^/settings-quick-rule/", page);
 
                 await Post("btnImportQuick_OnClick", await Form(), xml);
                 Assert.Equal(before, _urls.GetAll().Count());
                 Assert.Equal("/en/about-us/", Stored("/settings-quick/").RedirectUrl);
+                Assert.Contains("^/settings-quick-rule/", await Page(await _admin.GetAsync(Screen + "Index")));
             }
             finally
             {
@@ -235,24 +239,25 @@ namespace Braverio.SeoManager.Tests
         }
 
         [Fact]
-        public async Task Rights_stored_for_a_role_or_a_user_decide_who_sees_the_guarded_sections()
+        public async Task The_admitted_roles_have_a_right_until_one_is_stored_then_only_the_stored_ones()
         {
             var seo = _site.Client("seo");
-            var role = (await Ajax(_admin, "AddAccessRights", "{ \"arrRet\": \"SEOGroup|||1\", \"pageName\": \"AccRig\"}"))[0];
-            var user = (await Ajax(_admin, "AddAccessRights", "{ \"arrRet\": \"admin|||0\", \"pageName\": \"SettD\"}"))[0];
+            Assert.Contains("id=\"rigview\"", await Page(await _admin.GetAsync(Screen + "Index")));
+            var role = (await Ajax(_admin, "AddAccessRights", "{ \"arrRet\": \"SEOGroup|||1\", \"pageName\": \"SettD\"}"))[0];
+            var user = (await Ajax(_admin, "AddAccessRights", "{ \"arrRet\": \"admin|||0\", \"pageName\": \"AccRig\"}"))[0];
             Assert.Equal("SEOGroup", role.GetProperty("userOrGroupName").GetString());
-            Assert.Equal(role.GetProperty("id").GetString(), (await Ajax(_admin, "LoadUsersAndGroups", "{ \"selectedPage\": \"AccRig\"}"))[0].GetProperty("id").GetString());
+            Assert.Equal(role.GetProperty("id").GetString(), (await Ajax(_admin, "LoadUsersAndGroups", "{ \"selectedPage\": \"SettD\"}"))[0].GetProperty("id").GetString());
 
             var seoPage = await Page(await seo.GetAsync(Screen + "Index"));
             var adminPage = await Page(await _admin.GetAsync(Screen + "Index"));
-            Assert.Contains("id=\"rigview\"", seoPage);
-            Assert.DoesNotContain("id=\"rigview\"", adminPage);
-            Assert.Contains("id=\"delview\"", adminPage);
-            Assert.DoesNotContain("id=\"delview\"", seoPage);
+            Assert.Contains("id=\"delview\"", seoPage);
+            Assert.DoesNotContain("id=\"delview\"", adminPage);
+            Assert.Contains("id=\"rigview\"", adminPage);
+            Assert.DoesNotContain("id=\"rigview\"", seoPage);
 
             foreach (var id in new[] { role.GetProperty("id").GetString(), user.GetProperty("id").GetString() })
                 Assert.Equal(id, Assert.Single((await Ajax(_admin, "RemoveUsersAndGroups", "{ \"selectedGUs\": \"" + id + "\"}")).EnumerateArray()).GetString());
-            Assert.DoesNotContain("id=\"rigview\"", await Page(await seo.GetAsync(Screen + "Index")));
+            Assert.Contains("id=\"delview\"", await Page(await _admin.GetAsync(Screen + "Index")));
             Assert.Equal(HttpStatusCode.Forbidden, (await _site.Client("editor").GetAsync(Screen + "Index")).StatusCode);
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using EPiServer.ServiceLocation;
 using Microsoft.AspNetCore.Mvc;
 using Braverio.SeoManager.Logic.Data;
@@ -35,13 +36,16 @@ namespace Braverio.SeoManager.Controllers
 
         /// <summary>
         /// True unless the signed-in user, or one of the user's roles, has been given the right to the page.
+        /// With no right stored for the page, the roles that the admin screens admit have it.
         /// </summary>
         public bool NotHaveRights(string pageName)
         {
             try
             {
                 if (User?.Identity == null || !User.Identity.IsAuthenticated) return true;
-                foreach (var accessRight in AccessRightsHandler.GetAccessRightsForPage(pageName))
+                var accessRights = AccessRightsHandler.GetAccessRightsForPage(pageName);
+                if (accessRights.Count == 0) return !new[] { "Administrators", "WebAdmins", "SEOGroup" }.Any(User.IsInRole);
+                foreach (var accessRight in accessRights)
                 {
                     if (accessRight.UserType == UserType.GROUP)
                     {

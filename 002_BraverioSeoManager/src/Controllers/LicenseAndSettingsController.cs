@@ -201,10 +201,9 @@ namespace Braverio.SeoManager.Controllers
                 {
                     if (!string.IsNullOrEmpty((string)HttpContext.Request.Form["AddIgnoredUrlsTextBox"]))
                     {
-                        // The new value is checked only against values already collected in this
-                        // loop. Whether existing rows are in the list yet depends on the order of
+                        // The new value is checked against all listed rows, whatever the order of
                         // the form keys.
-                        if (!updatedValues.Contains((string)HttpContext.Request.Form["AddIgnoredUrlsTextBox"]))
+                        if (!Request.Form.Keys.Where(k => k.StartsWith("IgnoredUrls")).Select(k => (string)Request.Form[k]).Contains((string)HttpContext.Request.Form["AddIgnoredUrlsTextBox"]))
                         {
                             updatedValues.Add((string)HttpContext.Request.Form["AddIgnoredUrlsTextBox"]);
                         }
@@ -325,12 +324,12 @@ namespace Braverio.SeoManager.Controllers
 
             try
             {
-                // If the timeout text is not an integer, the exception is swallowed and the value
-                // already on the model is saved unchanged.
+                // If the timeout text is not an integer, the stored timeout is saved unchanged.
                 this.ViewModel.RegExUrlPatternCacheTimeoutValue = Convert.ToInt32(this.ViewModel.regExUrlPatternCacheTimeoutTextBoxText);
             }
             catch
             {
+                this.ViewModel.RegExUrlPatternCacheTimeoutValue = Logic.Common.Configuration.Global.GlobalSettings.RegExUrlPatternCacheTimeout;
             }
             // An empty message from SaveSettings means success. Any other text is put into the
             // SaveErrorMessage format string.

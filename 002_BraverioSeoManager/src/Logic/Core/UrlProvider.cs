@@ -316,8 +316,8 @@ namespace Braverio.SeoManager.Logic.Core
         #region Cache
         private readonly string UrlProviderCacheMasterKey = "SEOManager.UrlProviderCacheMasterKey";
         /// <summary>
-        /// Settings regex rules are cached under their own master key, so clearing redirect caches
-        /// leaves them in place and the reverse.
+        /// Settings regex rules are cached under their own master key. ClearCacheForUrlProvider
+        /// clears it too; ClearCacheForSettingsURLRegexes leaves the redirect caches in place.
         /// </summary>
         private readonly string SettingsCacheMasterKey = "SEOManager.SettingsCacheMasterKey";
         private readonly string GetAllRegExRedirectsBaseCacheKey = "SEOManager.GetAllRegExRedirectsCacheKey";
@@ -1935,6 +1935,7 @@ namespace Braverio.SeoManager.Logic.Core
         public void ClearCacheForUrlProvider()
         {
             CacheManager.Remove(UrlProviderCacheMasterKey);
+            CacheManager.Remove(SettingsCacheMasterKey);
         }
 
         public void ClearCacheForSettingsURLRegexes()

@@ -286,9 +286,10 @@ namespace Braverio.SeoManager.Logic.Presentation
 
                 var store = DynamicDataStoreFactory.Instance.GetStore(Constants.DynamicDataStoreSettings.UrlRewriterSettingStoreKey);
                 // First() throws when the store is empty, which means the rewriter settings must
-                // already have been seeded. ReplacementChar is not set on the new object, so it
-                // gets overwritten with its default.
+                // already have been seeded. The screen does not edit ReplacementChar, so the stored
+                // one is kept.
                 UrlRewriterSettingsDds oldSettings = store.LoadAll<UrlRewriterSettingsDds>().First();
+                settings.ReplacementChar = oldSettings.ReplacementChar;
                 // Saving under the old Id replaces that record rather than adding a second one.
                 store.Save(settings, oldSettings.Id);
                 _log.Debug($"Updated SEO Toolbox SeoManagerUrlRewriterSettings");
