@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.Linq;
+using Braverio.SeoManager.Logic.Common.Configuration.Global;
 using Braverio.SeoManager.Logic.Core;
 using Braverio.SeoManager.Logic.Core.Routing;
 using Braverio.SeoManager.Logic.Data;
@@ -133,17 +134,26 @@ namespace Braverio.SeoManager.Tests
         [Fact]
         public void A_new_pages_segment_with_invalid_characters_comes_out_cleaned()
         {
+            // The add-on's own URL format, not the CMS's (as seeded).
+            var settings = GlobalSettings.GlobalSettingsFromDds;
+            settings.UseEPiServerDefaultUrlFormat = false;
+            GlobalSettings.Save(settings);
             // UrlSegmentHandlingInitialization.UrlSegmentOnCreatedUrlSegment after its check.
             EventHandler<UrlSegmentEventArgs> created = (s, e) =>
             {
                 var segment = e.RoutingSegment.RouteSegment;
-                if (!RequestContextExtensions.UrlMatchesIgnoreFilters(new UrlBuilder(segment)))
+                if (GlobalSettings.UseEPiServerDefaultUrlFormat == false && !RequestContextExtensions.UrlMatchesIgnoreFilters(new UrlBuilder(segment)))
                     e.RoutingSegment.RouteSegment = Get<IUrlFormatter>().BeautifyUrlSegment(segment);
             };
             Get<IUrlSegmentCreator>().Created += created;
             PageData page;
             try { page = NewPage("Widgets & Co. $5 Deal"); }
-            finally { Get<IUrlSegmentCreator>().Created -= created; }
+            finally
+            {
+                Get<IUrlSegmentCreator>().Created -= created;
+                settings.UseEPiServerDefaultUrlFormat = true;
+                GlobalSettings.Save(settings);
+            }
             Repo.Delete(page.ContentLink, true);
             Assert.Equal("widgets-co-5-deal", page.URLSegment);
         }
@@ -166,6 +176,7 @@ namespace Braverio.SeoManager.Tests
                 {
                     var about = urls[locs.IndexOf("http://localhost/en/about-us/")];
                     var alternate = Assert.Single(about.Elements(), e => e.Name.LocalName == "link");
+                    Assert.Equal("http://www.w3.org/1999/xhtml", alternate.Name.NamespaceName);
                     Assert.Equal(("sv", "http://localhost/sv/om-oss/"), ((string)alternate.Attribute("hreflang"), (string)alternate.Attribute("href")));
                 }
             }
