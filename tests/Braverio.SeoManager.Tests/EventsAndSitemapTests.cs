@@ -115,6 +115,39 @@ namespace Braverio.SeoManager.Tests
         }
 
         [Fact]
+        public void Restoring_a_deleted_page_removes_its_410s_and_stores_no_301_to_itself()
+        {
+            var page = NewPage("Events restored");
+            // PageEventsModule.Instance_MovedPage after its check, on a restore from the wastebasket.
+            EventHandler<ContentEventArgs> moved = (s, e) =>
+            {
+                var move = e as MovePageEventArgs;
+                if (e.TargetLink == ContentReference.WasteBasket || move == null || move.OriginalParent.ID != ContentReference.WasteBasket.ID) return;
+                foreach (var url in Urls.CreateSegmentedUrlDatasForPages(Get<IContentService>().GetDescendents(e.ContentLink, true), 301))
+                    foreach (var data in Urls.GetUrlData(new SearchUrlRequest { NodeId = url.NodeId, PageProvider = null, SpecifyPageProvider = true, LanguageId = url.Language })
+                                 .Where(d => d.HttpStatus == 410).ToList())
+                    {
+                        if (string.Compare(data.RequestUrl.TrimEnd('/'), url.RequestUrl, true) != 0 &&
+                            string.Compare(data.RequestUrl.TrimEnd('/'), "/" + url.Language + url.RequestUrl, true) != 0)
+                        {
+                            data.HttpStatus = 301;
+                            Urls.SaveUrlData(data);
+                        }
+                        else Urls.DeleteUrlData(data.ObjectId);
+                    }
+            };
+            Events.MovingContent += MovingPage;
+            Events.MovedContent += moved;
+            try
+            {
+                Repo.MoveToWastebasket(page.ContentLink);
+                Repo.Restore(page.ContentLink);
+            }
+            finally { Events.MovingContent -= MovingPage; Events.MovedContent -= moved; Repo.Delete(page.ContentLink, true); }
+            Assert.Empty(Stored(page));
+        }
+
+        [Fact]
         public void Renaming_the_site_moves_the_stored_rows_to_the_new_name()
         {
             var sites = Get<ISiteDefinitionRepository>();

@@ -301,10 +301,10 @@ namespace Braverio.SeoManager.Logic.Initialization
                                 {
                                     // A 410 entry for an old address becomes a 301 to the restored
                                     // page; an entry equal to the new address, with or without the
-                                    // "/" + language prefix, is deleted so the live URL is not
+                                    // "/" + language prefix and trailing slash, is deleted so the live URL is not
                                     // marked gone.
-                                    if (string.Compare(data.RequestUrl, url.RequestUrl, true) != 0 &&
-                                        string.Compare(data.RequestUrl, "/" + url.Language + url.RequestUrl, true) != 0)
+                                    if (string.Compare(data.RequestUrl.TrimEnd('/'), url.RequestUrl, true) != 0 &&
+                                        string.Compare(data.RequestUrl.TrimEnd('/'), "/" + url.Language + url.RequestUrl, true) != 0)
                                     {
                                         data.HttpStatus = 301;
                                         _urlProvider.SaveUrlData(data);
