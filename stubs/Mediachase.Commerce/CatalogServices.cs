@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using EPiServer.Commerce.Catalog.Linking;
 using EPiServer.Core;
+using EPiServer.DataAbstraction;
 using EPiServer.ServiceLocation;
 using Mediachase.Commerce.Catalog.Dto;
 
@@ -25,6 +26,8 @@ namespace Mediachase.Commerce.Catalog.Internal
         public override ContentReference Route(IList<string> segments, string language) => _store.Route(segments, language);
         public override bool CanMove(ContentReference contentLink, ContentReference destination) => _store.CanMove(contentLink, destination);
         public override void Move(ContentReference contentLink, ContentReference destination) => _store.Move(contentLink, destination);
+        public override IEnumerable<ContentVersion> ListVersions(ContentReference contentLink) => _store.Versions(contentLink);
+        public override void Publish(IContent content) => _store.Publish(content);
     }
 
     [ServiceConfiguration(typeof(ICatalogSystem), Lifecycle = ServiceInstanceScope.Singleton)]
@@ -44,8 +47,8 @@ namespace Mediachase.Commerce.Catalog.Internal
         private readonly CatalogStore _store;
         public CatalogRelationRepository(CatalogStore store) { _store = store; }
 
-        public IEnumerable<T> GetChildren<T>(ContentReference parentLink) where T : Relation =>
-            _store.Relations().Where(r => r.Parent.CompareToIgnoreWorkID(parentLink)).OfType<T>().ToList();
+        public IEnumerable<T> GetParents<T>(ContentReference childLink) where T : Relation =>
+            _store.Relations().Where(r => r.Child.CompareToIgnoreWorkID(childLink)).OfType<T>().ToList();
 
         public IEnumerable<Relation> GetRelationsBySource(ContentReference source) =>
             _store.Relations().Where(r => r.Child.CompareToIgnoreWorkID(source)).ToList();

@@ -9,6 +9,7 @@ using System.Text.Json;
 using EPiServer.Commerce.Catalog.ContentTypes;
 using EPiServer.Commerce.Catalog.Linking;
 using EPiServer.Core;
+using EPiServer.DataAbstraction;
 using EPiServer.ServiceLocation;
 using Microsoft.AspNetCore.Hosting;
 
@@ -22,7 +23,8 @@ namespace Mediachase.Commerce.Catalog.Internal
     ///   "entries":  [{ "id", "catalog", "type": "Variation", "parent": 1 (primary node, 0 = the catalogue itself),
     ///                  "nodes": [ further nodes the entry is linked to ], "name", "languages": { ... } }] }
     /// A language branch: { "segment", "displayName", "seoUri", "published": true, "startPublish", "stopPublish" }.
-    /// The master language of every object is its catalogue's default language.
+    /// The master language of every object is its catalogue's default language. Each branch is one version (its
+    /// WorkId); a publish replaces it with a new one.
     /// </summary>
     [ServiceConfiguration(typeof(CatalogStore), Lifecycle = ServiceInstanceScope.Singleton)]
     public class CatalogStore
@@ -32,6 +34,7 @@ namespace Mediachase.Commerce.Catalog.Internal
             public string Segment, DisplayName, SeoUri;
             public bool Published;
             public DateTime? StartPublish, StopPublish;
+            public int WorkId;
         }
 
         private class Item
@@ -59,6 +62,7 @@ namespace Mediachase.Commerce.Catalog.Internal
         private readonly object _lock = new object();
         private readonly List<Item> _items = new List<Item>();
         private readonly ReferenceConverter _references = new ReferenceConverter();
+        private int _lastWorkId;
 
         public CatalogStore(IWebHostEnvironment environment)
             : this(Path.Combine(environment.ContentRootPath, "App_Data", "catalog.json")) { }
@@ -116,7 +120,8 @@ namespace Mediachase.Commerce.Catalog.Internal
                         SeoUri = Str(l.Value, "seoUri"),
                         Published = published,
                         StartPublish = Date(l.Value, "startPublish") ?? (published ? DefaultStart : (DateTime?)null),
-                        StopPublish = Date(l.Value, "stopPublish")
+                        StopPublish = Date(l.Value, "stopPublish"),
+                        WorkId = ++_lastWorkId
                     };
                 }
             return item;
@@ -171,7 +176,7 @@ namespace Mediachase.Commerce.Catalog.Internal
 
         // ---- content ----
 
-        /// <summary>The content in the language (null = master language), or null when it has no such branch.</summary>
+        /// <summary>The content in the language (null = master language) or of the link's version, or null when it has no such branch.</summary>
         public IContent Load(ContentReference link, string language)
         {
             lock (_lock)
@@ -184,8 +189,8 @@ namespace Mediachase.Commerce.Catalog.Internal
                     };
                 var item = Find(link);
                 var master = item == null ? null : MasterOf(item);
-                language ??= master;
-                if (item == null || !item.Languages.TryGetValue(language, out var branch)) return null;
+                language = link.WorkID != 0 ? item?.Languages.FirstOrDefault(l => l.Value.WorkId == link.WorkID).Key : language ?? master;
+                if (item == null || language == null || !item.Languages.TryGetValue(language, out var branch)) return null;
                 CatalogContentBase content = item.Type switch
                 {
                     CatalogContentType.CatalogEntry => new VariationContent { DisplayName = branch.DisplayName ?? item.Name, SeoUri = branch.SeoUri },
@@ -208,6 +213,36 @@ namespace Mediachase.Commerce.Catalog.Internal
                 content.StopPublish = item.Type == CatalogContentType.Catalog ? item.EndDate ?? branch.StopPublish : branch.StopPublish;
                 content.Changed = content.Saved = content.Created = content.StartPublish ?? DefaultStart;
                 return content;
+            }
+        }
+
+        /// <summary>The item's versions: the branch of each language.</summary>
+        public List<ContentVersion> Versions(ContentReference link)
+        {
+            lock (_lock)
+                return Find(link) is Item item
+                    ? item.Languages.Select(l => new ContentVersion(_references.GetContentLink(item.Id, item.Type, l.Value.WorkId), item.Name, l.Key,
+                        l.Value.Published ? VersionStatus.Published : VersionStatus.CheckedOut, l.Value.StartPublish ?? DefaultStart, l.Key.Equals(MasterOf(item), StringComparison.OrdinalIgnoreCase))).ToList()
+                    : new List<ContentVersion>();
+        }
+
+        /// <summary>Makes the content its language branch's new published version: segment, display name and SEO URI.</summary>
+        public void Publish(IContent content)
+        {
+            lock (_lock)
+            {
+                var language = (content as ILocale)?.Language?.Name;
+                if (!(Find(content.ContentLink) is Item item) || language == null || !item.Languages.TryGetValue(language, out var branch))
+                    throw new InvalidOperationException("Catalogue content " + content.ContentLink + " has no '" + language + "' branch");
+                branch.Segment = ((IRoutable)content).RouteSegment;
+                (branch.DisplayName, branch.SeoUri) = content switch
+                {
+                    NodeContent n => (n.DisplayName, n.SeoUri),
+                    EntryContentBase e => (e.DisplayName, e.SeoUri),
+                    _ => (branch.DisplayName, branch.SeoUri)
+                };
+                branch.Published = true;
+                branch.WorkId = ++_lastWorkId;
             }
         }
 

@@ -16,8 +16,8 @@ namespace EPiServer.Commerce.Catalog.Linking
 
     public interface IRelationRepository
     {
-        /// <summary>The relations whose Parent is the given content (the entries in a node).</summary>
-        IEnumerable<T> GetChildren<T>(ContentReference parentLink) where T : Relation;
+        /// <summary>The relations whose Child is the given content (the nodes an entry is in).</summary>
+        IEnumerable<T> GetParents<T>(ContentReference childLink) where T : Relation;
     }
 
     /// <summary>The older relation API.</summary>

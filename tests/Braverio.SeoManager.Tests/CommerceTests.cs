@@ -17,6 +17,7 @@ using Braverio.SeoManager.Logic.Data;
 using Braverio.SeoManager.modules.BraverioSeoUrl;
 using Braverio.SeoManager.modules.BraverioSeoUrl.UserControls;
 using EPiServer;
+using EPiServer.Commerce.Catalog.ContentTypes;
 using EPiServer.Core;
 using EPiServer.ServiceLocation;
 using EPiServer.Web;
@@ -149,6 +150,44 @@ namespace Braverio.SeoManager.Tests
             Handle(context, LastRoute(context));
             Assert.Equal(301, context.Response.StatusCode);
             Assert.Equal("/en/catalog/trousers/", context.Response.Headers.Location.ToString());
+        }
+
+        [Fact]
+        public void Publishing_an_entrys_new_segment_stores_301s_for_its_old_addresses_and_rewrites_only_its_languages_rows()
+        {
+            var urls = Get<IUrlProvider>();
+            foreach (var (url, language, target) in new[] { ("/cm-publish-shirt", "en", "/en/catalog/clothes/shirt/"), ("/cm-publish-skjorta", "sv", "/sv/catalog/klader/skjorta/") })
+                urls.SaveUrlData(new UrlData
+                {
+                    RequestUrl = url, RedirectUrl = target, HttpStatus = 301, NodeId = "1000001", PageProvider = "CatalogContent",
+                    Language = language, SiteId = "Example", CreatedAt = DateTime.Now, ModifiedAt = DateTime.Now
+                });
+            var repository = Get<IContentRepository>();
+            var shirt = (CatalogContentBase)repository.Get<CatalogContentBase>(new ContentReference(1000001, "CatalogContent"), new LanguageSelector("en")).CreateWritableClone();
+            var events = Get<IContentEvents>();
+            // PageEventsModule.Instance_PublishingContent after its check.
+            EventHandler<ContentEventArgs> publishing = (s, e) =>
+            {
+                if (!(e.Content is PageData) && e.ContentLink.ProviderName != null && ServiceLocator.Current.TryGetExistingInstance(out IEventHandler handler))
+                    handler.PublishObject(e.ContentLink, e.Content);
+            };
+            events.PublishingContent += publishing;
+            try
+            {
+                shirt.RouteSegment = "shirt-new";
+                repository.Save(shirt, SaveAction.Publish);
+            }
+            finally
+            {
+                events.PublishingContent -= publishing;
+                shirt.RouteSegment = "shirt";
+                repository.Save(shirt, SaveAction.Publish);
+            }
+
+            var stored = Get<IUrlRepository>().GetUrlDatas(new SearchUrlRequest { NodeId = "1000001", PageProvider = "CatalogContent", SpecifyPageProvider = true }).ToList();
+            Assert.Equal(new[] { "/en/catalog/clothes/shirt/" }, stored.Where(u => u.RequestUrl.StartsWith("/en/catalog/")).Select(u => u.RequestUrl));
+            Assert.Equal(new[] { ("/cm-publish-shirt", "/en/catalog/clothes/shirt-new/"), ("/cm-publish-skjorta", "/sv/catalog/klader/skjorta/") },
+                stored.Where(u => u.RequestUrl.StartsWith("/cm-publish-")).Select(u => (u.RequestUrl, u.RedirectUrl)).OrderBy(u => u.RequestUrl));
         }
 
         [Fact]

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using EPiServer.Core;
+using EPiServer.DataAbstraction;
 using EPiServer.Security;
 
 namespace EPiServer.Core
@@ -143,6 +144,12 @@ namespace EPiServer.Core
         public virtual bool CanMove(ContentReference contentLink, ContentReference destination) => false;
         public virtual void Move(ContentReference contentLink, ContentReference destination) =>
             throw new NotSupportedException("Provider '" + ProviderKey + "' does not move content");
+        /// <summary>The item's versions (IContentVersionRepository.List); Load of a version's link gives that version.</summary>
+        public virtual IEnumerable<ContentVersion> ListVersions(ContentReference contentLink) =>
+            Enumerable.Empty<ContentVersion>();
+        /// <summary>Stores the content's language branch as its new published version.</summary>
+        public virtual void Publish(IContent content) =>
+            throw new NotSupportedException("Provider '" + ProviderKey + "' does not save content");
     }
 }
 

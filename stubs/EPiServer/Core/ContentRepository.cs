@@ -297,8 +297,8 @@ namespace EPiServer.Core.Internal
         public ContentReference Save(IContent content, SaveAction action, AccessLevel access)
         {
             if (content == null) throw new ArgumentNullException(nameof(content));
-            if (!string.IsNullOrEmpty(content.ContentLink?.ProviderName)) throw new NotSupportedException("Content of provider '" + content.ContentLink.ProviderName + "' is saved by its provider");
             var publish = (action & SaveAction.ActionMask) == SaveAction.Publish;
+            if (!string.IsNullOrEmpty(content.ContentLink?.ProviderName)) return PublishInProvider(content, action, publish);
             Entry entry;
             lock (_lock) entry = ContentReference.IsNullOrEmpty(content.ContentLink) ? null : At(content.ContentLink.ID);
             var isNew = entry == null;
@@ -358,6 +358,19 @@ namespace EPiServer.Core.Internal
             if (publish) PublishedContent?.Invoke(this, args);
             if (isNew) CreatedContent?.Invoke(this, args);
             return args.ContentLink;
+        }
+
+        /// <summary>A publish of another provider's content: the same events as for pages, the save itself by the provider, which keeps no drafts.</summary>
+        private ContentReference PublishInProvider(IContent content, SaveAction action, bool publish)
+        {
+            if (!publish) throw new NotSupportedException("Content of provider '" + content.ContentLink.ProviderName + "' is only saved published");
+            var args = new SaveContentEventArgs(content.ContentLink, content, action);
+            SavingContent?.Invoke(this, args);
+            PublishingContent?.Invoke(this, args);
+            Provider(content.ContentLink).Publish(content);
+            SavedContent?.Invoke(this, args);
+            PublishedContent?.Invoke(this, args);
+            return content.ContentLink;
         }
 
         private static IContent Snapshot(IContent content, VersionStatus status, DateTime now, bool pending)
@@ -477,6 +490,7 @@ namespace EPiServer.Core.Internal
 
         public IEnumerable<ContentVersion> List(ContentReference contentLink)
         {
+            if (!string.IsNullOrEmpty(contentLink?.ProviderName)) return Provider(contentLink).ListVersions(contentLink).ToList();
             var entry = Require(contentLink);
             lock (_lock)
                 return entry.Versions.OrderBy(v => v.WorkId).Select(v => ToVersion(entry, v)).ToList();

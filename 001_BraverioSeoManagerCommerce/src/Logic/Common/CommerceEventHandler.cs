@@ -344,13 +344,14 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
                 _urlProvider.SaveUrlDatas(datas, false, true);
             }
 
-            // Earlier 301 entries for this node still point to the previous segment. Their last
-            // path segment is replaced with the new one, and a trailing slash is kept.
+            // Earlier 301 entries for this node in its language still point to the previous segment.
+            // Their last path segment is replaced with the new one, and a trailing slash is kept.
             if (httpStatus == 301) // when moving record, we need to offset previously moved url
             {
                 List<UrlData> datas = _urlRepository.GetUrlDatas(new SearchUrlRequest
                 {
                     NodeId = node.ContentLink.ID.ToString(),
+                    LanguageId = (node as CatalogContentBase)?.Language.Name,
                     HttpStatus = 301,
                     SpecifyPageProvider = true,
                     PageProvider = "CatalogContent"
@@ -406,7 +407,7 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
         {
             if (content != null)
             {
-                var rlinks = _relationRepository.GetChildren<Relation>(content.ContentLink);
+                var rlinks = _relationRepository.GetParents<Relation>(content.ContentLink);
                 if (rlinks.Any())
                 {
 
