@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.Linq;
+using Braverio.SeoManager.Logic.Common.Configuration.Global;
 using Braverio.SeoManager.Logic.Core;
 using Braverio.SeoManager.Logic.Core.Routing;
 using Braverio.SeoManager.Logic.Data;
@@ -114,6 +115,39 @@ namespace Braverio.SeoManager.Tests
         }
 
         [Fact]
+        public void Restoring_a_deleted_page_removes_its_410s_and_stores_no_301_to_itself()
+        {
+            var page = NewPage("Events restored");
+            // PageEventsModule.Instance_MovedPage after its check, on a restore from the wastebasket.
+            EventHandler<ContentEventArgs> moved = (s, e) =>
+            {
+                var move = e as MovePageEventArgs;
+                if (e.TargetLink == ContentReference.WasteBasket || move == null || move.OriginalParent.ID != ContentReference.WasteBasket.ID) return;
+                foreach (var url in Urls.CreateSegmentedUrlDatasForPages(Get<IContentService>().GetDescendents(e.ContentLink, true), 301))
+                    foreach (var data in Urls.GetUrlData(new SearchUrlRequest { NodeId = url.NodeId, PageProvider = null, SpecifyPageProvider = true, LanguageId = url.Language })
+                                 .Where(d => d.HttpStatus == 410).ToList())
+                    {
+                        if (string.Compare(data.RequestUrl.TrimEnd('/'), url.RequestUrl, true) != 0 &&
+                            string.Compare(data.RequestUrl.TrimEnd('/'), "/" + url.Language + url.RequestUrl, true) != 0)
+                        {
+                            data.HttpStatus = 301;
+                            Urls.SaveUrlData(data);
+                        }
+                        else Urls.DeleteUrlData(data.ObjectId);
+                    }
+            };
+            Events.MovingContent += MovingPage;
+            Events.MovedContent += moved;
+            try
+            {
+                Repo.MoveToWastebasket(page.ContentLink);
+                Repo.Restore(page.ContentLink);
+            }
+            finally { Events.MovingContent -= MovingPage; Events.MovedContent -= moved; Repo.Delete(page.ContentLink, true); }
+            Assert.Empty(Stored(page));
+        }
+
+        [Fact]
         public void Renaming_the_site_moves_the_stored_rows_to_the_new_name()
         {
             var sites = Get<ISiteDefinitionRepository>();
@@ -133,17 +167,26 @@ namespace Braverio.SeoManager.Tests
         [Fact]
         public void A_new_pages_segment_with_invalid_characters_comes_out_cleaned()
         {
+            // The add-on's own URL format, not the CMS's (as seeded).
+            var settings = GlobalSettings.GlobalSettingsFromDds;
+            settings.UseEPiServerDefaultUrlFormat = false;
+            GlobalSettings.Save(settings);
             // UrlSegmentHandlingInitialization.UrlSegmentOnCreatedUrlSegment after its check.
             EventHandler<UrlSegmentEventArgs> created = (s, e) =>
             {
                 var segment = e.RoutingSegment.RouteSegment;
-                if (!RequestContextExtensions.UrlMatchesIgnoreFilters(new UrlBuilder(segment)))
+                if (GlobalSettings.UseEPiServerDefaultUrlFormat == false && !RequestContextExtensions.UrlMatchesIgnoreFilters(new UrlBuilder(segment)))
                     e.RoutingSegment.RouteSegment = Get<IUrlFormatter>().BeautifyUrlSegment(segment);
             };
             Get<IUrlSegmentCreator>().Created += created;
             PageData page;
             try { page = NewPage("Widgets & Co. $5 Deal"); }
-            finally { Get<IUrlSegmentCreator>().Created -= created; }
+            finally
+            {
+                Get<IUrlSegmentCreator>().Created -= created;
+                settings.UseEPiServerDefaultUrlFormat = true;
+                GlobalSettings.Save(settings);
+            }
             Repo.Delete(page.ContentLink, true);
             Assert.Equal("widgets-co-5-deal", page.URLSegment);
         }
@@ -166,6 +209,7 @@ namespace Braverio.SeoManager.Tests
                 {
                     var about = urls[locs.IndexOf("http://localhost/en/about-us/")];
                     var alternate = Assert.Single(about.Elements(), e => e.Name.LocalName == "link");
+                    Assert.Equal("http://www.w3.org/1999/xhtml", alternate.Name.NamespaceName);
                     Assert.Equal(("sv", "http://localhost/sv/om-oss/"), ((string)alternate.Attribute("hreflang"), (string)alternate.Attribute("href")));
                 }
             }
