@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Http;
@@ -10,6 +12,7 @@ using Braverio.SeoManager.Logic.Data;
 using EPiServer;
 using EPiServer.Web;
 using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc.Diagnostics;
 using Microsoft.AspNetCore.Routing;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -194,6 +197,27 @@ namespace Braverio.SeoManager.Tests
             Assert.Contains("<link rel=\"canonical\" href=\"http://localhost/sv/om-oss/\" />", head);
             Assert.Contains("<link rel=\"alternate\" hreflang=\"en\" href=\"http://localhost/en/about-us/\" />", head);
             Assert.Contains("<link rel=\"alternate\" hreflang=\"sv\" href=\"http://localhost/sv/om-oss/\" />", head);
+        }
+
+        /// <summary>Notes the query string of the request a view renders for.</summary>
+        private sealed class RenderedQuery : IObserver<KeyValuePair<string, object>>
+        {
+            public string Value;
+            public void OnNext(KeyValuePair<string, object> e) { if (e.Value is BeforeViewEventData view) Value = view.ViewContext.HttpContext.Request.QueryString.Value; }
+            public void OnCompleted() { }
+            public void OnError(Exception error) { }
+        }
+
+        [Fact]
+        public async Task Routed_page_with_hreflang_links_renders_with_the_requests_query_string()
+        {
+            var rendered = new RenderedQuery();
+            string body;
+            using (_site.Services.GetRequiredService<DiagnosticListener>().Subscribe(rendered))
+                body = await (await GetRouted("/en/about-us/?q=shoes&page=2")).Content.ReadAsStringAsync();
+
+            Assert.Contains("<link rel=\"alternate\" hreflang=\"sv\"", body);
+            Assert.Equal("?q=shoes&page=2", rendered.Value);
         }
 
         [Fact]

@@ -60,7 +60,11 @@ namespace Braverio.SeoManager.Logic.Core.Routing
                                 AddItemsToContext(context, recommendedAction);
                                 var pageUrl = recommendedAction.Target.Url?.ToString()
                                               ?? UrlResolver.Current.GetUrl(recommendedAction.Target.Page, recommendedAction.Target.Language);
+                                var query = context.Request.QueryString;
                                 TransferTo(context, pageUrl);
+                                // The page keeps the request's query string unless its address has one.
+                                if (!context.Request.QueryString.HasValue)
+                                    context.Request.QueryString = query;
                             }
 
                             break;
