@@ -173,6 +173,24 @@ namespace Braverio.SeoManager.Tests
         }
 
         [Fact]
+        public async Task SiteTree_refuses_the_delete_to_a_user_without_the_delete_right()
+        {
+            Store("/editors-former-contact", 301, "7", "/en/about-us/our-team/");
+            var right = await _client.PostAsJsonAsync(Root + "LicenseAndSettings/AddAccessRights", new { arrRet = "admin|||0", pageName = "ViewDel" });
+            var rightId = JsonDocument.Parse(await right.Content.ReadAsStringAsync()).RootElement[0].GetProperty("id").GetString();
+            try
+            {
+                var response = await _site.Client("seo").PostAsJsonAsync(Root + "SiteTree/DeleteUrlData", new { urlId = Row("/editors-former-contact").ObjectId.ToString() });
+                Assert.Equal(HttpStatusCode.Forbidden, response.StatusCode);
+                Assert.NotNull(Row("/editors-former-contact"));
+            }
+            finally
+            {
+                await _client.PostAsJsonAsync(Root + "LicenseAndSettings/RemoveUsersAndGroups", new { selectedGUs = rightId });
+            }
+        }
+
+        [Fact]
         public async Task UrlTab_adds_a_simple_address_and_turns_it_into_a_previous_url_of_the_page()
         {
             Assert.Contains("UrlTab/btnSaveUrlClick?id=9", await Get("UrlTab?id=9"));

@@ -144,6 +144,16 @@ namespace Braverio.SeoManager.Tests
             Assert.Equal("^/settings-ignored-.*", UrlRewriterSettings.IgnorePattern["settings-pattern"]);
 
             form = await Form();
+            form["AddIgnoredPatternNameTextBox"] = "settings-pattern-2";
+            form["AddIgnoredPatternValueTextBox"] = "^/settings-other-.*";
+            await Post("AddIgnoredPatternLinkButton_OnClick", form);
+            form = await Form();
+            form["IgnoredPatternName" + RowOf(form, "IgnoredPatternName", "settings-pattern-2")] = "settings-pattern";
+            await Post("SaveSettings_OnClick", form);
+            Assert.Equal("^/settings-ignored-.*", UrlRewriterSettings.IgnorePattern["settings-pattern"]);
+            Assert.False(UrlRewriterSettings.IgnorePattern.ContainsKey("settings-pattern-2"));
+
+            form = await Form();
             form["hidObjectId"] = RowOf(form, "IgnoredUrls", "/settings-ignored/");
             await Post("DeleteIgnoredUrls", form);
             form = await Form();
@@ -254,6 +264,14 @@ namespace Braverio.SeoManager.Tests
             Assert.DoesNotContain("id=\"delview\"", adminPage);
             Assert.Contains("id=\"rigview\"", adminPage);
             Assert.DoesNotContain("id=\"rigview\"", seoPage);
+
+            var kept = SaveRedirect("/settings-rights/");
+            Assert.Equal(HttpStatusCode.Forbidden, (await _admin.PostAsync(Screen + "DeleteSiteUrls", new MultipartFormDataContent())).StatusCode);
+            Assert.NotNull(Stored("/settings-rights/"));
+            _urls.DeleteUrlData(kept.ObjectId);
+            Assert.Equal(HttpStatusCode.Forbidden, (await seo.PostAsync(Screen + "AddAccessRights", new StringContent("{ \"arrRet\": \"seo|||0\", \"pageName\": \"AccRig\"}", Encoding.UTF8, "application/json"))).StatusCode);
+            Assert.Equal(HttpStatusCode.Forbidden, (await seo.PostAsync(Screen + "RemoveUsersAndGroups", new StringContent("{ \"selectedGUs\": \"" + user.GetProperty("id").GetString() + "\"}", Encoding.UTF8, "application/json"))).StatusCode);
+            Assert.Equal(1, (await Ajax(_admin, "LoadUsersAndGroups", "{ \"selectedPage\": \"AccRig\"}")).GetArrayLength());
 
             foreach (var id in new[] { role.GetProperty("id").GetString(), user.GetProperty("id").GetString() })
                 Assert.Equal(id, Assert.Single((await Ajax(_admin, "RemoveUsersAndGroups", "{ \"selectedGUs\": \"" + id + "\"}")).EnumerateArray()).GetString());

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Text;
+using System.Text.Json;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Braverio.SeoManager.Logic.Core;
@@ -142,6 +144,40 @@ namespace Braverio.SeoManager.Tests
             var all = await Post(screen, "/btnDeleteAll_Click");
             Assert.Equal(HttpStatusCode.Redirect, all.StatusCode);
             Assert.False(Exists(en));
+        });
+
+        /// <summary>Stores, as the administrator on the settings screen, a right to the page for the administrator alone; returns its id.</summary>
+        private async Task<string> RightForAdminOnly(string page)
+        {
+            var response = await _client.PostAsync(Root + "LicenseAndSettings/AddAccessRights",
+                new StringContent("{ \"arrRet\": \"admin|||0\", \"pageName\": \"" + page + "\"}", Encoding.UTF8, "application/json"));
+            return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement[0].GetProperty("id").GetString();
+        }
+
+        [Theory]
+        [InlineData("CustomUrls", 301, "301D")]
+        [InlineData("TempUrls", 302, "302D")]
+        [InlineData("NotFoundUrls", 404, "404D")]
+        [InlineData("GoneUrls", 410, "410D")]
+        public Task A_user_without_the_delete_right_is_refused_the_delete_buttons_actions_and_nothing_is_deleted(string screen, int status, string right) => Restoring(status, async () =>
+        {
+            int id = Save("/lists-" + status + "-no-right", status, "sv");
+            string rightId = await RightForAdminOnly(right);
+            try
+            {
+                var seo = _site.Client("seo");
+                foreach (string action in new[] { "/btnDeleteChecked_Click", "/btnDeleteAllLanguage_Click", "/btnDeleteAll_Click" })
+                {
+                    var response = await seo.PostAsync(Root + screen + action, new FormUrlEncodedContent(new Dictionary<string, string> { ["cb" + id] = "on" }));
+                    Assert.Equal(HttpStatusCode.Forbidden, response.StatusCode);
+                }
+                Assert.NotNull(_urls.GetUrlData(id));
+            }
+            finally
+            {
+                await _client.PostAsync(Root + "LicenseAndSettings/RemoveUsersAndGroups",
+                    new StringContent("{ \"selectedGUs\": \"" + rightId + "\"}", Encoding.UTF8, "application/json"));
+            }
         });
 
         /// <summary>Follows the edit link of a listed row and saves the form as it opens, with the given target.</summary>

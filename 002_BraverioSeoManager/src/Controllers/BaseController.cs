@@ -63,6 +63,14 @@ namespace Braverio.SeoManager.Controllers
             return true;
         }
 
+        /// <summary>
+        /// A field of the CSV downloads, quoted with inner quotes doubled when it holds a comma, a quote or a line break.
+        /// </summary>
+        protected static string CsvField(string value)
+        {
+            return value != null && value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) >= 0 ? "\"" + value.Replace("\"", "\"\"") + "\"" : value;
+        }
+
         public bool UrlExist(string url, string siteId, string language, bool ignoreExpired = false)
         {
             return WebControlsHelper.UrlExist(url, siteId, language, ignoreExpired);

@@ -105,6 +105,7 @@ namespace Braverio.SeoManager.Controllers
         [HttpPost]
         public ActionResult btnDeleteChecked_Click(CustomUrlsViewModel viewModel, int pg)
         {
+            if (NotHaveRights("301D")) return Forbid();
             foreach (var key in this.Request.Form.Keys)
                 if (key.StartsWith("cb"))
                     ViewHandler.DeleteUrlData(Convert.ToInt32(key.Substring(2)));
@@ -116,6 +117,7 @@ namespace Braverio.SeoManager.Controllers
         [HttpPost]
         public ActionResult btnDeleteAllLanguage_Click()
         {
+            if (NotHaveRights("301D")) return Forbid();
             ViewHandler.DeleteAllCustom301URLsInSelectedLanguage((string)this.Request.Query["pn"], SessionHandler.SelectedLanguage, SessionHandler.SelectedSite);
             return RedirectToReferer();
         }
@@ -123,6 +125,7 @@ namespace Braverio.SeoManager.Controllers
         [HttpPost]
         public ActionResult btnDeleteAll_Click()
         {
+            if (NotHaveRights("301D")) return Forbid();
             ViewHandler.DeleteAllCustom301URLs((string)this.Request.Query["pn"], SessionHandler.SelectedSite);
             return RedirectToReferer();
         }
@@ -130,7 +133,7 @@ namespace Braverio.SeoManager.Controllers
         private ActionResult RedirectToReferer()
         {
             Uri refererUri = this.Request.GetTypedHeaders().Referer;
-            string referer = refererUri.IsAbsoluteUri ? refererUri.PathAndQuery : refererUri.ToString();
+            string referer = refererUri == null ? "" : refererUri.IsAbsoluteUri ? refererUri.PathAndQuery : refererUri.ToString();
             int i = referer.IndexOf("/CustomUrls/", StringComparison.InvariantCultureIgnoreCase);
             if (i >= 0)
                 referer = referer.Substring(0, i + 12);
@@ -238,7 +241,7 @@ namespace Braverio.SeoManager.Controllers
             csv.AppendLine("RequestURL,RedirectURL");
             foreach (UrlData data in values)
             {
-                csv.AppendFormat("{0},{1}\r\n", data.RequestUrl, data.RedirectUrl);
+                csv.AppendFormat("{0},{1}\r\n", CsvField(data.RequestUrl), CsvField(data.RedirectUrl));
             }
             var cd = new ContentDisposition
             {

@@ -170,6 +170,7 @@ namespace Braverio.SeoManager.Controllers
 		[HttpPost]
 		public ActionResult btnDeleteChecked_Click(GoneUrlsViewModel viewModel, int pg)
 		{
+			if (NotHaveRights("410D")) return Forbid();
 			foreach (string key in this.Request.Form.Keys)
 				if (key.StartsWith("cb"))
 					ViewHandler.DeleteUrlData(Convert.ToInt32(key.Substring(2)));
@@ -177,7 +178,7 @@ namespace Braverio.SeoManager.Controllers
 			UrlProvider.ClearCacheForUrlProvider();
 
 			// redirect
-			string path = this.Request.GetTypedHeaders().Referer.ToString();
+			string path = this.Request.GetTypedHeaders().Referer?.ToString() ?? this.Url.Action("Index");
 			int index = path.IndexOf("/GoneUrls/", StringComparison.InvariantCultureIgnoreCase);
 			if (index >= 0) path = path.Substring(0, index + numberOfHits);
 			return this.Redirect(path);
@@ -189,10 +190,11 @@ namespace Braverio.SeoManager.Controllers
 		[HttpPost]
 		public ActionResult btnDeleteAllLanguage_Click()
 		{
+			if (NotHaveRights("410D")) return Forbid();
 			string val = (string)this.Request.Query["pn"];
 			ViewHandler.DeleteAll410URLsInSelectedLanguage(val, SessionHandler.SelectedLanguage, SessionHandler.SelectedSite);
 
-			string path = this.Request.GetTypedHeaders().Referer.ToString();
+			string path = this.Request.GetTypedHeaders().Referer?.ToString() ?? this.Url.Action("Index");
 			int index = path.IndexOf("/GoneUrls/", StringComparison.InvariantCultureIgnoreCase);
 			if (index >= 0) path = path.Substring(0, index + numberOfHits);
 			return this.Redirect(path);
@@ -204,10 +206,11 @@ namespace Braverio.SeoManager.Controllers
 		[HttpPost]
 		public ActionResult btnDeleteAll_Click()
 		{
+			if (NotHaveRights("410D")) return Forbid();
 			string val = (string)this.Request.Query["pn"];
 			ViewHandler.DeleteAll410URLs(val, SessionHandler.SelectedSite);
 
-			string path = this.Request.GetTypedHeaders().Referer.ToString();
+			string path = this.Request.GetTypedHeaders().Referer?.ToString() ?? this.Url.Action("Index");
 			int index = path.IndexOf("/GoneUrls/", StringComparison.InvariantCultureIgnoreCase);
 			if (index >= 0) path = path.Substring(0, index + numberOfHits);
 			return this.Redirect(path);
@@ -276,7 +279,7 @@ namespace Braverio.SeoManager.Controllers
             sb.AppendLine("RequestURL");
             foreach (Braverio.SeoManager.Logic.Data.UrlData urlData in urlDatas)
             {
-                sb.AppendFormat("{0}\r\n", urlData.RequestUrl);
+                sb.AppendFormat("{0}\r\n", CsvField(urlData.RequestUrl));
             }
 
             ContentDisposition cd = new ContentDisposition

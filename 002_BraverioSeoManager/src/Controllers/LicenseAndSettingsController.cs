@@ -28,7 +28,8 @@ namespace Braverio.SeoManager.Controllers
 
     /// <summary>
     /// Only members of these roles reach any action. The per-page checks in Init (NotHaveRights)
-    /// decide which sections are shown.
+    /// decide which sections are shown; the actions that delete all URLs or change access rights
+    /// check the same rights.
     /// </summary>
     [Authorize(Roles = "Administrators,WebAdmins,SEOGroup")]
     public class LicenseAndSettingsController : BaseController
@@ -261,9 +262,9 @@ namespace Braverio.SeoManager.Controllers
 
                     if (ignoreUrlId != newIndex)
                     {
-                        // Dictionary.Add throws if two posted rows share a name, and that aborts
-                        // the whole save.
-                        updatedValues.Add((string)HttpContext.Request.Form["IgnoredPatternName" + newIndex], (string)HttpContext.Request.Form["IgnoredPatternValue" + newIndex]);
+                        // When two posted rows share a name, the first one is kept, as a new row
+                        // never replaces an existing pattern.
+                        updatedValues.TryAdd((string)HttpContext.Request.Form["IgnoredPatternName" + newIndex], (string)HttpContext.Request.Form["IgnoredPatternValue" + newIndex]);
                     }
                 }
             }
@@ -590,6 +591,7 @@ namespace Braverio.SeoManager.Controllers
         [HttpPost]
         public ActionResult DeleteSiteUrls()
         {
+            if (NotHaveRights("SettD")) return Forbid();
             // The outcome of deleting the site URLs is kept before Init so the right message can
             // be chosen afterwards.
             bool operationSuccesfull = this.ViewHandler.DeleteSiteTreeUrls();
@@ -695,6 +697,7 @@ namespace Braverio.SeoManager.Controllers
         [HttpPost]
         public ActionResult RemoveUsersAndGroups([FromBody]SelGUs selGUs)
         { 
+            if (NotHaveRights("AccRig")) return Forbid();
             // selectedGUs is a comma-separated list that is passed on as separate values.
             return Json(AccessRightsHandler.RemoveAccessRights(selGUs.selectedGUs.Split(',')));
         }
@@ -702,6 +705,7 @@ namespace Braverio.SeoManager.Controllers
         [HttpPost]
         public ActionResult AddAccessRights([FromBody]AccRight myAccRight)
         {
+            if (NotHaveRights("AccRig")) return Forbid();
             List<SeoManagerAccessRight> rights = new List<SeoManagerAccessRight>();
             // arrRet holds entries separated by "|_|". Each entry is "name|||flag", where flag "1"
             // means a group and anything else means a user. For example, "Editors|||1|_|jdoe|||0"

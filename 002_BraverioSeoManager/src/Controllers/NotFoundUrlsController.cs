@@ -159,12 +159,13 @@ namespace Braverio.SeoManager.Controllers
         [HttpPost]
         public ActionResult btnDeleteChecked_Click(NotFoundUrlsViewModel viewModel, int pg)
         {
+            if (NotHaveRights("404D")) return Forbid();
             foreach (var key in this.Request.Form.Keys)
                 if (key.StartsWith("cb")) ViewHandler.DeleteUrlData(Convert.ToInt32(key.Substring(2)));
 
             UrlProvider.ClearCacheForUrlProvider();
 
-            var urlReference = Request.GetTypedHeaders().Referer.ToString();
+            var urlReference = Request.GetTypedHeaders().Referer?.ToString() ?? Url.Action("Index");
 
             var idx = urlReference.IndexOf("/NotFoundUrls/", StringComparison.InvariantCultureIgnoreCase);
             if (idx >= 0) urlReference = urlReference.Substring(0, idx + 14);
@@ -175,12 +176,13 @@ namespace Braverio.SeoManager.Controllers
         [HttpPost]
         public ActionResult btnDeleteAllLanguage_Click()
         {
+            if (NotHaveRights("404D")) return Forbid();
             ViewHandler.
 
                 DeleteAll404URLsInSelectedLanguage((String)this.Request.Query["pn"],
                     SessionHandler.SelectedLanguage, SessionHandler.SelectedSite);
 
-            var urlReference = Request.GetTypedHeaders().Referer.ToString();
+            var urlReference = Request.GetTypedHeaders().Referer?.ToString() ?? Url.Action("Index");
 
             var idx = urlReference.IndexOf("/NotFoundUrls/", StringComparison.InvariantCultureIgnoreCase);
             if (idx >= 0) urlReference = urlReference.Substring(0, idx + 14);
@@ -191,9 +193,10 @@ namespace Braverio.SeoManager.Controllers
         [HttpPost]
         public ActionResult btnDeleteAll_Click()
         {
+            if (NotHaveRights("404D")) return Forbid();
             ViewHandler.DeleteAll404URLs((String)this.Request.Query["pn"], SessionHandler.SelectedSite);
 
-            var urlReference = Request.GetTypedHeaders().Referer.ToString();
+            var urlReference = Request.GetTypedHeaders().Referer?.ToString() ?? Url.Action("Index");
 
             var idx = urlReference.IndexOf("/NotFoundUrls/", StringComparison.InvariantCultureIgnoreCase);
             if (idx >= 0) urlReference = urlReference.Substring(0, idx + 14);
@@ -250,7 +253,7 @@ namespace Braverio.SeoManager.Controllers
 
             foreach (var data in urlDatas)
             {
-                csv.AppendFormat("{0}\r\n", data.RequestUrl);
+                csv.AppendFormat("{0}\r\n", CsvField(data.RequestUrl));
             }
 
             var cd = new ContentDisposition

@@ -63,6 +63,7 @@ namespace Braverio.SeoManager.Controllers
         [HttpPost]
         public ActionResult DeleteUrlData([FromBody] url myUrl)
         {
+            if (NotHaveRights("ViewDel")) return Forbid();
             var ViewHandler = GetViewHandler(this.Request);
             ViewHandler.DeleteUrlData(System.Convert.ToInt32(myUrl.urlId));
 

@@ -77,6 +77,7 @@ namespace Braverio.SeoManager.Controllers
         [HttpPost]
         public ActionResult btnDeleteChecked_Click()
         {
+            if (NotHaveRights("302D")) return Forbid();
             foreach (int id in GetCheckedIds())
                 ViewHandler.DeleteUrlData(id);
             UrlProvider.ClearCacheForUrlProvider();
@@ -86,6 +87,7 @@ namespace Braverio.SeoManager.Controllers
         [HttpPost]
         public ActionResult btnDeleteAllLanguage_Click()
         {
+            if (NotHaveRights("302D")) return Forbid();
             ViewHandler.DeleteAllTemp302URLsInSelectedLanguage((string)Request.Query["pn"], SessionHandler.SelectedLanguage, SessionHandler.SelectedSite);
             UrlProvider.ClearCacheForUrlProvider();
             return RedirectToReferer();
@@ -94,6 +96,7 @@ namespace Braverio.SeoManager.Controllers
         [HttpPost]
         public ActionResult btnDeleteAll_Click()
         {
+            if (NotHaveRights("302D")) return Forbid();
             ViewHandler.DeleteAllTemp302URLs((string)Request.Query["pn"], SessionHandler.SelectedSite);
             UrlProvider.ClearCacheForUrlProvider();
             return RedirectToReferer();
@@ -124,7 +127,7 @@ namespace Braverio.SeoManager.Controllers
             var csv = new StringBuilder();
             csv.AppendLine("RequestURL,RedirectURL");
             foreach (UrlData data in UrlProvider.GetAllCustomUrlDatas(SessionHandler.SelectedSite, urlType))
-                csv.AppendFormat("{0},{1}\r\n", data.RequestUrl, data.RedirectUrl);
+                csv.AppendFormat("{0},{1}\r\n", CsvField(data.RequestUrl), CsvField(data.RedirectUrl));
             Response.Headers.Append("Content-Disposition", new ContentDisposition { FileName = "302URLs.csv", Inline = false }.ToString());
             return File(Encoding.UTF8.GetBytes(csv.ToString()), "text/csv");
         }
