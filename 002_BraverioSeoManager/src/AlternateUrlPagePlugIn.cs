@@ -12,10 +12,14 @@ namespace Braverio.SeoManager
 	public class AlternateUrlPagePlugIn
 	{
 		/// <summary>
-		/// A static field shared by all requests that holds the last page set up; the PreRender
-		/// handler writes to its header.
+		/// The page set up for the current request, kept in the request's items so that concurrent
+		/// requests do not share it; the PreRender handler writes to its header.
 		/// </summary>
-		private static PageBase _currentPage;
+		private static PageBase _currentPage
+		{
+			get { return HttpContext.Current.Items["AlternateUrlPagePlugIn.CurrentPage"] as PageBase; }
+			set { HttpContext.Current.Items["AlternateUrlPagePlugIn.CurrentPage"] = value; }
+		}
 
 		public static void Initialize(int bitflags)
 		{

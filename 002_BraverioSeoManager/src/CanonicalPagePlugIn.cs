@@ -15,10 +15,14 @@ namespace Braverio.SeoManager
 	public class CanonicalPagePlugIn
 	{
 		/// <summary>
-		/// A static field shared by all requests; the PreRenderComplete handler reads the last page
-		/// set up.
+		/// The page set up for the current request, kept in the request's items so that concurrent
+		/// requests do not share it; the PreRenderComplete handler reads it.
 		/// </summary>
-		private static PageBase _currentPage;
+		private static PageBase _currentPage
+		{
+			get { return HttpContext.Current.Items["CanonicalPagePlugIn.CurrentPage"] as PageBase; }
+			set { HttpContext.Current.Items["CanonicalPagePlugIn.CurrentPage"] = value; }
+		}
 
 		public static void Initialize(int bitflags)
 		{

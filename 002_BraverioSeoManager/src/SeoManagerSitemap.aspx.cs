@@ -75,12 +75,6 @@ namespace Braverio.SeoManager
 			Response.ContentType = "text/xml";
 			StringBuilder sitemapXml = new StringBuilder();
 			sitemapXml.Append("<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<urlset xmlns=\"http://www.sitemaps.org/schemas/sitemap/0.9\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xhtml=\"http://www.w3.org/1999/xhtml\" xsi:schemaLocation=\"http://www.sitemaps.org/schemas/sitemap/0.9 http://www.sitemaps.org/schemas/sitemap/0.9/sitemap.xsd http://www.w3.org/1999/xhtml http://www.w3.org/2002/08/xhtml/xhtml1-strict.xsd\">");
-			// Only whole hours of the base offset are used, so daylight saving and half-hour zones
-			// are not reflected. For example, +5:30 gives "+05:00".
-			var hoursOffsetFromUTC = TimeZoneInfo.Local.BaseUtcOffset.Hours;
-			// A negative hour already carries its sign, so only zero and above get "+". For
-			// example, -3 gives "-03:00".
-			var timeOffsetFromUTCString = string.Format("{0}{1}:00", hoursOffsetFromUTC > -1 ? "+" : "", hoursOffsetFromUTC.ToString("00"));
 			if (urlDatas != null)
 			{
 				foreach (var url in urlDatas)
@@ -145,9 +139,9 @@ namespace Braverio.SeoManager
 							}
 						}
 
-						// The "s" format has no zone, so the local offset string is appended to
-						// form a W3C datetime.
-						sitemapXml.AppendFormat("<lastmod>{0}{1}</lastmod></url>", url.ModifiedAt.ToString("s"), timeOffsetFromUTCString);
+						// The "s" format has no zone, so the local zone's offset at that date is appended
+						// to form a W3C datetime; daylight saving and half-hour zones count, e.g. "+05:30".
+						sitemapXml.AppendFormat("<lastmod>{0}{1}</lastmod></url>", url.ModifiedAt.ToString("s"), url.ModifiedAt.ToString("zzz"));
 					}
 				}
 			}

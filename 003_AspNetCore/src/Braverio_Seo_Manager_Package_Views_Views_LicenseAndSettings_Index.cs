@@ -2007,12 +2007,12 @@ WriteAttributeValue(" ", 23243, Model.lblRobMessageForeColor, 23244, 29, false);
 #line hidden
             // The picked users and groups are joined with the literal separator |_| into one
             // string. Picking two entries, a and b, sends arrRet "a|_|b", and the server must
-            // split on exactly that sequence. The JSON body is assembled by string concatenation,
-            // so the values are inserted as they stand. Returned entries are appended without
+            // split on exactly that sequence. The JSON body is built by JSON.stringify, so a quote
+            // or backslash in a name is escaped. Returned entries are appended without
             // clearing the list, because the list already holds the entries of the page that is
             // selected.
             WriteLiteral(@"LicenseAndSettings/AddAccessRights"",
-    	    data: '{ ""arrRet"": ""' + returnValue.join(""|_|"") + '"", ""pageName"": ""' + pageName + '""}',
+    	    data: JSON.stringify({ ""arrRet"": returnValue.join(""|_|""), ""pageName"": pageName }),
     	    contentType: ""application/json; charset=utf-8"",
     	    dataType: ""json"",
     	    success: function (msg) {

@@ -148,7 +148,7 @@ WriteAttributeValue("", 946, Model.ModulesPath, 946, 20, false);
             // on the action: with ModulesPath "/m/" and query "?pg=2", the form posts to
             // "/m/GoneUrls/ddLanguages_SelectedIndexChanged2?pg=2". When there is no query,
             // QueryString.ToString() is empty and nothing is added.
-            Write(Html.DropDownListFor(model => model.SelectedLanguage, new SelectList(Model.Languages, "Culture", "Name", Model.SelectedLanguage), new { onchange = "form.action='" + Model.ModulesPath + "GoneUrls/ddLanguages_SelectedIndexChanged2" + Context.Request.QueryString.ToString() + "';form.submit();" }));
+            Write(Html.DropDownListFor(model => model.SelectedLanguage, new SelectList(Model.Languages, "Culture", "Name", Model.SelectedLanguage), new { onchange = "form.action='" + Model.ModulesPath + "GoneUrls/ddLanguages_SelectedIndexChanged2" + JavaScriptEncoder.Default.Encode(Context.Request.QueryString.ToString()) + "';form.submit();" }));
             WriteLiteral("\r\n                <input type=\"text\" id=\"txtFilter\"");
             BeginWriteAttribute("title", " title=\"", 1570, "\"", 1601, 1);
 #line 16 "C:\w\a3e7f997\0357a03d\source\Braverio.Seo.Manager.Package.Views\Views\GoneUrls\Index.cshtml"
@@ -485,7 +485,7 @@ WriteAttributeValue("", 4957, i == Model.SelectedPage ? "sel" : "", 4957, 39, fa
 #line hidden
             WriteLiteral("GoneUrls/btnRemoveClick");
 #line 121 "C:\w\a3e7f997\0357a03d\source\Braverio.Seo.Manager.Package.Views\Views\GoneUrls\Index.cshtml"
-                                                                               Write(Context.Request.QueryString);
+                                                                               Write(Html.Raw(JavaScriptEncoder.Default.Encode(Context.Request.QueryString.ToString())));
 
 #line default
 #line hidden

@@ -75,7 +75,7 @@ namespace AspNetCore
             // Changing the language rewrites the form action to the language handler, adds the
             // current query string and submits. The filter text and ticked boxes post along with
             // the new language.
-            Write(Html.DropDownListFor(model => model.SelectedLanguage, new SelectList(Model.Languages, "Culture", "Name", Model.SelectedLanguage), new { onchange = "form.action='" + Model.ModulesPath + "GoneUrls/ddLanguages_SelectedIndexChanged2" + Context.Request.QueryString.ToString() + "';form.submit();" }));
+            Write(Html.DropDownListFor(model => model.SelectedLanguage, new SelectList(Model.Languages, "Culture", "Name", Model.SelectedLanguage), new { onchange = "form.action='" + Model.ModulesPath + "GoneUrls/ddLanguages_SelectedIndexChanged2" + JavaScriptEncoder.Default.Encode(Context.Request.QueryString.ToString()) + "';form.submit();" }));
             WriteLiteral("\r\n                <input type=\"text\" id=\"txtFilter\"");
             BeginWriteAttribute("title", " title=\"", 1570, "\"", 1601, 1);
             WriteAttributeValue("", 1578, Model.txtFilterToolTip, 1578, 23, false);
@@ -254,7 +254,7 @@ namespace AspNetCore
             WriteLiteral("GoneUrls/btnRemoveClick");
             // The current query string, such as a pg value from the pager, is appended to the
             // single-remove target so the post carries the same query as the page it came from.
-            Write(Context.Request.QueryString);
+            Write(Html.Raw(JavaScriptEncoder.Default.Encode(Context.Request.QueryString.ToString())));
             WriteLiteral(@""";
             $('#hidObjectId').val(objectId);
             document.forms[""goneUrlsForm""].method = ""post"";

@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Http;
 using System.Security.Claims;
 using System.Security.Principal;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Braverio.SeoManager.Logic.Common;
 using Braverio.SeoManager.Logic.Common.Configuration.Global;
@@ -73,6 +74,17 @@ namespace Braverio.SeoManager.Tests
             Assert.Equal(Start, seo.Url);
             Assert.True(seo.IsAvailable(null));
             Assert.False(new MenuProvider(new Principal("WebEditors")).GetMenuItems().Single().IsAvailable(null));
+        }
+
+        [Fact]
+        public async Task Gone_list_language_change_keeps_a_query_string_with_a_quote_inside_its_script_string()
+        {
+            var html = await _site.Client("admin").GetStringAsync("/EPiServer/Braverio.Seo.Manager.Package/GoneUrls?pg=1&name=o'neil");
+            var onchange = WebUtility.HtmlDecode(Regex.Match(html, "onchange=\"([^\"]*GoneUrls/ddLanguages_SelectedIndexChanged2[^\"]*)\"").Groups[1].Value);
+            var action = Regex.Match(onchange, "^form\\.action='(.*)';form\\.submit\\(\\);$");
+            Assert.True(action.Success, onchange);
+            Assert.DoesNotContain("'", action.Groups[1].Value);
+            Assert.Equal("/EPiServer/Braverio.Seo.Manager.Package/GoneUrls/ddLanguages_SelectedIndexChanged2?pg=1&name=o'neil", Regex.Unescape(action.Groups[1].Value));
         }
 
         private class Principal : IPrincipalAccessor

@@ -49,6 +49,8 @@ namespace Braverio.SeoManager.Logic.Helpers
 				// a fallback.
 				HttpCookie httpCookie = HttpContext.Current.Response.Cookies["RefreshToken"] ?? new HttpCookie("RefreshToken");
 				httpCookie.Value = value;
+				httpCookie.HttpOnly = true;
+				httpCookie.Secure = HttpContext.Current.Request.IsSecureConnection;
 				// Both token cookies last one day, after which the user must sign in again.
 				httpCookie.Expires = System.DateTime.Now.AddDays(1.0);
 				HttpContext.Current.Response.Cookies.Set(httpCookie);
@@ -68,6 +70,8 @@ namespace Braverio.SeoManager.Logic.Helpers
 			{
 				HttpCookie httpCookie = HttpContext.Current.Response.Cookies["AccessToken"] ?? new HttpCookie("AccessToken");
 				httpCookie.Value = value;
+				httpCookie.HttpOnly = true;
+				httpCookie.Secure = HttpContext.Current.Request.IsSecureConnection;
 				httpCookie.Expires = System.DateTime.Now.AddDays(1.0);
 				HttpContext.Current.Response.Cookies.Set(httpCookie);
 			}

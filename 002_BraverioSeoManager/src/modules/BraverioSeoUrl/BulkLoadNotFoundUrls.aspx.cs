@@ -59,7 +59,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
                 var fileBytes = fileUploadControl.FileBytes;
                 var formState = new BulkLoadNotFoundUrlsFormState
                 {
-                    File = fileBytes,
+                    File = new MemoryStream(fileBytes),
                     Lang = SessionHandler.SelectedLanguage
                 };
 
@@ -140,8 +140,12 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
                 chkMapToExisting.Checked,
                 chkPreserve.Checked);
 
-            ViewHandler.CommitBulkLoad(listToShow);
-
+            if (!ViewHandler.CommitBulkLoad(listToShow).Success)
+            {
+                errorMessageLabel.Text = ViewModel.ErrorUploadingFile;
+                uploadMultiView.SetActiveView(uploadView);
+                return;
+            }
 
             // Set the current visible view.
             uploadMultiView.SetActiveView(successView);

@@ -132,13 +132,13 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
             Response.ContentType = "text/csv";
             Response.AddHeader("Content-Disposition", "attachment; filename=301URLs.csv");
             
-            // Fields are not quoted or escaped, so a URL containing a comma or line break shifts
-            // the columns. For example, a request URL "a,b" with redirect "c" gives three fields.
+            // Fields are quoted with inner quotes doubled, so a URL containing a comma or line break
+            // stays in its column. For example, a request URL "a,b" with redirect "c" gives two fields.
             Response.Write("RequestURL,RedirectURL\r\n");
             var sb = new System.Text.StringBuilder();
             foreach (var urlm in result)
             {
-                sb.AppendFormat("{0},{1}\r\n", urlm.RequestUrl, urlm.RedirectUrl);
+                sb.AppendFormat("\"{0}\",\"{1}\"\r\n", urlm.RequestUrl?.Replace("\"", "\"\""), urlm.RedirectUrl?.Replace("\"", "\"\""));
             }
 
             Response.Write(sb.ToString());

@@ -263,9 +263,10 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
 
         protected void ddLanguages_OnSelectedIndexChanged(object sender, EventArgs e)
         {
-            // Changing language clears the target, since a link chosen for one language may not
-            // resolve in another.
+            // Changing language clears the target and its picked node, since a link chosen for one
+            // language may not resolve in another.
             txtRedirectedUrl.Value = "";
+            txthidSelectedNodeId.Value = "";
         }
     }
 }

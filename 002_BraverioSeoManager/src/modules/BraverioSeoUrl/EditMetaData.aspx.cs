@@ -133,7 +133,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
             if (urlIdParam == 0)
             {
                 needToRelocateForm = true;
-                if (UrlExist(requestUrl, base.SessionHandler.SelectedSite, _lang, true))
+                if (UrlExist(requestUrl, base.SessionHandler.SelectedSite, ddLanguages.SelectedValue, true))
                 {
                     // The message is inserted into a script string unescaped, so a quote in it
                     // would end the string early.
@@ -149,7 +149,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
                 UrlDataId = _urlId,
                 RequestUrl = requestUrl,
                 Rows = editMetaDataRows,
-                Language = _lang,
+                Language = ddLanguages.SelectedValue,
                 SiteId = base.SessionHandler.SelectedSite,
                 IsChanged = true
             };

@@ -135,6 +135,8 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
 
         protected void btnImport_OnClick(object sender, EventArgs e)
         {
+            // Page_Load builds the view model on the first load only, and its messages are read below.
+            GetFilteredView();
             string redirectURLsFile = (MediaFile.HasFile) ? MediaFile.FileName : string.Empty;
             if (!String.IsNullOrWhiteSpace(redirectURLsFile)
                 && Path.GetExtension(redirectURLsFile).ToLower() == ".csv"
@@ -179,7 +181,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
             Response.Write("RequestURL,RedirectURL,Duration,UrlType\r\n");
             var sb = new System.Text.StringBuilder();
             foreach (var item in goneUrls)
-                sb.AppendFormat("{0},{1},{2},{3}\r\n", item.RequestUrl, item.RedirectUrl, item.Temporary ? "302" : "301", ExportUrlType(item));
+                sb.AppendFormat("\"{0}\",\"{1}\",{2},{3}\r\n", item.RequestUrl?.Replace("\"", "\"\""), item.RedirectUrl?.Replace("\"", "\"\""), item.Temporary ? "302" : "301", ExportUrlType(item));
             Response.Write(sb.ToString());
             Response.Flush();
             Response.End();

@@ -252,15 +252,15 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
 
             ViewModel = ViewHandler.GetFilteredViewModel(
                 base.SessionHandler.SelectedSite, txtFilter.Text, base.SessionHandler.SelectedLanguage, numberOfHits, out totalNumber, 0, pn);
-            // Hosts are added here and again when the repeater is bound below, so the repeater
-            // gets AddHostToURLs applied twice.
+            // Hosts are added here once; AddHostToURLs changes the rows in place, so the repeater
+            // is bound to the same list without adding them again.
             ViewModel.GoneUrls = AdminManager.AddHostToURLs(ViewModel.GoneUrls).ToList();
 
             MakePager(totalNumber);
 
             if (ViewModel.GoneUrls != null)
             {
-                rptGoneUrls.DataSource = AdminManager.AddHostToURLs(ViewModel.GoneUrls);
+                rptGoneUrls.DataSource = ViewModel.GoneUrls;
                 rptGoneUrls.DataBind();
             }
         }

@@ -530,8 +530,10 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
             {
                 ViewModel.RegExUrlPatternCacheTimeoutValue = Convert.ToInt32(regExUrlPatternCacheTimeoutTextBox.Text);
             }
-            catch
+            catch (Exception ex)
             {
+                SaveResultLabel.Text = "<p>" + string.Format(ViewModel.SaveErrorMessage, ex.Message) + "</p>";
+                return;
             }
 
             var resultError = ViewHandler.SaveSettings(ViewModel);
@@ -612,7 +614,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
 
                 var curRowIndWay = Convert.ToInt32(key.ToString().Replace("IgnoredPatternValue", ""));
 
-                if (ignoreUrlId != curRowIndWay)
+                if (ignoreUrlId != curRowIndWay && !allIgnoredPatterns.ContainsKey(Request.Form["IgnoredPatternName" + curRowIndWay]))
                 {
                     allIgnoredPatterns.Add(Request.Form["IgnoredPatternName" + curRowIndWay], Request.Form["IgnoredPatternValue" + curRowIndWay]);
                 }

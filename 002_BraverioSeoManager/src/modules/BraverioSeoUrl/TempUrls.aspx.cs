@@ -104,7 +104,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl {
 
 			var builder = new StringBuilder();
             foreach (var urlData in urls) {
-                builder.AppendFormat("{0},{1}\r\n", urlData.RequestUrl, urlData.RedirectUrl);
+                builder.AppendFormat("\"{0}\",\"{1}\"\r\n", urlData.RequestUrl?.Replace("\"", "\"\""), urlData.RedirectUrl?.Replace("\"", "\"\""));
             }
             Response.Write( builder.ToString() );
 			Response.Flush();

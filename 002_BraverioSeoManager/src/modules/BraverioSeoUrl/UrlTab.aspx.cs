@@ -122,7 +122,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
             }
 
             Init();
-            rptCanonicalUrls.DataSource = ViewModel.CanonicalUrls;
+            rptCanonicalUrls.DataSource = ViewModel.CanonicalUrls.Where(url => url.Language != null);
             rptCanonicalUrls.DataBind();
         }
 
@@ -131,7 +131,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
             ViewHandler.UpdateUrlToPrevious(Convert.ToInt32(e.CommandArgument));
 
             Init();
-            rptCanonicalUrls.DataSource = ViewModel.CanonicalUrls;
+            rptCanonicalUrls.DataSource = ViewModel.CanonicalUrls.Where(url => url.Language != null);
             rptCanonicalUrls.DataBind();
         }
 

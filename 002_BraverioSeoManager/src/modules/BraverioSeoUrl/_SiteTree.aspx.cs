@@ -155,6 +155,10 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
         [WebMethod]
         public static string DeleteUrlData(string urlId)
         {
+            // A static page method is reached without the page, so the delete right is checked here.
+            if (NotHaveRights(ViewDel))
+                throw new HttpException(403, "Forbidden");
+
             var viewHandler = GetViewHandler();
             viewHandler.DeleteUrlData(Convert.ToInt32(urlId));
 

@@ -34,14 +34,17 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl.BasePage {
 		public const string AccRights = "AccRig";
 
 		public BaseAdminPage( string pageName ) {
-			if (this.NotHaveRights( pageName )) FormsAuthentication.RedirectToLoginPage();
+			if (NotHaveRights( pageName )) {
+				FormsAuthentication.RedirectToLoginPage();
+				HttpContext.Current.Response.End();
+			}
 			ServiceLocator.Current.Buildup( this );
 			if (WebControlsHelper == null) WebControlsHelper = ServiceLocator.Current.GetInstance<IWebControlsHelper>();
 		}
 
 		public IWebControlsHelper WebControlsHelper { get; set; }
 
-		public bool NotHaveRights( string pageName ) {
+		public static bool NotHaveRights( string pageName ) {
 			try {
 				if (!HttpContext.Current.Request.IsAuthenticated) return true;; // If user is not authenticated no rights in Module
 				var accessRights = AccessRightsHandler.GetAccessRightsForPage( pageName );
