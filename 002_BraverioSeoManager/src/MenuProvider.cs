@@ -21,12 +21,12 @@ namespace Braverio.SeoManager
         {
             List<MenuItem> addProducts = new List<MenuItem>();
 
-            // Evaluated once per call, so the lambda below reports the roles of the user at the
-            // time the menu was built.
-            var menuVisible = _principalAccessor.Principal.IsInRole("SEOGroup") || _principalAccessor.Principal.IsInRole("CmsAdmins");
+            // Evaluated each time the item's availability is asked, so the lambda below reports the
+            // roles of the requesting user, not of the user the menu was built for.
+            Func<HttpContext, bool> menuVisible = e => _principalAccessor.Principal.IsInRole("SEOGroup") || _principalAccessor.Principal.IsInRole("CmsAdmins");
             // The sort index places the entry near the end of the global menu, and visibility
             // follows the role check above.
-            MyUrlMenuItem urlProducts = new MyUrlMenuItem("SEO Toolbox", "/global/cms/admin/scheduledjobs/seotoolbox", Paths.ToResource(GetType(), "Start")) { SortIndex = 100099, IsAvailable = e => menuVisible };
+            MyUrlMenuItem urlProducts = new MyUrlMenuItem("SEO Toolbox", "/global/cms/admin/scheduledjobs/seotoolbox", Paths.ToResource(GetType(), "Start")) { SortIndex = 100099, IsAvailable = menuVisible };
             addProducts.Add(urlProducts);
 
             return addProducts;

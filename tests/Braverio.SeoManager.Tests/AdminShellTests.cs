@@ -73,13 +73,18 @@ namespace Braverio.SeoManager.Tests
             Assert.Equal(Start, seo.Url);
             Assert.True(seo.IsAvailable(null));
             Assert.False(new MenuProvider(new Principal("WebEditors")).GetMenuItems().Single().IsAvailable(null));
+
+            var user = new Principal("WebEditors");
+            var item = new MenuProvider(user).GetMenuItems().Single();
+            user.Value = new Principal("SEOGroup").Value;
+            Assert.True(item.IsAvailable(null));
         }
 
         private class Principal : IPrincipalAccessor
         {
             public Principal(string role) =>
                 this.Value = new ClaimsPrincipal(new ClaimsIdentity(new[] { new Claim(ClaimTypes.Role, role) }, "Basic"));
-            public ClaimsPrincipal Value { get; }
+            public ClaimsPrincipal Value { get; set; }
             IPrincipal IPrincipalAccessor.Principal => Value;
         }
     }

@@ -125,6 +125,17 @@ namespace Braverio.SeoManager.Tests
         }
 
         [Fact]
+        public async Task EditMetaData_saves_a_stored_row_posted_to_the_bare_address()
+        {
+            Store("/editors-bare-leaflet", 404);
+            var id = Row("/editors-bare-leaflet").ObjectId.ToString();
+            var page = await Post("EditMetaData/SaveChanges", ("UrlDataItemId", id), ("UrlType", "404"),
+                ("RequestUrl", "/editors-bare-leaflet"), ("SelectedLanguage", "en"), ("AddDataExtensionName", "title"), ("AddDataExtensionValue", "Leaflet"));
+            Assert.DoesNotContain("alert(", page);
+            Assert.Equal("title", Urls.GetUrlDataExtensions(int.Parse(id)).Single().Name);
+        }
+
+        [Fact]
         public async Task BulkLoad_commits_a_three_row_csv_as_302()
         {
             await Get("BulkLoadNotFoundUrls?pn=&status=302");

@@ -234,20 +234,27 @@ namespace Braverio.SeoManager.Controllers
                     // posted.
                     if (string.IsNullOrEmpty(this.ViewModel.txthidSelectedNodeIdValue))
                     {
-                        var content = UrlResolver.Current.Route(new UrlBuilder(redirectUrl));
-                        if (content is PageData)
+                        try
                         {
-                            if (redirectUrl.Equals(UrlResolver.Current.GetUrl(content.ContentLink, (content as PageData).Language.Name), StringComparison.InvariantCultureIgnoreCase))
-                                this.ViewModel.txthidSelectedNodeIdValue = content.ContentLink.ID.ToString();
-                            else
-                                this.ViewModel.txthidSelectedNodeIdValue = "";
+                            var content = UrlResolver.Current.Route(new UrlBuilder(redirectUrl));
+                            if (content is PageData)
+                            {
+                                if (redirectUrl.Equals(UrlResolver.Current.GetUrl(content.ContentLink, (content as PageData).Language.Name), StringComparison.InvariantCultureIgnoreCase))
+                                    this.ViewModel.txthidSelectedNodeIdValue = content.ContentLink.ID.ToString();
+                                else
+                                    this.ViewModel.txthidSelectedNodeIdValue = "";
+                            }
+                            else if (content is MediaData)
+                            {
+                                if (redirectUrl.Equals(UrlResolver.Current.GetUrl(content.ContentLink, (content as MediaData).Language.Name), StringComparison.InvariantCultureIgnoreCase))
+                                    this.ViewModel.txthidSelectedNodeIdValue = content.ContentLink.ID.ToString();
+                                else
+                                    this.ViewModel.txthidSelectedNodeIdValue = "";
+                            }
                         }
-                        else if (content is MediaData)
+                        catch
                         {
-                            if (redirectUrl.Equals(UrlResolver.Current.GetUrl(content.ContentLink, (content as MediaData).Language.Name), StringComparison.InvariantCultureIgnoreCase))
-                                this.ViewModel.txthidSelectedNodeIdValue = content.ContentLink.ID.ToString();
-                            else
-                                this.ViewModel.txthidSelectedNodeIdValue = "";
+                            this.ViewModel.txthidSelectedNodeIdValue = "";
                         }
                     }
                     // A null node id, such as content that routed to something other than a page

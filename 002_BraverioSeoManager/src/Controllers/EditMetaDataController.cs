@@ -106,9 +106,9 @@ namespace Braverio.SeoManager.Controllers
             requestUrl = AdminManager.HandleUrlStrings(requestUrl);
 
 
-            // Only a request with no url id in the query string counts as new and is checked for
-            // duplicates; a non-numeric value throws here.
-            if (Convert.ToInt32((string)Request.Query["urlid"]) == 0)
+            // Only a request with no url id, in the query string or the posted form, counts as new
+            // and is checked for duplicates.
+            if (this._urlId == 0)
             {
                 newRequestUrl = true;
                 if (UrlExist(requestUrl, SessionHandler.SelectedSite, _lang, true))
@@ -135,6 +135,8 @@ namespace Braverio.SeoManager.Controllers
             int urlDataId = ViewHandler.UpdateViewModel(state);
 
             ViewModel = ViewHandler.GetDefaultViewModel(urlDataId, _urlType, SessionHandler.SelectedSite);
+            ViewModel.SelectedLanguage = _lang;
+            ViewModel.SaveChangesButtonText = ViewModel.SaveButtonText;
 
             // Redirected action addresses are only built when a new record was created by this
             // post and got a non-zero id.
@@ -168,7 +170,7 @@ namespace Braverio.SeoManager.Controllers
                 UrlDataId = this._urlId,
                 RequestUrl = requestUrl,
                 Rows = rows,
-                Language = SessionHandler.SelectedLanguage,
+                Language = _lang,
                 SiteId = SessionHandler.SelectedSite,
                 IsChanged = false
             };
@@ -176,6 +178,8 @@ namespace Braverio.SeoManager.Controllers
             int urlDataId = ViewHandler.UpdateViewModel(state);
 
             ViewModel = ViewHandler.GetDefaultViewModel(urlDataId, _urlType, SessionHandler.SelectedSite);
+            ViewModel.SelectedLanguage = _lang;
+            ViewModel.SaveChangesButtonText = ViewModel.SaveButtonText;
 
 
             if (this._urlId == 0 && urlDataId != 0)

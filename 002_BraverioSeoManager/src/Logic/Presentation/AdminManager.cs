@@ -134,8 +134,7 @@ namespace Braverio.SeoManager.Logic.Presentation
             lnk.AddCssClass("redirectbutton");
             lnk.AddCssClass("editNotFound");
 
-            // Rows that cannot be redirected keep the query-built href in the attribute
-            // collection, but the Add call below runs on a key that already exists.
+            // Rows that cannot be redirected get "#" in place of the query-built href.
             if (canBeRedirected)
             {
                 lnk.InnerHtml.Clear();
@@ -145,7 +144,7 @@ namespace Braverio.SeoManager.Logic.Presentation
             {
                 lnk.InnerHtml.Clear();
                 lnk.InnerHtml.AppendHtml($"<img src=\"{ModulesPath}modules/BraverioSeoUrl/img/rd.png\" alt=\"Redirect\"/>");
-                lnk.Attributes.Add("href", "#");
+                lnk.Attributes["href"] = "#";
                 lnk.AddCssClass("redirectbuttonDisabled");
                 lnk.AddCssClass("tooltip");
                 // The caller's heading is replaced by the translated tooltip text.

@@ -135,9 +135,10 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
                     canUrls.CanonicalUrls.Add(url);
                 }
 
-                // This runs for every language version, so canUrls must be non-null here or the
-                // loop throws.
-                totalCanUrls.AddRange(canUrls.CanonicalUrls);
+                // This runs for every language version; a version with no canonical URLs and no
+                // external URL may leave the list null, and adds nothing.
+                if (canUrls.CanonicalUrls != null)
+                    totalCanUrls.AddRange(canUrls.CanonicalUrls);
             }
             
             var model = new UrlTabViewModel
