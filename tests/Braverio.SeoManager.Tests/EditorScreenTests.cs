@@ -67,6 +67,10 @@ namespace Braverio.SeoManager.Tests
             var again = await SaveAddress("?urlid=0", "0", false, "/editors-old-offer", "/en/about-us/");
             Assert.Contains("alert(", again);
             Assert.Equal("/en/products/", Row("/editors-old-offer").RedirectUrl);
+
+            var changed = await Post("EditCustomAddress/ddLanguages_OnSelectedIndexChanged?urlid=0", ("txthidSelectedNodeIdValue", "5"),
+                ("txtRedirectedUrlValue", "/en/products/"), ("SelectedLanguage", "sv"));
+            Assert.Contains("name=\"txthidSelectedNodeIdValue\" value=\"\"", changed);
         }
 
         [Fact]

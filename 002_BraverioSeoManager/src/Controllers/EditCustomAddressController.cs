@@ -310,9 +310,10 @@ namespace Braverio.SeoManager.Controllers
 
             this.ViewHandler.FillDefaultViewModel(SessionHandler.SelectedSite, (string)this.Request.Query[QuerystringParameterKeys.EditCustomAddress.UrlId], ViewModel);
 
-            // Changing language clears the redirect box, since the previous target was resolved
-            // for the other language.
+            // Changing language clears the redirect box and its picked node, since the previous
+            // target was resolved for the other language.
             this.ViewModel.txtRedirectedUrlValue = "";
+            this.ViewModel.txthidSelectedNodeIdValue = "";
 
             // The new language is kept in the session so later requests start with it.
             SessionHandler.SelectedLanguage = ViewModel.SelectedLanguage;

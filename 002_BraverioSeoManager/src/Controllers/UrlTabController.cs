@@ -131,9 +131,8 @@ namespace Braverio.SeoManager.Controllers
 			CheckLicense();
 			if (urlAlreadyExists)
 				ViewModel.Popupscript = "<script language='javascript'>alert('" + String.Format(ViewModel.UrlAlreadyExistsErrorMessage, newUrl) + "')</script>";
-			// After a post the list is the full CanonicalUrls, so entries with a null Language are
-			// shown too, unlike the filtered list Init builds for Index.
-			ViewModel.rptCanonicalUrls = ViewModel.CanonicalUrls;
+			// After a post the list leaves out entries with a null Language, as Init does for Index.
+			ViewModel.rptCanonicalUrls = ViewModel.CanonicalUrls.Where(url => url.Language != null).ToList();
 			ViewModel.pnlUrlsNotGeneratedVisible = !GlobalSettings.SeoManagerShouldHandleRequests;
 			ViewModel.btnAddCanonicalUrlEnabled = GlobalSettings.SeoManagerShouldHandleRequests;
 			return View(ViewModel);
@@ -148,7 +147,7 @@ namespace Braverio.SeoManager.Controllers
 			ViewHandler.UpdateUrlToPrevious(Convert.ToInt32(viewModel.CommandArgument));
 			Init();
 			CheckLicense();
-			ViewModel.rptCanonicalUrls = ViewModel.CanonicalUrls;
+			ViewModel.rptCanonicalUrls = ViewModel.CanonicalUrls.Where(url => url.Language != null).ToList();
 			ViewModel.pnlUrlsNotGeneratedVisible = !GlobalSettings.SeoManagerShouldHandleRequests;
 			ViewModel.btnAddCanonicalUrlEnabled = GlobalSettings.SeoManagerShouldHandleRequests;
 			return View(ViewModel);
