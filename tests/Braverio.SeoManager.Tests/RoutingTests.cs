@@ -199,6 +199,29 @@ namespace Braverio.SeoManager.Tests
             Assert.Contains("<link rel=\"alternate\" hreflang=\"sv\" href=\"http://localhost/sv/om-oss/\" />", head);
         }
 
+        [Fact]
+        public async Task Routed_fetch_data_page_whose_source_page_is_deleted_is_served()
+        {
+            var repository = _site.Services.GetRequiredService<EPiServer.IContentRepository>();
+            var english = System.Globalization.CultureInfo.GetCultureInfo("en");
+            var source = repository.GetDefault<EPiServer.Core.PageData>(EPiServer.Core.ContentReference.StartPage, english);
+            source.Name = "Rt fetch source";
+            repository.Save(source, EPiServer.Core.SaveAction.Publish);
+            var page = repository.GetDefault<EPiServer.Core.PageData>(EPiServer.Core.ContentReference.StartPage, english);
+            page.Name = "Rt fetch page";
+            page.LinkType = EPiServer.Core.PageShortcutType.FetchData;
+            page.ShortcutLink = new EPiServer.Core.PageReference(source.ContentLink);
+            repository.Save(page, EPiServer.Core.SaveAction.Publish);
+            repository.Delete(source.ContentLink, true);
+            try
+            {
+                var response = await GetRouted(EPiServer.Web.Routing.UrlResolver.Current.GetUrl(page.ContentLink));
+
+                Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            }
+            finally { repository.Delete(page.ContentLink, true); }
+        }
+
         /// <summary>Notes the query string of the request a view renders for.</summary>
         private sealed class RenderedQuery : IObserver<KeyValuePair<string, object>>
         {

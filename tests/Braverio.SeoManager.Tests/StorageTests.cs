@@ -65,6 +65,41 @@ namespace Braverio.SeoManager.Tests
         }
 
         [Fact]
+        public void Updating_a_canonical_master_url_keeps_one_row()
+        {
+            _repository.UpdateUrl(new UrlData { RequestUrl = "/storage-canonical", HttpStatus = 200, NodeId = "6", SiteId = Site, Language = "en" });
+            _repository.UpdateUrl(new UrlData { RequestUrl = "/storage-canonical", HttpStatus = 200, NodeId = "6", SiteId = Site, Language = "en", IsMaster = true, IsCanonical = true });
+
+            var row = Assert.Single(_urls.GetAll(), u => u.RequestUrl == "/storage-canonical");
+            Assert.True(row.IsMaster);
+        }
+
+        [Fact]
+        public void A_row_read_twice_is_equal_and_hashes_alike_whatever_its_hits()
+        {
+            var saved = Save("/storage-equal", 301);
+            var again = _urls.GetUrlData(saved.ObjectId);
+            again.Hits = 5;
+
+            Assert.Single(new System.Collections.Generic.HashSet<UrlData> { saved, again });
+            Assert.False(saved.Equals(null));
+            Assert.False(saved.Equals("/storage-equal"));
+        }
+
+        [Fact]
+        public void A_filtered_search_counts_only_the_rows_it_keeps()
+        {
+            Save("/storage-count-kept-a", 302);
+            Save("/storage-count-kept-b", 302);
+            Save("/storage-count-dropped", 302);
+
+            var found = _repository.GetUrlDatas(new SearchUrlRequest { SiteId = Site, HttpStatus = 302, RequestUrlFilters = new System.Collections.Generic.List<string> { "/storage-count-kept" }, MaxCount = 1 }, out int total).ToList();
+
+            Assert.Single(found);
+            Assert.Equal(2, total);
+        }
+
+        [Fact]
         public void Regex_rows_are_read_through_the_view_and_exported_as_xml()
         {
             Save("^/storage-regex/(.*)", 301, "/en/$1");

@@ -47,6 +47,31 @@ namespace Braverio.SeoManager.Tests
         }
 
         [Fact]
+        public void A_request_matching_several_rows_one_without_a_language_finds_a_row()
+        {
+            var repository = _site.Services.GetRequiredService<IUrlRepository>();
+            repository.UpdateUrl(new UrlData { RequestUrl = "/provider-no-language", RedirectUrl = "/en/products/", HttpStatus = 301, CustomSetting = true, SiteId = Site });
+            Save("/provider-no-language/", 301, "/en/about-us/");
+
+            Assert.NotNull(_urls.GetAnyRequestUrlData("/provider-no-language", "", Site, null));
+        }
+
+        [Fact]
+        public void A_custom_301_to_a_page_deleted_for_good_is_gone()
+        {
+            var repository = _site.Services.GetRequiredService<IContentRepository>();
+            var page = repository.GetDefault<PageData>(ContentReference.StartPage, System.Globalization.CultureInfo.GetCultureInfo("en"));
+            page.Name = "Provider removed page";
+            repository.Save(page, SaveAction.Publish);
+            _urls.SaveUrlData(new UrlData { RequestUrl = "/provider-removed-page", HttpStatus = 301, NodeId = page.ContentLink.ID.ToString(), CustomSetting = true, SiteId = Site, Language = "en" });
+            repository.Delete(page.ContentLink, true);
+
+            var gone = _urls.GetCustom301(new UrlBuilder("/provider-removed-page"), Site, null);
+
+            Assert.Equal(410, gone.HttpStatus);
+        }
+
+        [Fact]
         public void Regex_redirects_and_settings_rules_substitute_the_groups()
         {
             Save("^/provider-regex/(.*)", 301, "/en/$1");

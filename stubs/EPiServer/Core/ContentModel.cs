@@ -153,7 +153,7 @@ namespace EPiServer.Core
         public PropertyDataCollection Copy()
         {
             var copy = new PropertyDataCollection();
-            foreach (var p in _items.Values) copy.Set(p.Name, p.Value is ContentReference r ? new ContentReference(r.ID, r.WorkID, r.ProviderName) : p.Value);
+            foreach (var p in _items.Values) copy.Set(p.Name, p.Value is PageReference pr ? new PageReference(pr) : p.Value is ContentReference r ? new ContentReference(r.ID, r.WorkID, r.ProviderName) : p.Value);
             return copy;
         }
 

@@ -11,10 +11,10 @@ namespace Braverio.SeoManager.Logic.Core
     public class MyUrlSegment
     {
         /// <summary>
-        /// Matches one character at a time outside letters, digits and - _ ~ . / $, so slashes and
-        /// dollar signs are kept.
+        /// Matches one character at a time outside letters, digits and - _ ~ . $, so dollar signs
+        /// are kept and a slash is replaced like any other invalid character.
         /// </summary>
-        private static readonly Regex regexFindInvalidUrlChars = new Regex(@"[^A-Za-z0-9\-_~\./\$]{1}", RegexOptions.Compiled);
+        private static readonly Regex regexFindInvalidUrlChars = new Regex(@"[^A-Za-z0-9\-_~\.\$]{1}", RegexOptions.Compiled);
         private static readonly Regex regexInvalidSegmentNames = new Regex(UrlSegment.InvalidSegmentNames, RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
         /// <summary>

@@ -134,8 +134,9 @@ namespace Braverio.SeoManager.Logic.Core
                 if (cR != null && cR.ProviderName == null)
                 {
                     // With a content reference from the default provider, the resolver's URL
-                    // replaces the path entirely, including any language prefix removed above.
-                    builder.Path = UrlResolver.Current.GetUrl(cR);
+                    // replaces the path entirely, including any language prefix removed above;
+                    // the current path is kept if the resolver returns null.
+                    builder.Path = UrlResolver.Current.GetUrl(cR) ?? builder.Path;
                 }
                 else if (!builder.Path.EndsWith("/"))
                 {

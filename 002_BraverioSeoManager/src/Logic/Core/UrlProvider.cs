@@ -209,11 +209,11 @@ namespace Braverio.SeoManager.Logic.Core
                     if (!string.IsNullOrEmpty(queryString))
                     {
                         string inputUrl = urlString + queryString;
-                        u = urlDatas.Where(l => l.Language.Equals(defLang, StringComparison.InvariantCultureIgnoreCase) && l.RequestUrl.Equals(inputUrl, StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault();
+                        u = urlDatas.Where(l => l.Language != null && l.Language.Equals(defLang, StringComparison.InvariantCultureIgnoreCase) && l.RequestUrl.Equals(inputUrl, StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault();
                     }
                     if (u == null)
                     {
-                        u = urlDatas.Where(l => l.Language.Equals(defLang, StringComparison.InvariantCultureIgnoreCase) && l.RequestUrl.Equals(urlString, StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault();
+                        u = urlDatas.Where(l => l.Language != null && l.Language.Equals(defLang, StringComparison.InvariantCultureIgnoreCase) && l.RequestUrl.Equals(urlString, StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault();
                     }
                     if (u == null)
                         urlData = urlDatas[0];
@@ -277,7 +277,8 @@ namespace Braverio.SeoManager.Logic.Core
                             }
                             if (urlData != null) {
                                 IContentLoader contentLoader = ServiceLocator.Current.GetInstance<IContentLoader>();
-                                IContent content = contentLoader.Get<IContent>(new ContentReference(urlData.NodeId));
+                                ContentReference.TryParse(urlData.NodeId, out ContentReference contentLink);
+                                contentLoader.TryGet<IContent>(contentLink, out IContent content);
                                 if (content == null) {
                                     if (!string.IsNullOrEmpty(urlData.RedirectUrl)) {
                                         if (!string.IsNullOrEmpty(foundLang)
@@ -482,9 +483,8 @@ namespace Braverio.SeoManager.Logic.Core
 
                     if (matchedRegexRedirect == null && GlobalSettings.AllowAbsoluteURLs && requestUrl.Uri.IsAbsoluteUri)
                     {
-                        // Uri.AbsoluteUri already carries the query, so the query appears twice in
-                        // the tested string.
-                        s = requestUrl.Uri.AbsoluteUri + requestUrl.Query;
+                        // Uri.AbsoluteUri already carries the query.
+                        s = requestUrl.Uri.AbsoluteUri;
 
                         foreach (UrlData regex in availableRegexes)
                         {
@@ -536,7 +536,7 @@ namespace Braverio.SeoManager.Logic.Core
 
                     if (matchedRegexRedirect == null && GlobalSettings.AllowAbsoluteURLs && requestUrl.Uri.IsAbsoluteUri)
                     {
-                        s = requestUrl.Uri.AbsoluteUri + requestUrl.Query;
+                        s = requestUrl.Uri.AbsoluteUri;
 
                         foreach (UrlData regex in availableRegexes)
                         {
@@ -893,8 +893,8 @@ namespace Braverio.SeoManager.Logic.Core
 
         /// <summary>
         /// Returns an empty Url when there is no node, when the content cannot be loaded, or when
-        /// its master URL is null. IsDeleted is true only when the content loads and is marked
-        /// deleted. Load errors are swallowed, so a missing content item never counts as deleted.
+        /// its master URL is null. IsDeleted is true when the content is marked deleted or no
+        /// longer loads in any language. Load errors are swallowed and never count as deleted.
         /// </summary>
         public TargetUrl GetTargetUrlForEPiServerPage(UrlData url, string providerName)
         {
@@ -911,6 +911,8 @@ namespace Braverio.SeoManager.Logic.Core
                 IContent targetContent = null;
                 try
                 {
+                    // Content that no longer loads at all, not even in its master language, is gone.
+                    targetUrl.IsDeleted = !_contentRepository.TryGet<IContent>(targetContentLink, LanguageSelector.MasterLanguage(), out _);
                     _contentRepository.TryGet<IContent>(targetContentLink, new LanguageSelector(url.Language), out targetContent);
                 }
                 catch

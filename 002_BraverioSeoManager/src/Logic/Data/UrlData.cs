@@ -177,13 +177,12 @@ namespace Braverio.SeoManager.Logic.Data
 
         /// <summary>
         /// Compares the stored fields only; LanguageSegment, ExcludeFromSitemap, the lists and the
-        /// runtime flags are ignored. A null or non-UrlData argument throws instead of returning
-        /// false.
+        /// runtime flags are ignored. A null or non-UrlData argument is not equal.
         /// </summary>
         public override bool Equals(object obj)
         {
             var x = obj as UrlData;
-            if (x == null) throw new NullReferenceException("Nothing to compare, one of objects is null!");
+            if (x == null) return false;
 
             return ObjectId == x.ObjectId
                    && CustomSetting.Equals(x.CustomSetting)
@@ -203,9 +202,8 @@ namespace Braverio.SeoManager.Logic.Data
         }
 
         /// <summary>
-        /// Hashes more than Equals compares (Hits, Handled, UrlId, flags and list references), so
-        /// two equal records can hash differently; changing any of these after the record is placed
-        /// in a hash set or dictionary loses it.
+        /// Hashes only fields that Equals compares, so equal records hash alike; changing any of
+        /// these after the record is placed in a hash set or dictionary loses it.
         /// </summary>
         public override int GetHashCode()
         {
@@ -214,9 +212,6 @@ namespace Braverio.SeoManager.Logic.Data
             {
                 var hashCode = ObjectId;
                 hashCode = (hashCode * 397) ^ (RequestUrl != null ? RequestUrl.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ Hits;
-                hashCode = (hashCode * 397) ^ Handled.GetHashCode();
-                hashCode = (hashCode * 397) ^ UrlId.GetHashCode();
                 hashCode = (hashCode * 397) ^ CustomSetting.GetHashCode();
                 hashCode = (hashCode * 397) ^ HttpStatus;
                 hashCode = (hashCode * 397) ^ IsMaster.GetHashCode();
@@ -229,10 +224,6 @@ namespace Braverio.SeoManager.Logic.Data
                 hashCode = (hashCode * 397) ^ CreatedAt.GetHashCode();
                 hashCode = (hashCode * 397) ^ ModifiedAt.GetHashCode();
                 hashCode = (hashCode * 397) ^ (SiteId != null ? SiteId.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ (UrlDataExtensions != null ? UrlDataExtensions.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ IsCanonical.GetHashCode();
-                hashCode = (hashCode * 397) ^ CanBeRedirected.GetHashCode();
-                hashCode = (hashCode * 397) ^ (PreviousUrls != null ? PreviousUrls.GetHashCode() : 0);
                 hashCode = (hashCode * 397) ^ (PageProvider != null ? PageProvider.GetHashCode() : 0);
                 return hashCode;
             }

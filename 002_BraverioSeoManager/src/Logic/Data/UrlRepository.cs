@@ -92,8 +92,8 @@ namespace Braverio.SeoManager.Logic.Data
                 else if (existingUrlData != null && urlData.IsCanonical && string.CompareOrdinal(existingUrlData.RequestUrl, urlData.RequestUrl) == 0 && existingUrlData.NodeId == urlData.NodeId && existingUrlData.RedirectUrl == null)
                 {
                     // The old entry is deleted before the rebuilt copy is saved, so the store
-                    // never holds two entries with the same ObjectId. existingUrlData stays
-                    // non-null, so the branches below still run against it.
+                    // never holds two entries with the same ObjectId. The rebuilt copy is the
+                    // update, so nothing else is saved.
                     store.Delete(existingUrlData);
                     UrlData newExistingUrlData = new UrlData
                     {
@@ -116,6 +116,7 @@ namespace Braverio.SeoManager.Logic.Data
                         ExcludeFromSitemap = existingUrlData.ExcludeFromSitemap
                     };
                     SaveUrlDataWithId(newExistingUrlData, store);
+                    return;
                 }
 
                 // No usable match: this is a new record, so the creation time is stamped here.
@@ -253,7 +254,7 @@ namespace Braverio.SeoManager.Logic.Data
                 { DynamicDataStoreSettings.UrlDatasFieldKeys.IsMaster, (int) 1 }
             };
 
-            var urlDatas = GetStoreUrlDatas.Find<UrlData>(parameters).ToList();
+            var urlDatas = GetStoreUrlDatas.Find<UrlData>(parameters).Where(u => u.ObjectId != notUrlDataId).ToList();
             return urlDatas;
         }
 
@@ -769,7 +770,8 @@ namespace Braverio.SeoManager.Logic.Data
         /// <summary>
         /// Builds an exact-match query from the request fields that are set. When
         /// SpecifyPageProvider is true, a null PageProvider is also matched as null. The result is
-        /// lazy: filters, paging and extension loading act on the sequence as it is enumerated.
+        /// lazy: filters and paging act on the sequence as it is enumerated, unless extensions are
+        /// loaded, which loads the list once.
         /// </summary>
         public IEnumerable<UrlData> GetUrlDatas(SearchUrlRequest request)
         {
@@ -841,9 +843,8 @@ namespace Braverio.SeoManager.Logic.Data
 
             if (request.PopulateDataExtensions)
             {
-                // The result is still lazy, so extensions are loaded here on one enumeration. The
-                // caller enumerates again, which runs the query again and yields new objects
-                // without the loaded extensions.
+                // The list is loaded once, so the caller gets the objects that hold the extensions.
+                urlDatas = urlDatas.ToList();
                 PopulateDataExtensions(urlDatas);
             }
 
@@ -896,10 +897,6 @@ namespace Braverio.SeoManager.Logic.Data
 
             var urlDatas = GetStoreUrlDatas.Find<UrlData>(parameters);
 
-            // The total is counted before the text filters and paging, so it includes records that
-            // the filters then remove.
-            totalNumber = urlDatas.Count();
-
             if (request.RequestUrlFilters.Any())
             {
                 foreach (var requestFilter in request.RequestUrlFilters)
@@ -910,6 +907,9 @@ namespace Braverio.SeoManager.Logic.Data
                     }
                 }
             }
+
+            // The total is counted after the text filters and before paging.
+            totalNumber = urlDatas.Count();
 
             if (request.Skip != null && request.Skip > 0)
             {
@@ -923,6 +923,7 @@ namespace Braverio.SeoManager.Logic.Data
 
             if (request.PopulateDataExtensions)
             {
+                urlDatas = urlDatas.ToList();
                 PopulateDataExtensions(urlDatas);
             }
 

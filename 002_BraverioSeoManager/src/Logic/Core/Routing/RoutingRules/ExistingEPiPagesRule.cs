@@ -143,9 +143,8 @@ namespace Braverio.SeoManager.Logic.Core.Routing.RoutingRules
                             var link = pageData.Property["PageShortcutLink"].Value as PageReference;
                             if (!PageReference.IsNullOrEmpty(link))
                             {
-                                // Get throws rather than returning null when the target is
-                                // missing, so the null check does not guard that case.
-                                var link2 = _contentRepository.Get<PageData>(link, LanguageSelector.AutoDetect());
+                                // TryGet leaves link2 null when the source page is missing.
+                                _contentRepository.TryGet<PageData>(link, LanguageSelector.AutoDetect(), out var link2);
                                 if (link2 != null)
                                 {
                                     HttpContextHelper.Current.Items[Constants.Routing.CanonicalLinksKey] = UrlResolver.Current.GetUrl(link2.ContentLink);
