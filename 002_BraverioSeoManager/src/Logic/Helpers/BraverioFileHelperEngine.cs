@@ -19,9 +19,9 @@ namespace Braverio.SeoManager.Logic.Helpers
 		    var urlsInd = -1;
 		    var addInd = -1;		    
 			var rawLine = streamReader.ReadLine();
-            // Empty entries are dropped, so a blank header cell shifts the indexes of every later
-            // column.
-            var headers = rawLine.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            // Blank header cells are kept, so the indexes match the data cells; an empty stream
+            // gives no headers and no rows.
+            var headers = (rawLine ?? "").Split(',');
 		    for (var i = 0; i < headers.Length; i++)
             {
 				headers[i] = headers[i].Trim();
@@ -51,11 +51,7 @@ namespace Braverio.SeoManager.Logic.Helpers
 					var newRow = new CrawlErrorRow();
 					if (urlInd > -1 && cells.Count > urlInd)
 						newRow.URL = cells[urlInd].Groups[0].Value;
-					// Any row with two or more cells takes URLS from the second cell, whatever the
-					// URLS header index is.
-					if(cells.Count > 1)
-						newRow.URLS = cells[1].Groups[0].Value;
-					else if (urlsInd > -1 && cells.Count > urlsInd)
+					if (urlsInd > -1 && cells.Count > urlsInd)
 						newRow.URLS = cells[urlsInd].Groups[0].Value;
 					if (addInd > -1 && cells.Count > addInd)
 						newRow.Address = cells[addInd].Groups[0].Value;
