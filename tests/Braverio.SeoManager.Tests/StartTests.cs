@@ -1,6 +1,8 @@
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
+using Braverio.SeoManager.Logic.Common.Configuration.Global;
+using Braverio.SeoManager.Logic.PackageInitializer;
 using EPiServer.Shell.Modules;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Options;
@@ -31,6 +33,30 @@ namespace Braverio.SeoManager.Tests
             var options = _site.Services.GetRequiredService<IOptions<ProtectedModuleOptions>>().Value;
             var module = Assert.Single(options.Items, m => m.Name == "Braverio.Seo.Manager.Package");
             Assert.Equal(new[] { "Braverio.SeoManager", "Braverio.SeoManager.Commerce" }, module.Assemblies.ToArray());
+        }
+
+        [Fact]
+        public void Update_migration_keeps_the_saved_global_settings()
+        {
+            _site.Client();
+            var saved = GlobalSettings.GlobalSettingsFromDds;
+            var (active, absolute, xDefault) = (saved.SeoManagerIsActive, saved.AllowAbsoluteURLs, saved.XDefaultLanguage);
+            saved.SeoManagerIsActive = true;
+            saved.AllowAbsoluteURLs = true;
+            saved.XDefaultLanguage = "sv";
+            GlobalSettings.Save(saved);
+            try
+            {
+                _site.Services.GetRequiredService<IConfigurationProvider>().UpdateBraverioSectionGroupDefinition();
+                var updated = GlobalSettings.GlobalSettingsFromDds;
+                Assert.Equal((true, true, "sv"), (updated.SeoManagerIsActive, updated.AllowAbsoluteURLs, updated.XDefaultLanguage));
+            }
+            finally
+            {
+                var settings = GlobalSettings.GlobalSettingsFromDds;
+                (settings.SeoManagerIsActive, settings.AllowAbsoluteURLs, settings.XDefaultLanguage) = (active, absolute, xDefault);
+                GlobalSettings.Save(settings);
+            }
         }
     }
 }

@@ -211,9 +211,8 @@ namespace Braverio.SeoManager.Logic.PackageInitializer
         }
 
         /// <summary>
-        /// Rebuilds each store by copying the known fields into a fresh record, so the store picks
-        /// up the current type definition. Fields that are not copied fall back to their defaults,
-        /// including the global active flag.
+        /// Rebuilds each store by copying the saved fields into a fresh record, so the store picks
+        /// up the current type definition. Fields new to the type start at their defaults.
         /// </summary>
         public void UpdateBraverioSectionGroupDefinition()
         {
@@ -255,6 +254,22 @@ namespace Braverio.SeoManager.Logic.PackageInitializer
                 }
                 catch
                 { }
+
+                try //because new add here may be added new properties
+                {
+                    gDds.SeoManagerIsActive = oldGlobaSettingDds.SeoManagerIsActive;
+                    gDds.UseEPiServerDefaultUrlFormat = oldGlobaSettingDds.UseEPiServerDefaultUrlFormat;
+                    gDds.EnableCanonicalLinkInMVC = oldGlobaSettingDds.EnableCanonicalLinkInMVC;
+                    gDds.AllowOverriding = oldGlobaSettingDds.AllowOverriding;
+                    gDds.UseEPiSimpleUrlAsMasterUrl = oldGlobaSettingDds.UseEPiSimpleUrlAsMasterUrl;
+                    gDds.EnableFallbackRedirections = oldGlobaSettingDds.EnableFallbackRedirections;
+                    gDds.DisableEventsHandlers = oldGlobaSettingDds.DisableEventsHandlers;
+                    gDds.DisableDefaultRedirection = oldGlobaSettingDds.DisableDefaultRedirection;
+                    gDds.AllowAbsoluteURLs = oldGlobaSettingDds.AllowAbsoluteURLs;
+                    gDds.HrefLangReplacements = oldGlobaSettingDds.HrefLangReplacements;
+                    gDds.XDefaultLanguage = oldGlobaSettingDds.XDefaultLanguage;
+                }
+                catch { }
 
                 // The store was just deleted, so this normally creates it again and the emptiness
                 // check passes.
