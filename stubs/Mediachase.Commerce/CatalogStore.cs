@@ -344,7 +344,7 @@ namespace Mediachase.Commerce.Catalog.Internal
         {
             lock (_lock)
                 return _items.Where(i => i.Type == CatalogContentType.CatalogEntry)
-                    .SelectMany(e => e.Nodes.Prepend(e.ParentNodeId).Where(n => n != 0).Select(n => new Relation
+                    .SelectMany(e => e.Nodes.Prepend(e.ParentNodeId).Where(n => n != 0).Select(n => (Relation)new NodeRelation
                     {
                         Parent = _references.GetContentLink(n, CatalogContentType.CatalogNode, 0),
                         Child = Link(e)

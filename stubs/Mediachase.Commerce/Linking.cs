@@ -14,6 +14,9 @@ namespace EPiServer.Commerce.Catalog.Linking
         public ContentReference Target => Parent;
     }
 
+    /// <summary>The relation of an entry to a node it is in.</summary>
+    public class NodeRelation : Relation { }
+
     public interface IRelationRepository
     {
         /// <summary>The relations whose Child is the given content (the nodes an entry is in).</summary>

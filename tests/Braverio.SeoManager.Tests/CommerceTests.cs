@@ -191,6 +191,36 @@ namespace Braverio.SeoManager.Tests
         }
 
         [Fact]
+        public void Archiving_an_entry_with_no_seo_uri_in_one_language_stores_410s_for_its_addresses()
+        {
+            var link = new ContentReference(1000002, "CatalogContent");
+            var repository = Get<IContentRepository>();
+            var urls = Get<IUrlRepository>();
+            var search = new SearchUrlRequest { NodeId = "1000002", PageProvider = "CatalogContent", SpecifyPageProvider = true };
+            var before = urls.GetUrlDatas(search).Select(u => new UrlData(u)).ToList();
+            var trousers = (EntryContentBase)repository.Get<CatalogContentBase>(link, new LanguageSelector("en")).CreateWritableClone();
+            trousers.SeoUri = null;
+            repository.Save(trousers, SaveAction.Publish);
+            try
+            {
+                // PageEventsModule.InstanceDeletingContent after its check.
+                Get<IEventHandler>().ArchivePage(link);
+                var stored = urls.GetUrlDatas(search).Where(u => u.HttpStatus == 410).Select(u => u.RequestUrl).ToList();
+                Assert.Contains(stored, u => u.EndsWith("/trousers/"));
+                Assert.Contains(stored, u => u.EndsWith("/byxor/"));
+                Assert.Contains("/byxor.aspx", stored);
+            }
+            finally
+            {
+                trousers.SeoUri = "trousers.aspx";
+                repository.Save(trousers, SaveAction.Publish);
+                foreach (var row in urls.GetUrlDatas(search).ToList().Where(u => !before.Any(b => b.ObjectId == u.ObjectId)))
+                    urls.DeleteUrl(row.ObjectId);
+                foreach (var row in before) urls.UpdateUrl(row);
+            }
+        }
+
+        [Fact]
         public void Stored_catalogue_301_redirects_to_its_stored_target()
         {
             // As CommerceEventHandler stores an entry's address under another node: with its target.

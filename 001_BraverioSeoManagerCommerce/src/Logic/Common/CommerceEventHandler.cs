@@ -52,8 +52,8 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
         public void ArchivePage( ContentReference contentLink)
         {
             IEnumerable<ContentReference> allChildren = _contentRepository.GetDescendents( contentLink);
-            // The item itself is appended after its descendants. Later code treats the last entry
-            // as the parent, so this order matters.
+            // The item itself is appended after its descendants. Later code looks for the item's
+            // own entries after those of its descendants, so this order matters.
             allChildren = allChildren.Add(contentLink);          
             foreach (var node in allChildren)
             {
@@ -110,8 +110,8 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
                     // A version that is not CatalogContentBase makes this cast yield null, and
                     // GetSeoUri is then called on that null.
                     string SeoUri = (pageVersion as CatalogContentBase).GetSeoUri();
-                    // An empty SEO URI gets no entry. A null one is not caught by this check.
-                    if (SeoUri != "")
+                    // An empty or missing SEO URI gets no entry.
+                    if (!string.IsNullOrEmpty(SeoUri))
                     {
                         urlData = new UrlData
                         {
@@ -177,11 +177,12 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
                             {
                                 contents.Add(contentLoader.Get<IContent>(node,languageLoaderOption));
                             }
-                            // The item itself is last in the list. For entries, its ParentLink is
-                            // set to the first relation parent, so its URLs are built from that
-                            // category.
+                            // The item itself is last in the list. For entries, a writable clone
+                            // takes its place, with its ParentLink set to the first relation parent,
+                            // so its URLs are built from that category.
                             if (contents.Count > 0 && contents[contents.Count - 1] is EntryContentBase)
                             {
+                                contents[contents.Count - 1] = (IContent)((CatalogContentBase)contents[contents.Count - 1]).CreateWritableClone();
                                 GetParentID(contents[contents.Count - 1] as CatalogContentBase, true);
                             }
                             IEnumerable<UrlData> childUrls = CreateUrlDatasForPages(contents, 301, false);
@@ -308,20 +309,21 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
 
                     };
                     datas.Add(redirect301Data);
-                    // childUrls must end with the item's own entry, which is how the callers order
-                    // them. Everything before it is a descendant.
+                    // The callers put the item's own entries after its descendants', so the
+                    // item's path entry in this language is the last one for its node that is no
+                    // SEO URI entry. Everything before it in that language is a descendant.
                     if (childUrls != null && childUrls.Count() > 1)
                     {
-                        var parentUrl= childUrls.Count() - 1;
-                        UrlData oldParentUrl = childUrls.ElementAt(parentUrl);
+                        var parentUrl = childUrls.ToList().FindLastIndex(u => u != null && !u.CanBeRedirected && u.NodeId == redirect301Data.NodeId && u.Language == redirect301Data.Language);
+                        UrlData oldParentUrl = parentUrl < 0 ? null : childUrls.ElementAt(parentUrl);
                         if (oldParentUrl !=null && oldParentUrl.RequestUrl !=null)
                         {
                             for (int i = 0; i < parentUrl; i++)
                             {
                                 UrlData childData = childUrls.ElementAt(i);
                                 // SEO URI entries are not path-based, so prefix replacement does
-                                // not apply to them.
-                                if (childData != null && ( childData.CanBeRedirected || childData.RequestUrl ==null))
+                                // not apply to them, nor to the entries of other languages.
+                                if (childData != null && ( childData.CanBeRedirected || childData.RequestUrl ==null || childData.Language != oldParentUrl.Language))
                                 { continue; }
                                 datas.Add(new UrlData
                                 {

@@ -133,9 +133,8 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
 			model.SelectedNodeUrl = string.Empty;
 			model.SelectedNodeUrlType = string.Empty;
 			model.SelectedNodeFriendlyName = string.Empty;
-			// A cleared node shows as excluded from the sitemap, while the default model starts as
-			// included.
-			model.SelectedNodeExcludeFromSitemap = true;
+			// A cleared node shows as included in the sitemap, as the default model starts.
+			model.SelectedNodeExcludeFromSitemap = false;
 			model.SelectedNodePreviousUrls = new List<UrlData>();
 			model.SelectedNodeAlternateUrls = new List<UrlData>();
 			model.SelectedNodeCanonicalUrls = new List<UrlData>();

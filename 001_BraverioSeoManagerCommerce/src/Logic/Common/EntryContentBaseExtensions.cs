@@ -23,9 +23,9 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
             Validator.ThrowIfNull("entry", entry);
             Validator.ThrowIfNull("relationRepository", relationRepository);
 
-            // Only relations whose source is this entry are used, and an empty sequence means none
-            // exist.
-            return relationRepository.GetRelationsBySource(entry.ContentLink).Select(f => f.Target);
+            // Only the node relations whose source is this entry are used (not those to its
+            // variants or bundle parts), and an empty sequence means none exist.
+            return relationRepository.GetRelationsBySource(entry.ContentLink).OfType<NodeRelation>().Select(f => f.Target);
         }
     }
 }
