@@ -91,12 +91,6 @@ namespace Braverio.SeoManager
             + "<urlset xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" "
             + "xsi:schemaLocation=\"http://www.sitemaps.org/schemas/sitemap/0.9 http://www.sitemaps.org/schemas/sitemap/0.9/sitemap.xsd http://www.w3.org/1999/xhtml http://www.w3.org/2002/08/xhtml/xhtml1-strict.xsd\" "
             + "xmlns=\"http://www.sitemaps.org/schemas/sitemap/0.9\" xmlns:xhtml=\"http://www.w3.org/1999/xhtml\">");
-            // Only whole hours of the standard offset are used, so half-hour zones lose their
-            // minutes and daylight saving is ignored.
-            var timeZone = TimeZoneInfo.Local.BaseUtcOffset.Hours;
-            // An offset of 2 gives "+02:00" and -5 gives "-05:00"; zero counts as non-negative and
-            // gives "+00:00".
-            var timeZoneString = string.Format("{0}{1}:00", timeZone > -1 ? "+" : "", timeZone.ToString("00"));
 
 
             foreach (var _url in _urlData)
@@ -143,7 +137,7 @@ namespace Braverio.SeoManager
                         {
                             if (_alternateLanguage.RequestUrl.StartsWith("http:/") || _alternateLanguage.RequestUrl.StartsWith("https:/"))
                             {
-                                _strSiteMap.AppendFormat("<xhtml:link rel=\"alternate\" hreflang=\"{0}\" href=\"{1}\"/>", _alternateLanguage.Language, WebUtility.HtmlEncode(_alternateLanguage.RequestUrl));
+                                _strSiteMap.AppendFormat("<xhtml:link rel=\"alternate\" hreflang=\"{0}\" href=\"{1}\"/>", _alternateLanguage.Language, WebUtility.HtmlEncode(_useHttps ? _alternateLanguage.RequestUrl.Replace("http:/", "https:/") : _alternateLanguage.RequestUrl));
                             }
                             else
                             {
@@ -155,9 +149,9 @@ namespace Braverio.SeoManager
                     }
                 }
 
-                // The "s" format gives "2021-05-04T10:30:00", and the local offset is appended as
-                // a W3C datetime.
-                _strSiteMap.AppendFormat("<lastmod>{0}{1}</lastmod></url>", _url.ModifiedAt.ToString("s"), timeZoneString);
+                // The "s" format gives "2021-05-04T10:30:00", and "zzz" appends the local offset at
+                // that date (e.g. "+02:00" in summer, "+05:30"), as a W3C datetime.
+                _strSiteMap.AppendFormat("<lastmod>{0}{1}</lastmod></url>", _url.ModifiedAt.ToString("s"), _url.ModifiedAt.ToString("zzz"));
             }
 
             _strSiteMap.Append("</urlset>");
@@ -170,7 +164,7 @@ namespace Braverio.SeoManager
         /// </summary>
         protected string SetFriendlyURLs(string xhtmlstring)
         {
-            var _match = new Regex("href=\"(/Templates[^\"]+id=\\d+[^\"]*\")", RegexOptions.IgnoreCase);
+            var _match = new Regex("href=\"(/Templates[^\"]+id=\\d+[^\"]*)\"", RegexOptions.IgnoreCase);
 
             var _matches = _match.Matches(xhtmlstring);
 

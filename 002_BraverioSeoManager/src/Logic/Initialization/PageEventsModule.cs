@@ -31,7 +31,6 @@ namespace Braverio.SeoManager.Logic.Initialization
         IUrlFormatter _urlFormatter;
         IContentService _contentService;
 
-        private int _pageId;
         private bool _eventDeletedPageAttached, _eventDeletedPageLanguagePageAttached, _eventMovingPageAttached, _eventMovedPageAttached, _eventPublishingPageAttached, _siteDefinitonChangeAttached;
 
         public void Initialize(EPiServer.Framework.Initialization.InitializationEngine context)
@@ -109,7 +108,7 @@ namespace Braverio.SeoManager.Logic.Initialization
 
         #region Episerver Events
         /// <summary>
-        /// Exceptions are swallowed here so a failed redirect write never blocks the save itself.
+        /// Exceptions are logged and not rethrown here so a failed redirect write never blocks the save itself.
         /// </summary>
         private void Instance_SavingContent(object sender, ContentEventArgs e)
         {
@@ -140,8 +139,9 @@ namespace Braverio.SeoManager.Logic.Initialization
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                _log.Error("Instance_SavingContent", ex);
             }
         }
 
@@ -510,8 +510,8 @@ namespace Braverio.SeoManager.Logic.Initialization
                 // archiving the language branch.
                 var sitDefinition = _siteProvider.GetSiteDefinition(e.ContentLink);
                 var contentGuid = sitDefinition.Name;
-                _pageId = e.ContentLink.ID;
-                _urlProvider.ArchivePageLanguage(_pageId, ((PageData)e.Content).Language.Name);
+                var pageId = e.ContentLink.ID;
+                _urlProvider.ArchivePageLanguage(pageId, ((PageData)e.Content).Language.Name);
             }
         }
 
@@ -570,11 +570,11 @@ namespace Braverio.SeoManager.Logic.Initialization
                 {
                     var sitDefinition = _siteProvider.GetSiteDefinition(e.ContentLink);
                     var contentGuid = sitDefinition.Name;
-                    _pageId = e.ContentLink.ID;
+                    var pageId = e.ContentLink.ID;
 
-                    _log.Debug(string.Format("Execute EpiUrlGenerator.ArchivePage({0}).", _pageId));
+                    _log.Debug(string.Format("Execute EpiUrlGenerator.ArchivePage({0}).", pageId));
                     // Marks the deleted content's stored addresses as archived.
-                    _urlProvider.ArchivePage(_pageId);
+                    _urlProvider.ArchivePage(pageId);
                 }
             }
             catch (Exception ex)

@@ -34,9 +34,9 @@ namespace Braverio.SeoManager.Logic.PackageInitializer
         private string _backupFilePath;
 
         /// <summary>
-        /// Each step has its own try so that one failure does not stop the rest. The first three
-        /// swallow their exceptions without logging, so a failure shows up only as a missing table,
-        /// file or config section.
+        /// Each step has its own try so that one failure does not stop the rest. The second and
+        /// third swallow their exceptions without logging, so a failure shows up only as a missing
+        /// table or file.
         /// </summary>
         public override void AfterInstall()
         {
@@ -46,7 +46,10 @@ namespace Braverio.SeoManager.Logic.PackageInitializer
                 _config.AddBraverioSectionGroupDefinition();
                 _log.Information($"Added SeoManager configuration from web.config.");
             }
-            catch { }
+            catch (Exception ex)
+            {
+                _log.Error("Could not add SeoManager configuration.", ex);
+            }
 
             try
             {
