@@ -124,12 +124,12 @@ namespace Braverio.SeoManager
 							foreach (var alternateUrlData in alternateUrlDatas)
 							{
 								// The page's own address is skipped. Absolute alternate addresses
-								// are not switched to https.
+								// are switched to https as the page's own address is.
 								if (alternateUrlData != null && alternateUrlData.RequestUrl != null && alternateUrlData.RequestUrl != url.RequestUrl)
 								{
 									if (alternateUrlData.RequestUrl.StartsWith("http:/") || alternateUrlData.RequestUrl.StartsWith("https:/"))
 									{
-										sitemapXml.AppendFormat("<xhtml:link rel=\"alternate\" hreflang=\"{0}\" href=\"{1}\"/>", alternateUrlData.Language, HttpUtility.HtmlEncode(alternateUrlData.RequestUrl));
+										sitemapXml.AppendFormat("<xhtml:link rel=\"alternate\" hreflang=\"{0}\" href=\"{1}\"/>", alternateUrlData.Language, HttpUtility.HtmlEncode(useHttps ? alternateUrlData.RequestUrl.Replace("http:/", "https:/") : alternateUrlData.RequestUrl));
 									}
 									else
 									{

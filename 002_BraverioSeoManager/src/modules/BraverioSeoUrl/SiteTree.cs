@@ -137,9 +137,8 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
             model.SelectedNodeUrl = String.Empty;
             model.SelectedNodeUrlType = String.Empty;
             model.SelectedNodeFriendlyName = String.Empty;
-            // Clearing sets the sitemap flag to excluded (true), whereas the default model starts
-            // with false.
-            model.SelectedNodeExcludeFromSitemap = true;
+            // Clearing sets the sitemap flag to included (false), as the default model starts.
+            model.SelectedNodeExcludeFromSitemap = false;
             model.SelectedNodePreviousUrls = new List<UrlData>();
             model.SelectedNodeAlternateUrls = new List<UrlData>();
             model.SelectedNodeCanonicalUrls = new List<UrlData>();
