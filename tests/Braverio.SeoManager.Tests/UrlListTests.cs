@@ -203,6 +203,10 @@ namespace Braverio.SeoManager.Tests
             Assert.Contains("value=\"/lists-old-shop\"", form);
             Assert.Contains("value=\"https://shop.example.org/start\"", form);
             Assert.Equal("https://shop.example.org/start", _urls.GetUrlData(row.ObjectId).RedirectUrl);
+
+            foreach (var target in new[] { "/en/products/#top", "/en/products/#" })
+                _urls.SaveUrlData(new UrlData { RequestUrl = "/lists-anchor" + target.Length, RedirectUrl = target, HttpStatus = 301, SiteId = "Example", Language = "sv", CustomSetting = true });
+            Assert.Contains("hashid=top", await Page("CustomUrls", "/btnFilter_OnClick", ("SelectedLanguage", "sv"), ("txtFilter", "/lists-anchor")));
         }
 
         [Fact]
