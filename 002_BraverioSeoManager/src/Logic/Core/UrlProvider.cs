@@ -911,9 +911,9 @@ namespace Braverio.SeoManager.Logic.Core
                 IContent targetContent = null;
                 try
                 {
-                    // Content that no longer loads at all, not even in its master language, is gone.
-                    targetUrl.IsDeleted = !_contentRepository.TryGet<IContent>(targetContentLink, LanguageSelector.MasterLanguage(), out _);
                     _contentRepository.TryGet<IContent>(targetContentLink, new LanguageSelector(url.Language), out targetContent);
+                    // Content that no longer loads at all, not even in its master language, is gone.
+                    targetUrl.IsDeleted = targetContent == null && !_contentRepository.TryGet<IContent>(targetContentLink, LanguageSelector.MasterLanguage(), out _);
                 }
                 catch
                 {
