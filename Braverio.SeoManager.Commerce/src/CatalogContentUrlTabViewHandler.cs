@@ -27,8 +27,8 @@ namespace Braverio.SeoManager.Commerce
         private readonly IContentLoader _contentLoader;
         private readonly IUrlRepository _urlRepository;
 
-        private readonly string PageProvider = "CatalogContent";
-        public string Name => "CatalogContent";
+        private readonly string PageProvider = CommerceConstants.PageProvider;
+        public string Name => CommerceConstants.PageProvider;
 
         public CatalogContentUrlTabViewHandler(IAdminManager adminManager,
             ISiteProvider siteProvider,

@@ -61,7 +61,7 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
                 {
                     NodeId = node.ID.ToString(),
                     SpecifyPageProvider =true,
-                    PageProvider = "CatalogContent"
+                    PageProvider = CommerceConstants.PageProvider
                 }).ToList();
                 _urlProvider.ArchiveUrls(urlsToArchive);
             }
@@ -100,7 +100,7 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
                     Language = lang.LanguageID,
                     RequestUrl = CleanUrl(masterUrl),
                     HttpStatus=httpStatus,
-                    PageProvider = "CatalogContent",
+                    PageProvider = CommerceConstants.PageProvider,
                     IsMaster = false
                 };
                 yield return urlData;
@@ -120,7 +120,7 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
                             Language = lang.LanguageID,
                             RequestUrl = CleanUrl(SeoUri.StartsWith("/") ? SeoUri : "/" + SeoUri),
                             HttpStatus = httpStatus,
-                            PageProvider = "CatalogContent",
+                            PageProvider = CommerceConstants.PageProvider,
                             IsMaster = false,
                             CanBeRedirected = true
                         };
@@ -204,7 +204,7 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
                                 Language = content2.Language.Name,
                                 RequestUrl = CleanUrl(newUri),
                                 HttpStatus = 301,
-                                PageProvider = "CatalogContent",
+                                PageProvider = CommerceConstants.PageProvider,
                                 IsMaster = false,
                                 CanBeRedirected = true
                             };
@@ -303,7 +303,7 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
                         Language = languageOption.LanguageBranch,
                         RequestUrl = CleanUrl(parentdUrl.EndsWith("/") ? parentdUrl + oldSegment : parentdUrl + "/" + oldSegment),
                         HttpStatus = httpStatus,
-                        PageProvider = "CatalogContent",
+                        PageProvider = CommerceConstants.PageProvider,
                         IsMaster = false,
                         RedirectUrl = CleanUrl(newSegment !=null ? (parentdUrl.EndsWith("/") ? parentdUrl + newSegment : parentdUrl + "/" + newSegment):null)
 
@@ -332,7 +332,7 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
                                     Language = childData.Language,
                                     RequestUrl = CleanUrl(ReplaceUrls(childData.RequestUrl, oldParentUrl.RequestUrl, redirect301Data.RequestUrl)),
                                     HttpStatus = httpStatus,
-                                    PageProvider = "CatalogContent",
+                                    PageProvider = CommerceConstants.PageProvider,
                                     IsMaster = false,
                                     RedirectUrl = redirect301Data.RedirectUrl == null ? null : CleanUrl(ReplaceUrls(childData.RequestUrl, oldParentUrl.RequestUrl, redirect301Data.RedirectUrl))
                                 });
@@ -356,7 +356,7 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
                     LanguageId = (node as CatalogContentBase)?.Language.Name,
                     HttpStatus = 301,
                     SpecifyPageProvider = true,
-                    PageProvider = "CatalogContent"
+                    PageProvider = CommerceConstants.PageProvider
                 }).ToList();
                 foreach (var data in datas)
                 {

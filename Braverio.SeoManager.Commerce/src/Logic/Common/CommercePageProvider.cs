@@ -13,7 +13,7 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
             return new PageProviderMenuItem
             {
                 DisplayName = "Commerce",
-                ProviderName = "CatalogContent"
+                ProviderName = CommerceConstants.PageProvider
             };
         }
     }

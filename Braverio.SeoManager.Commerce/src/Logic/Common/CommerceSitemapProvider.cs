@@ -19,7 +19,7 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
     /// </summary>
     public class CommerceSitemapProvider: ISitemapProvider
     {
-        public string Name => "CatalogContent";
+        public string Name => CommerceConstants.PageProvider;
 
         /// <summary>
         /// A null language list means all languages are included. Otherwise only versions whose

@@ -31,7 +31,7 @@ namespace Braverio.SeoManager.Commerce.Logic.Core.Routing.RoutingRules
       var foundUrl = request.FoundUrl;
 
       // The 410 check below also reads FoundUrl, so this early return must stay ahead of it.
-      if (foundUrl == null || foundUrl.PageProvider != "CatalogContent") return recommendedResponse;
+      if (foundUrl == null || foundUrl.PageProvider != CommerceConstants.PageProvider) return recommendedResponse;
 
       if (foundUrl.HttpStatus == 301)
       {
@@ -59,7 +59,7 @@ namespace Braverio.SeoManager.Commerce.Logic.Core.Routing.RoutingRules
         else if (!string.IsNullOrWhiteSpace(foundUrl.NodeId))
         {
           // NodeId must be a whole number; Convert.ToInt32 throws on any other text.
-          var redirectDestinationUrl = _contentService.GetContentMasterUrl(new ContentReference(Convert.ToInt32(foundUrl.NodeId), "CatalogContent"), foundUrl.Language);
+          var redirectDestinationUrl = _contentService.GetContentMasterUrl(new ContentReference(Convert.ToInt32(foundUrl.NodeId), CommerceConstants.PageProvider), foundUrl.Language);
           if (!string.IsNullOrEmpty(redirectDestinationUrl) &&
               !redirectDestinationUrl.Equals(request.Url.Path, StringComparison.InvariantCultureIgnoreCase))
           {

@@ -35,12 +35,12 @@ namespace Braverio.SeoManager.Commerce.Logic.Core.Routing.RoutingRules
 
             // A null FoundUrl passes this check, so lookup still runs with no stored match; only a
             // match from another provider stops here.
-            if (request.FoundUrl != null && request.FoundUrl.PageProvider != "CatalogContent")
+            if (request.FoundUrl != null && request.FoundUrl.PageProvider != CommerceConstants.PageProvider)
             {
                 return recommendedResponse;
             }
 
-            var page = _urlProvider.GetSimpleAddressTargetContent(request.Site.Name, "CatalogContent", request.FoundUrl);
+            var page = _urlProvider.GetSimpleAddressTargetContent(request.Site.Name, CommerceConstants.PageProvider, request.FoundUrl);
 
             // Anything that is not catalog content returns the empty response, leaving the request
             // to other rules.
