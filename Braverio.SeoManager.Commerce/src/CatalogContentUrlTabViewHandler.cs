@@ -6,6 +6,7 @@ using EPiServer.ServiceLocation;
 using EPiServer.Web.Routing;
 using Braverio.SeoManager.Commerce.Models;
 using Braverio.SeoManager.Licensing;
+using Braverio.SeoManager.Logic.Common;
 using Braverio.SeoManager.Logic.Core;
 using Braverio.SeoManager.Logic.Data;
 using Braverio.SeoManager.Logic.Presentation;
@@ -80,7 +81,7 @@ namespace Braverio.SeoManager.Commerce
             var prevUrls = Get301UrlData(new SearchUrlRequest
             {
                 NodeId = id,
-                HttpStatus = 301,
+                HttpStatus = Constants.PERMANENT_REDIRECT_301,
                 SiteId = siteId,
                 PageProvider = PageProvider,
                 SpecifyPageProvider = true
@@ -215,7 +216,7 @@ namespace Braverio.SeoManager.Commerce
 
             // NodeId must parse as an integer or Convert.ToInt32 throws before the save.
             var refContent = new ContentReference(Convert.ToInt32(urlData.NodeId), PageProvider);
-            urlData.HttpStatus = 301;
+            urlData.HttpStatus = Constants.PERMANENT_REDIRECT_301;
 
             UrlProvider.SaveUrlData(urlData);
         }

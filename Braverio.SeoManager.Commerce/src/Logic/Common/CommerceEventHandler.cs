@@ -72,11 +72,11 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
             }
             // The sequence is lazy and is enumerated more than once (save, then the category
             // pass), so each pass calls the content service again.
-            IEnumerable<UrlData> allChildUrls = CreateUrlDatasForPages(alllPages, 410, true);
+            IEnumerable<UrlData> allChildUrls = CreateUrlDatasForPages(alllPages, Constants.GONE_410, true);
             _urlProvider.SaveUrlDatas(allChildUrls,false,true);           
             // Adds 410 entries for the item's addresses under its other categories. With no new
             // segment, no redirect target is set.
-            CreateMultipleUrlDatasForNode(_contentRepository.Get<IContent>(contentLink), 410,null, allChildUrls);
+            CreateMultipleUrlDatasForNode(_contentRepository.Get<IContent>(contentLink), Constants.GONE_410,null, allChildUrls);
         }
 
         /// <summary>
@@ -185,12 +185,12 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
                                 contents[contents.Count - 1] = (IContent)((CatalogContentBase)contents[contents.Count - 1]).CreateWritableClone();
                                 GetParentID(contents[contents.Count - 1] as CatalogContentBase, true);
                             }
-                            IEnumerable<UrlData> childUrls = CreateUrlDatasForPages(contents, 301, false);
+                            IEnumerable<UrlData> childUrls = CreateUrlDatasForPages(contents, Constants.PERMANENT_REDIRECT_301, false);
                             _urlProvider.SaveUrlDatas(childUrls, false, true);
 
                             // newContent.RouteSegment is passed as the new segment, so the
                             // category addresses redirect to the renamed path.
-                            CreateMultipleUrlDatasForNode(content2, 301,newContent.RouteSegment,childUrls);
+                            CreateMultipleUrlDatasForNode(content2, Constants.PERMANENT_REDIRECT_301,newContent.RouteSegment,childUrls);
                         }
                         if (newContent.GetSeoUri() != content2.GetSeoUri())
                         {
@@ -203,7 +203,7 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
                                 NodeId = content2.ContentLink.ID.ToString(),
                                 Language = content2.Language.Name,
                                 RequestUrl = CleanUrl(newUri),
-                                HttpStatus = 301,
+                                HttpStatus = Constants.PERMANENT_REDIRECT_301,
                                 PageProvider = CommerceConstants.PageProvider,
                                 IsMaster = false,
                                 CanBeRedirected = true
@@ -239,7 +239,7 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
                         contents.Add(contentLoader.Get<IContent>(node, languageLoaderOption));
                     }
 
-                    IEnumerable<UrlData> childUrls = CreateUrlDatasForPages(contents, 301, false);
+                    IEnumerable<UrlData> childUrls = CreateUrlDatasForPages(contents, Constants.PERMANENT_REDIRECT_301, false);
                     _urlProvider.SaveUrlDatas(childUrls, false, true);
                 }
             }
@@ -348,13 +348,13 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
 
             // Earlier 301 entries for this node in its language still point to the previous segment.
             // Their last path segment is replaced with the new one, and a trailing slash is kept.
-            if (httpStatus == 301) // when moving record, we need to offset previously moved url
+            if (httpStatus == Constants.PERMANENT_REDIRECT_301) // when moving record, we need to offset previously moved url
             {
                 List<UrlData> datas = _urlRepository.GetUrlDatas(new SearchUrlRequest
                 {
                     NodeId = node.ContentLink.ID.ToString(),
                     LanguageId = (node as CatalogContentBase)?.Language.Name,
-                    HttpStatus = 301,
+                    HttpStatus = Constants.PERMANENT_REDIRECT_301,
                     SpecifyPageProvider = true,
                     PageProvider = CommerceConstants.PageProvider
                 }).ToList();

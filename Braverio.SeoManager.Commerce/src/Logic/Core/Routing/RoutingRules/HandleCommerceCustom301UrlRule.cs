@@ -1,5 +1,6 @@
 using EPiServer;
 using EPiServer.Core;
+using Braverio.SeoManager.Logic.Common;
 using Braverio.SeoManager.Logic.Common.Configuration.Global;
 using Braverio.SeoManager.Logic.Core;
 using Braverio.SeoManager.Logic.Core.Routing;
@@ -33,7 +34,7 @@ namespace Braverio.SeoManager.Commerce.Logic.Core.Routing.RoutingRules
       // The 410 check below also reads FoundUrl, so this early return must stay ahead of it.
       if (foundUrl == null || foundUrl.PageProvider != CommerceConstants.PageProvider) return recommendedResponse;
 
-      if (foundUrl.HttpStatus == 301)
+      if (foundUrl.HttpStatus == Constants.PERMANENT_REDIRECT_301)
       {
         recommendedResponse.Target.HttpStatus = HttpStatus.Status301;
         // A target equal to the request path, ignoring case, is skipped so the rule never
@@ -71,7 +72,7 @@ namespace Braverio.SeoManager.Commerce.Logic.Core.Routing.RoutingRules
       }
 
       //410 Content gone
-      if (foundUrl.HttpStatus == 410)
+      if (foundUrl.HttpStatus == Constants.GONE_410)
       {
         recommendedResponse.Target.HttpStatus = HttpStatus.Status410;
         recommendedResponse.Target.Url = new UrlBuilder(GlobalSettings.FileGone);
