@@ -65,14 +65,14 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
                 }).ToList();
                 _urlProvider.ArchiveUrls(urlsToArchive);
             }
-            var alllPages = new List<IContent>();
+            var allPages = new List<IContent>();
             foreach (var nodeReference in allChildren)
             {
-                alllPages.AddRange(_contentService.GetContentLanguageVersions(nodeReference));
+                allPages.AddRange(_contentService.GetContentLanguageVersions(nodeReference));
             }
             // The sequence is lazy and is enumerated more than once (save, then the category
             // pass), so each pass calls the content service again.
-            IEnumerable<UrlData> allChildUrls = CreateUrlDatasForPages(alllPages, Constants.GONE_410, true);
+            IEnumerable<UrlData> allChildUrls = CreateUrlDatasForPages(allPages, Constants.GONE_410, true);
             _urlProvider.SaveUrlDatas(allChildUrls,false,true);           
             // Adds 410 entries for the item's addresses under its other categories. With no new
             // segment, no redirect target is set.
@@ -109,16 +109,16 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
                 {
                     // A version that is not CatalogContentBase makes this cast yield null, and
                     // GetSeoUri is then called on that null.
-                    string SeoUri = (pageVersion as CatalogContentBase).GetSeoUri();
+                    string seoUri = (pageVersion as CatalogContentBase).GetSeoUri();
                     // An empty or missing SEO URI gets no entry.
-                    if (!string.IsNullOrEmpty(SeoUri))
+                    if (!string.IsNullOrEmpty(seoUri))
                     {
                         urlData = new UrlData
                         {
                             SiteId = _siteProvider.GetSiteDefinition(pageVersion.ContentLink).Name,
                             NodeId = pageVersion.ContentLink.ID.ToString(),
                             Language = lang.LanguageID,
-                            RequestUrl = CleanUrl(SeoUri.StartsWith("/") ? SeoUri : "/" + SeoUri),
+                            RequestUrl = CleanUrl(seoUri.StartsWith("/") ? seoUri : "/" + seoUri),
                             HttpStatus = httpStatus,
                             PageProvider = CommerceConstants.PageProvider,
                             IsMaster = false,
@@ -136,10 +136,10 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
         {
             if (!string.IsNullOrWhiteSpace(originalURL))
             {
-                var protocalIndex = originalURL.IndexOf("://");
-                if (protocalIndex > -1)
+                var protocolIndex = originalURL.IndexOf("://");
+                if (protocolIndex > -1)
                 {
-                    originalURL = originalURL.Substring(originalURL.IndexOf("/", protocalIndex + 3)); // strip protocol and domain
+                    originalURL = originalURL.Substring(originalURL.IndexOf("/", protocolIndex + 3)); // strip protocol and domain
                 }
                 return originalURL.Replace("//", "/"); // only single slash in url path
             }
@@ -159,18 +159,18 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
             {
                 var contentLoader = ServiceLocator.Current.GetInstance<EPiServer.IContentLoader>();
                 if (!(content is CatalogContentBase newContent)) return;
-                // Taking the last published version gives the version being replaced, so content2
+                // Taking the last published version gives the version being replaced, so oldContent
                 // holds the old segment and old SEO URI.
                 var updatedVersion = ServiceLocator.Current.GetInstance<IContentVersionRepository>().List(contentReference).Where(p => p.Status == VersionStatus.Published && p.LanguageBranch == newContent.Language.Name).LastOrDefault();
                 if (updatedVersion != null)
                 {
-                    if (contentLoader.Get<IContent>(updatedVersion.ContentLink) is CatalogContentBase content2)
+                    if (contentLoader.Get<IContent>(updatedVersion.ContentLink) is CatalogContentBase oldContent)
                     {
-                        if (newContent.RouteSegment != content2.RouteSegment)
+                        if (newContent.RouteSegment != oldContent.RouteSegment)
                         {
 
-                            var allChildren = _contentRepository.GetDescendents(content2.ContentLink);
-                            allChildren = allChildren.Add(content2.ContentLink);
+                            var allChildren = _contentRepository.GetDescendents(oldContent.ContentLink);
+                            allChildren = allChildren.Add(oldContent.ContentLink);
                             LanguageSelector languageLoaderOption = new LanguageSelector(updatedVersion.LanguageBranch);
                             List<IContent> contents = new List<IContent>();
                             foreach (var node in allChildren)
@@ -190,19 +190,19 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
 
                             // newContent.RouteSegment is passed as the new segment, so the
                             // category addresses redirect to the renamed path.
-                            CreateMultipleUrlDatasForNode(content2, Constants.PERMANENT_REDIRECT_301,newContent.RouteSegment,childUrls);
+                            CreateMultipleUrlDatasForNode(oldContent, Constants.PERMANENT_REDIRECT_301,newContent.RouteSegment,childUrls);
                         }
-                        if (newContent.GetSeoUri() != content2.GetSeoUri())
+                        if (newContent.GetSeoUri() != oldContent.GetSeoUri())
                         {
                             // The old SEO URI is recorded, and CanBeRedirected marks it as a
                             // redirectable entry.
-                            string newUri = "/" + content2.GetSeoUri();
+                            string oldUri = "/" + oldContent.GetSeoUri();
                             UrlData data = new UrlData
                             {
-                                SiteId = _siteProvider.GetSiteDefinition(content2.ContentLink).Name,
-                                NodeId = content2.ContentLink.ID.ToString(),
-                                Language = content2.Language.Name,
-                                RequestUrl = CleanUrl(newUri),
+                                SiteId = _siteProvider.GetSiteDefinition(oldContent.ContentLink).Name,
+                                NodeId = oldContent.ContentLink.ID.ToString(),
+                                Language = oldContent.Language.Name,
+                                RequestUrl = CleanUrl(oldUri),
                                 HttpStatus = Constants.PERMANENT_REDIRECT_301,
                                 PageProvider = CommerceConstants.PageProvider,
                                 IsMaster = false,
@@ -226,9 +226,9 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
         {
           if (!ContentReference.IsNullOrEmpty(contentReference))
             {
-               List<IContent> llist = _contentService.GetContentLanguageVersions(contentReference).ToList();
+               List<IContent> languageVersions = _contentService.GetContentLanguageVersions(contentReference).ToList();
                 var contentLoader = ServiceLocator.Current.GetInstance<EPiServer.IContentLoader>();
-                foreach(var content in llist)
+                foreach(var content in languageVersions)
                 {
                     var allChildren = _contentRepository.GetDescendents(content.ContentLink);
                     allChildren = allChildren.Add(content.ContentLink);
@@ -277,20 +277,20 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
 
                 List<UrlData> datas = new List<UrlData>();
                 string oldSegment = content.RouteSegment.ToLower();
-                foreach (var r in categories)
+                foreach (var category in categories)
                 {
                     // Catalog Entries are linked to Virtual folder for Entries, thus it should not be treated here 
-                    if (r == null) { continue; }
+                    if (category == null) { continue; }
                     // The primary parent's URL is already covered by the entries passed in as
                     // childUrls.
-                    if (r.ID == parentID) { continue; }
+                    if (category.ID == parentID) { continue; }
                     LanguageSelector languageOption = new LanguageSelector(content.Language.Name);
                     if (languageOption == null) { continue; }
-                    IContent c = ServiceLocator.Current.GetInstance<EPiServer.IContentLoader>().Get<IContent>(r, languageOption);
-                    if (c == null) { continue; }
+                    IContent categoryContent = ServiceLocator.Current.GetInstance<EPiServer.IContentLoader>().Get<IContent>(category, languageOption);
+                    if (categoryContent == null) { continue; }
 
-                    var parentdUrl = _contentService.GetContentMasterUrl(c.ContentLink, languageOption.LanguageBranch);
-                    if (parentdUrl == null) { continue; }
+                    var parentUrl = _contentService.GetContentMasterUrl(categoryContent.ContentLink, languageOption.LanguageBranch);
+                    if (parentUrl == null) { continue; }
                  
 
                     var site = _siteProvider.GetSiteDefinition(node.ContentLink);
@@ -301,11 +301,11 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
                         SiteId = site.Name,
                         NodeId = node.ContentLink.ID.ToString(),
                         Language = languageOption.LanguageBranch,
-                        RequestUrl = CleanUrl(parentdUrl.EndsWith("/") ? parentdUrl + oldSegment : parentdUrl + "/" + oldSegment),
+                        RequestUrl = CleanUrl(parentUrl.EndsWith("/") ? parentUrl + oldSegment : parentUrl + "/" + oldSegment),
                         HttpStatus = httpStatus,
                         PageProvider = CommerceConstants.PageProvider,
                         IsMaster = false,
-                        RedirectUrl = CleanUrl(newSegment !=null ? (parentdUrl.EndsWith("/") ? parentdUrl + newSegment : parentdUrl + "/" + newSegment):null)
+                        RedirectUrl = CleanUrl(newSegment !=null ? (parentUrl.EndsWith("/") ? parentUrl + newSegment : parentUrl + "/" + newSegment):null)
 
                     };
                     datas.Add(redirect301Data);
@@ -314,11 +314,11 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
                     // SEO URI entry. Everything before it in that language is a descendant.
                     if (childUrls != null && childUrls.Count() > 1)
                     {
-                        var parentUrl = childUrls.ToList().FindLastIndex(u => u != null && !u.CanBeRedirected && u.NodeId == redirect301Data.NodeId && u.Language == redirect301Data.Language);
-                        UrlData oldParentUrl = parentUrl < 0 ? null : childUrls.ElementAt(parentUrl);
+                        var parentUrlIndex = childUrls.ToList().FindLastIndex(u => u != null && !u.CanBeRedirected && u.NodeId == redirect301Data.NodeId && u.Language == redirect301Data.Language);
+                        UrlData oldParentUrl = parentUrlIndex < 0 ? null : childUrls.ElementAt(parentUrlIndex);
                         if (oldParentUrl !=null && oldParentUrl.RequestUrl !=null)
                         {
-                            for (int i = 0; i < parentUrl; i++)
+                            for (int i = 0; i < parentUrlIndex; i++)
                             {
                                 UrlData childData = childUrls.ElementAt(i);
                                 // SEO URI entries are not path-based, so prefix replacement does
@@ -384,20 +384,20 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
         }
 
             /// <summary>
-            /// Replaces prefix s2 with s3 inside s1, with s3's trailing slash adjusted to match
-            /// s2's. For example, ("/a/b/c", "/a/b", "/x/y/") gives "/x/y/c".
+            /// Replaces prefix oldPrefix with newPrefix inside url, with newPrefix's trailing slash
+            /// adjusted to match oldPrefix's. For example, ("/a/b/c", "/a/b", "/x/y/") gives "/x/y/c".
             /// </summary>
-            public static string ReplaceUrls (string s1, string s2, string s3)
+            public static string ReplaceUrls (string url, string oldPrefix, string newPrefix)
              {
-             if(s2.EndsWith("/"))
+             if(oldPrefix.EndsWith("/"))
              {
-                 if (s3.EndsWith("/")) return s1.Replace(s2, s3);
-                 else return s1.Replace(s2, s3+"/");
+                 if (newPrefix.EndsWith("/")) return url.Replace(oldPrefix, newPrefix);
+                 else return url.Replace(oldPrefix, newPrefix+"/");
 
              } else
              {
-                    if (s3.EndsWith("/")) return s1.Replace(s2, s3.Substring(0, s3.Length - 1));
-                    else return s1.Replace(s2, s3);
+                    if (newPrefix.EndsWith("/")) return url.Replace(oldPrefix, newPrefix.Substring(0, newPrefix.Length - 1));
+                    else return url.Replace(oldPrefix, newPrefix);
                 }
             }
 
@@ -416,14 +416,14 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
                     var relation = rlinks.FirstOrDefault();
                     if (relation != null)
                     {
-                        var entry = _contentRepository.Get<IContent>(relation.Parent);
-                        if (entry != null)
+                        var parent = _contentRepository.Get<IContent>(relation.Parent);
+                        if (parent != null)
                         {
                             if (changeParentID)
                             {
-                                content.ParentLink.ID = entry.ContentLink.ID;
+                                content.ParentLink.ID = parent.ContentLink.ID;
                             }
-                            return entry.ContentLink.ID;
+                            return parent.ContentLink.ID;
                         }
 
                     }
