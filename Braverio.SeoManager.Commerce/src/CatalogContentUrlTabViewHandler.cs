@@ -37,11 +37,11 @@ namespace Braverio.SeoManager.Commerce
             IUrlProvider urlProvider,
             IUrlFormatter urlFormatter,
             IContentService contentService,
-            IUrlRepository inDataProvider)
+            IUrlRepository urlRepository)
             : base(adminManager, urlProvider, urlFormatter, siteProvider, contentService)
         {
             _contentLoader = contentLoader;
-            _urlRepository = inDataProvider;
+            _urlRepository = urlRepository;
 
             BaseTranslationPath = "/pages/urltab/";
         }

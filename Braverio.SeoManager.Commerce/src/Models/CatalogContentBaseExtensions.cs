@@ -51,7 +51,7 @@ namespace Braverio.SeoManager.Commerce.Models
             return ccb.Name;
         }
 
-        public static List<Language> GetLanguages(this CatalogContentBase ccb, IContentService _contentService)
+        public static List<Language> GetLanguages(this CatalogContentBase ccb, IContentService contentService)
         {
             // Uses the culture name as both id and culture; the shown name comes from the content
             // service.
@@ -59,7 +59,7 @@ namespace Braverio.SeoManager.Commerce.Models
             {
                 LanguageId = p.Name,
                 Culture = p.Name,
-                Name = _contentService.GetLanguageName(p.Name)
+                Name = contentService.GetLanguageName(p.Name)
             });
 
             return languages.ToList();

@@ -149,7 +149,7 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
         {
             // One alternate entry per language version, built from the content's own master URL in
             // that language.
-            var alterateUrls = languageVersions.Select(v => new UrlData
+            var alternateUrls = languageVersions.Select(v => new UrlData
             {
                 RequestUrl = _contentService.GetContentMasterUrl(contentReference, v.Language.Name),
                 Language = v.Language.Name
@@ -175,27 +175,27 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
             {
                 // This cast relies on content being a NodeContent or EntryContentBase, both
                 // catalog content, since categories is only non-null in those cases.
-                var variationContent = content as CatalogContentBase;
+                var catalogContent = content as CatalogContentBase;
                 foreach (var category in categories)
                 {
                     // The primary parent is skipped because its URL is already covered by the
                     // master URL above; each other category adds a URL formed from that category's
                     // path plus this item's route segment.
-                    if(category.ID != variationContent.ParentLink.ID)
+                    if(category.ID != catalogContent.ParentLink.ID)
                     {
-                        var selector = new LanguageSelector(variationContent.Language.Name);
+                        var selector = new LanguageSelector(catalogContent.Language.Name);
                         var categoryIContent = loader.Get<IContent>(category, selector);
                         var masterUrl = _contentService.GetContentMasterUrl(categoryIContent.ContentLink, selector.LanguageBranch);
-                        alterateUrls.Add(new UrlData
+                        alternateUrls.Add(new UrlData
                         {
                             Language = selector.LanguageBranch,
-                            RequestUrl = masterUrl.EndsWith("/") ? masterUrl + variationContent.RouteSegment.ToLower() : masterUrl + "/" + variationContent.RouteSegment.ToLower()
+                            RequestUrl = masterUrl.EndsWith("/") ? masterUrl + catalogContent.RouteSegment.ToLower() : masterUrl + "/" + catalogContent.RouteSegment.ToLower()
                         });
                     }
                 }
             }
 
-            return alterateUrls;
+            return alternateUrls;
         }
     }
 }

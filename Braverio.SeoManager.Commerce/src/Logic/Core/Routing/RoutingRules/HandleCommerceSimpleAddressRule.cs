@@ -79,10 +79,10 @@ namespace Braverio.SeoManager.Commerce.Logic.Core.Routing.RoutingRules
         /// </summary>
         public List<UrlData> GetAlternateLanguageUrls(ContentReference contentReference)
         {
-            var result =
+            var languageVersions =
                 _contentService.GetContentLanguageVersions(contentReference).OfType<CatalogContentBase>().ToList();
 
-            var urls = result.Select(v =>
+            var urls = languageVersions.Select(v =>
             {
                 return new UrlData
                 {
