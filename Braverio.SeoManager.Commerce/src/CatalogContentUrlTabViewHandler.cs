@@ -182,7 +182,7 @@ namespace Braverio.SeoManager.Commerce
 
             // Editing current URLs is blocked while a publish is pending or when the user lacks
             // edit rights on the item.
-            viewModel.DisableCanonicalUrl = ccb.IsPendingPublish || !((IContent)ccb).QueryDistinctAccess(AccessLevel.Edit);
+            viewModel.DisableCanonicalUrl = ccb.IsPendingPublish || !ccb.QueryDistinctAccess(AccessLevel.Edit);
             return viewModel;
         }
 
@@ -223,16 +223,12 @@ namespace Braverio.SeoManager.Commerce
 
         public bool UrlExist(string url, string siteId, string language, bool ignoreExpired = false)
         {
-            var result = UrlProvider.UrlExist(url, siteId, language, ignoreExpired);
-
-            return result;
+            return UrlProvider.UrlExist(url, siteId, language, ignoreExpired);
         }
 
         public IEnumerable<UrlData> Get301UrlData(SearchUrlRequest request)
         {
-            var urlDatas = _urlRepository.GetUrlDatas(request).ToList();
-
-            return urlDatas;
+            return _urlRepository.GetUrlDatas(request).ToList();
         }
     }
 }

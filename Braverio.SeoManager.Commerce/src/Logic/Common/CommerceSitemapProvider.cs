@@ -38,7 +38,7 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
             
             // The sequence is lazy, so URLs are resolved each time it is enumerated. ModifiedAt
             // uses the start of publishing, not the last edit.
-            IEnumerable<UrlData> allPublishedUrls = allPublishedPages.Select(page => new UrlData
+            return allPublishedPages.Select(page => new UrlData
             {
                 Language = page.Language.Name,
                 RequestUrl = UrlResolver.Current.GetUrl(page.ContentLink, page.Language.Name),
@@ -49,7 +49,6 @@ namespace Braverio.SeoManager.Commerce.Logic.Common
                
                 
             );
-            return allPublishedUrls;
         }
     }
 }

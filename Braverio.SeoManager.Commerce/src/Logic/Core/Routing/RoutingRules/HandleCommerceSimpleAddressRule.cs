@@ -66,8 +66,7 @@ namespace Braverio.SeoManager.Commerce.Logic.Core.Routing.RoutingRules
 
             if (GlobalSettings.UseAlternateLanguageUrls)
             {
-                var languages = GetAlternateLanguageUrls(simpleAddressPage.ContentLink);
-                recommendedResponse.Target.AlternateLanguageLinks = languages;
+                recommendedResponse.Target.AlternateLanguageLinks = GetAlternateLanguageUrls(simpleAddressPage.ContentLink);
             }
 
             return recommendedResponse;
@@ -82,7 +81,7 @@ namespace Braverio.SeoManager.Commerce.Logic.Core.Routing.RoutingRules
             var languageVersions =
                 _contentService.GetContentLanguageVersions(contentReference).OfType<CatalogContentBase>().ToList();
 
-            var urls = languageVersions.Select(v =>
+            return languageVersions.Select(v =>
             {
                 return new UrlData
                 {
@@ -90,8 +89,6 @@ namespace Braverio.SeoManager.Commerce.Logic.Core.Routing.RoutingRules
                     Language = v.Language.Name
                 };
             }).ToList();
-
-            return urls;
 
         }
     }
