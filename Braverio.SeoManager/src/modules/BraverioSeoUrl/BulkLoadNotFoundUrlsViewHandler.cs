@@ -144,8 +144,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
             }
 
 
-            var urlDatas = new List<UrlData>();
-            urlDatas = urls.Where(r => !string.IsNullOrEmpty(r.From))
+            return urls.Where(r => !string.IsNullOrEmpty(r.From))
                         .Select(r =>
                             new UrlData
                             {
@@ -160,8 +159,6 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
                                 LanguageSegment = preserveQueryStrings ? "1" : null
                             })
                                 .ToList();
-
-            return urlDatas;
         }
 
         /// <summary>
@@ -171,8 +168,6 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
         /// </summary>
         private string GetNodeId(string toURL, bool tryToMap)
         {
-            string nodeId;
-
             if (tryToMap && toURL != null)
             {
                 UrlBuilder builder = new UrlBuilder(toURL);
@@ -183,8 +178,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
                 }
             }
 
-            nodeId = !string.IsNullOrWhiteSpace(toURL) ? "" : null;
-            return nodeId;
+            return !string.IsNullOrWhiteSpace(toURL) ? "" : null;
         }
 
 

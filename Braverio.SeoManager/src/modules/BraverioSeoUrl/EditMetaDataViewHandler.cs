@@ -107,10 +107,8 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
                     // entries.
                     if (urlData.UrlDataExtensions.Any())
                     {
-                        List<UrlDataExtension> result =
+                        urlData.UrlDataExtensions =
                             urlData.UrlDataExtensions.GroupBy(x => x.Name).Select(ue => ue.First()).ToList();
-
-                        urlData.UrlDataExtensions = result;
                     }
 
                     UrlProvider.SaveUrlData(urlData);

@@ -41,8 +41,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
         /// </summary>
         public GoneUrlsViewModel GetDefaultViewModel(string site, string language)
         {
-            GoneUrlsViewModel model = CreateDefaultViewModel(site);
-            return model;
+            return CreateDefaultViewModel(site);
         }
 
         /// <summary>

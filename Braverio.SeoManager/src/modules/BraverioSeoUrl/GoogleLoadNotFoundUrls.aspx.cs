@@ -56,9 +56,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
                 providerName = null;
             }
             var status = System.Web.HttpContext.Current.Request.QueryString["status"] == "302" ? 302 : 301;
-            var res = new List<UrlData>();
-            
-            res = (from r in urls
+            return (from r in urls
                    where !string.IsNullOrEmpty(r)
                    select new UrlData
                    {
@@ -69,8 +67,6 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
                        SiteId = siteId,
                        PageProvider = providerName
                    }).ToList();
-           
-            return res;
         }
 
         private static readonly System.Text.RegularExpressions.Regex rePath = new System.Text.RegularExpressions.Regex(@"^[^:]+://[^/]+(.+)");

@@ -177,8 +177,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
         /// </summary>
         public bool DeleteSiteTreeUrls()
         {
-            bool deleted = UrlProvider.DeleteAllUrls();
-            return deleted;
+            return UrlProvider.DeleteAllUrls();
         }
 
         /// <summary>
@@ -188,13 +187,12 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
         /// </summary>
         public string SaveSettings(LicenseAndSettingsViewModel viewModel)
         {
-            string saved = AdminManager.SaveSettings(viewModel.UseAlternateLanguageUrlsValue, viewModel.FileNotFoundValue, viewModel.FileGoneValue,
+            return AdminManager.SaveSettings(viewModel.UseAlternateLanguageUrlsValue, viewModel.FileNotFoundValue, viewModel.FileGoneValue,
                 viewModel.RegExUrlPatternCacheTimeoutValue, viewModel.IgnoredUrlsValue, viewModel.IgnoredPatternsValue,
                 viewModel.UseEPiServerDefaultUrlFormat, viewModel.EnableCanonicalLinkInMVC,
                 viewModel.AllowOverriding, viewModel.InvalidCharsRegexPatternValue, viewModel.InvalidCharsToRemoveRegexPatternValue, viewModel.UseEpiSimpleURLAsMasterURL,
                 viewModel.EnableFallbackRedirections, viewModel.DisableEventsHandlers, viewModel.DisableDefaultRedirection,
                 viewModel.HrefLangReplacementsValue, viewModel.XDefaultLanguageValue, viewModel.AllowAbsoluteURLs);
-            return saved;
         }
 
         public List<HttpStatusCount> GetHttpStatusCount()
@@ -217,13 +215,13 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
 
             // Copies the first matching count from the store into each fixed entry, so the output
             // order is always 200, 301, 302, 404, 410.
-            foreach (HttpStatusCount viewModel in statusCounts)
+            foreach (HttpStatusCount statusCount in statusCounts)
             {
-                foreach (HttpStatusCount hCcount in counts)
+                foreach (HttpStatusCount storedCount in counts)
                 {
-                    if (viewModel.HttpStatus == hCcount.HttpStatus)
+                    if (statusCount.HttpStatus == storedCount.HttpStatus)
                     {
-                        viewModel.Count = hCcount.Count;
+                        statusCount.Count = storedCount.Count;
                         break;
                     }
                 }
@@ -234,8 +232,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
 
         public int GetAllUrlsCount()
         {
-            int count = UrlProvider.GetAllUrlsCount();
-            return count;
+            return UrlProvider.GetAllUrlsCount();
         }
 
         /// <summary>

@@ -43,7 +43,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
         /// </summary>
         public SiteTreeViewModel GetDefaultViewModel(string siteId)
         {
-            SiteTreeViewModel m = new SiteTreeViewModel
+            return new SiteTreeViewModel
             {
                 SelectedNodePreviousUrls = new List<UrlData>(),
                 SelectedNodeAlternateUrls = new List<UrlData>(),
@@ -71,7 +71,6 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
                 PatternLinkWarning = Translate("patternlinkwarning")
                 
             };
-            return m;
         }
 
 
@@ -89,11 +88,10 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
             if (!string.IsNullOrEmpty(nodeId))
             {
                 // get data
-                int n = int.Parse(nodeId);
-                ContentReference contentRefence = new ContentReference(n);
+                ContentReference contentReference = new ContentReference(int.Parse(nodeId));
                 // The load options request previous, alternate and simple URLs plus the sitemap
                 // flag, because each is copied into the model below.
-                UrlData url = this.UrlProvider.GetMasterUrlData(contentRefence, language, new UrlDataLoadOptions() { LoadAlternateLanguageUrls = true, LoadExcludeFromSitemap = true, LoadPreviousUrls = true, LoadSimpleUrls = true }, null);
+                UrlData url = this.UrlProvider.GetMasterUrlData(contentReference, language, new UrlDataLoadOptions() { LoadAlternateLanguageUrls = true, LoadExcludeFromSitemap = true, LoadPreviousUrls = true, LoadSimpleUrls = true }, null);
 
                 // set model
                 model.SelectedNodeUrl = url.RequestUrl;
@@ -108,7 +106,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
                     // Language branches with an external URL are added as extra canonical entries,
                     // each given a leading slash, so "about" becomes "/about".
                     var repo = EPiServer.ServiceLocation.ServiceLocator.Current.GetInstance<EPiServer.IContentRepository>();
-                    var externalUrls = repo.GetLanguageBranches<PageData>(contentRefence).Where(p => !string.IsNullOrWhiteSpace(p.ExternalURL))
+                    var externalUrls = repo.GetLanguageBranches<PageData>(contentReference).Where(p => !string.IsNullOrWhiteSpace(p.ExternalURL))
                         .Select(pi => new UrlData() { Language = pi.Language.Name, RequestUrl = "/" + pi.ExternalURL, CustomSetting = false }).ToList();
                     if (externalUrls != null && externalUrls.Count > 0)
                     {

@@ -32,7 +32,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
         /// </summary>
         public TempUrlsViewModel GetDefaultViewModel(string siteId)
         {
-            TempUrlsViewModel m = new TempUrlsViewModel
+            return new TempUrlsViewModel
             {
                 ButtonFilterText = this.Translate("filter", Global),
                 ButtonAddUrlsText = this.Translate("addUrl"),
@@ -88,8 +88,6 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
                 Update = this.Translate("update"),
                 Cancel = this.Translate("cancel"),
             };
-
-            return m;
         }
 
         /// <summary>

@@ -63,8 +63,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
                 return new UrlTabViewModel { UnsupportedContentType = true, UnsupportedContentTypeMessage = Translate("unsupportedcontenttype") };
             }
 
-            ContentReference nodeContentReference = contentReference;
-            SiteDefinition siteDefinition = _SiteProvider.GetSiteDefinition(nodeContentReference);
+            SiteDefinition siteDefinition = _SiteProvider.GetSiteDefinition(contentReference);
             // URLs are resolved per site, so content outside any site definition cannot be shown.
             if (siteDefinition == null)
             {
@@ -73,8 +72,8 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
 
             // One entry per language version drives both the master URL list and the canonical URL
             // loop below.
-            List<IContent> langVersions = this._contentService.GetContentLanguageVersions(nodeContentReference).OfType<IContent>().ToList();
-            string siteId = _SiteProvider.GetSiteDefinition(nodeContentReference).Name;
+            List<IContent> langVersions = this._contentService.GetContentLanguageVersions(contentReference).OfType<IContent>().ToList();
+            string siteId = _SiteProvider.GetSiteDefinition(contentReference).Name;
 
             var masterUrls = langVersions.Select(p => new UrlData
             {
@@ -157,7 +156,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
                 MasterUrls = masterUrls,
                 PreviousUrls = previousUrls,
                 NodeId = nodeId,
-                Languages = _contentService.GetLanguages(nodeContentReference).ToList(),
+                Languages = _contentService.GetLanguages(contentReference).ToList(),
                 SaveText = Translate("save"),
                 ModalDesc = Translate("modaldesc"),
                 ModalHeadline = Translate("modalheadline"),
@@ -251,8 +250,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
         {
             // The ignoreExpired argument is never passed on; the provider is always called with
             // false.
-            var r = UrlProvider.UrlExist(url, siteId, language, false);
-            return r;
+            return UrlProvider.UrlExist(url, siteId, language, false);
         }
 
 
