@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using EPiServer.ServiceLocation;
 using Microsoft.AspNetCore.Mvc.Rendering;
+using Braverio.SeoManager.Logic.Common;
 using Braverio.SeoManager.Logic.Core;
 using Braverio.SeoManager.Logic.Data;
 using Braverio.SeoManager.Logic.Presentation;
@@ -117,14 +118,14 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
         /// </summary>
         public void DeleteAllCustom301URLs(string pageProvider, string siteId = null)
         {
-            UrlProvider.DeleteDirectlyAllCustomUrlsWithStatus(301, pageProvider, siteId);
+            UrlProvider.DeleteDirectlyAllCustomUrlsWithStatus(Constants.PERMANENT_REDIRECT_301, pageProvider, siteId);
         }
 
         public void DeleteAllCustom301URLsInSelectedLanguage(string pageProvider, string language, string siteId = null)
         {
             // Same status and provider as the method above, but limited to one language: only
             // custom entries (1), and false so the language is not widened to all languages.
-            UrlProvider.DeleteUrls(301, pageProvider, language, siteId, 1, false);
+            UrlProvider.DeleteUrls(Constants.PERMANENT_REDIRECT_301, pageProvider, language, siteId, 1, false);
         }
 
         #endregion

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using EPiServer.ServiceLocation;
+using Braverio.SeoManager.Logic.Common;
 using Braverio.SeoManager.Logic.Core;
 using Braverio.SeoManager.Logic.Data;
 using Braverio.SeoManager.Logic.Presentation;
@@ -119,7 +120,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
                 // A gone (410) entry is not just edited. It and every entry sharing its node are
                 // turned into redirects, and language, site and preserve settings are left
                 // unchanged on that path.
-                if (urlData.HttpStatus == 410)
+                if (urlData.HttpStatus == Constants.GONE_410)
                 {
                     Redirect410Url(urlData, nodeId, redirectUrl);
                 }
@@ -164,9 +165,9 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
             if (!string.IsNullOrEmpty(goneMasterUrlData.NodeId))
             {
                 //Get the redirects
-                redirectUrlsToSave = UrlProvider.GetUrlData(new SearchUrlRequest {NodeId = goneMasterUrlData.NodeId ,HttpStatus = HttpContextHelper.Current.Request.Query["status"] == "302" ? 302 : 301 }).ToList();
+                redirectUrlsToSave = UrlProvider.GetUrlData(new SearchUrlRequest {NodeId = goneMasterUrlData.NodeId ,HttpStatus = HttpContextHelper.Current.Request.Query["status"] == "302" ? Constants.TEMP_REDIRECT_302 : Constants.PERMANENT_REDIRECT_301 }).ToList();
                 //Get the masters
-                masterUrlsToSave = UrlProvider.GetUrlData(new SearchUrlRequest { NodeId = goneMasterUrlData.NodeId, HttpStatus = 200 }).ToList();
+                masterUrlsToSave = UrlProvider.GetUrlData(new SearchUrlRequest { NodeId = goneMasterUrlData.NodeId, HttpStatus = Constants.OK_200 }).ToList();
             }
 
             //Remember to do the gone url!
@@ -194,7 +195,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
         /// </summary>
         private void TransformToUrl(UrlData urlToTransform, string redirectNodeId, string redirectUrl)
         {
-            urlToTransform.HttpStatus = HttpContextHelper.Current.Request.Query["status"] == "302" ? 302 : 301;
+            urlToTransform.HttpStatus = HttpContextHelper.Current.Request.Query["status"] == "302" ? Constants.TEMP_REDIRECT_302 : Constants.PERMANENT_REDIRECT_301;
             urlToTransform.IsMaster = false;
             urlToTransform.CustomSetting = true;
             urlToTransform.RedirectUrl = redirectUrl;

@@ -4,6 +4,7 @@ using System.Collections.Specialized;
 using System.Data;
 using System.Linq;
 using System.Net;
+using Braverio.SeoManager.Logic.Common;
 using Braverio.SeoManager.Logic.Core;
 using Braverio.SeoManager.Logic.Data;
 using Braverio.SeoManager.Logic.Presentation;
@@ -70,7 +71,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
 
             // For a 410 address the address field is hidden and shown as text instead, appended to
             // the site label, and any "404" in the headline becomes "410".
-            if (urlType == 410)
+            if (urlType == Constants.GONE_410)
             {
                 model.UrlInputType = "hidden";
                 model.SiteUrlText = model.SiteUrlText + model.UrlDataItem.RequestUrl;
@@ -96,7 +97,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
                     // Address, language and site are only taken from the form for 404 entries;
                     // other statuses keep their stored values and only their metadata is
                     // reconciled.
-                    if (urlData.HttpStatus == 404)
+                    if (urlData.HttpStatus == Constants.NOT_FOUND_404)
                     {
                         urlData.RequestUrl = formState.RequestUrl;
                         urlData.Language = formState.Language;

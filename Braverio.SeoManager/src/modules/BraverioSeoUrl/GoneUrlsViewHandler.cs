@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using EPiServer.ServiceLocation;
+using Braverio.SeoManager.Logic.Common;
 using Braverio.SeoManager.Logic.Core;
 using Braverio.SeoManager.Logic.Data;
 using Braverio.SeoManager.Logic.Presentation;
@@ -130,7 +131,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
         /// </summary>
         public void DeleteAll410URLs(string pageProvider,string siteId = null)
         {
-            UrlProvider.DeleteUrls(410, pageProvider, null, siteId, -1, true);
+            UrlProvider.DeleteUrls(Constants.GONE_410, pageProvider, null, siteId, -1, true);
         }
 
         /// <summary>
@@ -139,7 +140,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
         /// </summary>
         public void DeleteAll410URLsInSelectedLanguage(string pageProvider, string language, string siteId = null)
         {
-            UrlProvider.DeleteUrls(410, pageProvider, language, siteId, -1, false);
+            UrlProvider.DeleteUrls(Constants.GONE_410, pageProvider, language, siteId, -1, false);
         }
     }
 

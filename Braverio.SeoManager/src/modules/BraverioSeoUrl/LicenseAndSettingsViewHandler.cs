@@ -202,12 +202,12 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
             // which case Count keeps its default; statuses outside these five are never reported.
             List<HttpStatusCount> statusCounts = new List<HttpStatusCount>()
             {
-                new HttpStatusCount(){HttpStatus = 200},
-                new HttpStatusCount(){HttpStatus = 301},
-                new HttpStatusCount(){HttpStatus = 302},
+                new HttpStatusCount(){HttpStatus = Constants.OK_200},
+                new HttpStatusCount(){HttpStatus = Constants.PERMANENT_REDIRECT_301},
+                new HttpStatusCount(){HttpStatus = Constants.TEMP_REDIRECT_302},
 
-                new HttpStatusCount(){HttpStatus = 404},
-                new HttpStatusCount(){HttpStatus = 410},
+                new HttpStatusCount(){HttpStatus = Constants.NOT_FOUND_404},
+                new HttpStatusCount(){HttpStatus = Constants.GONE_410},
             };
 
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using EPiServer.ServiceLocation;
+using Braverio.SeoManager.Logic.Common;
 using Braverio.SeoManager.Logic.Core;
 using Braverio.SeoManager.Logic.Data;
 using Braverio.SeoManager.Logic.Presentation;
@@ -85,12 +86,12 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
         /// </summary>
         public void DeleteAll404URLs(string pageProvider, string siteId = null)
         {
-            UrlProvider.DeleteUrls(404, pageProvider, null, siteId, -1, true);
+            UrlProvider.DeleteUrls(Constants.NOT_FOUND_404, pageProvider, null, siteId, -1, true);
         }
 
         public void DeleteAll404URLsInSelectedLanguage(string pageProvider, string language, string siteId = null)
         {
-            UrlProvider.DeleteUrls(404, pageProvider, language, siteId, -1, false);
+            UrlProvider.DeleteUrls(Constants.NOT_FOUND_404, pageProvider, language, siteId, -1, false);
         }
     }
 

@@ -1,5 +1,6 @@
 using EPiServer.Core;
 using EPiServer.ServiceLocation;
+using Braverio.SeoManager.Logic.Common;
 using Braverio.SeoManager.Logic.Core;
 using Braverio.SeoManager.Logic.Data;
 using Braverio.SeoManager.Logic.Presentation;
@@ -105,7 +106,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
         /// <param name="siteId">Id of the site we are deleting URL's in</param>
         public void DeleteAllTemp302URLs(string pageProvider, string siteId = null)
         {
-            this.UrlProvider.DeleteDirectlyAllCustomUrlsWithStatus(302, pageProvider, siteId);
+            this.UrlProvider.DeleteDirectlyAllCustomUrlsWithStatus(Constants.TEMP_REDIRECT_302, pageProvider, siteId);
         }
 
         /// <summary>
@@ -118,7 +119,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
         {
             // The language-scoped delete goes through DeleteUrls with status 302 and the fixed
             // arguments 1 and false; these are passed exactly as the provider expects them.
-            this.UrlProvider.DeleteUrls(302, pageProvider, language, siteId, 1, false);
+            this.UrlProvider.DeleteUrls(Constants.TEMP_REDIRECT_302, pageProvider, language, siteId, 1, false);
         }
     }
     /// <summary>

@@ -88,7 +88,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
             List<UrlData> previousUrls = this.AdminManager.AddHostToURLs(this.UrlProvider.GetUrlData(new SearchUrlRequest()
             {
                 NodeId = nodeId,
-                HttpStatus = 301,
+                HttpStatus = Constants.PERMANENT_REDIRECT_301,
             }).ToList()).ToList();
 
             var totalCanUrls = new List<UrlData>();
@@ -166,7 +166,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
                 LanguageTranslations = GetLanguageTranslations(),
                 SiteTreeNotGeneratedErrorMessage = Translate("sitetreenotgenerated", Global),
                 PatternLinkWarning = Translate("patternlinkwarning"),
-                UrlPatternValidationError = string.Format("{0}{1}. (< 255)", Translate("urlpatternvalidationerror"), "A-Z, a-z, -, _"),
+                UrlPatternValidationError = string.Format("{0}{1}. (< 255)", Translate("urlpatternvalidationerror"), Constants.UrlAllowedCharactersFriendly),
                 RequiredFieldError = Translate("requiredfielderror"),
                 DisableCanonicalUrl = ((page != null) && (page.IsPendingPublish || !page.QueryDistinctAccess(AccessLevel.Edit))),
                 AreYouSure = Translate("areyousure"),
@@ -190,7 +190,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
             {
                 RequestUrl = requestUrl,
                 CustomSetting = true,
-                HttpStatus = 200,
+                HttpStatus = Constants.OK_200,
                 NodeId = nodeId,
                 SiteId = siteId,
                 Language = language
@@ -222,7 +222,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
                 // URL is kept.
                 if (canurlData != null) urldata.RedirectUrl = canurlData.RequestUrl;
 
-                urldata.HttpStatus = 301;
+                urldata.HttpStatus = Constants.PERMANENT_REDIRECT_301;
 
                 this.UrlProvider.SaveUrlData(urldata);
 
