@@ -21,7 +21,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
 		protected LinkButton lbDisable;
 		protected Label UserMessage;
 
-		public AdminDefault() : base("Start")
+		public AdminDefault() : base(Start)
 		{
 			if (ViewHandler == null)
 			{

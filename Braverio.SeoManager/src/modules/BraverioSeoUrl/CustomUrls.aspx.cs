@@ -31,7 +31,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
         /// runs, such as a test double, is kept.
         /// </summary>
         public CustomUrls()
-            :base ("301")
+            :base (P301)
         {
             if (ViewHandler == null)
             {

@@ -36,7 +36,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
         }
 
         public GoneUrls()
-            : base("410")
+            : base(P410)
         {
             if (ViewHandler == null)
                 ViewHandler = ServiceLocator.Current.GetInstance<IGoneUrlsViewHandler>();

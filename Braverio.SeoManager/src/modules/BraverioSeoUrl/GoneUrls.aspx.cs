@@ -21,8 +21,8 @@ using EPiServer.Web.PageExtensions;
 namespace Braverio.SeoManager.modules.BraverioSeoUrl
 {
     /// <summary>
-    /// The "410" passed to the base page marks this as the gone-URLs admin page. Only
-    /// administrators can open it.
+    /// The "410" page name (P410) passed to the base page marks this as the gone-URLs admin
+    /// page. Only administrators can open it.
     /// </summary>
     [GuiPlugIn(RequiredAccess = EPiServer.Security.AccessLevel.Administer)]
     public class GoneUrls : BaseAdminPage
@@ -66,7 +66,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
         }
 
         public GoneUrls()
-            : base("410")
+            : base(P410)
         {
             if (ViewHandler == null)
                 ViewHandler = ServiceLocator.Current.GetInstance<IGoneUrlsViewHandler>();

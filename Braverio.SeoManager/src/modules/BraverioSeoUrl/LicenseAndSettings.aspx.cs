@@ -176,7 +176,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
         public List<HttpStatusCount> HSC { get; set; }
 
         public LicenseAndSettings()
-            : base("Sett")
+            : base(Settings)
         {
             if (ViewHandler == null)
             {

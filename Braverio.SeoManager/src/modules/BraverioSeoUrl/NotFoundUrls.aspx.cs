@@ -47,7 +47,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
         }
 
         public NotFoundUrls()
-            : base("404")
+            : base(P404)
         {
             if (ViewHandler == null)
                 ViewHandler = ServiceLocator.Current.GetInstance<INotFoundUrlsViewHandler>();

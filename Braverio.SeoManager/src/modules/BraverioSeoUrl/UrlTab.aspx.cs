@@ -155,7 +155,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
                 btnAddCanonicalUrl.Text = btnAddCanonicalUrl.ToolTip = ViewModel.AddUrlText;
 
                 resultUrlRegexVal.ErrorMessage = ViewModel.UrlPatternValidationError;
-                resultUrlRegexVal.ValidationExpression = @"^[A-Za-z0-9\-_~/\.]{1,255}$";
+                resultUrlRegexVal.ValidationExpression = Logic.Common.Constants.UrlRegex;
                 resultUrlReqVal.ErrorMessage = ViewModel.RequiredFieldError;
                 resultUrlRegexVal.Enabled = false;
 

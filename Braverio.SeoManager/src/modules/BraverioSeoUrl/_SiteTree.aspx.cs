@@ -29,7 +29,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
         protected PagePicker PagePicker;
 
         public SiteTree()
-            : base("View")
+            : base(View)
         {
         }
 

@@ -35,7 +35,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl.UserControls
             {
                 // Kept so that tab links built by the view pass the same handler name on to the
                 // next page.
-                PNQuery = $"?{"pn"}={Request.QueryString["pn"]}";
+                PNQuery = $"?{Constants.ProviderNameKey}={Request.QueryString["pn"]}";
                 try
                 {
                     ViewHandler =
