@@ -94,10 +94,10 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
 			var braverioDatabaseProvider = ServiceLocator.Current.GetInstance<IBraverioDatabaseProvider>();
 			var configurationProvider = ServiceLocator.Current.GetInstance<IConfigurationProvider>();
 
-			var cs = ServiceLocator.Current.GetInstance<Logic.Common.Configuration.IConfigSettingsHandler>();
-			cs.PackagingConfiguration = ServiceLocator.Current.GetInstance<EPiServer.Packaging.Configuration.IPackagingConfiguration>();
+			var configSettingsHandler = ServiceLocator.Current.GetInstance<Logic.Common.Configuration.IConfigSettingsHandler>();
+			configSettingsHandler.PackagingConfiguration = ServiceLocator.Current.GetInstance<EPiServer.Packaging.Configuration.IPackagingConfiguration>();
 
-			configurationProvider.BraverioConfigurationXDocument = cs.GetBraverioConfigurationXDocument();
+			configurationProvider.BraverioConfigurationXDocument = configSettingsHandler.GetBraverioConfigurationXDocument();
 			configurationProvider.AddBraverioSectionGroupDefinition();
 
 

@@ -136,9 +136,9 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
             // stays in its column. For example, a request URL "a,b" with redirect "c" gives two fields.
             Response.Write("RequestURL,RedirectURL\r\n");
             var sb = new System.Text.StringBuilder();
-            foreach (var urlm in result)
+            foreach (var url in result)
             {
-                sb.AppendFormat("\"{0}\",\"{1}\"\r\n", urlm.RequestUrl?.Replace("\"", "\"\""), urlm.RedirectUrl?.Replace("\"", "\"\""));
+                sb.AppendFormat("\"{0}\",\"{1}\"\r\n", url.RequestUrl?.Replace("\"", "\"\""), url.RedirectUrl?.Replace("\"", "\"\""));
             }
 
             Response.Write(sb.ToString());
@@ -177,10 +177,10 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
 
         protected void InitializeTableView()
         {
-            // True means the user lacks delete rights, despite the variable name; in that case all
-            // delete buttons and the delete column heading are hidden.
-            bool haveDeleteRights = NotHaveRights(P301Del);
-            if (haveDeleteRights)
+            // True means the user lacks delete rights; in that case all delete buttons and the
+            // delete column heading are hidden.
+            bool noDeleteRights = NotHaveRights(P301Del);
+            if (noDeleteRights)
             {
                 btnDeleteAll.Visible = false;
                 btnDeleteAllLanguage.Visible = false;
@@ -251,14 +251,14 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
             }
 
             int hits = 0;
-            string ngnLanguageName = Request.QueryString["pn"];
+            string providerName = Request.QueryString["pn"];
             // A blank "pn" value is sent as null rather than an empty string.
-            if (string.IsNullOrWhiteSpace(ngnLanguageName))
+            if (string.IsNullOrWhiteSpace(providerName))
             {
-                ngnLanguageName = null;
+                providerName = null;
             }
 
-            ViewModel.Urls = UrlProvider.GetCustomUrlDatasLINQ(languageId, filter, facetValue, numberOfHits, SessionHandler.SelectedSite, out hits, ngnLanguageName , Skip, 301).ToList();
+            ViewModel.Urls = UrlProvider.GetCustomUrlDatasLINQ(languageId, filter, facetValue, numberOfHits, SessionHandler.SelectedSite, out hits, providerName , Skip, 301).ToList();
 
             rptCustomUrls.DataSource = AdminManager.AddHostToURLs(ViewModel.Urls);
             rptCustomUrls.DataBind();

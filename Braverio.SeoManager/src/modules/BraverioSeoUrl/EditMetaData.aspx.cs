@@ -250,9 +250,9 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
             return editList;
         }
 
-        private bool AlreadyExists(IEnumerable<EditMetaDataRow> dataExtList, string s)
+        private bool AlreadyExists(IEnumerable<EditMetaDataRow> dataExtList, string name)
         {
-            return dataExtList.Any(row => row.Name == s);
+            return dataExtList.Any(row => row.Name == name);
         }
     }
 }

@@ -126,11 +126,11 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
             this.rptGoneUrls.DataSource = AdminManager.AddHostToURLs(ViewModel.GoneUrls);
             this.rptGoneUrls.DataBind();
 
-            var hitsText = Skip + numberOfHits;
-            if (hitsText > totalNumber)
-                hitsText = totalNumber;
+            var endOfRange = Skip + numberOfHits;
+            if (endOfRange > totalNumber)
+                endOfRange = totalNumber;
 
-            ViewModel.HitsText = string.Format(ViewModel.HitsRangeText, Skip + 1, hitsText, totalNumber);
+            ViewModel.HitsText = string.Format(ViewModel.HitsRangeText, Skip + 1, endOfRange, totalNumber);
         }
 
         protected void btnImport_OnClick(object sender, EventArgs e)
@@ -271,11 +271,11 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
                 rptGonePaging.DataBind();
                 ((LinkButton)this.rptGonePaging.Items[0].FindControl("lbP")).CssClass = "sel";
 
-                var hitsText = Skip + numberOfHits;
-                if (hitsText > totalNumber)
-                    hitsText = totalNumber;
+                var endOfRange = Skip + numberOfHits;
+                if (endOfRange > totalNumber)
+                    endOfRange = totalNumber;
 
-                ViewModel.HitsText = string.Format(ViewModel.HitsRangeText, Skip + 1, hitsText, totalNumber);
+                ViewModel.HitsText = string.Format(ViewModel.HitsRangeText, Skip + 1, endOfRange, totalNumber);
             }
             else
             {

@@ -210,9 +210,9 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
 
             // A true result means the user lacks the 410 delete right, so all delete controls are
             // hidden.
-            var showControls = NotHaveRights(P410Del);
+            var noDeleteRights = NotHaveRights(P410Del);
 
-            if(showControls)
+            if(noDeleteRights)
             {
                 btnDeleteAll.Visible = false;
                 btnDeleteAllLanguage.Visible = false;

@@ -349,33 +349,33 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
 
         private void BindRegexURLs()
         {
-            var iup = ServiceLocator.Current.GetInstance<IUrlProvider>();
-            rptRegexURLs.DataSource = iup.GetRegExURLs(SessionHandler.SelectedSite);
+            var urlProvider = ServiceLocator.Current.GetInstance<IUrlProvider>();
+            rptRegexURLs.DataSource = urlProvider.GetRegExURLs(SessionHandler.SelectedSite);
             rptRegexURLs.DataBind();
         }
 
         protected void SaveSettings_OnClick(object sender, EventArgs e)
         {
             // Save row values ...
-            List<string> buVal = HandleEditIgnoreUrlRows(-1);
-            Dictionary<string, string> dicVal = HandleIgnoredPatternRows(-1);
-            SaveSettingsToDds(buVal, dicVal);
+            List<string> ignoredUrls = HandleEditIgnoreUrlRows(-1);
+            Dictionary<string, string> ignoredPatterns = HandleIgnoredPatternRows(-1);
+            SaveSettingsToDds(ignoredUrls, ignoredPatterns);
         }
 
         protected void btnExport_OnClick(object sender, EventArgs e)
         {
-            var mdi = new UrlDataBackup();
-            var rep = ServiceLocator.Current.GetInstance<IUrlProvider>();
-            mdi.UrlDatas = rep.GetAll().ToList();
+            var backup = new UrlDataBackup();
+            var urlProvider = ServiceLocator.Current.GetInstance<IUrlProvider>();
+            backup.UrlDatas = urlProvider.GetAll().ToList();
 
             Response.ClearContent();
             Response.ClearHeaders();
             Response.Buffer = true;
             Response.ContentType = "text/xml";
             Response.AddHeader("Content-Disposition", "attachment; filename=SEOManagerURLs.xml");
-            var ser = new XmlSerializer(typeof(UrlDataBackup));
+            var serializer = new XmlSerializer(typeof(UrlDataBackup));
             var writer = new StreamWriter(Response.OutputStream);
-            ser.Serialize(writer, mdi);
+            serializer.Serialize(writer, backup);
             writer.Close();
             Response.Flush();
             Response.End();
@@ -383,8 +383,8 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
 
         protected void btnExportQuick_OnClick(object sender, EventArgs e)
         {
-            var rep = ServiceLocator.Current.GetInstance<IUrlRepository>();
-            var xml = rep.GetAllURLsAsXML();
+            var urlRepository = ServiceLocator.Current.GetInstance<IUrlRepository>();
+            var xml = urlRepository.GetAllURLsAsXML();
             xml = Regex.Replace(xml, " Id=\"[^\"]+\"", "");
             xml = Regex.Replace(xml, " StoreId=\"[^\"]+\"", "");
             xml = Regex.Replace(xml, " ExternalId=\"[^\"]+\"", "");
@@ -411,19 +411,19 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
             {
                 try
                 {
-                    var ser = new XmlSerializer(typeof(UrlDataBackup));
-                    UrlDataBackup mdi = (UrlDataBackup)ser.Deserialize(fileUpload.FileContent);
+                    var serializer = new XmlSerializer(typeof(UrlDataBackup));
+                    UrlDataBackup backup = (UrlDataBackup)serializer.Deserialize(fileUpload.FileContent);
 
-                    var rep = ServiceLocator.Current.GetInstance<IUrlProvider>();
+                    var urlProvider = ServiceLocator.Current.GetInstance<IUrlProvider>();
 
                     int count = 0;
-                    foreach (var urldata in mdi.UrlDatas)
+                    foreach (var urldata in backup.UrlDatas)
                     {
-                        rep.SaveUrlData(urldata);
+                        urlProvider.SaveUrlData(urldata);
                         count++;
                     }
 
-                    rep.ClearCacheForUrlProvider();
+                    urlProvider.ClearCacheForUrlProvider();
 
                     lblMessage.Text = string.Format(ViewModel.UrlImported, count);
                 }
@@ -457,8 +457,8 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
                     {
                         var count = BigTableHandler.QuickImport(content);
 
-                        var iup = ServiceLocator.Current.GetInstance<IUrlProvider>();
-                        iup.ClearCacheForUrlProvider();
+                        var urlProvider = ServiceLocator.Current.GetInstance<IUrlProvider>();
+                        urlProvider.ClearCacheForUrlProvider();
                         sw.Stop();
 
                         lblMessage.Text = string.Format(ViewModel.UrlImportedQuick, count, sw.ElapsedMilliseconds);
@@ -557,11 +557,11 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
 
                 if (!key.ToString().StartsWith("IgnoredUrls")) continue;
 
-                var currRowIndx = Convert.ToInt32(key.ToString().Replace("IgnoredUrls", ""));
+                var rowIndex = Convert.ToInt32(key.ToString().Replace("IgnoredUrls", ""));
 
-                if (ignoreUrlId != currRowIndx)
+                if (ignoreUrlId != rowIndex)
                 {
-                    allIgnoreUrls.Add(Request.Form["IgnoredUrls" + currRowIndx]);
+                    allIgnoreUrls.Add(Request.Form["IgnoredUrls" + rowIndex]);
                 }
             }
 
@@ -577,17 +577,17 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
         {
             int ignoreUrlId = Convert.ToInt32(e.CommandArgument);
 
-            List<string> buVal = HandleEditIgnoreUrlRows(ignoreUrlId);
-            Dictionary<string, string> dicVal = HandleIgnoredPatternRows(-1);
-            SaveSettingsToDds(buVal, dicVal);
+            List<string> ignoredUrls = HandleEditIgnoreUrlRows(ignoreUrlId);
+            Dictionary<string, string> ignoredPatterns = HandleIgnoredPatternRows(-1);
+            SaveSettingsToDds(ignoredUrls, ignoredPatterns);
         }
 
         protected void AddIgnoredLinkButton_OnClick(object sender, EventArgs e)
         {
             // Save row values ...
-            List<string> buVal = HandleEditIgnoreUrlRows(-1);
-            Dictionary<string, string> dicVal = HandleIgnoredPatternRows(-1);
-            SaveSettingsToDds(buVal, dicVal);
+            List<string> ignoredUrls = HandleEditIgnoreUrlRows(-1);
+            Dictionary<string, string> ignoredPatterns = HandleIgnoredPatternRows(-1);
+            SaveSettingsToDds(ignoredUrls, ignoredPatterns);
         }
 
         private Dictionary<string, string> HandleIgnoredPatternRows(int ignoreUrlId)
@@ -612,11 +612,11 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
 
                 if (!key.ToString().StartsWith("IgnoredPatternValue")) continue;
 
-                var curRowIndWay = Convert.ToInt32(key.ToString().Replace("IgnoredPatternValue", ""));
+                var rowIndex = Convert.ToInt32(key.ToString().Replace("IgnoredPatternValue", ""));
 
-                if (ignoreUrlId != curRowIndWay && !allIgnoredPatterns.ContainsKey(Request.Form["IgnoredPatternName" + curRowIndWay]))
+                if (ignoreUrlId != rowIndex && !allIgnoredPatterns.ContainsKey(Request.Form["IgnoredPatternName" + rowIndex]))
                 {
-                    allIgnoredPatterns.Add(Request.Form["IgnoredPatternName" + curRowIndWay], Request.Form["IgnoredPatternValue" + curRowIndWay]);
+                    allIgnoredPatterns.Add(Request.Form["IgnoredPatternName" + rowIndex], Request.Form["IgnoredPatternValue" + rowIndex]);
                 }
             }
 
@@ -637,23 +637,23 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
         {
             int ignoreUrlId = Convert.ToInt32(e.CommandArgument);
 
-            List<string> buVal = HandleEditIgnoreUrlRows(-1);
-            Dictionary<string, string> dicVal = HandleIgnoredPatternRows(ignoreUrlId);
-            SaveSettingsToDds(buVal, dicVal);
+            List<string> ignoredUrls = HandleEditIgnoreUrlRows(-1);
+            Dictionary<string, string> ignoredPatterns = HandleIgnoredPatternRows(ignoreUrlId);
+            SaveSettingsToDds(ignoredUrls, ignoredPatterns);
         }
 
         protected void AddIgnoredPatternLinkButton_OnClick(object sender, EventArgs e)
         {
             // Save row values ...
-            List<string> buVal = HandleEditIgnoreUrlRows(-1);
-            Dictionary<string, string> dicVal = HandleIgnoredPatternRows(-1);
-            SaveSettingsToDds(buVal, dicVal);
+            List<string> ignoredUrls = HandleEditIgnoreUrlRows(-1);
+            Dictionary<string, string> ignoredPatterns = HandleIgnoredPatternRows(-1);
+            SaveSettingsToDds(ignoredUrls, ignoredPatterns);
         }
 
         protected void DeleteSiteUrls(object sender, EventArgs e)
         {
-            bool mRetVal = ViewHandler.DeleteSiteTreeUrls();
-            if (mRetVal)
+            bool deleted = ViewHandler.DeleteSiteTreeUrls();
+            if (deleted)
                 UserMessage.Text = "<p>" + ViewModel.ResultDeletedText + "</p>";
             else
                 UserMessage.Text = "<p>" + ViewModel.ErrDeletedText + "</p>";
@@ -661,7 +661,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
 
         public void AddUrlData(string requestUrl, string redirectUrl, string siteId, int status)
         {
-            UrlData mUrlData = new UrlData
+            UrlData urlData = new UrlData
             {
                 RequestUrl = requestUrl,
                 RedirectUrl = redirectUrl,
@@ -670,15 +670,15 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
                 SiteId = siteId,
                 Language = "en"
             };
-            var iup = ServiceLocator.Current.GetInstance<IUrlProvider>();
-            iup.SaveUrlDataWithCollideCheck(mUrlData, true, true);
-            iup.ClearSettingsRegexesCache(siteId);
+            var urlProvider = ServiceLocator.Current.GetInstance<IUrlProvider>();
+            urlProvider.SaveUrlDataWithCollideCheck(urlData, true, true);
+            urlProvider.ClearSettingsRegexesCache(siteId);
         }
 
         public void UpdateUrlData(int urlId, string requestUrl, string redirectUrl, int status)
         {
-            var iup = ServiceLocator.Current.GetInstance<IUrlProvider>();
-            UrlData urlData = iup.GetUrlData(urlId);
+            var urlProvider = ServiceLocator.Current.GetInstance<IUrlProvider>();
+            UrlData urlData = urlProvider.GetUrlData(urlId);
 
             if (urlData != null)
             {
@@ -686,12 +686,12 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
                 urlData.RedirectUrl = redirectUrl;
                 urlData.HttpStatus = status;
 
-                iup.SaveUrlData(urlData);
-                iup.ClearSettingsRegexesCache(SessionHandler.SelectedSite);
+                urlProvider.SaveUrlData(urlData);
+                urlProvider.ClearSettingsRegexesCache(SessionHandler.SelectedSite);
             }
         }
 
-        protected void lbAddClick(object sended, EventArgs e)
+        protected void lbAddClick(object sender, EventArgs e)
         {
             AddUrlData(tbInput.Text, tbOutput.Text, SessionHandler.SelectedSite, Convert.ToInt32(ddlStatus.SelectedValue));
             BindRegexURLs();
@@ -699,9 +699,9 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
 
         protected void btnRemoveClick(object sender, CommandEventArgs e)
         {
-            var iup = ServiceLocator.Current.GetInstance<IUrlProvider>();
-            iup.DeleteUrlData(Convert.ToInt32(e.CommandArgument));
-            iup.ClearSettingsRegexesCache(SessionHandler.SelectedSite);
+            var urlProvider = ServiceLocator.Current.GetInstance<IUrlProvider>();
+            urlProvider.DeleteUrlData(Convert.ToInt32(e.CommandArgument));
+            urlProvider.ClearSettingsRegexesCache(SessionHandler.SelectedSite);
             BindRegexURLs();
         }
 

@@ -218,11 +218,11 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
             this.rptNotFoundUrls.DataSource = AdminManager.AddHostToURLs(ViewModel.NotFoundUrls);
             this.rptNotFoundUrls.DataBind();
 
-            var hitsText = Skip + numberOfHits;
-            if (hitsText > totalNumber)
-                hitsText = totalNumber;
+            var endOfRange = Skip + numberOfHits;
+            if (endOfRange > totalNumber)
+                endOfRange = totalNumber;
 
-            ViewModel.HitsText = string.Format(ViewModel.HitsRangeText, Skip + 1, hitsText, totalNumber);
+            ViewModel.HitsText = string.Format(ViewModel.HitsRangeText, Skip + 1, endOfRange, totalNumber);
         }
 
         protected void MakePager(int totalNumber)
@@ -235,11 +235,11 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
 
                 ((LinkButton)this.rptPaging.Items[0].FindControl("lbP")).CssClass = "sel";
 
-                var hitsText = Skip + numberOfHits;
-                if (hitsText > totalNumber)
-                    hitsText = totalNumber;
+                var endOfRange = Skip + numberOfHits;
+                if (endOfRange > totalNumber)
+                    endOfRange = totalNumber;
 
-                ViewModel.HitsText = string.Format(ViewModel.HitsRangeText, Skip + 1, hitsText, totalNumber);
+                ViewModel.HitsText = string.Format(ViewModel.HitsRangeText, Skip + 1, endOfRange, totalNumber);
             }
             else
             {

@@ -182,9 +182,9 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl {
             if (language != SessionHandler.SelectedLanguage) SessionHandler.SelectedLanguage = language;
 			
 			var totalNumberOfHits = 0;
-			var siteId = Request.QueryString["pn"];
-			if (string.IsNullOrWhiteSpace( siteId )) {
-				siteId = null;
+			var providerName = Request.QueryString["pn"];
+			if (string.IsNullOrWhiteSpace( providerName )) {
+				providerName = null;
 			}
 			// Get Urls
 		    ViewModel.Urls = UrlProvider.GetCustomUrlDatas(
@@ -194,7 +194,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl {
                 numberOfHits,
                 SessionHandler.SelectedSite,
                 out totalNumberOfHits,
-                siteId,
+                providerName,
                 Skip,
                 302).ToList();
 
@@ -208,14 +208,14 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl {
 					rptPaging.DataSource = Enumerable.Range( 1, (int)Math.Ceiling( totalNumberOfHits / 50.0 ) );
 					rptPaging.DataBind();
 
-					var invisibleButton1 = (LinkButton)rptPaging.Items[0].FindControl( "lbP" );
-					invisibleButton1.CssClass = "sel";
+					var firstButton = (LinkButton)rptPaging.Items[0].FindControl( "lbP" );
+					firstButton.CssClass = "sel";
 				}
-				var hits = ( Skip + numberOfHits);
-				if (hits > totalNumberOfHits) {
-					hits = totalNumberOfHits;
+				var endOfRange = ( Skip + numberOfHits);
+				if (endOfRange > totalNumberOfHits) {
+					endOfRange = totalNumberOfHits;
 				}
-				ViewModel.HitsText = String.Format( ViewModel.HitsRangeText, Skip + 1, hits, totalNumberOfHits );
+				ViewModel.HitsText = String.Format( ViewModel.HitsRangeText, Skip + 1, endOfRange, totalNumberOfHits );
 			}
 			else {
 				rptPaging.Visible = false;
@@ -224,10 +224,10 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl {
 		}
 
 		protected void ItemCommand( Object sender, RepeaterCommandEventArgs e ) {
-			var invisibleButton = (LinkButton)rptPaging.Items[SelectedPage].FindControl( "lbP" );
-			invisibleButton.CssClass = "";
-			var visibleButton = (LinkButton)e.CommandSource;
-			visibleButton.CssClass = "sel";
+			var previousButton = (LinkButton)rptPaging.Items[SelectedPage].FindControl( "lbP" );
+			previousButton.CssClass = "";
+			var selectedButton = (LinkButton)e.CommandSource;
+			selectedButton.CssClass = "sel";
 
 			SelectedPage = Convert.ToInt32( e.CommandArgument ) - 1;
 			Skip = SelectedPage * numberOfHits;
@@ -300,37 +300,37 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl {
 		protected void lbUpdate_Click( object sender, EventArgs e ) {
 			if (ddlPreserve.SelectedValue != "") {
 				var allColumns = DDSMapper.Columns.Count;
-				const int sixZeroTwo = 302;
+				const int urlType = 302;
 				switch (ddlPreserve.SelectedValue) {
 					case "0":
-						BigTableHandler.UpdatePreservingOfQueryStrings( SessionHandler.SelectedSite, true, false, sixZeroTwo );
+						BigTableHandler.UpdatePreservingOfQueryStrings( SessionHandler.SelectedSite, true, false, urlType );
 						break;
 					case "1":
-						BigTableHandler.UpdatePreservingOfQueryStrings( SessionHandler.SelectedSite, true, true, sixZeroTwo );
+						BigTableHandler.UpdatePreservingOfQueryStrings( SessionHandler.SelectedSite, true, true, urlType );
 						break;
 					case "2":
-						BigTableHandler.UpdatePreservingOfQueryStrings( SessionHandler.SelectedSite, true, false, sixZeroTwo, SessionHandler.SelectedLanguage );
+						BigTableHandler.UpdatePreservingOfQueryStrings( SessionHandler.SelectedSite, true, false, urlType, SessionHandler.SelectedLanguage );
 						break;
 					case "3":
-						BigTableHandler.UpdatePreservingOfQueryStrings( SessionHandler.SelectedSite, true, true, sixZeroTwo, SessionHandler.SelectedLanguage );
+						BigTableHandler.UpdatePreservingOfQueryStrings( SessionHandler.SelectedSite, true, true, urlType, SessionHandler.SelectedLanguage );
 						break;
 					case "4":
-						BigTableHandler.UpdatePreservingOfQueryStrings( SessionHandler.SelectedSite, true, false, sixZeroTwo, SessionHandler.SelectedLanguage, GetSelectedNodeIds() );
+						BigTableHandler.UpdatePreservingOfQueryStrings( SessionHandler.SelectedSite, true, false, urlType, SessionHandler.SelectedLanguage, GetSelectedNodeIds() );
 						break;
 					case "5":
-						BigTableHandler.UpdatePreservingOfQueryStrings( SessionHandler.SelectedSite, false, false, sixZeroTwo );
+						BigTableHandler.UpdatePreservingOfQueryStrings( SessionHandler.SelectedSite, false, false, urlType );
 						break;
 					case "6":
-						BigTableHandler.UpdatePreservingOfQueryStrings( SessionHandler.SelectedSite, false, true, sixZeroTwo );
+						BigTableHandler.UpdatePreservingOfQueryStrings( SessionHandler.SelectedSite, false, true, urlType );
 						break;
 					case "7":
-						BigTableHandler.UpdatePreservingOfQueryStrings( SessionHandler.SelectedSite, false, false, sixZeroTwo, SessionHandler.SelectedLanguage );
+						BigTableHandler.UpdatePreservingOfQueryStrings( SessionHandler.SelectedSite, false, false, urlType, SessionHandler.SelectedLanguage );
 						break;
 					case "8":
-						BigTableHandler.UpdatePreservingOfQueryStrings( SessionHandler.SelectedSite, false, true, sixZeroTwo, SessionHandler.SelectedLanguage );
+						BigTableHandler.UpdatePreservingOfQueryStrings( SessionHandler.SelectedSite, false, true, urlType, SessionHandler.SelectedLanguage );
 						break;
 					case "9":
-						BigTableHandler.UpdatePreservingOfQueryStrings( SessionHandler.SelectedSite, false, false, sixZeroTwo, SessionHandler.SelectedLanguage, GetSelectedNodeIds() );
+						BigTableHandler.UpdatePreservingOfQueryStrings( SessionHandler.SelectedSite, false, false, urlType, SessionHandler.SelectedLanguage, GetSelectedNodeIds() );
 						break;
 				}
 				lblPreserve.Visible = true;
