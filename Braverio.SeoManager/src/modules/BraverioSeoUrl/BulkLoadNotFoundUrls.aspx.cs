@@ -19,7 +19,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
         {
             if (ViewHandler == null)
             {
-                ViewHandler = (IBulkLoadNotFoundUrlsViewHandler)ServiceLocator.Current.GetInstance<IBulkLoadNotFoundUrlsViewHandler>();
+                ViewHandler = ServiceLocator.Current.GetInstance<IBulkLoadNotFoundUrlsViewHandler>();
             }
         }
 
@@ -129,7 +129,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
 
         protected void commitFileImport_OnClick(object sender, EventArgs e)
         {
-            var result = ViewState["BulkLoad404TemporaryStorage"] as BulkLoadResponse; ;
+            var result = ViewState["BulkLoad404TemporaryStorage"] as BulkLoadResponse;
             var listToShow = this.ViewHandler.ConvertToUrlDatas(
                 result.UrlsPairs,
                 SessionHandler.SelectedLanguage,

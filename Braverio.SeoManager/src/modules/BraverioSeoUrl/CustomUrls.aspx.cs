@@ -20,9 +20,8 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
     public partial class CustomUrls : BaseAdminPage
     {
         /// <summary>
-        /// Page size for the list and for the Skip offset used by paging; the page count in
-        /// BindCustomUrlsHits divides by a literal 50, so changing this alone makes the pager and
-        /// the page size disagree.
+        /// Page size for the list, for the Skip offset used by paging and for the page count in
+        /// BindCustomUrlsHits.
         /// </summary>
         private const int numberOfHits = 50;
 
@@ -275,7 +274,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
 
                     rptPaging.Visible = true;
                     // Example: 101 hits give ceiling(101 / 50) = 3 buttons, numbered 1 to 3.
-                    rptPaging.DataSource = Enumerable.Range(1, (int)Math.Ceiling((double)hits / 50));
+                    rptPaging.DataSource = Enumerable.Range(1, (int)Math.Ceiling((double)hits / numberOfHits));
                     rptPaging.DataBind();
 
                     var linkButton = (LinkButton)rptPaging.Items[0].FindControl("lbP");

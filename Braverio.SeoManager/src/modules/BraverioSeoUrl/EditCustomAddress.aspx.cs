@@ -166,7 +166,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
                         {
                             // Content that is neither a page nor media is linked by id without the
                             // canonical URL check.
-                            txthidSelectedNodeId.Value = content.ContentLink.ID.ToString(); ;
+                            txthidSelectedNodeId.Value = content.ContentLink.ID.ToString();
                         }
                     }
                     else

@@ -23,7 +23,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
         {
             if (ViewHandler == null)
             {
-                ViewHandler = (IGoogleLoadNotFoundUrlsViewHandler)ServiceLocator.Current.GetInstance<IGoogleLoadNotFoundUrlsViewHandler>();
+                ViewHandler = ServiceLocator.Current.GetInstance<IGoogleLoadNotFoundUrlsViewHandler>();
             }
         }
 
@@ -85,7 +85,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
             if (ddlSites.SelectedIndex < 1)
             {
                 rptURLs.Visible = false;
-                litURLs.Text = ViewModel.YouMust; ;
+                litURLs.Text = ViewModel.YouMust;
             }
             else
             {
@@ -137,7 +137,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
                     }
                     else
                     {
-                        litURLs.Text = string.Format(ViewModel.URLsFound, urls.Count); ;
+                        litURLs.Text = string.Format(ViewModel.URLsFound, urls.Count);
                         btnCommit.Enabled = true;
                         rptURLs.Visible = true;
                         rptURLs.DataSource = urls;

@@ -205,7 +205,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl {
 				if (loadPager) {
 					SelectedPage = 0;
 					rptPaging.Visible = true;
-					rptPaging.DataSource = Enumerable.Range( 1, (int)Math.Ceiling( totalNumberOfHits / 50.0 ) );
+					rptPaging.DataSource = Enumerable.Range( 1, (int)Math.Ceiling( totalNumberOfHits / (double)numberOfHits ) );
 					rptPaging.DataBind();
 
 					var firstButton = (LinkButton)rptPaging.Items[0].FindControl( "lbP" );

@@ -46,7 +46,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl.BasePage {
 
 		public static bool NotHaveRights( string pageName ) {
 			try {
-				if (!HttpContext.Current.Request.IsAuthenticated) return true;; // If user is not authenticated no rights in Module
+				if (!HttpContext.Current.Request.IsAuthenticated) return true; // If user is not authenticated no rights in Module
 				var accessRights = AccessRightsHandler.GetAccessRightsForPage( pageName );
 				if (accessRights != null && accessRights.Count > 0) {
 					foreach (var accessRight in accessRights) {
