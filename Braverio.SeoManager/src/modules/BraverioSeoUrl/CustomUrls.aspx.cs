@@ -20,9 +20,8 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
     public partial class CustomUrls : BaseAdminPage
     {
         /// <summary>
-        /// Page size for the list and for the Skip offset used by paging; the page count in
-        /// BindCustomUrlsHits divides by a literal 50, so changing this alone makes the pager and
-        /// the page size disagree.
+        /// Page size for the list, for the Skip offset used by paging and for the page count in
+        /// BindCustomUrlsHits.
         /// </summary>
         private const int numberOfHits = 50;
 
@@ -31,7 +30,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
         /// runs, such as a test double, is kept.
         /// </summary>
         public CustomUrls()
-            :base ("301")
+            :base (P301)
         {
             if (ViewHandler == null)
             {
@@ -136,9 +135,9 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
             // stays in its column. For example, a request URL "a,b" with redirect "c" gives two fields.
             Response.Write("RequestURL,RedirectURL\r\n");
             var sb = new System.Text.StringBuilder();
-            foreach (var urlm in result)
+            foreach (var url in result)
             {
-                sb.AppendFormat("\"{0}\",\"{1}\"\r\n", urlm.RequestUrl?.Replace("\"", "\"\""), urlm.RedirectUrl?.Replace("\"", "\"\""));
+                sb.AppendFormat("\"{0}\",\"{1}\"\r\n", url.RequestUrl?.Replace("\"", "\"\""), url.RedirectUrl?.Replace("\"", "\"\""));
             }
 
             Response.Write(sb.ToString());
@@ -177,10 +176,10 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
 
         protected void InitializeTableView()
         {
-            // True means the user lacks delete rights, despite the variable name; in that case all
-            // delete buttons and the delete column heading are hidden.
-            bool haveDeleteRights = NotHaveRights(P301Del);
-            if (haveDeleteRights)
+            // True means the user lacks delete rights; in that case all delete buttons and the
+            // delete column heading are hidden.
+            bool noDeleteRights = NotHaveRights(P301Del);
+            if (noDeleteRights)
             {
                 btnDeleteAll.Visible = false;
                 btnDeleteAllLanguage.Visible = false;
@@ -251,14 +250,14 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
             }
 
             int hits = 0;
-            string ngnLanguageName = Request.QueryString["pn"];
+            string providerName = Request.QueryString["pn"];
             // A blank "pn" value is sent as null rather than an empty string.
-            if (string.IsNullOrWhiteSpace(ngnLanguageName))
+            if (string.IsNullOrWhiteSpace(providerName))
             {
-                ngnLanguageName = null;
+                providerName = null;
             }
 
-            ViewModel.Urls = UrlProvider.GetCustomUrlDatasLINQ(languageId, filter, facetValue, numberOfHits, SessionHandler.SelectedSite, out hits, ngnLanguageName , Skip, 301).ToList();
+            ViewModel.Urls = UrlProvider.GetCustomUrlDatasLINQ(languageId, filter, facetValue, numberOfHits, SessionHandler.SelectedSite, out hits, providerName , Skip, 301).ToList();
 
             rptCustomUrls.DataSource = AdminManager.AddHostToURLs(ViewModel.Urls);
             rptCustomUrls.DataBind();
@@ -275,7 +274,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl
 
                     rptPaging.Visible = true;
                     // Example: 101 hits give ceiling(101 / 50) = 3 buttons, numbered 1 to 3.
-                    rptPaging.DataSource = Enumerable.Range(1, (int)Math.Ceiling((double)hits / 50));
+                    rptPaging.DataSource = Enumerable.Range(1, (int)Math.Ceiling((double)hits / numberOfHits));
                     rptPaging.DataBind();
 
                     var linkButton = (LinkButton)rptPaging.Items[0].FindControl("lbP");
