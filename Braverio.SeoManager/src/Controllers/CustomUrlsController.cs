@@ -7,6 +7,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using Braverio.SeoManager.Logic.Core;
+using Constants = Braverio.SeoManager.Logic.Common.Constants;
 using Braverio.SeoManager.Logic.Data;
 using Braverio.SeoManager.modules.BraverioSeoUrl;
 using Braverio.SeoManager.modules.BraverioSeoUrl.Helper;
@@ -181,7 +182,7 @@ namespace Braverio.SeoManager.Controllers
             if (!string.IsNullOrEmpty(viewModel.SelectedPreserve))
             {
                 int pageSize = DDSMapper.Columns.Count;
-                int urlType = 301;
+                int urlType = Constants.PERMANENT_REDIRECT_301;
 
                 switch (viewModel.SelectedPreserve)
                 {
@@ -236,7 +237,7 @@ namespace Braverio.SeoManager.Controllers
         [HttpGet]
         public ActionResult btnDownload_OnClick(object sender, EventArgs e)
         {
-            var values = UrlProvider.GetAllCustomUrlDatas(SessionHandler.SelectedSite, 301);
+            var values = UrlProvider.GetAllCustomUrlDatas(SessionHandler.SelectedSite, Constants.PERMANENT_REDIRECT_301);
             var csv = new StringBuilder();
             csv.AppendLine("RequestURL,RedirectURL");
             foreach (UrlData data in values)
@@ -445,7 +446,7 @@ namespace Braverio.SeoManager.Controllers
             }
 
             var tmp = UrlProvider.GetCustomUrlDatasLINQ(languageFilter, filter, facet, numberOfHits,
-                    SessionHandler.SelectedSite, out totalHits, fpn, Skip, 301);
+                    SessionHandler.SelectedSite, out totalHits, fpn, Skip, Constants.PERMANENT_REDIRECT_301);
 
             ViewModel.Urls = tmp.ToList();
             ViewModel.Urls = AdminManager.AddHostToURLs(ViewModel.Urls);

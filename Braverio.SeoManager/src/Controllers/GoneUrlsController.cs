@@ -119,7 +119,7 @@ namespace Braverio.SeoManager.Controllers
 					ViewModel.SelectedPage = val2;
 					ViewModel.rptPagingVisible = true;
 
-					ViewModel.rptPagingDataSource = Enumerable.Range(1, (int)Math.Ceiling(((double)totalHits) / 10));
+					ViewModel.rptPagingDataSource = Enumerable.Range(1, (int)Math.Ceiling(((double)totalHits) / numberOfHits));
 				}
 				int numberOfHitsText = Skip + numberOfHits;
 				if (numberOfHitsText > totalHits)
@@ -180,7 +180,7 @@ namespace Braverio.SeoManager.Controllers
 			// redirect
 			string path = this.Request.GetTypedHeaders().Referer?.ToString() ?? this.Url.Action("Index");
 			int index = path.IndexOf("/GoneUrls/", StringComparison.InvariantCultureIgnoreCase);
-			if (index >= 0) path = path.Substring(0, index + numberOfHits);
+			if (index >= 0) path = path.Substring(0, index + 10);
 			return this.Redirect(path);
 		}
 
@@ -196,7 +196,7 @@ namespace Braverio.SeoManager.Controllers
 
 			string path = this.Request.GetTypedHeaders().Referer?.ToString() ?? this.Url.Action("Index");
 			int index = path.IndexOf("/GoneUrls/", StringComparison.InvariantCultureIgnoreCase);
-			if (index >= 0) path = path.Substring(0, index + numberOfHits);
+			if (index >= 0) path = path.Substring(0, index + 10);
 			return this.Redirect(path);
 		}
 
@@ -212,7 +212,7 @@ namespace Braverio.SeoManager.Controllers
 
 			string path = this.Request.GetTypedHeaders().Referer?.ToString() ?? this.Url.Action("Index");
 			int index = path.IndexOf("/GoneUrls/", StringComparison.InvariantCultureIgnoreCase);
-			if (index >= 0) path = path.Substring(0, index + numberOfHits);
+			if (index >= 0) path = path.Substring(0, index + 10);
 			return this.Redirect(path);
 		}
 

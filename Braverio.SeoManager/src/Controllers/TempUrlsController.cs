@@ -10,6 +10,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using Braverio.SeoManager.Logic.Core;
+using Constants = Braverio.SeoManager.Logic.Common.Constants;
 using Braverio.SeoManager.Logic.Data;
 using Braverio.SeoManager.Logic.Presentation;
 using Braverio.SeoManager.modules.BraverioSeoUrl;
@@ -25,7 +26,7 @@ namespace Braverio.SeoManager.Controllers
     public class TempUrlsController : BaseController
     {
         private const int numberOfHits = 10;
-        private const int urlType = 302;
+        private const int urlType = Constants.TEMP_REDIRECT_302;
 
         protected TempUrlsViewModel ViewModel { get; set; }
         protected ITempUrlsViewHandler ViewHandler { get; set; }
