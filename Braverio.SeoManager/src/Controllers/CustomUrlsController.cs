@@ -181,7 +181,6 @@ namespace Braverio.SeoManager.Controllers
         {
             if (!string.IsNullOrEmpty(viewModel.SelectedPreserve))
             {
-                int pageSize = DDSMapper.Columns.Count;
                 int urlType = Constants.PERMANENT_REDIRECT_301;
 
                 switch (viewModel.SelectedPreserve)
@@ -244,12 +243,12 @@ namespace Braverio.SeoManager.Controllers
             {
                 csv.AppendFormat("{0},{1}\r\n", CsvField(data.RequestUrl), CsvField(data.RedirectUrl));
             }
-            var cd = new ContentDisposition
+            var contentDisposition = new ContentDisposition
             {
                 FileName = "301URLs.csv",
                 Inline = false,
             };
-            this.Response.Headers.Add("Content-Disposition", cd.ToString());
+            this.Response.Headers.Add("Content-Disposition", contentDisposition.ToString());
 
             byte[] fileContents = Encoding.UTF8.GetBytes(csv.ToString());
             return this.File(fileContents, "text/csv");
@@ -260,10 +259,10 @@ namespace Braverio.SeoManager.Controllers
             string selectedIds = "";
             foreach (var key in this.Request.Form.Keys)
             {
-                if (key.ToString().StartsWith("cb"))
+                if (key.StartsWith("cb"))
                 {
                     int id;
-                    if (int.TryParse(key.ToString().Substring(2), NumberStyles.Integer, CultureInfo.InvariantCulture, out id))
+                    if (int.TryParse(key.Substring(2), NumberStyles.Integer, CultureInfo.InvariantCulture, out id))
                     {
                         selectedIds = selectedIds + "'" + id.ToString(CultureInfo.InvariantCulture) + "',";
                     }
@@ -439,16 +438,16 @@ namespace Braverio.SeoManager.Controllers
                 SessionHandler.SelectedLanguage = languageFilter;
             }
             int totalHits = 0;
-            string fpn = (string)this.Request.Query["pn"];
-            if (string.IsNullOrWhiteSpace(fpn))
+            string providerName = (string)this.Request.Query["pn"];
+            if (string.IsNullOrWhiteSpace(providerName))
             {
-                fpn = null;
+                providerName = null;
             }
 
-            var tmp = UrlProvider.GetCustomUrlDatasLINQ(languageFilter, filter, facet, numberOfHits,
-                    SessionHandler.SelectedSite, out totalHits, fpn, Skip, Constants.PERMANENT_REDIRECT_301);
+            var urlDatas = UrlProvider.GetCustomUrlDatasLINQ(languageFilter, filter, facet, numberOfHits,
+                    SessionHandler.SelectedSite, out totalHits, providerName, Skip, Constants.PERMANENT_REDIRECT_301);
 
-            ViewModel.Urls = tmp.ToList();
+            ViewModel.Urls = urlDatas.ToList();
             ViewModel.Urls = AdminManager.AddHostToURLs(ViewModel.Urls);
             if (totalHits > numberOfHits)
             {

@@ -99,13 +99,12 @@ namespace Braverio.SeoManager.Controllers
 
 			int totalHits = 0;
 
-			string val = (string)this.Request.Query["pn"];
-			if (string.IsNullOrWhiteSpace(val))
-				val = null;
+			string providerName = (string)this.Request.Query["pn"];
+			if (string.IsNullOrWhiteSpace(providerName))
+				providerName = null;
 
 			// gone URLs
-			var masterUrlDatas = (from dbUrlData in UrlProvider.GetGoneMasterUrlData(SessionHandler.SelectedSite, languageId, filter, numberOfHits, out totalHits, Skip, val).ToList()
-								  select dbUrlData).ToList();
+			var masterUrlDatas = UrlProvider.GetGoneMasterUrlData(SessionHandler.SelectedSite, languageId, filter, numberOfHits, out totalHits, Skip, providerName).ToList();
 
 			ViewModel.GoneUrls = masterUrlDatas;
 			ViewModel.GoneUrls = AdminManager.AddHostToURLs(ViewModel.GoneUrls);
@@ -114,9 +113,9 @@ namespace Braverio.SeoManager.Controllers
 			{
 				if (loadPager == true)
 				{
-					int.TryParse((string)this.Request.Query["pg"], out int val2);
-					if (val2 == 0) val2 = 1;
-					ViewModel.SelectedPage = val2;
+					int.TryParse((string)this.Request.Query["pg"], out int pg);
+					if (pg == 0) pg = 1;
+					ViewModel.SelectedPage = pg;
 					ViewModel.rptPagingVisible = true;
 
 					ViewModel.rptPagingDataSource = Enumerable.Range(1, (int)Math.Ceiling(((double)totalHits) / numberOfHits));
@@ -191,8 +190,8 @@ namespace Braverio.SeoManager.Controllers
 		public ActionResult btnDeleteAllLanguage_Click()
 		{
 			if (NotHaveRights("410D")) return Forbid();
-			string val = (string)this.Request.Query["pn"];
-			ViewHandler.DeleteAll410URLsInSelectedLanguage(val, SessionHandler.SelectedLanguage, SessionHandler.SelectedSite);
+			string providerName = (string)this.Request.Query["pn"];
+			ViewHandler.DeleteAll410URLsInSelectedLanguage(providerName, SessionHandler.SelectedLanguage, SessionHandler.SelectedSite);
 
 			string path = this.Request.GetTypedHeaders().Referer?.ToString() ?? this.Url.Action("Index");
 			int index = path.IndexOf("/GoneUrls/", StringComparison.InvariantCultureIgnoreCase);
@@ -207,8 +206,8 @@ namespace Braverio.SeoManager.Controllers
 		public ActionResult btnDeleteAll_Click()
 		{
 			if (NotHaveRights("410D")) return Forbid();
-			string val = (string)this.Request.Query["pn"];
-			ViewHandler.DeleteAll410URLs(val, SessionHandler.SelectedSite);
+			string providerName = (string)this.Request.Query["pn"];
+			ViewHandler.DeleteAll410URLs(providerName, SessionHandler.SelectedSite);
 
 			string path = this.Request.GetTypedHeaders().Referer?.ToString() ?? this.Url.Action("Index");
 			int index = path.IndexOf("/GoneUrls/", StringComparison.InvariantCultureIgnoreCase);
@@ -275,22 +274,22 @@ namespace Braverio.SeoManager.Controllers
         {
             IEnumerable<Logic.Data.UrlData> urlDatas = UrlProvider.GetAll410UrlDatas(SessionHandler.SelectedSite);
 
-            StringBuilder sb = new StringBuilder();
-            sb.AppendLine("RequestURL");
+            StringBuilder csv = new StringBuilder();
+            csv.AppendLine("RequestURL");
             foreach (Braverio.SeoManager.Logic.Data.UrlData urlData in urlDatas)
             {
-                sb.AppendFormat("{0}\r\n", CsvField(urlData.RequestUrl));
+                csv.AppendFormat("{0}\r\n", CsvField(urlData.RequestUrl));
             }
 
-            ContentDisposition cd = new ContentDisposition
+            ContentDisposition contentDisposition = new ContentDisposition
             {
                 FileName = "410URLs.csv",
                 Inline = false
             };
 
-            this.Response.Headers.Add("Content-Disposition", cd.ToString());
+            this.Response.Headers.Add("Content-Disposition", contentDisposition.ToString());
 
-            var contents = Encoding.UTF8.GetBytes(sb.ToString());
+            var contents = Encoding.UTF8.GetBytes(csv.ToString());
             return File(contents, "text/csv");
         }
 

@@ -92,12 +92,6 @@ namespace Braverio.SeoManager.Controllers
             var keywords = filterText.Split(' ').Select(keyword => keyword.Trim().ToLowerInvariant()).ToList();
 
             int hits = 0;
-            var pnData = (string) this.Request.Query["pn"];
-
-            if (string.IsNullOrWhiteSpace(pnData))
-            {
-                pnData = null;
-            }
 
             ViewModel.NotFoundUrls =
                 UrlProvider.GetNotFoundUrlData(
@@ -256,13 +250,13 @@ namespace Braverio.SeoManager.Controllers
                 csv.AppendFormat("{0}\r\n", CsvField(data.RequestUrl));
             }
 
-            var cd = new ContentDisposition
+            var contentDisposition = new ContentDisposition
             {
                 FileName = "404URLs.csv",
                 Inline = false
             };
 
-            Response.Headers.Add("Content-Disposition", cd.ToString());
+            Response.Headers.Add("Content-Disposition", contentDisposition.ToString());
 
             var buffer = Encoding.UTF8.GetBytes(csv.ToString());
             return File(buffer, "text/csv");
