@@ -19,17 +19,17 @@ namespace Braverio.SeoManager
 
         public IEnumerable<MenuItem> GetMenuItems()
         {
-            List<MenuItem> addProducts = new List<MenuItem>();
+            List<MenuItem> menuItems = new List<MenuItem>();
 
             // Evaluated each time the item's availability is asked, so the lambda below reports the
             // roles of the requesting user, not of the user the menu was built for.
             Func<HttpContext, bool> menuVisible = e => _principalAccessor.Principal.IsInRole("SEOGroup") || _principalAccessor.Principal.IsInRole("CmsAdmins");
             // The sort index places the entry near the end of the global menu, and visibility
             // follows the role check above.
-            MyUrlMenuItem urlProducts = new MyUrlMenuItem("SEO Toolbox", "/global/cms/admin/scheduledjobs/seotoolbox", Paths.ToResource(GetType(), "Start")) { SortIndex = 100099, IsAvailable = menuVisible };
-            addProducts.Add(urlProducts);
+            MyUrlMenuItem menuItem = new MyUrlMenuItem("SEO Toolbox", "/global/cms/admin/scheduledjobs/seotoolbox", Paths.ToResource(GetType(), "Start")) { SortIndex = 100099, IsAvailable = menuVisible };
+            menuItems.Add(menuItem);
 
-            return addProducts;
+            return menuItems;
         }
     }
 
@@ -45,10 +45,10 @@ namespace Braverio.SeoManager
         {
             if (!String.IsNullOrEmpty(Url))
             {
-                string _currentUrl = requestContext.Request?.Path.Value;
+                string currentUrl = requestContext.Request?.Path.Value;
                 // If the request has no path value this is null, and the call throws instead of
                 // returning false.
-                return _currentUrl.Contains("/Braverio.Seo", StringComparison.OrdinalIgnoreCase);
+                return currentUrl.Contains("/Braverio.Seo", StringComparison.OrdinalIgnoreCase);
             }
             else
             {

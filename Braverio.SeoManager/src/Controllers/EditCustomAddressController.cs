@@ -208,17 +208,17 @@ namespace Braverio.SeoManager.Controllers
                 this.ViewModel.txtRequestUrlValue =
                     (this.ViewModel.txtRequestUrlValue ?? "").Trim();
 
-                string tempStr =
+                string requestUrl =
                     this.AdminManager.HandleUrlStrings(
                         this.ViewModel.txtRequestUrlValue);
 
                 // The duplicate check runs on the HandleUrlStrings result of the request address,
                 // for the chosen site and language.
-                if (UrlExist(tempStr, SessionHandler.SelectedSite, this.ViewModel.SelectedLanguage, true))
+                if (UrlExist(requestUrl, SessionHandler.SelectedSite, this.ViewModel.SelectedLanguage, true))
                 {
                     // The message is JavaScript-encoded before it goes inside the single-quoted
                     // alert string.
-                    this.ViewModel.StartupScript = "<script language='javascript'>alert('" + JavaScriptEncoder.Default.Encode(string.Format(this.ViewModel.UrlAlreadyExistsErrorMessage, tempStr)) + "')</script>";
+                    this.ViewModel.StartupScript = "<script language='javascript'>alert('" + JavaScriptEncoder.Default.Encode(string.Format(this.ViewModel.UrlAlreadyExistsErrorMessage, requestUrl)) + "')</script>";
                 }
                 else
                 {
@@ -263,7 +263,7 @@ namespace Braverio.SeoManager.Controllers
                     if (this.ViewModel.txthidSelectedNodeIdValue == "")
                     {
                         this.ViewHandler.AddUrlData(
-                            tempStr,
+                            requestUrl,
                             this.ViewModel.txtRedirectedUrlValue,
                             this.ViewModel.txthidSelectedNodeIdValue,
                             this.ViewModel.SelectedLanguage,
@@ -274,7 +274,7 @@ namespace Braverio.SeoManager.Controllers
                     else
                     {
                         this.ViewHandler.AddUrlData(
-                             tempStr,
+                             requestUrl,
                              redirectUrl,
                              this.ViewModel.txthidSelectedNodeIdValue,
                              this.ViewModel.SelectedLanguage,

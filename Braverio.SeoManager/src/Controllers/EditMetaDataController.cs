@@ -195,11 +195,11 @@ namespace Braverio.SeoManager.Controllers
             List<EditMetaDataRow> dataExtentionList = new List<EditMetaDataRow>();
             foreach (var key in Request.Form.Keys)
             {
-                if ((string)key != null && ((string)key).StartsWith("DataExtensionName"))
+                if (key != null && key.StartsWith("DataExtensionName"))
                 {
                     // The row id is the text after the "DataExtensionName" prefix, so
                     // "DataExtensionName12" gives 12; a suffix that is not a number throws.
-                    int id = Convert.ToInt32(((string)key).Replace("DataExtensionName", ""));
+                    int id = Convert.ToInt32(key.Replace("DataExtensionName", ""));
                     dataExtentionList.Add(
                         new EditMetaDataRow()
                         {
@@ -216,7 +216,7 @@ namespace Braverio.SeoManager.Controllers
             {
                 // A new entry is added only when its name is non-empty and not already present, so
                 // duplicate names are skipped without error.
-                if ((string)key == "AddDataExtensionName" && !string.IsNullOrEmpty(Request.Form["AddDataExtensionName"]))
+                if (key == "AddDataExtensionName" && !string.IsNullOrEmpty(Request.Form["AddDataExtensionName"]))
                 {
                     if (!AlreadyExists(dataExtentionList, Request.Form["AddDataExtensionName"]))
                     {
@@ -237,10 +237,10 @@ namespace Braverio.SeoManager.Controllers
         }
 
 
-        private bool AlreadyExists(List<EditMetaDataRow> dataExtList, string s)
+        private bool AlreadyExists(List<EditMetaDataRow> dataExtList, string name)
         {
             // Names are compared exactly, so a name that differs only in case is not a duplicate.
-            return dataExtList.Any(row => row.Name == s);
+            return dataExtList.Any(row => row.Name == name);
         }
     }
 }

@@ -215,7 +215,7 @@ namespace Braverio.SeoManager.Controllers
                     // The row index is read from the field name, so "IgnoredUrls3" gives 3. A
                     // field that starts with "IgnoredUrls" but has a non-numeric suffix makes
                     // Convert.ToInt32 throw.
-                    int newIndex = Convert.ToInt32(key.ToString().Replace("IgnoredUrls", ""));
+                    int newIndex = Convert.ToInt32(key.Replace("IgnoredUrls", ""));
 
                     if (ignoreUrlId != newIndex)
                     {
@@ -441,18 +441,18 @@ namespace Braverio.SeoManager.Controllers
                 {
                     // File succesfully submitted.. process it..
 
-                    using (System.IO.Stream objStreamReader = fileUpload.OpenReadStream())
+                    using (System.IO.Stream stream = fileUpload.OpenReadStream())
                     {
                         XmlSerializer deserializer = new XmlSerializer(typeof(UrlDataBackup));
-                        UrlDataBackup backup = (UrlDataBackup)deserializer.Deserialize(objStreamReader);
+                        UrlDataBackup backup = (UrlDataBackup)deserializer.Deserialize(stream);
                         var provider = ServiceLocator.Current.GetInstance<IUrlProvider>();
 
                         int numberOfUrls = 0;
                         // Records are saved one at a time. If one throws, the records before it
                         // stay saved, the count is not reported and the cache is not cleared.
-                        foreach (UrlData ud in backup.UrlDatas)
+                        foreach (UrlData urlData in backup.UrlDatas)
                         {
-                            provider.SaveUrlData(ud);
+                            provider.SaveUrlData(urlData);
                             numberOfUrls++;
                         }
                         // The provider cache is cleared once after the loop, so lookups see the
@@ -710,13 +710,13 @@ namespace Braverio.SeoManager.Controllers
             // arrRet holds entries separated by "|_|". Each entry is "name|||flag", where flag "1"
             // means a group and anything else means a user. For example, "Editors|||1|_|jdoe|||0"
             // adds one group and one user.
-            string[] part = myAccRight.arrRet.Split(new string[] { "|_|" }, StringSplitOptions.RemoveEmptyEntries);
-            for (int i = 0; i < part.Length; i++)
+            string[] entries = myAccRight.arrRet.Split(new string[] { "|_|" }, StringSplitOptions.RemoveEmptyEntries);
+            for (int i = 0; i < entries.Length; i++)
             {
                 try
                 {
-                    string[] cur = part[i].Split(new string[] { "|||" }, StringSplitOptions.RemoveEmptyEntries);
-                    SeoManagerAccessRight right = AccessRightsHandler.AddNewAccessRight(myAccRight.pageName, cur[0], cur[1] == "1" ? UserType.GROUP : UserType.USER);
+                    string[] fields = entries[i].Split(new string[] { "|||" }, StringSplitOptions.RemoveEmptyEntries);
+                    SeoManagerAccessRight right = AccessRightsHandler.AddNewAccessRight(myAccRight.pageName, fields[0], fields[1] == "1" ? UserType.GROUP : UserType.USER);
                     // A null result is left out, so the JSON lists only the rights that were
                     // created.
                     if (right != null)

@@ -131,21 +131,21 @@ namespace Braverio.SeoManager.Controllers
                     response.Append("<li class='jstree-open' data-jstree='{\"disabled\":true}'>Site Assets<ul>");
                 }
 
-                foreach (var pg in children)
+                foreach (var child in children)
                 {
                     response.Append("<li title='");
-                    response.Append(_contentService.GetContentMasterUrl(pg.ContentLink, ""));
+                    response.Append(_contentService.GetContentMasterUrl(child.ContentLink, ""));
                     response.Append("' id=");
-                    response.Append(pg.ContentLink.ID);
-                    if (!(pg is MediaData))
+                    response.Append(child.ContentLink.ID);
+                    if (!(child is MediaData))
                     {
                         response.Append(" data-jstree='{\"disabled\":true}'");
                     }
 
-                    response.Append(_contentRepository.GetChildren<IContent>(pg.ContentLink)
+                    response.Append(_contentRepository.GetChildren<IContent>(child.ContentLink)
                       .Count() > 0 ? " class='jstree-closed'>" : ">");
 
-                    response.Append(WebUtility.HtmlEncode(pg.Name));
+                    response.Append(WebUtility.HtmlEncode(child.Name));
                     response.Append("</li>");
                 }
 
@@ -161,21 +161,21 @@ namespace Braverio.SeoManager.Controllers
                     children = _contentRepository.GetChildren<IContent>(new ContentReference(pageId));
                     response.Append("<ul><li class='jstree-open' data-jstree='{\"disabled\":true}'>Content Assets<ul>");
 
-                    foreach (var pg in children)
+                    foreach (var child in children)
                     {
                         response.Append("<li title='");
-                        response.Append(_contentService.GetContentMasterUrl(pg.ContentLink, ""));
+                        response.Append(_contentService.GetContentMasterUrl(child.ContentLink, ""));
                         response.Append("' id=");
-                        response.Append(pg.ContentLink.ID);
-                        if (!(pg is MediaData))
+                        response.Append(child.ContentLink.ID);
+                        if (!(child is MediaData))
                         {
                             response.Append(" data-jstree='{\"disabled\":true}'");
                         }
 
-                        response.Append(_contentRepository.GetChildren<IContent>(pg.ContentLink)
+                        response.Append(_contentRepository.GetChildren<IContent>(child.ContentLink)
                           .Count() > 0 ? " class='jstree-closed'>" : ">");
 
-                        response.Append(WebUtility.HtmlEncode(pg.Name));
+                        response.Append(WebUtility.HtmlEncode(child.Name));
                         response.Append("</li>");
                     }
                     response.Append("</ul></li></ul>");

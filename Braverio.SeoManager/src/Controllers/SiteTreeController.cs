@@ -81,10 +81,10 @@ namespace Braverio.SeoManager.Controllers
             Regex regex = new Regex(@"pn\=(\w+)");
             string providerName = (string)request.Query["pn"];
 
-            RequestHeaders h = request.GetTypedHeaders();
-            if (string.IsNullOrWhiteSpace(providerName) && h.Referer != null)
+            RequestHeaders headers = request.GetTypedHeaders();
+            if (string.IsNullOrWhiteSpace(providerName) && headers.Referer != null)
             {
-                var match = regex.Match(h.Referer.Query);
+                var match = regex.Match(headers.Referer.Query);
                 if (match.Success)
                 {
                     providerName = match.Groups[1].Value;

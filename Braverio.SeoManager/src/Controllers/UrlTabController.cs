@@ -186,9 +186,9 @@ namespace Braverio.SeoManager.Controllers
 			{
 				try
 				{
-					IUrlTabViewHandler pageProvider = tabViewHandlers.FirstOrDefault(s => s.Name == CurrentContentLink.ProviderName);
+					IUrlTabViewHandler matchingHandler = tabViewHandlers.FirstOrDefault(s => s.Name == CurrentContentLink.ProviderName);
 					// When no handler matches the provider name, the handler with an empty Name is used.
-					ViewHandler = pageProvider ?? tabViewHandlers.FirstOrDefault(s => s.Name == "");
+					ViewHandler = matchingHandler ?? tabViewHandlers.FirstOrDefault(s => s.Name == "");
 				}
 				catch
 				{
