@@ -28,131 +28,129 @@ namespace Braverio.SeoManager
 
         public static string GetSitemap()
         {
-            var _configuration = ServiceLocator.Current.GetInstance<IConfiguration>();
+            var configuration = ServiceLocator.Current.GetInstance<IConfiguration>();
 
             // Get the instance of HttpContext.Current
-            var _httpContextAccessor = ServiceLocator.Current.GetInstance<IHttpContextAccessor>();
+            var httpContextAccessor = ServiceLocator.Current.GetInstance<IHttpContextAccessor>();
 
-            if(_httpContextAccessor == null)
+            if(httpContextAccessor == null)
             {
                 return "HttpContext is not available<br/>";
             }
 
-            var request = _httpContextAccessor.HttpContext.Request;
+            var request = httpContextAccessor.HttpContext.Request;
 
             // The host without the port is part of the cache key, so each domain gets its own
             // cached sitemap.
-            var _domainKey = request.Host.Host;
+            var domainKey = request.Host.Host;
 
-            var _cacheKey = CacheKey + _domainKey;
+            var cacheKey = CacheKey + domainKey;
 
-            int _cacheKeySeconds = 0;
+            int cacheMinutes = 0;
 
             // Caching is used only when the config value parses as a positive integer; otherwise
             // every request rebuilds the XML.
-            if (int.TryParse(_configuration[CacheKey], out _cacheKeySeconds) && _cacheKeySeconds > 0)
+            if (int.TryParse(configuration[CacheKey], out cacheMinutes) && cacheMinutes > 0)
             {
-                var _memoryCache = ServiceLocator.Current.GetInstance<IMemoryCache>();
+                var memoryCache = ServiceLocator.Current.GetInstance<IMemoryCache>();
 
-                if (_memoryCache.TryGetValue(_cacheKey, out string _cachedValue))
+                if (memoryCache.TryGetValue(cacheKey, out string cachedValue))
                 {
-                    return _cachedValue;
+                    return cachedValue;
                 }
             }
 
             
 
-            var _urlProvider = ServiceLocator.Current.GetInstance<IUrlProvider>();
+            var urlProvider = ServiceLocator.Current.GetInstance<IUrlProvider>();
 
-            if (_urlProvider == null)
+            if (urlProvider == null)
             {
                 return "URL provider is not available<br/>";
             } 
 
-            var _siteProvider = ServiceLocator.Current.GetInstance<ISiteProvider>();
+            var siteProvider = ServiceLocator.Current.GetInstance<ISiteProvider>();
 
-            if (_siteProvider == null)
+            if (siteProvider == null)
             {
                 return "Site provider is not available<br/>";
             }
 
-            var _siteId = _siteProvider.GetCurrentSiteId();
-            var _onlyVisibleInMenu = _configuration["SEOSitemapOnlyVisibleInMenu"] == "true" || _configuration["SEOSitemapOnlyVisibleInMenu"] == "1";
-            var _onlyThisLanguages = String.IsNullOrWhiteSpace(_configuration["OnlyThisLanguagesInSitemap"]) ? null : (_configuration["OnlyThisLanguagesInSitemap"]).Split(',').ToList();
-            var _urlData = _urlProvider.GetMobileSitemap(_siteId, _onlyVisibleInMenu, _onlyThisLanguages);
+            var siteId = siteProvider.GetCurrentSiteId();
+            var onlyVisibleInMenu = configuration["SEOSitemapOnlyVisibleInMenu"] == "true" || configuration["SEOSitemapOnlyVisibleInMenu"] == "1";
+            var onlyThisLanguages = String.IsNullOrWhiteSpace(configuration["OnlyThisLanguagesInSitemap"]) ? null : (configuration["OnlyThisLanguagesInSitemap"]).Split(',').ToList();
+            var urlDatas = urlProvider.GetMobileSitemap(siteId, onlyVisibleInMenu, onlyThisLanguages);
 
-            var _useHttps = _configuration["UseHttpsInSitemap"] == "1" || request.Scheme.Equals("https", StringComparison.InvariantCultureIgnoreCase) || (string)request.Query["https"] != null || String.Equals(request.Headers["X-Forwarded-Proto"], "https", StringComparison.OrdinalIgnoreCase) || String.Equals(request.Headers["HTTP_X_FORWARDED_PROTO"], "https", StringComparison.OrdinalIgnoreCase) || String.Equals(request.Headers["HTTP_CLUSTER_HTTPS"], "on", StringComparison.OrdinalIgnoreCase);
+            var useHttps = configuration["UseHttpsInSitemap"] == "1" || request.Scheme.Equals("https", StringComparison.InvariantCultureIgnoreCase) || (string)request.Query["https"] != null || String.Equals(request.Headers["X-Forwarded-Proto"], "https", StringComparison.OrdinalIgnoreCase) || String.Equals(request.Headers["HTTP_X_FORWARDED_PROTO"], "https", StringComparison.OrdinalIgnoreCase) || String.Equals(request.Headers["HTTP_CLUSTER_HTTPS"], "on", StringComparison.OrdinalIgnoreCase);
 
             // Unlike the commerce variants, a failure here is not caught and propagates to the
             // caller.
-            var _domainUrl = string.Format("{0}://{1}", request.Scheme, request.Host);
+            var domainUrl = string.Format("{0}://{1}", request.Scheme, request.Host);
 
-            if (_domainUrl != null && _domainUrl.EndsWith("/"))
+            if (domainUrl != null && domainUrl.EndsWith("/"))
             {
-                _domainUrl = _domainUrl.Substring(0, _domainUrl.Length - 1);
+                domainUrl = domainUrl.Substring(0, domainUrl.Length - 1);
             }
 
-            if (_useHttps)
+            if (useHttps)
             {
-                _domainUrl = _domainUrl.Replace("http:/", "https:/");
+                domainUrl = domainUrl.Replace("http:/", "https:/");
             }
 
-            var _strSiteMap = new StringBuilder();
-            _strSiteMap.Append("<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n"
+            var sitemapXml = new StringBuilder();
+            sitemapXml.Append("<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n"
             + "<urlset xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" "
             + "xsi:schemaLocation=\"http://www.sitemaps.org/schemas/sitemap/0.9 http://www.sitemaps.org/schemas/sitemap/0.9/sitemap.xsd http://www.w3.org/TR/xhtml11/xhtml11_schema.html http://www.w3.org/2002/08/xhtml/xhtml1-strict.xsd\" "
             + "xmlns=\"http://www.sitemaps.org/schemas/sitemap/0.9\" xmlns:xhtml=\"http://www.w3.org/TR/xhtml11/xhtml11_schema.html\" xmlns:mobile=\"http://www.google.com/schemas/sitemap-mobile/1.0\">");
-            foreach (var _url in _urlData)
+            foreach (var url in urlDatas)
             {
-                _strSiteMap.Append("<url>");
+                sitemapXml.Append("<url>");
 
                 // A null RequestUrl throws here, since entries are not checked for null in this
                 // loop.
-                if (_url.RequestUrl.StartsWith("http:/"))
+                if (url.RequestUrl.StartsWith("http:/"))
                 {
-                    if (_useHttps)
+                    if (useHttps)
                     {
-                        _strSiteMap.Append(string.Format("<loc>{0}</loc>", WebUtility.HtmlEncode(_url.RequestUrl.Replace("http:/", "https:/"))));
+                        sitemapXml.Append(string.Format("<loc>{0}</loc>", WebUtility.HtmlEncode(url.RequestUrl.Replace("http:/", "https:/"))));
                     }
                     else
                     {
-                        _strSiteMap.Append(string.Format("<loc>{0}</loc>", WebUtility.HtmlEncode(_url.RequestUrl)));
+                        sitemapXml.Append(string.Format("<loc>{0}</loc>", WebUtility.HtmlEncode(url.RequestUrl)));
                     }
                 }
-                else if (_url.RequestUrl.StartsWith("https:/"))
+                else if (url.RequestUrl.StartsWith("https:/"))
                 {
-                    _strSiteMap.Append(string.Format("<loc>{0}</loc>", WebUtility.HtmlEncode(_url.RequestUrl)));
+                    sitemapXml.Append(string.Format("<loc>{0}</loc>", WebUtility.HtmlEncode(url.RequestUrl)));
                 }
                 else
                 {
-                    _strSiteMap.Append(string.Format("<loc>{0}{1}</loc>", _domainUrl, WebUtility.HtmlEncode(_url.RequestUrl)));
+                    sitemapXml.Append(string.Format("<loc>{0}{1}</loc>", domainUrl, WebUtility.HtmlEncode(url.RequestUrl)));
                 }
-                _strSiteMap.Append("<mobile:mobile/>");
-                _strSiteMap.Append("</url>");
+                sitemapXml.Append("<mobile:mobile/>");
+                sitemapXml.Append("</url>");
             }
 
-            _strSiteMap.Append("</urlset>");
+            sitemapXml.Append("</urlset>");
 
-            var _result = _strSiteMap.ToString();
+            var result = sitemapXml.ToString();
 
-            // The count is applied as minutes in the expiration below, despite the variable name;
-            // 5 keeps the XML for five minutes.
-            if (_cacheKeySeconds > 0)
+            // The count is applied as minutes in the expiration below; 5 keeps the XML for five
+            // minutes.
+            if (cacheMinutes > 0)
             {
-                var _memoryCache = ServiceLocator.Current.GetInstance<IMemoryCache>();
+                var memoryCache = ServiceLocator.Current.GetInstance<IMemoryCache>();
 
-                var _cachedValue = _result;
-
-                var _cacheEntryOptions = new MemoryCacheEntryOptions().SetAbsoluteExpiration(TimeSpan.FromMinutes(_cacheKeySeconds));
+                var cacheEntryOptions = new MemoryCacheEntryOptions().SetAbsoluteExpiration(TimeSpan.FromMinutes(cacheMinutes));
 
                 // Save data in cache.
-                _memoryCache.Set(_cacheKey, _cachedValue, _cacheEntryOptions);
+                memoryCache.Set(cacheKey, result, cacheEntryOptions);
 
-                return _cachedValue;
+                return result;
             }
             else
             {
-                return _result;
+                return result;
             }
 
         }
