@@ -52,7 +52,7 @@ namespace Braverio.SeoManager
 			{
 				// When no canonical is stored, the cast gives null and IndexOf throws inside the
 				// try, which leaves the URL empty and adds no link.
-				canonicalUrl = (string)HttpContext.Current.Items["seomanagercanonicalurl"];
+				canonicalUrl = (string)HttpContext.Current.Items[Logic.Common.Constants.Routing.CanonicalLinksKey];
 
 				// add domain if needed
 				if (canonicalUrl.IndexOf(":/") == -1) //if we dont have http or https

@@ -47,11 +47,11 @@ namespace Braverio.SeoManager
             Response.Clear();
             Response.ContentType = "text/xml";
 
-            var mTag = new StringBuilder();
-            mTag.Append("<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<urlset xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:schemaLocation=\"http://www.sitemaps.org/schemas/sitemap/0.9 http://www.sitemaps.org/schemas/sitemap/0.9/sitemap.xsd http://www.w3.org/TR/xhtml11/xhtml11_schema.html http://www.w3.org/2002/08/xhtml/xhtml1-strict.xsd\" xmlns=\"http://www.sitemaps.org/schemas/sitemap/0.9\" xmlns:xhtml=\"http://www.w3.org/TR/xhtml11/xhtml11_schema.html\" xmlns:mobile=\"http://www.google.com/schemas/sitemap-mobile/1.0\">");
+            var sitemapXml = new StringBuilder();
+            sitemapXml.Append("<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<urlset xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:schemaLocation=\"http://www.sitemaps.org/schemas/sitemap/0.9 http://www.sitemaps.org/schemas/sitemap/0.9/sitemap.xsd http://www.w3.org/TR/xhtml11/xhtml11_schema.html http://www.w3.org/2002/08/xhtml/xhtml1-strict.xsd\" xmlns=\"http://www.sitemaps.org/schemas/sitemap/0.9\" xmlns:xhtml=\"http://www.w3.org/TR/xhtml11/xhtml11_schema.html\" xmlns:mobile=\"http://www.google.com/schemas/sitemap-mobile/1.0\">");
             foreach (UrlData data in pages)
             {
-                mTag.Append(@"<url>");
+                sitemapXml.Append(@"<url>");
                 // Stored URLs can be absolute or site-relative. Absolute http ones are upgraded
                 // when HTTPS is in force, absolute https ones are never downgraded, and relative
                 // ones get the server address in front.
@@ -60,31 +60,31 @@ namespace Braverio.SeoManager
                     // Full path as source
                     if (useHttps)
                     {
-                        mTag.Append(
+                        sitemapXml.Append(
                             $"<loc>{HttpUtility.HtmlEncode(data.RequestUrl.Replace("http:/", "https:/"))}</loc>");
                     }
                     else
                     {
-                        mTag.Append($"<loc>{HttpUtility.HtmlEncode(data.RequestUrl)}</loc>");
+                        sitemapXml.Append($"<loc>{HttpUtility.HtmlEncode(data.RequestUrl)}</loc>");
                     }
                 }
                 else if (data.RequestUrl.StartsWith("https:/"))
                 {
                     // Full path as source, both http and https
-                    mTag.Append($"<loc>{HttpUtility.HtmlEncode(data.RequestUrl)}</loc>");
+                    sitemapXml.Append($"<loc>{HttpUtility.HtmlEncode(data.RequestUrl)}</loc>");
                 }
                 else
                 {
                     // Only destination url path
-                    mTag.Append($"<loc>{serverAddress}{HttpUtility.HtmlEncode(data.RequestUrl)}</loc>");
+                    sitemapXml.Append($"<loc>{serverAddress}{HttpUtility.HtmlEncode(data.RequestUrl)}</loc>");
                 }
 
-                mTag.Append(@"<mobile:mobile/>");
-                mTag.Append(@"</url>");
+                sitemapXml.Append(@"<mobile:mobile/>");
+                sitemapXml.Append(@"</url>");
             }
 
-            mTag.Append("</urlset>");
-            Response.Write(mTag.ToString());
+            sitemapXml.Append("</urlset>");
+            Response.Write(sitemapXml.ToString());
             Response.End();
         }
     }
