@@ -51,27 +51,27 @@ namespace Braverio.SeoManager
 		{
 			try
 			{
-				string tmpLang;
+				string hrefLang;
 				// Each request item keyed "seomanageralternateurl" plus a language code yields one
 				// alternate link. The x-default language gets an extra x-default link.
 				foreach (var key in HttpContext.Current.Items.Keys.OfType<string>())
 				{
 					if (key.StartsWith("seomanageralternateurl"))
 					{
-						tmpLang = key.Replace("seomanageralternateurl", "");
-						if (GlobalSettings.XDefaultLanguage == tmpLang)
+						hrefLang = key.Replace("seomanageralternateurl", "");
+						if (GlobalSettings.XDefaultLanguage == hrefLang)
 						{
 							_currentPage.Header.Controls.Add(new LiteralControl(string.Format("<link rel=\"alternate\" hreflang=\"x-default\" href=\"{0}\" />", HttpContext.Current.Items[key])));
 						}
 
 						// change hrefLang, if setting says it is needed
-						var replacement = GlobalSettings.GetHrefLangReplacement(tmpLang);
+						var replacement = GlobalSettings.GetHrefLangReplacement(hrefLang);
 						if (replacement != null)
 						{
-							tmpLang = replacement;
+							hrefLang = replacement;
 						}
 
-						_currentPage.Header.Controls.Add(new LiteralControl(string.Format("<link rel=\"alternate\" hreflang=\"{0}\" href=\"{1}\" />", tmpLang, HttpContext.Current.Items[key])));
+						_currentPage.Header.Controls.Add(new LiteralControl(string.Format("<link rel=\"alternate\" hreflang=\"{0}\" href=\"{1}\" />", hrefLang, HttpContext.Current.Items[key])));
 					}
 				}
 			}

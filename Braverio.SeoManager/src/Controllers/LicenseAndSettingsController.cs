@@ -689,9 +689,9 @@ namespace Braverio.SeoManager.Controllers
         }
 
         [HttpPost]
-        public ActionResult LoadUsersAndGroups([FromBody]SelPage sP)
+        public ActionResult LoadUsersAndGroups([FromBody]SelPage selPage)
         {
-           return Json(AccessRightsHandler.GetAccessRightsForPage(sP.selectedPage));
+           return Json(AccessRightsHandler.GetAccessRightsForPage(selPage.selectedPage));
         }
 
         [HttpPost]

@@ -40,10 +40,10 @@ namespace Braverio.SeoManager.Controllers
         public ActionResult GetSelectedNodeInformation([FromBody]node myNode)
         {
             SiteTreeViewModel viewModel = new SiteTreeViewModel();
-            var ViewHandler = GetViewHandler(this.Request);
-            viewModel.AreYouSure = ViewHandler.TranslateKeyword("areyousure");
-            viewModel.HeadingDelete = ViewHandler.TranslateKeyword("headingdelete");
-            ViewHandler.PopulateSelectedNode(viewModel, myNode.nodeId, myNode.language);
+            var viewHandler = GetViewHandler(this.Request);
+            viewModel.AreYouSure = viewHandler.TranslateKeyword("areyousure");
+            viewModel.HeadingDelete = viewHandler.TranslateKeyword("headingdelete");
+            viewHandler.PopulateSelectedNode(viewModel, myNode.nodeId, myNode.language);
             return Json(viewModel);
         }
 
@@ -64,8 +64,8 @@ namespace Braverio.SeoManager.Controllers
         public ActionResult DeleteUrlData([FromBody] url myUrl)
         {
             if (NotHaveRights("ViewDel")) return Forbid();
-            var ViewHandler = GetViewHandler(this.Request);
-            ViewHandler.DeleteUrlData(System.Convert.ToInt32(myUrl.urlId));
+            var viewHandler = GetViewHandler(this.Request);
+            viewHandler.DeleteUrlData(System.Convert.ToInt32(myUrl.urlId));
 
             return Json("OK");
         }
@@ -77,7 +77,7 @@ namespace Braverio.SeoManager.Controllers
 
         public static ISiteTreeViewHandler GetViewHandler(HttpRequest request)
         {
-            ISiteTreeViewHandler ViewHandler = null;
+            ISiteTreeViewHandler viewHandler = null;
             Regex regex = new Regex(@"pn\=(\w+)");
             string providerName = (string)request.Query["pn"];
 
@@ -99,12 +99,12 @@ namespace Braverio.SeoManager.Controllers
 
                     if (tnHandler != null)
                     {
-                        ViewHandler = tnHandler;
+                        viewHandler = tnHandler;
                     }
                 }
                 catch { }
             }
-            return ViewHandler ?? ServiceLocator.Current.GetInstance<SiteTreeViewHandler>();
+            return viewHandler ?? ServiceLocator.Current.GetInstance<SiteTreeViewHandler>();
         }
     }
 }
