@@ -277,9 +277,9 @@ namespace Braverio.SeoManager.Controllers
 
         protected void InitializeTableView()
         {
-            bool IsTaskView;
-            IsTaskView = NotHaveRights("301D");
-            if (IsTaskView)
+            bool noDeleteRights;
+            noDeleteRights = NotHaveRights("301D");
+            if (noDeleteRights)
             {
                 this.ViewModel.btnDeleteAllVisible = false;
                 this.ViewModel.btnDeleteAllLanguageVisible = false;
