@@ -9,9 +9,9 @@ namespace Braverio.SeoManager.Logic.Core
     public interface IUrlFormatter
     {
 	    /// <summary>
-	    /// By default the language tag is removed; masterLanguageId and cR are optional.
+	    /// By default the language tag is removed; masterLanguageId and contentReference are optional.
 	    /// </summary>
-	    UrlBuilder ToDefaultUrlFormat(UrlBuilder url, bool removeDefaultLanguageTag = true, string masterLanguageId = null, ContentReference cR = null);
+	    UrlBuilder ToDefaultUrlFormat(UrlBuilder url, bool removeDefaultLanguageTag = true, string masterLanguageId = null, ContentReference contentReference = null);
 	    string BeautifyUrlSegment(string name);
 	    /// <summary>
 	    /// The UrlData overload returns bool, while the others return the shortened string.

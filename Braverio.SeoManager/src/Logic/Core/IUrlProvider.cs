@@ -85,15 +85,15 @@ namespace Braverio.SeoManager.Logic.Core
 		UrlData GetNotFound404(UrlBuilder requestUrl, string siteId);
 		UrlData GetGone410(UrlBuilder requestUrl, string siteId);
 		/// <summary>
-		/// tP is passed by ref, so the call can replace the caller's content variable along with
+		/// targetPage is passed by ref, so the call can replace the caller's content variable along with
 		/// returning the record.
 		/// </summary>
-		UrlData GetAnyUrl(UrlBuilder requestUrl, string siteId, string providerName, ref IContent tP);
+		UrlData GetAnyUrl(UrlBuilder requestUrl, string siteId, string providerName, ref IContent targetPage);
 		UrlData GetAnyRequestUrlData(string urlString, string queryString, string siteId, string pageProvider);
 		/// <summary>
-		/// Both tP and tIc are ref, so either may be replaced by the call.
+		/// Both targetPage and targetContent are ref, so either may be replaced by the call.
 		/// </summary>
-		UrlData GetRegexUrl(UrlBuilder requestUrl, string siteId, string providerName, ref PageData tP, ref IContent tIc);
+		UrlData GetRegexUrl(UrlBuilder requestUrl, string siteId, string providerName, ref PageData targetPage, ref IContent targetContent);
 		IEnumerable<UrlData> GetUrlData(SearchUrlRequest request);
 
 		IEnumerable<UrlData> GetMasterUrlDatas(string language, string siteId, int maxHits);
@@ -177,7 +177,7 @@ namespace Braverio.SeoManager.Logic.Core
 		/// <summary>
 		/// Takes the record's int id.
 		/// </summary>
-		void DeleteUrlData(int urlData);
+		void DeleteUrlData(int urlId);
 
 		bool DeleteAllUrls();
 		/// <summary>
@@ -192,7 +192,7 @@ namespace Braverio.SeoManager.Logic.Core
 		void SaveUrlDataExtension(UrlDataExtension urlDataExtension);
 		void DeleteUrlDataExtension(UrlDataExtension urlDataExtension);
 		List<UrlData> GetAlternateLanguageUrls(string nodeId);
-		List<UrlData> GetAlternateLanguageUrls(ContentReference cR);
+		List<UrlData> GetAlternateLanguageUrls(ContentReference contentReference);
 		List<UrlData> GetAlternateLanguageUrlsForSitemap(string nodeId);
 		IEnumerable<UrlData> GetSimpleUrls(string nodeId, string language);
 		List<UrlDataExtension> GetUrlDataExtensions(int urlDataId);
@@ -202,10 +202,10 @@ namespace Braverio.SeoManager.Logic.Core
 		/// <summary>
 		/// Gets a regex redirect if any match the string
 		/// </summary>
-		/// <param name="urlString">The string itu match against</param>
+		/// <param name="requestUrl">The url to match against</param>
 		/// <param name="siteId">Site guid</param>
 		/// <returns>A url data object</returns>
-		UrlData GetMatchingRegExRedirect(UrlBuilder urlString, string siteId);
+		UrlData GetMatchingRegExRedirect(UrlBuilder requestUrl, string siteId);
 
 		UrlData GetMatchingRegExRule(UrlBuilder requestUrl, string siteId);
 

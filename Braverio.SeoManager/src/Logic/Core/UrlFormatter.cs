@@ -78,9 +78,9 @@ namespace Braverio.SeoManager.Logic.Core
         /// <param name="url">The ASP.NET configured URL map.</param>
         /// <param name="removeDefaultLanguageTag">Tells us if we want to remove the default language tag or not.</param>
         /// <param name="masterLanguageId"></param>
-        /// <param name="cR">ContentReference</param>
+        /// <param name="contentReference">ContentReference</param>
         /// <returns></returns>
-        public UrlBuilder ToDefaultUrlFormat(UrlBuilder url, bool removeDefaultLanguageTag = true, string masterLanguageId = null, ContentReference cR = null)
+        public UrlBuilder ToDefaultUrlFormat(UrlBuilder url, bool removeDefaultLanguageTag = true, string masterLanguageId = null, ContentReference contentReference = null)
         {
 
             UrlBuilder builder = new UrlBuilder(url);
@@ -131,12 +131,12 @@ namespace Braverio.SeoManager.Logic.Core
             // Use EPiServer default url format?
             if (GlobalSettings.UseEPiServerDefaultUrlFormat)
             {
-                if (cR != null && cR.ProviderName == null)
+                if (contentReference != null && contentReference.ProviderName == null)
                 {
                     // With a content reference from the default provider, the resolver's URL
                     // replaces the path entirely, including any language prefix removed above;
                     // the current path is kept if the resolver returns null.
-                    builder.Path = UrlResolver.Current.GetUrl(cR) ?? builder.Path;
+                    builder.Path = UrlResolver.Current.GetUrl(contentReference) ?? builder.Path;
                 }
                 else if (!builder.Path.EndsWith("/"))
                 {
@@ -146,10 +146,10 @@ namespace Braverio.SeoManager.Logic.Core
             // Else make it old school :)
             else
             {
-                if (cR != null && cR.ProviderName == null)
+                if (contentReference != null && contentReference.ProviderName == null)
                 {
                     // Keeps the current path if the resolver returns null.
-                    builder.Path = UrlResolver.Current.GetUrl(cR)??builder.Path;
+                    builder.Path = UrlResolver.Current.GetUrl(contentReference)??builder.Path;
                 }
 
                 builder.Path = RemoveTrailingSlash(builder.Path);

@@ -77,12 +77,12 @@ namespace Braverio.SeoManager.Logic.Core
         /// <summary>
         /// Initializes a new instance of the <see cref="UrlProvider"/> class.
         /// </summary>
-        public UrlProvider(IUrlRepository inDataProvider, IContentService contentService, IContentRepository contentRepository, ISiteProvider siteProvider, IContentCoreDataLoader contentdataLoader, IConfiguration configuration)
+        public UrlProvider(IUrlRepository urlRepository, IContentService contentService, IContentRepository contentRepository, ISiteProvider siteProvider, IContentCoreDataLoader contentdataLoader, IConfiguration configuration)
         {
             _contentCoreDataLoader = contentdataLoader;
             _contentService = contentService;
             _contentRepository = contentRepository;
-            _urlRepository = inDataProvider;
+            _urlRepository = urlRepository;
             _log = LogManager.GetLogger(typeof(UrlProvider));
             _siteProvider = siteProvider;
             _configuration = configuration;
@@ -205,20 +205,20 @@ namespace Braverio.SeoManager.Logic.Core
                     // first matching path plus query exactly and then path alone; otherwise the
                     // first candidate is taken.
                     string defLang = LanguageSelection.GetLanguageFromHost();
-                    UrlData u = null;
+                    UrlData defaultLanguageMatch = null;
                     if (!string.IsNullOrEmpty(queryString))
                     {
                         string inputUrl = urlString + queryString;
-                        u = urlDatas.Where(l => l.Language != null && l.Language.Equals(defLang, StringComparison.InvariantCultureIgnoreCase) && l.RequestUrl.Equals(inputUrl, StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault();
+                        defaultLanguageMatch = urlDatas.Where(l => l.Language != null && l.Language.Equals(defLang, StringComparison.InvariantCultureIgnoreCase) && l.RequestUrl.Equals(inputUrl, StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault();
                     }
-                    if (u == null)
+                    if (defaultLanguageMatch == null)
                     {
-                        u = urlDatas.Where(l => l.Language != null && l.Language.Equals(defLang, StringComparison.InvariantCultureIgnoreCase) && l.RequestUrl.Equals(urlString, StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault();
+                        defaultLanguageMatch = urlDatas.Where(l => l.Language != null && l.Language.Equals(defLang, StringComparison.InvariantCultureIgnoreCase) && l.RequestUrl.Equals(urlString, StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault();
                     }
-                    if (u == null)
+                    if (defaultLanguageMatch == null)
                         urlData = urlDatas[0];
                     else
-                        urlData = u;
+                        urlData = defaultLanguageMatch;
                 }
                 else if (urlDatas.Count > 0)
                 {
@@ -471,10 +471,10 @@ namespace Braverio.SeoManager.Logic.Core
 
                 if (availableRegexes != null)
                 {
-                    string s = requestUrl.Path + requestUrl.Query;
+                    string urlToMatch = requestUrl.Path + requestUrl.Query;
                     foreach (UrlData regex in availableRegexes)
                     {
-                        if (Regex.IsMatch(s, regex.RequestUrl, RegexOptions.IgnoreCase))
+                        if (Regex.IsMatch(urlToMatch, regex.RequestUrl, RegexOptions.IgnoreCase))
                         {
                             matchedRegexRedirect = regex;
                             break;
@@ -484,11 +484,11 @@ namespace Braverio.SeoManager.Logic.Core
                     if (matchedRegexRedirect == null && GlobalSettings.AllowAbsoluteURLs && requestUrl.Uri.IsAbsoluteUri)
                     {
                         // Uri.AbsoluteUri already carries the query.
-                        s = requestUrl.Uri.AbsoluteUri;
+                        urlToMatch = requestUrl.Uri.AbsoluteUri;
 
                         foreach (UrlData regex in availableRegexes)
                         {
-                            if (Regex.IsMatch(s, regex.RequestUrl, RegexOptions.IgnoreCase))
+                            if (Regex.IsMatch(urlToMatch, regex.RequestUrl, RegexOptions.IgnoreCase))
                             {
                                 matchedRegexRedirect = regex;
                                 break;
@@ -521,29 +521,29 @@ namespace Braverio.SeoManager.Logic.Core
 
                 if (availableRegexes != null)
                 {
-                    string s = requestUrl.Path + requestUrl.Query;
+                    string urlToMatch = requestUrl.Path + requestUrl.Query;
                     foreach (UrlData regex in availableRegexes)
                     {
-                        if (Regex.IsMatch(s, regex.RequestUrl, RegexOptions.IgnoreCase))
+                        if (Regex.IsMatch(urlToMatch, regex.RequestUrl, RegexOptions.IgnoreCase))
                         {
                             // Copies the rule so that setting RedirectUrl does not change the
                             // cached instance shared by later requests.
                             matchedRegexRedirect = new UrlData(regex);
-                            matchedRegexRedirect.RedirectUrl = Regex.Replace(s, regex.RequestUrl, regex.RedirectUrl, RegexOptions.IgnoreCase);
+                            matchedRegexRedirect.RedirectUrl = Regex.Replace(urlToMatch, regex.RequestUrl, regex.RedirectUrl, RegexOptions.IgnoreCase);
                             break;
                         }
                     }
 
                     if (matchedRegexRedirect == null && GlobalSettings.AllowAbsoluteURLs && requestUrl.Uri.IsAbsoluteUri)
                     {
-                        s = requestUrl.Uri.AbsoluteUri;
+                        urlToMatch = requestUrl.Uri.AbsoluteUri;
 
                         foreach (UrlData regex in availableRegexes)
                         {
-                            if (Regex.IsMatch(s, regex.RequestUrl, RegexOptions.IgnoreCase))
+                            if (Regex.IsMatch(urlToMatch, regex.RequestUrl, RegexOptions.IgnoreCase))
                             {
                                 matchedRegexRedirect = new UrlData(regex);
-                                matchedRegexRedirect.RedirectUrl = Regex.Replace(s, regex.RequestUrl, regex.RedirectUrl, RegexOptions.IgnoreCase);
+                                matchedRegexRedirect.RedirectUrl = Regex.Replace(urlToMatch, regex.RequestUrl, regex.RedirectUrl, RegexOptions.IgnoreCase);
                                 break;
                             }
                         }
@@ -724,7 +724,7 @@ namespace Braverio.SeoManager.Logic.Core
         
         /// <summary>
         /// The order of lookup is exact match, path without query, regex redirect, then the path
-        /// plus "/" when default URL formatting is on. A 301 is resolved through Get310Url, while a
+        /// plus "/" when default URL formatting is on. A 301 is resolved through Get301Url, while a
         /// 200 with a node sets targetPage if that content loads. A 200 with no node, or any other
         /// status, returns null.
         /// </summary>
@@ -758,7 +758,7 @@ namespace Braverio.SeoManager.Logic.Core
             {
                 if (urlData.HttpStatus == 301)
                 {
-                    return Get310Url(urlData, requestUrl, siteId, urlData.PageProvider);
+                    return Get301Url(urlData, requestUrl, siteId, urlData.PageProvider);
                 }
 
                 if (urlData.HttpStatus == 200)
@@ -786,7 +786,7 @@ namespace Braverio.SeoManager.Logic.Core
             return null;
         }
 
-        public UrlData GetRegexUrl(UrlBuilder requestUrl, string siteId, string providerName, ref PageData targetPage, ref IContent tIc)
+        public UrlData GetRegexUrl(UrlBuilder requestUrl, string siteId, string providerName, ref PageData targetPage, ref IContent targetContent)
         {
             UrlData regexUrl = GetMatchingRegExRule(requestUrl, siteId);
             if (regexUrl != null)
@@ -816,7 +816,7 @@ namespace Braverio.SeoManager.Logic.Core
                                 targetPage = page;
                         }
                         else
-                            tIc = content;
+                            targetContent = content;
                         return regexUrl;
                     }
                 }
@@ -837,7 +837,7 @@ namespace Braverio.SeoManager.Logic.Core
         /// Shares its logic with GetCustom301. The difference is that an empty resolved target URL
         /// leaves RedirectUrl as it was stored.
         /// </summary>
-        private UrlData Get310Url(UrlData anyUrl, UrlBuilder requestUrl, string siteId, string providerName)
+        private UrlData Get301Url(UrlData anyUrl, UrlBuilder requestUrl, string siteId, string providerName)
         {
             if (anyUrl != null)
             {
@@ -999,10 +999,10 @@ namespace Braverio.SeoManager.Logic.Core
             // 301 datas
             var nodeIds = redirects.Where(p => p.NodeIdHasCorrectFormat()).Select(p => p.NodeId).ToList();
             // 200 datas
-            var nodeIds2 = non301UrlDatas.Where(p => p.NodeIdHasCorrectFormat()).Select(p => p.NodeId).ToList();
+            var simpleNodeIds = non301UrlDatas.Where(p => p.NodeIdHasCorrectFormat()).Select(p => p.NodeId).ToList();
 
             // Union already removes duplicates, so a node with both kinds of row appears once.
-            nodeIds = nodeIds.Union(nodeIds2).Distinct().ToList();
+            nodeIds = nodeIds.Union(simpleNodeIds).Distinct().ToList();
 
             var langSelector = new LanguageSelector(language);
             foreach (var id in nodeIds)
@@ -1052,18 +1052,18 @@ namespace Braverio.SeoManager.Logic.Core
         /// </summary>
         /// <param name="urlData">The URL data.</param>
         /// <param name="loadOptions">The load options.</param>
-        /// <param name="cR">The content reference.</param>
-        private void EnrichUrlData(UrlData urlData, UrlDataLoadOptions loadOptions, ContentReference cR = null)
+        /// <param name="contentReference">The content reference.</param>
+        private void EnrichUrlData(UrlData urlData, UrlDataLoadOptions loadOptions, ContentReference contentReference = null)
         {
             // Load alternate language URLs
             if (loadOptions.LoadAlternateLanguageUrls)
             {
                 // A given content reference keeps its provider; falling back to NodeId assumes a
                 // numeric page ID.
-                if (cR == null)
+                if (contentReference == null)
                     urlData.AlternateUrls = GetAlternateLanguageUrls(urlData.NodeId);
                 else
-                    urlData.AlternateUrls = GetAlternateLanguageUrls(cR);
+                    urlData.AlternateUrls = GetAlternateLanguageUrls(contentReference);
             }
 
             // Load previous URLs
@@ -1210,7 +1210,7 @@ namespace Braverio.SeoManager.Logic.Core
         {
             // Also matches the path with its trailing slash toggled: "/a" also matches "/a/", and
             // "/a/" also matches "/a".
-            string urlString2 = urlString.EndsWith("/") ? urlString.Substring(0, urlString.Length - 1) : urlString + "/";
+            string toggledSlashUrl = urlString.EndsWith("/") ? urlString.Substring(0, urlString.Length - 1) : urlString + "/";
             // The decoded form is added only when decoding changes the string, which avoids a
             // duplicate condition.
             string decodedString = HttpUtility.UrlDecode(urlString) != urlString ? HttpUtility.UrlDecode(urlString) : "";
@@ -1224,18 +1224,18 @@ namespace Braverio.SeoManager.Logic.Core
             if (string.IsNullOrEmpty(queryString))
             {
                 if (decodedString == "")
-                    urlDatas = urlDatas.Where(p => p.RequestUrl == urlString || p.RequestUrl == urlString2);
+                    urlDatas = urlDatas.Where(p => p.RequestUrl == urlString || p.RequestUrl == toggledSlashUrl);
                 else
-                    urlDatas = urlDatas.Where(p => p.RequestUrl == urlString || p.RequestUrl == urlString2 || p.RequestUrl == decodedString);
+                    urlDatas = urlDatas.Where(p => p.RequestUrl == urlString || p.RequestUrl == toggledSlashUrl || p.RequestUrl == decodedString);
             }
             else
             {
-                string uq1 = urlString + queryString;
-                string uq2 = urlString2 + queryString;
+                string urlWithQuery = urlString + queryString;
+                string toggledSlashUrlWithQuery = toggledSlashUrl + queryString;
                 if (decodedString == "")
-                    urlDatas = urlDatas.Where(p => p.RequestUrl == urlString || p.RequestUrl == urlString2 || p.RequestUrl == uq1 || p.RequestUrl == uq2);
+                    urlDatas = urlDatas.Where(p => p.RequestUrl == urlString || p.RequestUrl == toggledSlashUrl || p.RequestUrl == urlWithQuery || p.RequestUrl == toggledSlashUrlWithQuery);
                 else
-                    urlDatas = urlDatas.Where(p => p.RequestUrl == urlString || p.RequestUrl == urlString2 || p.RequestUrl == uq1 || p.RequestUrl == uq2 || p.RequestUrl == decodedString);
+                    urlDatas = urlDatas.Where(p => p.RequestUrl == urlString || p.RequestUrl == toggledSlashUrl || p.RequestUrl == urlWithQuery || p.RequestUrl == toggledSlashUrlWithQuery || p.RequestUrl == decodedString);
             }
 
             return urlDatas;
@@ -1619,11 +1619,11 @@ namespace Braverio.SeoManager.Logic.Core
 
         public bool DeleteAllUrls()
         {
-            bool r = _urlRepository.DeleteAllUrls();
+            bool deleted = _urlRepository.DeleteAllUrls();
             // Cached regex redirects must be cleared after any bulk delete, or deleted rules keep
             // matching.
             ClearCacheForUrlProvider();
-            return r;
+            return deleted;
         }
 
         public void DeleteUrls(int httpStatus, string pageProvider = null, string language = null, string siteId = null, int customSetting = -1, bool all = false)
@@ -1950,12 +1950,12 @@ namespace Braverio.SeoManager.Logic.Core
             NameValueCollection Parameters = new NameValueCollection();
             foreach (var item in url.QueryCollection)
             {
-                string q = (string)item;
+                string key = (string)item;
                 // The "id" and "epslanguage" parameters are left out as they are routing
                 // parameters; all the others are copied.
-                if (q != "id" && q != "epslanguage")
+                if (key != "id" && key != "epslanguage")
                 {
-                    Parameters.Add(q, url.QueryCollection[q]);
+                    Parameters.Add(key, url.QueryCollection[key]);
                 }
 
             }
