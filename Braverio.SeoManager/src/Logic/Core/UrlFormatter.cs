@@ -53,9 +53,7 @@ namespace Braverio.SeoManager.Logic.Core
                 beautifyUrlSegment = beautifyUrlSegment.Substring(0, beautifyUrlSegment.Length - 1);
             }
 
-            var result = beautifyUrlSegment.ToLower();
-
-            return result;
+            return beautifyUrlSegment.ToLower();
         }
 
         /// <summary>

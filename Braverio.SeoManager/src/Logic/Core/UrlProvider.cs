@@ -110,9 +110,7 @@ namespace Braverio.SeoManager.Logic.Core
                 {
                     masterUrl = _contentService.GetContentMasterUrl(pageVersion.ContentLink, languageID);
                 }
-                if (null == masterUrl)
-                {}
-                else
+                if (masterUrl != null)
                 {
                     var urlData = new UrlData
                     {
@@ -150,9 +148,7 @@ namespace Braverio.SeoManager.Logic.Core
                 {
                     masterUrl = _contentService.GetContentMasterUrl(pageVersion.ContentLink, languageID);
                 }
-                if (null == masterUrl)
-                { }
-                else
+                if (masterUrl != null)
                 {
                     var urlData = new UrlData
                     {
@@ -179,16 +175,14 @@ namespace Braverio.SeoManager.Logic.Core
         {
             // Returns the first stored row for this exact request URL and site, or null, whatever
             // its status.
-            var urlData = _urlRepository.GetUrlDatas(new SearchUrlRequest { RequestUrl = urlString, SiteId = siteId })
+            return _urlRepository.GetUrlDatas(new SearchUrlRequest { RequestUrl = urlString, SiteId = siteId })
                             .FirstOrDefault();
-            return urlData;
         }
 
         public UrlData GetRequestUrlData(string urlString, string siteId, string pageProvider)
         {
-            var urlData = _urlRepository.GetUrlDatas(new SearchUrlRequest { RequestUrl = urlString, SiteId = siteId, PageProvider = pageProvider, SpecifyPageProvider = true })
+            return _urlRepository.GetUrlDatas(new SearchUrlRequest { RequestUrl = urlString, SiteId = siteId, PageProvider = pageProvider, SpecifyPageProvider = true })
                             .FirstOrDefault();
-            return urlData;
         }
 
         public UrlData GetAnyRequestUrlData(string urlString, string queryString, string siteId, string pageProvider)
@@ -574,8 +568,7 @@ namespace Braverio.SeoManager.Logic.Core
                         // int.Parse throws on a non-numeric NodeId; only the blank case is
                         // guarded.
                         var contentLink = new ContentReference(int.Parse(storedRedirect.NodeId));
-                        IContent page = _contentRepository.Get<IContent>(contentLink, new LanguageSelector(storedRedirect.Language));
-                        return page;
+                        return _contentRepository.Get<IContent>(contentLink, new LanguageSelector(storedRedirect.Language));
                     }
                 }
             }
@@ -595,8 +588,7 @@ namespace Braverio.SeoManager.Logic.Core
                         // Unlike GetSimpleAddressTargetPage, the lookup uses the given provider,
                         // so non-page content from other providers resolves.
                         contentLink.ProviderName = pageProvider;
-                        ContentData content = _contentRepository.Get<IContent>(contentLink, new LanguageSelector(storedRedirect.Language)) as ContentData;
-                        return content;
+                        return _contentRepository.Get<IContent>(contentLink, new LanguageSelector(storedRedirect.Language)) as ContentData;
                     }
                 }
             }
@@ -623,8 +615,7 @@ namespace Braverio.SeoManager.Logic.Core
 
         public UrlData GetGone410(UrlBuilder requestUrl, string siteId)
         {
-            var urlData = Get4xxUrlData(requestUrl, siteId, 410);
-            return urlData;
+            return Get4xxUrlData(requestUrl, siteId, 410);
         }
 
         public UrlData GetNotFound404(UrlBuilder requestUrl, string siteId)
@@ -705,7 +696,7 @@ namespace Braverio.SeoManager.Logic.Core
                         // requestUrl.
                         if (requestUrl.QueryCollection["id"] != null)
                         {
-                            var id = (string)requestUrl.QueryCollection["id"];
+                            var id = requestUrl.QueryCollection["id"];
                             requestUrl.QueryCollection.Remove("id");
                             requestUrl.QueryCollection.Add("idSEO", id);
                         }
@@ -875,7 +866,7 @@ namespace Braverio.SeoManager.Logic.Core
                         var redirectUrlBuilder = new UrlBuilder(anyUrl.RedirectUrl);
                         if (requestUrl.QueryCollection["id"] != null)
                         {
-                            var id = (string)requestUrl.QueryCollection["id"];
+                            var id = requestUrl.QueryCollection["id"];
                             requestUrl.QueryCollection.Remove("id");
                             requestUrl.QueryCollection.Add("idSEO", id);
                         }
@@ -1361,8 +1352,7 @@ namespace Braverio.SeoManager.Logic.Core
         /// <returns>Requested urls.</returns>
         public IEnumerable<UrlData> GetAll410UrlDatas(string siteId)
         {
-            var urlDatas = _urlRepository.GetUrlDatas(new SearchUrlRequest { SiteId = siteId, HttpStatus = 410, SpecifyPageProvider = false});
-            return urlDatas;
+            return _urlRepository.GetUrlDatas(new SearchUrlRequest { SiteId = siteId, HttpStatus = 410, SpecifyPageProvider = false});
         }
 
         /// <summary>
@@ -1371,8 +1361,7 @@ namespace Braverio.SeoManager.Logic.Core
         /// <returns>Requested urls.</returns>
         public IEnumerable<UrlData> GetAll404UrlDatas(string siteId)
         {
-            var urlDatas = _urlRepository.GetUrlDatas(new SearchUrlRequest { SiteId = siteId, HttpStatus = 404, SpecifyPageProvider = false });
-            return urlDatas;
+            return _urlRepository.GetUrlDatas(new SearchUrlRequest { SiteId = siteId, HttpStatus = 404, SpecifyPageProvider = false });
         }
 
         /// <summary>
@@ -1415,8 +1404,7 @@ namespace Braverio.SeoManager.Logic.Core
         /// <returns>Requested urls.</returns>
 		public IEnumerable<UrlData> GetRedirectUrlData(string nodeId, string language)
         {
-            var urlDatas = _urlRepository.GetUrlDatas(new SearchUrlRequest { NodeId = nodeId, HttpStatus = 301, LanguageId = language });
-            return urlDatas;
+            return _urlRepository.GetUrlDatas(new SearchUrlRequest { NodeId = nodeId, HttpStatus = 301, LanguageId = language });
         }
 
         /// <summary>
@@ -1473,9 +1461,7 @@ namespace Braverio.SeoManager.Logic.Core
 
             // baseUrl is prepended as it is given; it must not end with "/" if the master URL
             // starts with one.
-            var canonical = string.Format("{0}{1}", baseUrl, targetUrl);
-
-            return canonical;
+            return string.Format("{0}{1}", baseUrl, targetUrl);
         }
 
         /// <summary>
@@ -1489,9 +1475,7 @@ namespace Braverio.SeoManager.Logic.Core
         {
             var targetUrl = _contentService.GetContentMasterUrl(targetContentLink, languageId);
 
-            var canonical = string.Format("{0}{1}", baseUrl, targetUrl);
-
-            return canonical;
+            return string.Format("{0}{1}", baseUrl, targetUrl);
         }
 
         /// <summary>
@@ -1504,8 +1488,7 @@ namespace Braverio.SeoManager.Logic.Core
         /// <returns>List of not found url data</returns>
         public IEnumerable<UrlData> GetNotFoundUrlData(string siteId, string language, int maxHits, int skip, out int totalNumber)
         {
-            var urlDatas = _urlRepository.GetUrlDatas(new SearchUrlRequest { SiteId = siteId, HttpStatus = 404, LanguageId = language, MaxCount = maxHits, Skip = skip }, out totalNumber);
-            return urlDatas;
+            return _urlRepository.GetUrlDatas(new SearchUrlRequest { SiteId = siteId, HttpStatus = 404, LanguageId = language, MaxCount = maxHits, Skip = skip }, out totalNumber);
         }
 
         /// <summary>
@@ -1518,8 +1501,7 @@ namespace Braverio.SeoManager.Logic.Core
         /// <returns>List of not found url data</returns>
         public IEnumerable<UrlData> GetNotFoundUrlData(string siteId, string language, List<string> urlFilters, int maxHits, out int totalNumber, int skip)
         {
-            var urlDatas = _urlRepository.GetUrlDatas(siteId, 404, language, urlFilters, maxHits, out totalNumber, skip);
-            return urlDatas;
+            return _urlRepository.GetUrlDatas(siteId, 404, language, urlFilters, maxHits, out totalNumber, skip);
         }
 
         /// <summary>
@@ -1529,8 +1511,7 @@ namespace Braverio.SeoManager.Logic.Core
         /// <returns>Requested UrlData.</returns>
         public UrlData GetUrlData(int urlDataId)
         {
-            var urlData = _urlRepository.GetUrlData(urlDataId);
-            return urlData;
+            return _urlRepository.GetUrlData(urlDataId);
         }
 
         /// <summary>
@@ -1869,9 +1850,7 @@ namespace Braverio.SeoManager.Logic.Core
 
         public IEnumerable<UrlData> GetSimpleUrls(string nodeId, string language)
         {
-            var urlDatas = _urlRepository.GetUrlDatas(new SearchUrlRequest { NodeId = nodeId, LanguageId = language, HttpStatus = 200 }).ToList();
-
-            return urlDatas;
+            return _urlRepository.GetUrlDatas(new SearchUrlRequest { NodeId = nodeId, LanguageId = language, HttpStatus = 200 }).ToList();
         }
 
         public List<UrlDataExtension> GetUrlDataExtensions(int urlDataId)
@@ -1910,8 +1889,7 @@ namespace Braverio.SeoManager.Logic.Core
 
         public IEnumerable<UrlData> GetAll()
         {
-            List<UrlData> list = _urlRepository.GetAllUrlDatas();
-            return list;
+            return _urlRepository.GetAllUrlDatas();
         }
 
         public IEnumerable<UrlData> GetNonCustomURLs(string selectedLanguage, string siteId)

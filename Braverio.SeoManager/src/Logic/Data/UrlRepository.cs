@@ -218,11 +218,10 @@ namespace Braverio.SeoManager.Logic.Data
                 {DynamicDataStoreSettings.UrlDatasFieldKeys.HttpStatus, 200},
                 {DynamicDataStoreSettings.UrlDatasFieldKeys.NodeId, nodeId},
                 {DynamicDataStoreSettings.UrlDatasFieldKeys.LanguageId, language},
-                {DynamicDataStoreSettings.UrlDatasFieldKeys.IsMaster, (int) 1}
+                {DynamicDataStoreSettings.UrlDatasFieldKeys.IsMaster, 1}
             };
 
-            var urlData = GetStoreUrlDatas.Find<UrlData>(parameters).FirstOrDefault();
-            return urlData;
+            return GetStoreUrlDatas.Find<UrlData>(parameters).FirstOrDefault();
         }
         /// <summary>
         /// Get one instance of an UrlData that is a master for a specific raw route.
@@ -233,12 +232,11 @@ namespace Braverio.SeoManager.Logic.Data
             {
                 {DynamicDataStoreSettings.UrlDatasFieldKeys.SiteId, siteId},
                 {DynamicDataStoreSettings.UrlDatasFieldKeys.HttpStatus, 200},
-                {DynamicDataStoreSettings.UrlDatasFieldKeys.IsMaster, (int) 1},
+                {DynamicDataStoreSettings.UrlDatasFieldKeys.IsMaster, 1},
                 {DynamicDataStoreSettings.UrlDatasFieldKeys.RouteUrl, rawUrl}
             };
 
-            var urlData = GetStoreUrlDatas.Find<UrlData>(parameters).FirstOrDefault();
-            return urlData;
+            return GetStoreUrlDatas.Find<UrlData>(parameters).FirstOrDefault();
         }
 
         /// <summary>
@@ -251,11 +249,10 @@ namespace Braverio.SeoManager.Logic.Data
                 { DynamicDataStoreSettings.UrlDatasFieldKeys.HttpStatus, 200 },
                 { DynamicDataStoreSettings.UrlDatasFieldKeys.NodeId, nodeId },
                 { DynamicDataStoreSettings.UrlDatasFieldKeys.NodeIdPath, nodeIdPath },
-                { DynamicDataStoreSettings.UrlDatasFieldKeys.IsMaster, (int) 1 }
+                { DynamicDataStoreSettings.UrlDatasFieldKeys.IsMaster, 1 }
             };
 
-            var urlDatas = GetStoreUrlDatas.Find<UrlData>(parameters).Where(u => u.ObjectId != notUrlDataId).ToList();
-            return urlDatas;
+            return GetStoreUrlDatas.Find<UrlData>(parameters).Where(u => u.ObjectId != notUrlDataId).ToList();
         }
 
         /// <summary>
@@ -268,8 +265,7 @@ namespace Braverio.SeoManager.Logic.Data
                 { DynamicDataStoreSettings.UrlDatasFieldKeys.NodeId, nodeId }
             };
 
-            var urlDatas = GetStoreUrlDatas.Find<UrlData>(parameters).ToList();
-            return urlDatas;
+            return GetStoreUrlDatas.Find<UrlData>(parameters).ToList();
         }
 
         /// <summary>
@@ -344,8 +340,7 @@ namespace Braverio.SeoManager.Logic.Data
                 { DynamicDataStoreSettings.UrlDatasFieldKeys.HttpStatus, 301 },
                 { DynamicDataStoreSettings.UrlDatasFieldKeys.CustomSetting, 1 },
             };
-            var urlDatas = GetStoreUrlDatas.Find<UrlData>(parameters);
-            return urlDatas;
+            return GetStoreUrlDatas.Find<UrlData>(parameters);
         }
 
         /// <summary>
@@ -488,8 +483,7 @@ namespace Braverio.SeoManager.Logic.Data
         /// </summary>
         public List<UrlData> GetAllUrlDatas()
         {
-            var urlDatas = GetStoreUrlDatas.LoadAll<UrlData>().ToList();
-            return urlDatas;
+            return GetStoreUrlDatas.LoadAll<UrlData>().ToList();
         }
 
         /// <summary>
@@ -620,7 +614,7 @@ namespace Braverio.SeoManager.Logic.Data
             {
                 GetStoreUrlDatas.DeleteAll();
                 success = true;
-                _log.Debug(string.Format("Deleted all URLs"));
+                _log.Debug("Deleted all URLs");
             }
             catch (Exception ex)
             {

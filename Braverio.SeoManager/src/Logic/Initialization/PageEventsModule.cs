@@ -94,7 +94,7 @@ namespace Braverio.SeoManager.Logic.Initialization
                 _eventMovedPageAttached = true;
             }
 
-            _log.Debug(String.Format("BraverioSeoUrlPageModule init."));
+            _log.Debug("BraverioSeoUrlPageModule init.");
         }
 
         /// <summary>
@@ -471,7 +471,7 @@ namespace Braverio.SeoManager.Logic.Initialization
 
                     // A restore is left to Instance_MovedContent, which clears the 410 entries
                     // once the item is back.
-                    if (e is MoveContentEventArgs && (e as MoveContentEventArgs).OriginalParent == ((ContentReference)ContentReference.WasteBasket))
+                    if (e is MoveContentEventArgs && (e as MoveContentEventArgs).OriginalParent == ContentReference.WasteBasket)
                     {
                         //Ignoring paste operation as here we don't need to update the urls.
                         return;
@@ -667,7 +667,7 @@ namespace Braverio.SeoManager.Logic.Initialization
                 ServiceLocator.Current.GetInstance<ISiteDefinitionRepository>().SiteDefinitionChanged -= PageEventsModule_SiteDefinitionChanged;
             }
 
-            _log.Debug(String.Format("BraverioSeoUrlPageModule Uninitialize."));
+            _log.Debug("BraverioSeoUrlPageModule Uninitialize.");
         }
 
         public void Preload(string[] parameters)

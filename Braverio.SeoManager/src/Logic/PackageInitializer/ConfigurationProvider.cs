@@ -228,7 +228,7 @@ namespace Braverio.SeoManager.Logic.PackageInitializer
                 // Deleting happens before the save, so a failure in between loses these settings.
                 DynamicDataStoreFactory.Instance.DeleteStore(DynamicDataStoreSettings.SeoManagerGlobalSettingsStoreKey, true);
                 GlobalSettings.DeleteFromCache();
-                Logic.Common.Configuration.Global.GlobalSettingsDds gDds = new Logic.Common.Configuration.Global.GlobalSettingsDds();
+                GlobalSettingsDds gDds = new GlobalSettingsDds();
 
                 try //because new add here may be added new properties
                 {

@@ -55,8 +55,7 @@ namespace Braverio.SeoManager.Logic.PackageInitializer
             // FileMode.Open throws if the file does not exist.
             using (FileStream stream = new FileStream(filename, FileMode.Open))
             {
-                T newclass = (T)deserializer.Deserialize(stream);
-                return newclass;
+                return (T)deserializer.Deserialize(stream);
             }
         }
     }

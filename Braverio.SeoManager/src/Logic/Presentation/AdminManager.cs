@@ -233,8 +233,7 @@ namespace Braverio.SeoManager.Logic.Presentation
         }
         public static string AddHostToURL(string url, string host)
         {
-            var tempUrl = host + url;
-            return tempUrl;
+            return host + url;
         }
 
         /// <summary>
@@ -251,7 +250,7 @@ namespace Braverio.SeoManager.Logic.Presentation
                 // store definitions.
                 seoManagerDbProvider.RemapStores();
 
-                GlobalSettings.Save(new Logic.Common.Configuration.Global.GlobalSettingsDds()
+                GlobalSettings.Save(new GlobalSettingsDds()
                 {
                     FileGone = fileGoneValue,
                     FileNotFound = fileNotFoundValue,
