@@ -57,10 +57,10 @@ namespace Braverio.SeoManager.Logic.Core
             {
                 // Each match is overwritten by exactly one character, so the match indexes stay
                 // aligned with the builder throughout the loop.
-                object obj2 = UrlSegment.URLCharacterMap[builder[matchArray[i].Index]];
-                if (obj2 != null)
+                object mappedChar = UrlSegment.URLCharacterMap[builder[matchArray[i].Index]];
+                if (mappedChar != null)
                 {
-                    builder[matchArray[i].Index] = (char)obj2;
+                    builder[matchArray[i].Index] = (char)mappedChar;
                 }
                 else
                 {

@@ -258,10 +258,10 @@ namespace Braverio.SeoManager.Logic.Data
         {
             if (!string.IsNullOrEmpty(url.NodeId))
             {
-                int tempint = 0;
-                if (int.TryParse(url.NodeId, out tempint))
+                int nodeId = 0;
+                if (int.TryParse(url.NodeId, out nodeId))
                 {
-                    if (tempint > 0)
+                    if (nodeId > 0)
                     {
                         return true;
                     }

@@ -59,10 +59,10 @@ namespace Braverio.SeoManager.Logic.Helpers
 				var key = o.ToString();
 				if (key.StartsWith("seomanageralternateurl"))
 				{
-					var k = key.Replace("seomanageralternateurl", "");
+					var language = key.Replace("seomanageralternateurl", "");
 					// The x-default tag is written in addition to the normal tag for that
 					// language, so that URL appears twice.
-					if (GlobalSettings.XDefaultLanguage == k)
+					if (GlobalSettings.XDefaultLanguage == language)
 					{
 						sb.Append("<link rel=\"alternate\" hreflang=\"x-default\" href=\"");
 						sb.Append(HttpContextHelper.Current.Items[key]);
@@ -70,11 +70,11 @@ namespace Braverio.SeoManager.Logic.Helpers
 					}
 					// A configured replacement changes only the hreflang text; Items is still read
 					// with the original key.
-					var hrefLang = GlobalSettings.GetHrefLangReplacement(k);
+					var hrefLang = GlobalSettings.GetHrefLangReplacement(language);
 					if (hrefLang != null)
-						k = hrefLang;
+						language = hrefLang;
 					sb.Append("<link rel=\"alternate\" hreflang=\"");
-					sb.Append(k);
+					sb.Append(language);
 					sb.Append("\" href=\"");
 					sb.Append(HttpContextHelper.Current.Items[key]);
 					sb.AppendLine("\" />");

@@ -178,10 +178,10 @@ namespace Braverio.SeoManager.Logic.Initialization
 
                         // The last published version in the same language is the one whose route
                         // segment is still live, so it gives the old address.
-                        var V = ServiceLocator.Current.GetInstance<IContentVersionRepository>().List(e.ContentLink).LastOrDefault(p => p.Status == VersionStatus.Published && p.LanguageBranch == newContent.Language.Name);
-                        if (V != null)
+                        var publishedVersion = ServiceLocator.Current.GetInstance<IContentVersionRepository>().List(e.ContentLink).LastOrDefault(p => p.Status == VersionStatus.Published && p.LanguageBranch == newContent.Language.Name);
+                        if (publishedVersion != null)
                         {
-                            var oldContent = contentLoader.Get<IContent>(V.ContentLink) as MediaData;
+                            var oldContent = contentLoader.Get<IContent>(publishedVersion.ContentLink) as MediaData;
                             // Redirects are only created when the media route segment actually
                             // changed.
                             if (oldContent != null && newContent != null && newContent.RouteSegment != oldContent.RouteSegment)
@@ -217,12 +217,12 @@ namespace Braverio.SeoManager.Logic.Initialization
 
 
 
-                var originalPageData = e as MoveContentEventArgs;
+                var moveArgs = e as MoveContentEventArgs;
                 // Only local pages that really change parent; a move within the same parent keeps
                 // the address.
                 if (e.ContentLink.ProviderName == null
                     && e.Content is PageData
-                    && originalPageData != null && e.TargetLink.ID != originalPageData.OriginalParent.ID)
+                    && moveArgs != null && e.TargetLink.ID != moveArgs.OriginalParent.ID)
                 {
                     var httpStatus = 301;
                     // Moving to the waste basket marks the addresses gone (410) instead of
@@ -235,8 +235,8 @@ namespace Braverio.SeoManager.Logic.Initialization
 
                     // A restore from the waste basket is skipped here; Instance_MovedPage turns
                     // the 410 entries back into redirects.
-                    var ArchieveData = originalPageData != null && originalPageData.OriginalParent.ID == ContentReference.WasteBasket.ID;
-                    if (!ArchieveData)
+                    var isArchivedData = moveArgs != null && moveArgs.OriginalParent.ID == ContentReference.WasteBasket.ID;
+                    if (!isArchivedData)
                     {
                         var allDescendents = _contentService.GetDescendents(e.ContentLink, true);
                         var urlList = _urlProvider.CreateUrlDatasForPages(allDescendents, httpStatus).ToList();
@@ -272,10 +272,10 @@ namespace Braverio.SeoManager.Logic.Initialization
                 }
 
 
-                var originalPageData = e as MovePageEventArgs;
+                var moveArgs = e as MovePageEventArgs;
                 if (e.ContentLink.ProviderName == null
                     && e.TargetLink != ContentReference.WasteBasket
-                    && originalPageData != null && e.TargetLink.ID != ((ContentReference)originalPageData.OriginalParent).ID)
+                    && moveArgs != null && e.TargetLink.ID != ((ContentReference)moveArgs.OriginalParent).ID)
                 {
                     var cacheRemover = ServiceLocator.Current.GetInstance<IContentCacheRemover>();
                     var contentListingRemover = ServiceLocator.Current.GetInstance<IContentCacheListingRemover>();
@@ -288,7 +288,7 @@ namespace Braverio.SeoManager.Logic.Initialization
                     var urlList = _urlProvider.CreateSegmentedUrlDatasForPages(allDescendents, 301);
 
                     // True when the page is being restored from the waste basket.
-                    var isArchivedData = originalPageData != null && ((ContentReference)originalPageData.OriginalParent).ID == ContentReference.WasteBasket.ID;
+                    var isArchivedData = moveArgs != null && ((ContentReference)moveArgs.OriginalParent).ID == ContentReference.WasteBasket.ID;
                     foreach (var url in urlList)
                     {
                         var datas = _urlProvider.GetUrlData(
@@ -367,9 +367,9 @@ namespace Braverio.SeoManager.Logic.Initialization
                             // Segment listings are cleared under both the new parent and the old
                             // one, except the waste basket, so stale route lookups drop out.
                             contentListingRemover.RemoveSegment(e.TargetLink, page.URLSegment);
-                            if (originalPageData != null && !ContentReference.IsNullOrEmpty((ContentReference)originalPageData.OriginalParent) && (ContentReference)originalPageData.OriginalParent != ContentReference.WasteBasket)
+                            if (moveArgs != null && !ContentReference.IsNullOrEmpty((ContentReference)moveArgs.OriginalParent) && (ContentReference)moveArgs.OriginalParent != ContentReference.WasteBasket)
                             {
-                                contentListingRemover.RemoveSegment((ContentReference)originalPageData.OriginalParent, page.URLSegment);
+                                contentListingRemover.RemoveSegment((ContentReference)moveArgs.OriginalParent, page.URLSegment);
                             }
                         }
                     }
@@ -406,12 +406,12 @@ namespace Braverio.SeoManager.Logic.Initialization
                         _urlFormatter.RemoveProtocolAndHost(url);
                     }
 
-                    var originalData = e as MoveContentEventArgs;
-                    var ArchieveData = false;
+                    var moveArgs = e as MoveContentEventArgs;
+                    var isArchivedData = false;
                     // A restore from the waste basket also clears the 410 entries for the item.
-                    if (originalData != null && originalData.OriginalParent == ContentReference.WasteBasket)
+                    if (moveArgs != null && moveArgs.OriginalParent == ContentReference.WasteBasket)
                     {
-                        ArchieveData = true;
+                        isArchivedData = true;
                     }
                     foreach (var url in urlList)
                     {
@@ -422,7 +422,7 @@ namespace Braverio.SeoManager.Logic.Initialization
                             // Deletes 301s whose old address is now live again, and on restore
                             // every 410 for the node.
                             if ((data.HttpStatus == 301 && data.RequestUrl.Equals(url.RequestUrl, StringComparison.InvariantCultureIgnoreCase)) ||
-                                (ArchieveData && data.HttpStatus == 410))
+                                (isArchivedData && data.HttpStatus == 410))
                             {
                                 _urlProvider.DeleteUrlData(data.ObjectId);
                             }
@@ -508,8 +508,8 @@ namespace Braverio.SeoManager.Logic.Initialization
             {
                 // The site definition is read, but only the page ID and language are used for
                 // archiving the language branch.
-                var sitDefinition = _siteProvider.GetSiteDefinition(e.ContentLink);
-                var contentGuid = sitDefinition.Name;
+                var siteDefinition = _siteProvider.GetSiteDefinition(e.ContentLink);
+                var siteName = siteDefinition.Name;
                 var pageId = e.ContentLink.ID;
                 _urlProvider.ArchivePageLanguage(pageId, ((PageData)e.Content).Language.Name);
             }
@@ -568,8 +568,8 @@ namespace Braverio.SeoManager.Logic.Initialization
 
                 if (e.ContentLink.ProviderName == null)
                 {
-                    var sitDefinition = _siteProvider.GetSiteDefinition(e.ContentLink);
-                    var contentGuid = sitDefinition.Name;
+                    var siteDefinition = _siteProvider.GetSiteDefinition(e.ContentLink);
+                    var siteName = siteDefinition.Name;
                     var pageId = e.ContentLink.ID;
 
                     _log.Debug(string.Format("Execute EpiUrlGenerator.ArchivePage({0}).", pageId));
@@ -599,8 +599,8 @@ namespace Braverio.SeoManager.Logic.Initialization
                     // InstanceDeletingPage on the same event.
                     if (!(e.Content is PageData) && !ContentReference.IsNullOrEmpty(e.ContentLink))
                     {
-                        var sitDefinition = _siteProvider.GetSiteDefinition(e.ContentLink);
-                        var contentGuid = sitDefinition.Name;
+                        var siteDefinition = _siteProvider.GetSiteDefinition(e.ContentLink);
+                        var siteName = siteDefinition.Name;
                         _urlProvider.ArchivePage(e.ContentLink.ID);
                     }
                 }

@@ -206,14 +206,14 @@ namespace Braverio.SeoManager.Logic.PackageInitializer
                     HttpStatus = 200, IsMaster = true
                 }).ToList();
                 _log.Debug($"Found {masterUrls.Count()} old masterurls to delete.");
-                foreach (var c in masterUrls)
+                foreach (var urlData in masterUrls)
                 {
                     // Records with an ObjectId of zero or less are skipped. They have no stored
                     // row to delete.
-                    if (c.ObjectId > 0)
+                    if (urlData.ObjectId > 0)
                     {
-                        _log.Debug($"Deleting url: {c.ToString()}");
-                        _urlRepository.DeleteUrl(c.ObjectId);
+                        _log.Debug($"Deleting url: {urlData.ToString()}");
+                        _urlRepository.DeleteUrl(urlData.ObjectId);
                     }
                 }
 
@@ -223,14 +223,14 @@ namespace Braverio.SeoManager.Logic.PackageInitializer
                 {
                     HttpStatus = 301
                 }).ToList();
-                foreach (var c in redirect301Urls)
+                foreach (var urlData in redirect301Urls)
                 {
-                    _log.Debug($"Testing url:{c?.ToString()}");
+                    _log.Debug($"Testing url:{urlData?.ToString()}");
                     // This throws if NodeId is not an integer, and it also fails on a null entry.
                     // Either failure aborts the whole cleanup through the outer catch, leaving the
                     // remaining 301s unchecked.
-                    string masterUrl = _contentService.GetMasterUrl(new ContentReference(Int32.Parse(c.NodeId)),
-                        c.Language);
+                    string masterUrl = _contentService.GetMasterUrl(new ContentReference(Int32.Parse(urlData.NodeId)),
+                        urlData.Language);
                     _log.Debug($"Master url:{masterUrl}");
 
                     // A 301 is deleted when its request URL matches the master URL in one of three
@@ -239,16 +239,16 @@ namespace Braverio.SeoManager.Logic.PackageInitializer
                     string urlDataTest1 =
                         $"{masterUrl}/";
                     string urlDataTest2 =
-                        $"/{c.Language}{masterUrl}/";
+                        $"/{urlData.Language}{masterUrl}/";
                     string urlDataTest3 =
-                        $"/{c.Language}{masterUrl}";
+                        $"/{urlData.Language}{masterUrl}";
                     _log.Debug($"Comparing against: {urlDataTest1},{urlDataTest2},{urlDataTest3}");
-                    if (String.Compare(c.RequestUrl, urlDataTest1, true, CultureInfo.InvariantCulture) == 0 ||
-                        String.Compare(c.RequestUrl, urlDataTest2, true, CultureInfo.InvariantCulture) == 0 ||
-                        String.Compare(c.RequestUrl, urlDataTest3, true, CultureInfo.InvariantCulture) == 0)
+                    if (String.Compare(urlData.RequestUrl, urlDataTest1, true, CultureInfo.InvariantCulture) == 0 ||
+                        String.Compare(urlData.RequestUrl, urlDataTest2, true, CultureInfo.InvariantCulture) == 0 ||
+                        String.Compare(urlData.RequestUrl, urlDataTest3, true, CultureInfo.InvariantCulture) == 0)
                     {
-                        _urlRepository.DeleteUrl(c.ObjectId);
-                        _log.Warning($"Found colliding url for old language version for request url:{c.RequestUrl}");
+                        _urlRepository.DeleteUrl(urlData.ObjectId);
+                        _log.Warning($"Found colliding url for old language version for request url:{urlData.RequestUrl}");
                     }
                 }
             }

@@ -91,7 +91,7 @@ namespace Braverio.SeoManager.Logic.PackageInitializer
                     invalidCharsToRemoveRegexPatternValue = invalidCharsToRemoveRegexPatternAtt.Value;
                 }
 
-                UrlRewriterSettingsDds gDds = new UrlRewriterSettingsDds()
+                UrlRewriterSettingsDds urlRewriterSettingsDds = new UrlRewriterSettingsDds()
                 {
                     IgnoreUrl = ignoredUrlsValue,
                     IgnorePattern = ignoredPatternsValue,
@@ -107,7 +107,7 @@ namespace Braverio.SeoManager.Logic.PackageInitializer
                 // are never overwritten by the XML.
                 if (!store.LoadAll<UrlRewriterSettingsDds>().Any())//Only if we didnt have settings already, these will not overwrite newer ones
                 {
-                    store.Save(gDds);
+                    store.Save(urlRewriterSettingsDds);
                 }
             }
 
@@ -170,7 +170,7 @@ namespace Braverio.SeoManager.Logic.PackageInitializer
                 {
                     RewriteUrlCacheTimeout = Convert.ToInt32(RewriteUrlCacheTimeoutAtt.Value);
                 }
-                GlobalSettingsDds gDds = new GlobalSettingsDds()
+                GlobalSettingsDds globalSettingsDds = new GlobalSettingsDds()
                 {
                     UseAlternateLanguageUrls = useAlternateLanguageUrlsValue,
                     FileNotFound = fileNotFoundValue,
@@ -189,7 +189,7 @@ namespace Braverio.SeoManager.Logic.PackageInitializer
 
                 if (!store.LoadAll<GlobalSettingsDds>().Any())//Only if we didnt have settings already, these will not overwrite newer ones
                 {
-                    store.Save(gDds);
+                    store.Save(globalSettingsDds);
                 }
             }
 
@@ -217,57 +217,57 @@ namespace Braverio.SeoManager.Logic.PackageInitializer
         public void UpdateBraverioSectionGroupDefinition()
         {
             var oldGlobalSettingsStore = DynamicDataStoreFactory.Instance.GetStore(DynamicDataStoreSettings.SeoManagerGlobalSettingsStoreKey);
-            GlobalSettingsDds oldGlobaSettingDds = null;
+            GlobalSettingsDds oldGlobalSettingDds = null;
             if (oldGlobalSettingsStore != null)
             {
-                oldGlobaSettingDds = oldGlobalSettingsStore.LoadAll<GlobalSettingsDds>().FirstOrDefault();
+                oldGlobalSettingDds = oldGlobalSettingsStore.LoadAll<GlobalSettingsDds>().FirstOrDefault();
             }
 
-            if (oldGlobaSettingDds != null)
+            if (oldGlobalSettingDds != null)
             {
                 // Deleting happens before the save, so a failure in between loses these settings.
                 DynamicDataStoreFactory.Instance.DeleteStore(DynamicDataStoreSettings.SeoManagerGlobalSettingsStoreKey, true);
                 GlobalSettings.DeleteFromCache();
-                GlobalSettingsDds gDds = new GlobalSettingsDds();
+                GlobalSettingsDds globalSettingsDds = new GlobalSettingsDds();
 
                 try //because new add here may be added new properties
                 {
-                    gDds.UseAlternateLanguageUrls = oldGlobaSettingDds.UseAlternateLanguageUrls;
+                    globalSettingsDds.UseAlternateLanguageUrls = oldGlobalSettingDds.UseAlternateLanguageUrls;
                 }
                 catch { }
 
                 try //because new add here may be added new properties
                 {
-                    gDds.FileNotFound = oldGlobaSettingDds.FileNotFound;
+                    globalSettingsDds.FileNotFound = oldGlobalSettingDds.FileNotFound;
                 }
                 catch { }
 
                 try //because new add here may be added new properties
                 {
-                    gDds.FileGone = oldGlobaSettingDds.FileGone;
+                    globalSettingsDds.FileGone = oldGlobalSettingDds.FileGone;
                 }
                 catch { }
 
                 try //because new add here may be added new properties
                 {
-                    gDds.RegExUrlPatternCacheTimeout = oldGlobaSettingDds.RegExUrlPatternCacheTimeout;
+                    globalSettingsDds.RegExUrlPatternCacheTimeout = oldGlobalSettingDds.RegExUrlPatternCacheTimeout;
                 }
                 catch
                 { }
 
                 try //because new add here may be added new properties
                 {
-                    gDds.SeoManagerIsActive = oldGlobaSettingDds.SeoManagerIsActive;
-                    gDds.UseEPiServerDefaultUrlFormat = oldGlobaSettingDds.UseEPiServerDefaultUrlFormat;
-                    gDds.EnableCanonicalLinkInMVC = oldGlobaSettingDds.EnableCanonicalLinkInMVC;
-                    gDds.AllowOverriding = oldGlobaSettingDds.AllowOverriding;
-                    gDds.UseEPiSimpleUrlAsMasterUrl = oldGlobaSettingDds.UseEPiSimpleUrlAsMasterUrl;
-                    gDds.EnableFallbackRedirections = oldGlobaSettingDds.EnableFallbackRedirections;
-                    gDds.DisableEventsHandlers = oldGlobaSettingDds.DisableEventsHandlers;
-                    gDds.DisableDefaultRedirection = oldGlobaSettingDds.DisableDefaultRedirection;
-                    gDds.AllowAbsoluteURLs = oldGlobaSettingDds.AllowAbsoluteURLs;
-                    gDds.HrefLangReplacements = oldGlobaSettingDds.HrefLangReplacements;
-                    gDds.XDefaultLanguage = oldGlobaSettingDds.XDefaultLanguage;
+                    globalSettingsDds.SeoManagerIsActive = oldGlobalSettingDds.SeoManagerIsActive;
+                    globalSettingsDds.UseEPiServerDefaultUrlFormat = oldGlobalSettingDds.UseEPiServerDefaultUrlFormat;
+                    globalSettingsDds.EnableCanonicalLinkInMVC = oldGlobalSettingDds.EnableCanonicalLinkInMVC;
+                    globalSettingsDds.AllowOverriding = oldGlobalSettingDds.AllowOverriding;
+                    globalSettingsDds.UseEPiSimpleUrlAsMasterUrl = oldGlobalSettingDds.UseEPiSimpleUrlAsMasterUrl;
+                    globalSettingsDds.EnableFallbackRedirections = oldGlobalSettingDds.EnableFallbackRedirections;
+                    globalSettingsDds.DisableEventsHandlers = oldGlobalSettingDds.DisableEventsHandlers;
+                    globalSettingsDds.DisableDefaultRedirection = oldGlobalSettingDds.DisableDefaultRedirection;
+                    globalSettingsDds.AllowAbsoluteURLs = oldGlobalSettingDds.AllowAbsoluteURLs;
+                    globalSettingsDds.HrefLangReplacements = oldGlobalSettingDds.HrefLangReplacements;
+                    globalSettingsDds.XDefaultLanguage = oldGlobalSettingDds.XDefaultLanguage;
                 }
                 catch { }
 
@@ -278,7 +278,7 @@ namespace Braverio.SeoManager.Logic.PackageInitializer
 
                 if (!oldGlobalSettingsStore.LoadAll<GlobalSettingsDds>().Any())//Only if we didnt have settings already, these will not overwrite newer ones
                 {
-                    oldGlobalSettingsStore.Save(gDds);
+                    oldGlobalSettingsStore.Save(globalSettingsDds);
                 }
             }
 
@@ -293,35 +293,35 @@ namespace Braverio.SeoManager.Logic.PackageInitializer
             {
                 DynamicDataStoreFactory.Instance.DeleteStore(DynamicDataStoreSettings.UrlRewriterSettingStoreKey, true);
                 UrlRewriterSettings.DeleteFromCache();
-                UrlRewriterSettingsDds sallSettingsDds = new UrlRewriterSettingsDds();
+                UrlRewriterSettingsDds urlRewriterSettingsDds = new UrlRewriterSettingsDds();
 
                 try //because new add here may be added new properties
                 {
-                    sallSettingsDds.IgnoreUrl = oldUrlRewriterSettingDds.IgnoreUrl;
+                    urlRewriterSettingsDds.IgnoreUrl = oldUrlRewriterSettingDds.IgnoreUrl;
                 }
                 catch { }
 
                 try //because new add here may be added new properties
                 {
-                    sallSettingsDds.IgnorePattern = oldUrlRewriterSettingDds.IgnorePattern;
+                    urlRewriterSettingsDds.IgnorePattern = oldUrlRewriterSettingDds.IgnorePattern;
                 }
                 catch { }
 
                 try //because new add here may be added new properties
                 {
-                    sallSettingsDds.InvalidCharsRegexPattern = oldUrlRewriterSettingDds.InvalidCharsRegexPattern;
+                    urlRewriterSettingsDds.InvalidCharsRegexPattern = oldUrlRewriterSettingDds.InvalidCharsRegexPattern;
                 }
                 catch { }
 
                 try //because new add here may be added new properties
                 {
-                    sallSettingsDds.ReplacementChar = oldUrlRewriterSettingDds.ReplacementChar;
+                    urlRewriterSettingsDds.ReplacementChar = oldUrlRewriterSettingDds.ReplacementChar;
                 }
                 catch { }
 
                 try //because new add here may be added new properties
                 {
-                    sallSettingsDds.InvalidCharsToRemoveRegexPattern = oldUrlRewriterSettingDds.InvalidCharsToRemoveRegexPattern;
+                    urlRewriterSettingsDds.InvalidCharsToRemoveRegexPattern = oldUrlRewriterSettingDds.InvalidCharsToRemoveRegexPattern;
                 }
                 catch
                 {
@@ -332,7 +332,7 @@ namespace Braverio.SeoManager.Logic.PackageInitializer
 
                 if (!store.LoadAll<UrlRewriterSettingsDds>().Any())//Only if we didnt have settings already, these will not overwrite newer ones
                 {
-                    store.Save(sallSettingsDds);
+                    store.Save(urlRewriterSettingsDds);
                 }
             }
         }

@@ -36,7 +36,7 @@ namespace Braverio.SeoManager.Logic.Presentation
         /// This is resolved once per process from the service locator, because the static link
         /// builder below cannot use the injected instance.
         /// </summary>
-        private static IContentService cService = ServiceLocator.Current.GetInstance<IContentService>();
+        private static IContentService _contentService = ServiceLocator.Current.GetInstance<IContentService>();
 
         private readonly ILogger _log;
 
@@ -148,7 +148,7 @@ namespace Braverio.SeoManager.Logic.Presentation
                 lnk.AddCssClass("redirectbuttonDisabled");
                 lnk.AddCssClass("tooltip");
                 // The caller's heading is replaced by the translated tooltip text.
-                heading = cService.Translate("/pages/goneurls/redirectbuttonDisabledText");
+                heading = _contentService.Translate("/pages/goneurls/redirectbuttonDisabledText");
             }
 
             lnk.Attributes.Add("title", heading);
@@ -163,18 +163,18 @@ namespace Braverio.SeoManager.Logic.Presentation
         /// </summary>
         public string HandleUrlStrings(string urlString)
         {
-            bool RegEx = false;
+            bool isRegEx = false;
             urlString = urlString.Trim();
             if (!string.IsNullOrEmpty(urlString))
             {
-                RegEx = urlString.StartsWith("^");
-                if (!urlString.StartsWith("/") && !RegEx && !urlString.StartsWith("http://") &&
+                isRegEx = urlString.StartsWith("^");
+                if (!urlString.StartsWith("/") && !isRegEx && !urlString.StartsWith("http://") &&
                     !urlString.StartsWith("https://"))
                 {
                     urlString = "/" + urlString;
                 }
                 //handle lowercase
-                if (!RegEx)
+                if (!isRegEx)
                 {
                     urlString = urlString.ToLowerInvariant();
                 }
@@ -195,18 +195,18 @@ namespace Braverio.SeoManager.Logic.Presentation
             if (!url.RequestUrl.StartsWith("http://", StringComparison.InvariantCultureIgnoreCase) && !url.RequestUrl.StartsWith("https://", StringComparison.InvariantCultureIgnoreCase))
             {
                 // Sites are matched on Name against SiteId, and the comparison is case-sensitive.
-                SiteDefinition s = allSites.FirstOrDefault(x => x.Name == url.SiteId);
+                SiteDefinition site = allSites.FirstOrDefault(x => x.Name == url.SiteId);
 
-                if (s != null && url.SiteId != null && !url.SiteId.Equals(currentSite, StringComparison.InvariantCultureIgnoreCase))
+                if (site != null && url.SiteId != null && !url.SiteId.Equals(currentSite, StringComparison.InvariantCultureIgnoreCase))
                 {
                     //Try rewrite it
-                    if (s.SiteUrl.ToString().EndsWith("/"))
+                    if (site.SiteUrl.ToString().EndsWith("/"))
                     {
-                        string t = s.SiteUrl.ToString();
-                        return t.Substring(0, t.Length - 1);
+                        string siteUrl = site.SiteUrl.ToString();
+                        return siteUrl.Substring(0, siteUrl.Length - 1);
                     }
 
-                    return s.SiteUrl.ToString();
+                    return site.SiteUrl.ToString();
                 }
             }
             return "";
@@ -215,19 +215,19 @@ namespace Braverio.SeoManager.Logic.Presentation
         {
             var currentSite = _siteProvider.GetCurrentSiteId();
             var allSites = _siteProvider.GetAllSites();
-            foreach (var u in urls)
+            foreach (var urlData in urls)
             {
                 // This prepends the host computed from the row's own site, and it changes the list
                 // items in place.
-                u.RequestUrl = GetDifferentSiteUrl(u, allSites, currentSite) + u.RequestUrl;
+                urlData.RequestUrl = GetDifferentSiteUrl(urlData, allSites, currentSite) + urlData.RequestUrl;
             }
             return urls;
         }
         public static List<UrlData> AddHostToURLs(List<UrlData> urls, string host)
         {
-            foreach (var u in urls)
+            foreach (var urlData in urls)
             {
-                u.RequestUrl = host + u.RequestUrl;
+                urlData.RequestUrl = host + urlData.RequestUrl;
             }
             return urls;
         }

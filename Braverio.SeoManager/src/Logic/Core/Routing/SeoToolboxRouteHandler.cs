@@ -127,32 +127,32 @@ namespace Braverio.SeoManager.Logic.Core.Routing
 
                 if (recommendedAction.Target.CanonicalLink != null)
                 {
-                    string scl = recommendedAction.Target.CanonicalLink.ToString();
+                    string canonicalLink = recommendedAction.Target.CanonicalLink.ToString();
 
-                    if (scl.IndexOf(":/") > 0)
+                    if (canonicalLink.IndexOf(":/") > 0)
                     {
                         // Absolute URL
-                        context.Items[Constants.Routing.CanonicalLinksKey] = scl;
+                        context.Items[Constants.Routing.CanonicalLinksKey] = canonicalLink;
                     }
                     else
                     {
                         context.Items[Constants.Routing.CanonicalLinksKey] =
-                            $"{baseString}{scl}";
+                            $"{baseString}{canonicalLink}";
                     }
                 }
                 else if (context.Items[Constants.Routing.CanonicalLinksKey] != null)
                 {
-                    string scl = context.Items[Constants.Routing.CanonicalLinksKey].ToString();
+                    string canonicalLink = context.Items[Constants.Routing.CanonicalLinksKey].ToString();
 
-                    if (scl.IndexOf(":/") > 0)
+                    if (canonicalLink.IndexOf(":/") > 0)
                     {
                         // Absolute URL
-                        context.Items[Constants.Routing.CanonicalLinksKey] = scl;
+                        context.Items[Constants.Routing.CanonicalLinksKey] = canonicalLink;
                     }
                     else
                     {
                         context.Items[Constants.Routing.CanonicalLinksKey] =
-                            $"{baseString}{scl}";
+                            $"{baseString}{canonicalLink}";
                     }
                 }
 

@@ -143,11 +143,11 @@ namespace Braverio.SeoManager.Logic.Core.Routing.RoutingRules
                             var link = pageData.Property["PageShortcutLink"].Value as PageReference;
                             if (!PageReference.IsNullOrEmpty(link))
                             {
-                                // TryGet leaves link2 null when the source page is missing.
-                                _contentRepository.TryGet<PageData>(link, LanguageSelector.AutoDetect(), out var link2);
-                                if (link2 != null)
+                                // TryGet leaves sourcePage null when the source page is missing.
+                                _contentRepository.TryGet<PageData>(link, LanguageSelector.AutoDetect(), out var sourcePage);
+                                if (sourcePage != null)
                                 {
-                                    HttpContextHelper.Current.Items[Constants.Routing.CanonicalLinksKey] = UrlResolver.Current.GetUrl(link2.ContentLink);
+                                    HttpContextHelper.Current.Items[Constants.Routing.CanonicalLinksKey] = UrlResolver.Current.GetUrl(sourcePage.ContentLink);
                                 }
                             }
                         }

@@ -19,7 +19,7 @@ namespace Braverio.SeoManager.Logic.Core.Routing.RoutingRules
         /// </summary>
         public UrlRecommendedResponse GetRecommendedActionForRequest(UrlRequest request)
         {
-            var module = new UrlRecommendedResponse();
+            var response = new UrlRecommendedResponse();
 
             var formattedUrl = new UrlBuilder(request.Url);
 
@@ -83,14 +83,14 @@ namespace Braverio.SeoManager.Logic.Core.Routing.RoutingRules
                         !domainUrl.RedirectUrl.Equals(request.Url.Path + request.Url.Query,
                             StringComparison.InvariantCultureIgnoreCase))
                     {
-                        module.Target.HttpStatus = domainUrl.HttpStatus == 301
+                        response.Target.HttpStatus = domainUrl.HttpStatus == 301
                             ? HttpStatus.Status301
                             : HttpStatus.Status302;
 
                         if (domainUrl.RedirectUrl.StartsWith("/http:", StringComparison.InvariantCultureIgnoreCase) ||
                             domainUrl.RedirectUrl.StartsWith("/https:", StringComparison.InvariantCultureIgnoreCase))
                         {
-                            module.Target.Url = new UrlBuilder(domainUrl.RedirectUrl.Substring(1));
+                            response.Target.Url = new UrlBuilder(domainUrl.RedirectUrl.Substring(1));
                         }
                         else if (!domainUrl.RedirectUrl.StartsWith("http:", StringComparison.InvariantCultureIgnoreCase) &&
                                  !domainUrl.RedirectUrl.StartsWith("https:", StringComparison.InvariantCultureIgnoreCase) &&
@@ -98,11 +98,11 @@ namespace Braverio.SeoManager.Logic.Core.Routing.RoutingRules
                         {
                             // Relative targets without a leading slash are made root-relative so
                             // they do not resolve against the current folder.
-                            module.Target.Url = new UrlBuilder("/" + domainUrl.RedirectUrl);
+                            response.Target.Url = new UrlBuilder("/" + domainUrl.RedirectUrl);
                         }
                         else
                         {
-                            module.Target.Url = new UrlBuilder(domainUrl.RedirectUrl);
+                            response.Target.Url = new UrlBuilder(domainUrl.RedirectUrl);
                         }
 
                         //If this is a page version with a language segment, then no more language related meta data should be added to the url!
@@ -117,15 +117,15 @@ namespace Braverio.SeoManager.Logic.Core.Routing.RoutingRules
                         // www.mysite.com/page.aspx?epslanguage=en&epslanguage=en
                         //
                         if ((domainUrl.CustomSetting == false || domainUrl.LanguageSegment == "1") && request.Url.QueryCollection != null && request.Url.QueryCollection.Count > 0)
-                            module.Target.Url.MergeQueryCollection(request.Url.QueryCollection);
+                            response.Target.Url.MergeQueryCollection(request.Url.QueryCollection);
 
-                        module.RequestHasBeenResolved = true;
-                        module.ActionIsNeeded = true;
+                        response.RequestHasBeenResolved = true;
+                        response.ActionIsNeeded = true;
                     }
                 }
             }
 
-            return module;
+            return response;
         }
     }
 }
