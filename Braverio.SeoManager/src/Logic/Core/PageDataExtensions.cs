@@ -13,7 +13,7 @@ namespace Braverio.SeoManager.Logic.Core
         /// <summary>
         /// A fixed combination of template type category flags used for every check.
         /// </summary>
-        private const TemplateTypeCategories RequestTemplateCategories = (TemplateTypeCategories)137;
+        private const TemplateTypeCategories RequestTemplateCategories = TemplateTypeCategories.Request;
 
         /// <summary>
         /// Takes a page and returns true if it has a template pathway.

@@ -140,7 +140,7 @@ namespace Braverio.SeoManager.Logic.Data
                     {
                         // Reloads the match by its ObjectId so the update is applied to the stored
                         // instance. If that instance has gone since the search, nothing is saved.
-                        updateUrlData = store.Find<UrlData>("ObjectId", existingUrlData.ObjectId).FirstOrDefault();
+                        updateUrlData = store.Find<UrlData>(DynamicDataStoreSettings.UrlDatasFieldKeys.ObjectId, existingUrlData.ObjectId).FirstOrDefault();
 
                         if (updateUrlData == null) return;
 
@@ -931,7 +931,7 @@ namespace Braverio.SeoManager.Logic.Data
             var parameters = new Dictionary<string, object>()
             {
                 {DynamicDataStoreSettings.UrlDatasFieldKeys.MasterId, startPageId},                
-                {"RedirectUrl", "/"},                
+                {DynamicDataStoreSettings.UrlDatasFieldKeys.RedirectUrl, "/"},                
             };
                        
             var urlData = GetStoreUrlDatas.Find<UrlData>(parameters).FirstOrDefault();

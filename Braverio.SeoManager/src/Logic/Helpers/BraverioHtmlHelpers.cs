@@ -33,10 +33,10 @@ namespace Braverio.SeoManager.Logic.Helpers
 		private static StringBuilder GetCanonicalUrls()
 		{
 			var sb = new StringBuilder();
-			if (HttpContextHelper.Current != null && HttpContextHelper.Current.Items["seomanagercanonicalurl"] != null)
+			if (HttpContextHelper.Current != null && HttpContextHelper.Current.Items[Common.Constants.Routing.CanonicalLinksKey] != null)
 			{
 				// The stored value is inserted without HTML encoding.
-				sb.AppendFormat("<link rel=\"canonical\" href=\"{0}\" />\r\n", HttpContextHelper.Current.Items["seomanagercanonicalurl"].ToString());
+				sb.AppendFormat("<link rel=\"canonical\" href=\"{0}\" />\r\n", HttpContextHelper.Current.Items[Common.Constants.Routing.CanonicalLinksKey].ToString());
 			}
 			return sb;
 		}

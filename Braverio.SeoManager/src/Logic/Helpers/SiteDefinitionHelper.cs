@@ -54,7 +54,7 @@ namespace Braverio.SeoManager.Logic.Helpers
 			// the old name with no error.
 			try
             {
-				string column = DDSMapper.GetBigTableColumnName("SiteId");
+				string column = DDSMapper.GetBigTableColumnName(Common.Constants.DynamicDataStoreSettings.UrlDatasFieldKeys.SiteId);
 				// Only the column name is concatenated; both site names are passed as parameters.
 				string updateCommand = "UPDATE tblBigTable SET " + column + " = @newSiteName WHERE " + column + " = @oldSiteName AND StoreName = 'SeoManagerUrlDatas'";
 

@@ -201,10 +201,10 @@ namespace Braverio.SeoManager.Logic.PackageInitializer
         public void RemoveBraverioSectionGroupDefinition()
         {
             _log.Debug("Starting RemoveBraverioSectionGroupDefinition");
-            // These literal names must match the store key constants used elsewhere. The second
-            // argument also deletes the stored records.
-            DynamicDataStoreFactory.Instance.DeleteStore("SeoManagerUrlRewriterSettings", true);
-            DynamicDataStoreFactory.Instance.DeleteStore("SeoManagerGlobalSettings", true);
+            // The same store keys as the seeding above uses. The second argument also deletes the
+            // stored records.
+            DynamicDataStoreFactory.Instance.DeleteStore(DynamicDataStoreSettings.UrlRewriterSettingStoreKey, true);
+            DynamicDataStoreFactory.Instance.DeleteStore(DynamicDataStoreSettings.SeoManagerGlobalSettingsStoreKey, true);
             UrlRewriterSettings.DeleteFromCache();
             GlobalSettings.DeleteFromCache();
             _log.Debug("Ending RemoveBraverioSectionGroupDefinition");

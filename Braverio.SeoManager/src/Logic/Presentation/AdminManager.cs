@@ -57,7 +57,7 @@ namespace Braverio.SeoManager.Logic.Presentation
 
         /// <summary>
         /// Builds the anchor that opens the edit dialog for one address row. Only fields that are
-        /// set go into the query, and the current page's "pn" paging value is carried over.
+        /// set go into the query, and the current page's "pn" provider name is carried over.
         /// </summary>
         public static TagBuilder GetRelativeEditPopupLink(UrlData urlData, string heading, bool canBeRedirected)
         {
@@ -115,11 +115,11 @@ namespace Braverio.SeoManager.Logic.Presentation
             }
 
 
-            string pagingPath = HttpContextHelper.Current.Request.Query["pn"];
+            string providerName = HttpContextHelper.Current.Request.Query[Constants.ProviderNameKey];
 
-            if (!string.IsNullOrWhiteSpace(pagingPath))
+            if (!string.IsNullOrWhiteSpace(providerName))
             {
-                editUrl.QueryCollection.Add("pn", pagingPath);
+                editUrl.QueryCollection.Add(Constants.ProviderNameKey, providerName);
             }
 
             // Lists served by the TempUrls controller, whatever its action, open the editor preset
