@@ -30,7 +30,7 @@ namespace Braverio.SeoManager.Logic.Core
             await _next(context);
 
             // Only responses that ended in "not found" are checked against the redirect table.
-            if (context?.Response?.StatusCode != 404)
+            if (context?.Response?.StatusCode != StatusCodes.Status404NotFound)
                 return;
 
             var routeData = seoToolboxRoute.GetRouteData(context);

@@ -119,7 +119,7 @@ namespace Braverio.SeoManager.Logic.Core
                         Language = languageID,
                         RequestUrl = masterUrl,
                         HttpStatus = httpStatus,
-                        IsMaster = (httpStatus == 410)
+                        IsMaster = (httpStatus == Constants.GONE_410)
                     };
 
                     yield return urlData;
@@ -157,7 +157,7 @@ namespace Braverio.SeoManager.Logic.Core
                         Language = languageID,
                         RequestUrl = masterUrl,
                         HttpStatus = httpStatus,
-                        IsMaster = (httpStatus == 410)
+                        IsMaster = (httpStatus == Constants.GONE_410)
                     };
 
                     yield return urlData;
@@ -561,7 +561,7 @@ namespace Braverio.SeoManager.Logic.Core
         {
             if (storedRedirect != null)
             {
-                if (storedRedirect.HttpStatus == 200)
+                if (storedRedirect.HttpStatus == Constants.OK_200)
                 {
                     if (!string.IsNullOrWhiteSpace(storedRedirect.NodeId))
                     {
@@ -580,7 +580,7 @@ namespace Braverio.SeoManager.Logic.Core
         {
             if (storedRedirect != null)
             {
-                if (storedRedirect.HttpStatus == 200)
+                if (storedRedirect.HttpStatus == Constants.OK_200)
                 {
                     if (!string.IsNullOrWhiteSpace(storedRedirect.NodeId))
                     {
@@ -615,12 +615,12 @@ namespace Braverio.SeoManager.Logic.Core
 
         public UrlData GetGone410(UrlBuilder requestUrl, string siteId)
         {
-            return Get4xxUrlData(requestUrl, siteId, 410);
+            return Get4xxUrlData(requestUrl, siteId, Constants.GONE_410);
         }
 
         public UrlData GetNotFound404(UrlBuilder requestUrl, string siteId)
         {
-            return Get4xxUrlData(requestUrl, siteId, 404);
+            return Get4xxUrlData(requestUrl, siteId, Constants.NOT_FOUND_404);
         }
 
         /// <summary>
@@ -629,11 +629,11 @@ namespace Braverio.SeoManager.Logic.Core
         /// </summary>
         public UrlData GetCustom301UrlData(UrlBuilder requestUrl, string siteId, string providerName)
         {
-            var urlData = _urlRepository.GetUrlDatas(new SearchUrlRequest { RequestUrl = requestUrl.Path + requestUrl.Query, SiteId = siteId, HttpStatus = 301, PageProvider = providerName, SpecifyPageProvider = true })
+            var urlData = _urlRepository.GetUrlDatas(new SearchUrlRequest { RequestUrl = requestUrl.Path + requestUrl.Query, SiteId = siteId, HttpStatus = Constants.PERMANENT_REDIRECT_301, PageProvider = providerName, SpecifyPageProvider = true })
                 .FirstOrDefault();
             if (urlData == null && !string.IsNullOrEmpty(requestUrl.Query))
             {
-                urlData = _urlRepository.GetUrlDatas(new SearchUrlRequest { RequestUrl = requestUrl.Path, SiteId = siteId, HttpStatus = 301, PageProvider = providerName, SpecifyPageProvider = true })
+                urlData = _urlRepository.GetUrlDatas(new SearchUrlRequest { RequestUrl = requestUrl.Path, SiteId = siteId, HttpStatus = Constants.PERMANENT_REDIRECT_301, PageProvider = providerName, SpecifyPageProvider = true })
                 .FirstOrDefault();
             }
             return urlData;
@@ -645,11 +645,11 @@ namespace Braverio.SeoManager.Logic.Core
         /// </summary>
         public UrlData GetCustom301(UrlBuilder requestUrl, string siteId, string providerName)
         {
-            var urlData = _urlRepository.GetUrlDatas(new SearchUrlRequest { RequestUrl = requestUrl.Path + requestUrl.Query, SiteId = siteId, HttpStatus = 301, PageProvider = providerName, SpecifyPageProvider = true })
+            var urlData = _urlRepository.GetUrlDatas(new SearchUrlRequest { RequestUrl = requestUrl.Path + requestUrl.Query, SiteId = siteId, HttpStatus = Constants.PERMANENT_REDIRECT_301, PageProvider = providerName, SpecifyPageProvider = true })
                 .FirstOrDefault();
             if (urlData == null && !string.IsNullOrEmpty(requestUrl.Query))
             {
-                urlData = _urlRepository.GetUrlDatas(new SearchUrlRequest { RequestUrl = requestUrl.Path, SiteId = siteId, HttpStatus = 301, PageProvider = providerName, SpecifyPageProvider = true })
+                urlData = _urlRepository.GetUrlDatas(new SearchUrlRequest { RequestUrl = requestUrl.Path, SiteId = siteId, HttpStatus = Constants.PERMANENT_REDIRECT_301, PageProvider = providerName, SpecifyPageProvider = true })
                 .FirstOrDefault();
             }
 
@@ -707,7 +707,7 @@ namespace Braverio.SeoManager.Logic.Core
                 else
                 {
                     // The target node is deleted, so the redirect is reported as gone.
-                    urlData.HttpStatus = 410;
+                    urlData.HttpStatus = Constants.GONE_410;
                 }
             }
             return urlData;
@@ -747,12 +747,12 @@ namespace Braverio.SeoManager.Logic.Core
 
             if (urlData != null)
             {
-                if (urlData.HttpStatus == 301)
+                if (urlData.HttpStatus == Constants.PERMANENT_REDIRECT_301)
                 {
                     return Get301Url(urlData, requestUrl, siteId, urlData.PageProvider);
                 }
 
-                if (urlData.HttpStatus == 200)
+                if (urlData.HttpStatus == Constants.OK_200)
                 {
                     if (!string.IsNullOrWhiteSpace(urlData.NodeId))
                     {
@@ -767,7 +767,7 @@ namespace Braverio.SeoManager.Logic.Core
                         return urlData;
                     }
                 }
-                else if (urlData.HttpStatus == 404)
+                else if (urlData.HttpStatus == Constants.NOT_FOUND_404)
                 {
                     // 404 rows carry extension data that the caller needs, so it is loaded here.
                     urlData.UrlDataExtensions = _urlRepository.GetUrlDataExtensions(urlData.ObjectId);
@@ -787,11 +787,11 @@ namespace Braverio.SeoManager.Logic.Core
                 // cached rule.
                 if (regexUrl.HttpStatus > 1000)
                     regexUrl.HttpStatus -= 1000;
-                if (regexUrl.HttpStatus == 301 && !string.IsNullOrWhiteSpace(regexUrl.RedirectUrl))
+                if (regexUrl.HttpStatus == Constants.PERMANENT_REDIRECT_301 && !string.IsNullOrWhiteSpace(regexUrl.RedirectUrl))
                 {
                     return regexUrl;
                 }
-                if (regexUrl.HttpStatus == 200 && !string.IsNullOrWhiteSpace(regexUrl.RedirectUrl))
+                if (regexUrl.HttpStatus == Constants.OK_200 && !string.IsNullOrWhiteSpace(regexUrl.RedirectUrl))
                 {
                     // A 200 rule rewrites internally: the substituted URL is routed, and the
                     // content is served from it. Pages without a template are not set as
@@ -811,12 +811,12 @@ namespace Braverio.SeoManager.Logic.Core
                         return regexUrl;
                     }
                 }
-                else if (regexUrl.HttpStatus == 404)
+                else if (regexUrl.HttpStatus == Constants.NOT_FOUND_404)
                 {
                     regexUrl.UrlDataExtensions = _urlRepository.GetUrlDataExtensions(regexUrl.ObjectId);
                     return regexUrl;
                 }
-                else if (regexUrl.HttpStatus == 410 || regexUrl.HttpStatus == 302)
+                else if (regexUrl.HttpStatus == Constants.GONE_410 || regexUrl.HttpStatus == Constants.TEMP_REDIRECT_302)
                 {
                     return regexUrl;
                 }
@@ -876,7 +876,7 @@ namespace Braverio.SeoManager.Logic.Core
                 }
                 else
                 {
-                    anyUrl.HttpStatus = 410;
+                    anyUrl.HttpStatus = Constants.GONE_410;
                 }
             }
             return anyUrl;
@@ -934,7 +934,7 @@ namespace Braverio.SeoManager.Logic.Core
         public IEnumerable<UrlData> GetUrlData(SearchUrlRequest request)
         {
             var datas = _urlRepository.GetUrlDatas(request).ToList();
-            foreach (var data in datas.Where(u => u.HttpStatus == 301))
+            foreach (var data in datas.Where(u => u.HttpStatus == Constants.PERMANENT_REDIRECT_301))
             {
                 var targetUrl = GetTargetUrlForEPiServerPage(data, request.PageProvider);
                 try
@@ -984,8 +984,8 @@ namespace Braverio.SeoManager.Logic.Core
         {
             var urlDatas = new List<UrlData>();
 
-            var redirects = _urlRepository.GetUrlDatas(new SearchUrlRequest { SiteId = siteId, HttpStatus = 301, LanguageId = language }).ToList();
-            var non301UrlDatas = _urlRepository.GetUrlDatas(new SearchUrlRequest { SiteId = siteId, HttpStatus = 200, LanguageId = language }).ToList();
+            var redirects = _urlRepository.GetUrlDatas(new SearchUrlRequest { SiteId = siteId, HttpStatus = Constants.PERMANENT_REDIRECT_301, LanguageId = language }).ToList();
+            var non301UrlDatas = _urlRepository.GetUrlDatas(new SearchUrlRequest { SiteId = siteId, HttpStatus = Constants.OK_200, LanguageId = language }).ToList();
 
             // 301 datas
             var nodeIds = redirects.Where(p => p.NodeIdHasCorrectFormat()).Select(p => p.NodeId).ToList();
@@ -1011,7 +1011,7 @@ namespace Braverio.SeoManager.Logic.Core
                                 NodeId = id,
                                 Language = language,
                                 IsMaster = true,
-                                HttpStatus = 200,
+                                HttpStatus = Constants.OK_200,
                                 ExcludeFromSitemap = page.ShouldBeExcludedFromSitemap(),
                                 RequestUrl = _contentService.GetMasterUrl(page.ContentLink, page.Language.Name)
                             });
@@ -1028,7 +1028,7 @@ namespace Braverio.SeoManager.Logic.Core
             {
                 RequestUrl = _contentService.GetContentMasterUrl(contentLink, languageId),
                 NodeId = contentLink.ID.ToString(CultureInfo.InvariantCulture),
-                HttpStatus = 200,
+                HttpStatus = Constants.OK_200,
                 Language = languageId,
                 PageProvider = pageProvider
             };
@@ -1063,7 +1063,7 @@ namespace Braverio.SeoManager.Logic.Core
                 var previousUrls = _urlRepository.GetUrlDatas(
                         new SearchUrlRequest {
                             NodeId = urlData.NodeId,
-                            HttpStatus = 301,
+                            HttpStatus = Constants.PERMANENT_REDIRECT_301,
                             LanguageId = urlData.Language,
                             SiteId = urlData.SiteId,
                             PageProvider = urlData.PageProvider
@@ -1078,7 +1078,7 @@ namespace Braverio.SeoManager.Logic.Core
                     new SearchUrlRequest
                     {
                         NodeId = urlData.NodeId,
-                        HttpStatus = 200,
+                        HttpStatus = Constants.OK_200,
                         SiteId = urlData.SiteId,
                         PageProvider = urlData.PageProvider,
                         LanguageId = loadOptions.ForJustOneLanguage ? urlData.Language : null
@@ -1352,7 +1352,7 @@ namespace Braverio.SeoManager.Logic.Core
         /// <returns>Requested urls.</returns>
         public IEnumerable<UrlData> GetAll410UrlDatas(string siteId)
         {
-            return _urlRepository.GetUrlDatas(new SearchUrlRequest { SiteId = siteId, HttpStatus = 410, SpecifyPageProvider = false});
+            return _urlRepository.GetUrlDatas(new SearchUrlRequest { SiteId = siteId, HttpStatus = Constants.GONE_410, SpecifyPageProvider = false});
         }
 
         /// <summary>
@@ -1361,7 +1361,7 @@ namespace Braverio.SeoManager.Logic.Core
         /// <returns>Requested urls.</returns>
         public IEnumerable<UrlData> GetAll404UrlDatas(string siteId)
         {
-            return _urlRepository.GetUrlDatas(new SearchUrlRequest { SiteId = siteId, HttpStatus = 404, SpecifyPageProvider = false });
+            return _urlRepository.GetUrlDatas(new SearchUrlRequest { SiteId = siteId, HttpStatus = Constants.NOT_FOUND_404, SpecifyPageProvider = false });
         }
 
         /// <summary>
@@ -1404,7 +1404,7 @@ namespace Braverio.SeoManager.Logic.Core
         /// <returns>Requested urls.</returns>
 		public IEnumerable<UrlData> GetRedirectUrlData(string nodeId, string language)
         {
-            return _urlRepository.GetUrlDatas(new SearchUrlRequest { NodeId = nodeId, HttpStatus = 301, LanguageId = language });
+            return _urlRepository.GetUrlDatas(new SearchUrlRequest { NodeId = nodeId, HttpStatus = Constants.PERMANENT_REDIRECT_301, LanguageId = language });
         }
 
         /// <summary>
@@ -1431,7 +1431,7 @@ namespace Braverio.SeoManager.Logic.Core
             {
                 urlFilters = new string[0];
             }
-            IEnumerable<UrlData> urlDatas = _urlRepository.GetUrlDatas(new SearchUrlRequest { SiteId = siteId, LanguageId = language, RequestUrlFilters = urlFilters, HttpStatus = 410, SpecifyPageProvider = true, PageProvider = providerName, PopulateDataExtensions = true });
+            IEnumerable<UrlData> urlDatas = _urlRepository.GetUrlDatas(new SearchUrlRequest { SiteId = siteId, LanguageId = language, RequestUrlFilters = urlFilters, HttpStatus = Constants.GONE_410, SpecifyPageProvider = true, PageProvider = providerName, PopulateDataExtensions = true });
 
             totalNumber = urlDatas.Count();
             urlDatas = urlDatas.Skip(skip).Take(maxHits).ToList();
@@ -1488,7 +1488,7 @@ namespace Braverio.SeoManager.Logic.Core
         /// <returns>List of not found url data</returns>
         public IEnumerable<UrlData> GetNotFoundUrlData(string siteId, string language, int maxHits, int skip, out int totalNumber)
         {
-            return _urlRepository.GetUrlDatas(new SearchUrlRequest { SiteId = siteId, HttpStatus = 404, LanguageId = language, MaxCount = maxHits, Skip = skip }, out totalNumber);
+            return _urlRepository.GetUrlDatas(new SearchUrlRequest { SiteId = siteId, HttpStatus = Constants.NOT_FOUND_404, LanguageId = language, MaxCount = maxHits, Skip = skip }, out totalNumber);
         }
 
         /// <summary>
@@ -1501,7 +1501,7 @@ namespace Braverio.SeoManager.Logic.Core
         /// <returns>List of not found url data</returns>
         public IEnumerable<UrlData> GetNotFoundUrlData(string siteId, string language, List<string> urlFilters, int maxHits, out int totalNumber, int skip)
         {
-            return _urlRepository.GetUrlDatas(siteId, 404, language, urlFilters, maxHits, out totalNumber, skip);
+            return _urlRepository.GetUrlDatas(siteId, Constants.NOT_FOUND_404, language, urlFilters, maxHits, out totalNumber, skip);
         }
 
         /// <summary>
@@ -1525,7 +1525,7 @@ namespace Braverio.SeoManager.Logic.Core
                 if (data == null)
                     continue;
                 data.IsMaster = false;
-                data.HttpStatus = 410;
+                data.HttpStatus = Constants.GONE_410;
                 _urlRepository.UpdateUrl(data);
                 _log.Debug($"Archive URL {data.ObjectId} with RequestUrl:{data.RequestUrl}");
             }
@@ -1850,7 +1850,7 @@ namespace Braverio.SeoManager.Logic.Core
 
         public IEnumerable<UrlData> GetSimpleUrls(string nodeId, string language)
         {
-            return _urlRepository.GetUrlDatas(new SearchUrlRequest { NodeId = nodeId, LanguageId = language, HttpStatus = 200 }).ToList();
+            return _urlRepository.GetUrlDatas(new SearchUrlRequest { NodeId = nodeId, LanguageId = language, HttpStatus = Constants.OK_200 }).ToList();
         }
 
         public List<UrlDataExtension> GetUrlDataExtensions(int urlDataId)

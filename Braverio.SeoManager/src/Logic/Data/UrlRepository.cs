@@ -100,7 +100,7 @@ namespace Braverio.SeoManager.Logic.Data
                         ObjectId = existingUrlData.ObjectId,
                         CreatedAt = existingUrlData.CreatedAt,
                         CustomSetting = existingUrlData.CustomSetting,
-                        HttpStatus = 200,
+                        HttpStatus = OK_200,
                         IsMaster = urlData.IsMaster,
                         Language = existingUrlData.Language,
                         LanguageSegment = existingUrlData.LanguageSegment,
@@ -215,7 +215,7 @@ namespace Braverio.SeoManager.Logic.Data
             // When several match, the first one found is returned.
             var parameters = new Dictionary<string, object>
             {
-                {DynamicDataStoreSettings.UrlDatasFieldKeys.HttpStatus, 200},
+                {DynamicDataStoreSettings.UrlDatasFieldKeys.HttpStatus, OK_200},
                 {DynamicDataStoreSettings.UrlDatasFieldKeys.NodeId, nodeId},
                 {DynamicDataStoreSettings.UrlDatasFieldKeys.LanguageId, language},
                 {DynamicDataStoreSettings.UrlDatasFieldKeys.IsMaster, 1}
@@ -231,7 +231,7 @@ namespace Braverio.SeoManager.Logic.Data
             var parameters = new Dictionary<string, object>
             {
                 {DynamicDataStoreSettings.UrlDatasFieldKeys.SiteId, siteId},
-                {DynamicDataStoreSettings.UrlDatasFieldKeys.HttpStatus, 200},
+                {DynamicDataStoreSettings.UrlDatasFieldKeys.HttpStatus, OK_200},
                 {DynamicDataStoreSettings.UrlDatasFieldKeys.IsMaster, 1},
                 {DynamicDataStoreSettings.UrlDatasFieldKeys.RouteUrl, rawUrl}
             };
@@ -246,7 +246,7 @@ namespace Braverio.SeoManager.Logic.Data
         {
             var parameters = new Dictionary<string, object>
             {
-                { DynamicDataStoreSettings.UrlDatasFieldKeys.HttpStatus, 200 },
+                { DynamicDataStoreSettings.UrlDatasFieldKeys.HttpStatus, OK_200 },
                 { DynamicDataStoreSettings.UrlDatasFieldKeys.NodeId, nodeId },
                 { DynamicDataStoreSettings.UrlDatasFieldKeys.NodeIdPath, nodeIdPath },
                 { DynamicDataStoreSettings.UrlDatasFieldKeys.IsMaster, 1 }
@@ -337,7 +337,7 @@ namespace Braverio.SeoManager.Logic.Data
             {
                 { DynamicDataStoreSettings.UrlDatasFieldKeys.SiteId, siteId },
                 { DynamicDataStoreSettings.UrlDatasFieldKeys.LanguageId, language },
-                { DynamicDataStoreSettings.UrlDatasFieldKeys.HttpStatus, 301 },
+                { DynamicDataStoreSettings.UrlDatasFieldKeys.HttpStatus, PERMANENT_REDIRECT_301 },
                 { DynamicDataStoreSettings.UrlDatasFieldKeys.CustomSetting, 1 },
             };
             return GetStoreUrlDatas.Find<UrlData>(parameters);

@@ -4,6 +4,7 @@ using EPiServer;
 using EPiServer.Core;
 using EPiServer.Framework;
 using EPiServer.Logging;
+using Braverio.SeoManager.Logic.Common;
 using Braverio.SeoManager.Logic.Core;
 using Braverio.SeoManager.Logic.Data;
 using EPiServer.ServiceLocation;
@@ -130,7 +131,7 @@ namespace Braverio.SeoManager.Logic.Initialization
                         var allDescendents = _contentService.GetDescendents(e.Content.ContentLink, true);
                         // Old addresses of the folder and everything below it are stored as 301s
                         // before the new name takes effect.
-                        var urlList = _urlProvider.CreateUrlDatasForPages(allDescendents, 301).ToList();
+                        var urlList = _urlProvider.CreateUrlDatasForPages(allDescendents, Constants.PERMANENT_REDIRECT_301).ToList();
                         foreach (var url in urlList)
                         {
                             _urlFormatter.RemoveProtocolAndHost(url);
@@ -187,7 +188,7 @@ namespace Braverio.SeoManager.Logic.Initialization
                             if (oldContent != null && newContent != null && newContent.RouteSegment != oldContent.RouteSegment)
                             {
                                 var allDescendents = _contentService.GetDescendents(newContent.ContentLink, true);
-                                var urlList = _urlProvider.CreateUrlDatasForPages(allDescendents, 301).ToList();
+                                var urlList = _urlProvider.CreateUrlDatasForPages(allDescendents, Constants.PERMANENT_REDIRECT_301).ToList();
                                 foreach (var url in urlList)
                                 {
                                     _urlFormatter.RemoveProtocolAndHost(url);
@@ -224,12 +225,12 @@ namespace Braverio.SeoManager.Logic.Initialization
                     && e.Content is PageData
                     && moveArgs != null && e.TargetLink.ID != moveArgs.OriginalParent.ID)
                 {
-                    var httpStatus = 301;
+                    var httpStatus = Constants.PERMANENT_REDIRECT_301;
                     // Moving to the waste basket marks the addresses gone (410) instead of
                     // redirecting them.
                     if (e.TargetLink == ContentReference.WasteBasket)
                     {
-                        httpStatus = 410;
+                        httpStatus = Constants.GONE_410;
                         _urlProvider.ArchivePage(e.ContentLink.ID);
                     }
 
@@ -285,7 +286,7 @@ namespace Braverio.SeoManager.Logic.Initialization
                     cacheRemover.Remove(e.ContentLink);
                     contentListingRemover.RemoveListing(e.ContentLink);
                     var allDescendents = _contentService.GetDescendents(e.ContentLink, true);
-                    var urlList = _urlProvider.CreateSegmentedUrlDatasForPages(allDescendents, 301);
+                    var urlList = _urlProvider.CreateSegmentedUrlDatasForPages(allDescendents, Constants.PERMANENT_REDIRECT_301);
 
                     // True when the page is being restored from the waste basket.
                     var isArchivedData = moveArgs != null && ((ContentReference)moveArgs.OriginalParent).ID == ContentReference.WasteBasket.ID;
@@ -297,7 +298,7 @@ namespace Braverio.SeoManager.Logic.Initialization
                         {
                             if (isArchivedData)
                             {
-                                if (data.HttpStatus == 410)
+                                if (data.HttpStatus == Constants.GONE_410)
                                 {
                                     // A 410 entry for an old address becomes a 301 to the restored
                                     // page; an entry equal to the new address, with or without the
@@ -306,7 +307,7 @@ namespace Braverio.SeoManager.Logic.Initialization
                                     if (string.Compare(data.RequestUrl.TrimEnd('/'), url.RequestUrl, true) != 0 &&
                                         string.Compare(data.RequestUrl.TrimEnd('/'), "/" + url.Language + url.RequestUrl, true) != 0)
                                     {
-                                        data.HttpStatus = 301;
+                                        data.HttpStatus = Constants.PERMANENT_REDIRECT_301;
                                         _urlProvider.SaveUrlData(data);
                                     }
                                     else
@@ -317,7 +318,7 @@ namespace Braverio.SeoManager.Logic.Initialization
                             }
                             else
                             {
-                                if (data.HttpStatus == 301)
+                                if (data.HttpStatus == Constants.PERMANENT_REDIRECT_301)
                                 {
                                     // A 301 whose old address equals the new address would
                                     // redirect a live page, so it is removed.
@@ -399,7 +400,7 @@ namespace Braverio.SeoManager.Logic.Initialization
                     && e.Content is IRoutable)
                 {
                     var allDescendents = _contentService.GetDescendents(e.ContentLink, true);
-                    var urlList = _urlProvider.CreateUrlDatasForPages(allDescendents, 301).ToList();
+                    var urlList = _urlProvider.CreateUrlDatasForPages(allDescendents, Constants.PERMANENT_REDIRECT_301).ToList();
 
                     foreach (var url in urlList)
                     {
@@ -421,8 +422,8 @@ namespace Braverio.SeoManager.Logic.Initialization
                         {
                             // Deletes 301s whose old address is now live again, and on restore
                             // every 410 for the node.
-                            if ((data.HttpStatus == 301 && data.RequestUrl.Equals(url.RequestUrl, StringComparison.InvariantCultureIgnoreCase)) ||
-                                (isArchivedData && data.HttpStatus == 410))
+                            if ((data.HttpStatus == Constants.PERMANENT_REDIRECT_301 && data.RequestUrl.Equals(url.RequestUrl, StringComparison.InvariantCultureIgnoreCase)) ||
+                                (isArchivedData && data.HttpStatus == Constants.GONE_410))
                             {
                                 _urlProvider.DeleteUrlData(data.ObjectId);
                             }
@@ -461,10 +462,10 @@ namespace Braverio.SeoManager.Logic.Initialization
                       && !(e.Content is PageData)
                        && !ContentReference.IsNullOrEmpty(e.ContentLink))
                 {
-                    var httpStatus = 301;
+                    var httpStatus = Constants.PERMANENT_REDIRECT_301;
                     if (e.TargetLink == ContentReference.WasteBasket)
                     {
-                        httpStatus = 410;
+                        httpStatus = Constants.GONE_410;
                         _urlProvider.ArchivePage(e.ContentLink.ID);
                     }
 
@@ -538,7 +539,7 @@ namespace Braverio.SeoManager.Logic.Initialization
                     if (publishedPage != null && publishedPage.URLSegment != page.URLSegment)
                     {
                         var allDescendents = _contentService.GetDescendents(publishedPage.PageLink, true, selector);
-                        var urlList = _urlProvider.CreateUrlDatasForPages(allDescendents, 301).ToList();
+                        var urlList = _urlProvider.CreateUrlDatasForPages(allDescendents, Constants.PERMANENT_REDIRECT_301).ToList();
                         foreach (var url in urlList)
                         {
                             _urlFormatter.RemoveProtocolAndHost(url);

@@ -203,7 +203,7 @@ namespace Braverio.SeoManager.Logic.PackageInitializer
                 // URLs and the records add nothing.
                 var masterUrls = _urlRepository.GetUrlDatas(new SearchUrlRequest()
                 {
-                    HttpStatus = 200, IsMaster = true
+                    HttpStatus = OK_200, IsMaster = true
                 }).ToList();
                 _log.Debug($"Found {masterUrls.Count()} old masterurls to delete.");
                 foreach (var urlData in masterUrls)
@@ -221,7 +221,7 @@ namespace Braverio.SeoManager.Logic.PackageInitializer
                     $"Removing colliding urls...(basically old 301s from language versions and to strip slashes. This is handled by rules now so don't need any urldatas for them...");
                 var redirect301Urls = _urlRepository.GetUrlDatas(new SearchUrlRequest()
                 {
-                    HttpStatus = 301
+                    HttpStatus = PERMANENT_REDIRECT_301
                 }).ToList();
                 foreach (var urlData in redirect301Urls)
                 {

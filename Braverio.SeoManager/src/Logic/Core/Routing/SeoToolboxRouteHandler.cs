@@ -70,12 +70,12 @@ namespace Braverio.SeoManager.Logic.Core.Routing
                             break;
                         case HttpStatus.Status410:
                             NoCache(context.Response);
-                            context.Response.StatusCode = 410;
+                            context.Response.StatusCode = StatusCodes.Status410Gone;
                             TransferTo(context, recommendedAction.Target.Url?.ToString());
                             break;
                         case HttpStatus.Status404:
                             NoCache(context.Response);
-                            context.Response.StatusCode = 404;
+                            context.Response.StatusCode = StatusCodes.Status404NotFound;
                             TransferTo(context, recommendedAction.Target.Url?.ToString());
                             break;
                     }

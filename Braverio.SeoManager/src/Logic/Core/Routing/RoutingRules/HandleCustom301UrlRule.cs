@@ -1,5 +1,6 @@
 using System;
 using EPiServer;
+using Braverio.SeoManager.Logic.Common;
 using Braverio.SeoManager.Models.Domain;
 
 namespace Braverio.SeoManager.Logic.Core.Routing.RoutingRules
@@ -63,8 +64,8 @@ namespace Braverio.SeoManager.Logic.Core.Routing.RoutingRules
 
             if (domainUrl != null)
             {
-                if (domainUrl.HttpStatus == 301 ||
-                    domainUrl.HttpStatus == 302)
+                if (domainUrl.HttpStatus == Constants.PERMANENT_REDIRECT_301 ||
+                    domainUrl.HttpStatus == Constants.TEMP_REDIRECT_302)
                 {
                     // Entries bound to a CMS page take the page's current address, so a moved page
                     // still redirects to where it now lives.
@@ -83,7 +84,7 @@ namespace Braverio.SeoManager.Logic.Core.Routing.RoutingRules
                         !domainUrl.RedirectUrl.Equals(request.Url.Path + request.Url.Query,
                             StringComparison.InvariantCultureIgnoreCase))
                     {
-                        response.Target.HttpStatus = domainUrl.HttpStatus == 301
+                        response.Target.HttpStatus = domainUrl.HttpStatus == Constants.PERMANENT_REDIRECT_301
                             ? HttpStatus.Status301
                             : HttpStatus.Status302;
 

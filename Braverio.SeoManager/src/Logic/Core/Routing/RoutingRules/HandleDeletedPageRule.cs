@@ -1,5 +1,6 @@
 using System;
 using EPiServer;
+using Braverio.SeoManager.Logic.Common;
 using Braverio.SeoManager.Logic.Common.Configuration.Global;
 using Braverio.SeoManager.Models.Domain;
 
@@ -75,7 +76,7 @@ namespace Braverio.SeoManager.Logic.Core.Routing.RoutingRules
                 }
             }
             
-            if (domainUrl != null && domainUrl.HttpStatus == 410)
+            if (domainUrl != null && domainUrl.HttpStatus == Constants.GONE_410)
             {
                 var fileGoneUrl = new UrlBuilder(GlobalSettings.FileGone);
                 // Metadata from the gone entry is added to the query string of the file-gone

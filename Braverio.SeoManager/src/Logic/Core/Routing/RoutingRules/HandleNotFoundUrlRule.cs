@@ -1,4 +1,5 @@
 using EPiServer;
+using Braverio.SeoManager.Logic.Common;
 using Braverio.SeoManager.Logic.Common.Configuration.Global;
 using Braverio.SeoManager.Models.Domain;
 
@@ -15,7 +16,7 @@ namespace Braverio.SeoManager.Logic.Core.Routing.RoutingRules
             var response = new UrlRecommendedResponse();
 
             var domainUrl = request.FoundUrl;
-            if (domainUrl != null && domainUrl.HttpStatus == 404)
+            if (domainUrl != null && domainUrl.HttpStatus == Constants.NOT_FOUND_404)
             {
                 var fileNotFoundUrl = new UrlBuilder(GlobalSettings.FileNotFound);
                 if (domainUrl.UrlDataExtensions != null)

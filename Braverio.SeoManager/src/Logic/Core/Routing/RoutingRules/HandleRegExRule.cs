@@ -1,5 +1,6 @@
 using EPiServer;
 using EPiServer.Core;
+using Braverio.SeoManager.Logic.Common;
 using Braverio.SeoManager.Logic.Common.Configuration.Global;
 using Braverio.SeoManager.Models.Domain;
 
@@ -30,23 +31,23 @@ namespace Braverio.SeoManager.Logic.Core.Routing.RoutingRules
 
             switch (rule.HttpStatus)
             {
-                case 301:
-                case 302:
-                    response.Target.HttpStatus = rule.HttpStatus == 301 ? HttpStatus.Status301 : HttpStatus.Status302;
+                case Constants.PERMANENT_REDIRECT_301:
+                case Constants.TEMP_REDIRECT_302:
+                    response.Target.HttpStatus = rule.HttpStatus == Constants.PERMANENT_REDIRECT_301 ? HttpStatus.Status301 : HttpStatus.Status302;
                     response.Target.Url = new UrlBuilder(rule.RedirectUrl);
                     break;
-                case 200:
+                case Constants.OK_200:
                     if (page == null) return response;
                     response.Target.HttpStatus = HttpStatus.Status200;
                     response.Target.Page = page.ContentLink;
                     response.Target.Language = page.Language.Name;
                     response.Target.Url = new UrlBuilder(rule.RedirectUrl);
                     break;
-                case 404:
+                case Constants.NOT_FOUND_404:
                     response.Target.HttpStatus = HttpStatus.Status404;
                     response.Target.Url = new UrlBuilder(GlobalSettings.FileNotFound);
                     break;
-                case 410:
+                case Constants.GONE_410:
                     response.Target.HttpStatus = HttpStatus.Status410;
                     response.Target.Url = new UrlBuilder(GlobalSettings.FileGone);
                     break;

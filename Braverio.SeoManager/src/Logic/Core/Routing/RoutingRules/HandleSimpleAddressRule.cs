@@ -1,6 +1,7 @@
 using System;
 using EPiServer;
 using EPiServer.Core;
+using Braverio.SeoManager.Logic.Common;
 using Braverio.SeoManager.Logic.Common.Configuration.Global;
 using Braverio.SeoManager.Models.Domain;
 
@@ -22,7 +23,7 @@ namespace Braverio.SeoManager.Logic.Core.Routing.RoutingRules
         {
             var response = new UrlRecommendedResponse();
 
-            if (request.FoundUrl == null || request.FoundUrl.HttpStatus != 200 || !string.IsNullOrEmpty(request.FoundUrl.PageProvider))
+            if (request.FoundUrl == null || request.FoundUrl.HttpStatus != Constants.OK_200 || !string.IsNullOrEmpty(request.FoundUrl.PageProvider))
             {
                 return response;
             }
