@@ -93,16 +93,16 @@ namespace Braverio.SeoManager.Logic.Helpers
 		/// </summary>
 		public static string RefreshAccessToken()
 		{
-			string text = "";
+			string accessToken = "";
 			string requestUriString = "https://accounts.google.com/o/oauth2/token";
 			string format = "refresh_token={0}&client_id={1}&client_secret={2}&grant_type=refresh_token";
-			string s = string.Format(format, GoogleWMTService.RefreshToken, ClientID, ClientSecret);
+			string postData = string.Format(format, GoogleWMTService.RefreshToken, ClientID, ClientSecret);
 			try
 			{
 				HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(requestUriString);
 				httpWebRequest.ContentType = "application/x-www-form-urlencoded";
 				httpWebRequest.Method = "POST";
-				byte[] bytes = Encoding.UTF8.GetBytes(s);
+				byte[] bytes = Encoding.UTF8.GetBytes(postData);
 				httpWebRequest.ContentLength = bytes.Length;
 				using (Stream requestStream = httpWebRequest.GetRequestStream())
 				{
@@ -125,14 +125,14 @@ namespace Braverio.SeoManager.Logic.Helpers
 					if (match.Success)
 					{
 						GoogleWMTService.AccessToken = match.Groups[1].Value;
-						text = match.Groups[1].Value;
+						accessToken = match.Groups[1].Value;
 					}
 				}
 			}
 			catch
 			{
 			}
-			return text;
+			return accessToken;
 		}
 		/// <summary>
 		/// Success means an access token came back; the raw response text is kept in Response for
@@ -154,25 +154,25 @@ namespace Braverio.SeoManager.Logic.Helpers
 				HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create("https://www.googleapis.com/oauth2/v3/token");
 				httpWebRequest.Method = "POST";
 				string format = "code={0}&redirect_uri={1}&client_id={2}&client_secret={3}&scope=&grant_type=authorization_code";
-				string s = string.Format(format, new object[]
+				string postData = string.Format(format, new object[]
 				{
 					code,
 					GoogleWMTService.GetRedirectUri(),
 					ClientID,
 					ClientSecret
 				});
-				byte[] bytes = Encoding.UTF8.GetBytes(s);
+				byte[] bytes = Encoding.UTF8.GetBytes(postData);
 				httpWebRequest.ContentType = "application/x-www-form-urlencoded";
-				httpWebRequest.ContentLength = (long)bytes.Length;
+				httpWebRequest.ContentLength = bytes.Length;
 				Stream requestStream = httpWebRequest.GetRequestStream();
 				requestStream.Write(bytes, 0, bytes.Length);
 				requestStream.Close();
 				WebResponse response = httpWebRequest.GetResponse();
 				requestStream = response.GetResponseStream();
-				string text = "";
+				string responseText = "";
 				using (StreamReader streamReader = new StreamReader(requestStream))
 				{
-					text = streamReader.ReadToEnd();
+					responseText = streamReader.ReadToEnd();
 					streamReader.Close();
 				}
 				requestStream.Close();
@@ -180,7 +180,7 @@ namespace Braverio.SeoManager.Logic.Helpers
 				// Expects exactly one space after the colon and is greedy up to the last quote on
 				// the line, so the layout of the response decides what matches.
 				regex = new Regex("\"access_token\"\\: \"(.+)\"", RegexOptions.IgnoreCase);
-				match = regex.Match(text);
+				match = regex.Match(responseText);
 				if (match.Success)
 				{
 					GoogleWMTService.AccessToken = match.Groups[1].Value;
@@ -193,22 +193,22 @@ namespace Braverio.SeoManager.Logic.Helpers
 				// A refresh token is only stored when the response contains one; otherwise the
 				// cookie from an earlier sign-in is kept.
 				regex = new Regex("\"refresh_token\"\\: \"(.+)\"", RegexOptions.IgnoreCase);
-				match = regex.Match(text);
+				match = regex.Match(responseText);
 				if (match.Success)
 				{
 					GoogleWMTService.RefreshToken = match.Groups[1].Value;
 				}
-				resp.Response = text;
+				resp.Response = responseText;
 			}
 			catch (System.Exception ex)
 			{
 				if (ex is WebException && ((WebException)ex).Response != null)
 				{
-					WebException ex2 = ex as WebException;
-					using (StreamReader streamReader2 = new StreamReader(ex2.Response.GetResponseStream()))
+					WebException webException = ex as WebException;
+					using (StreamReader errorReader = new StreamReader(webException.Response.GetResponseStream()))
 					{
-						streamReader2.ReadToEnd();
-						streamReader2.Close();
+						errorReader.ReadToEnd();
+						errorReader.Close();
 					}
 				}
 				resp.Success = false;
@@ -237,29 +237,29 @@ namespace Braverio.SeoManager.Logic.Helpers
 				httpWebRequest.Headers.Add(HttpRequestHeader.Authorization, "Bearer " + GoogleWMTService.AccessToken);
 				WebResponse response = httpWebRequest.GetResponse();
 				Stream responseStream = response.GetResponseStream();
-				string response2 = "";
+				string responseText = "";
 				using (StreamReader streamReader = new StreamReader(responseStream))
 				{
-					response2 = streamReader.ReadToEnd();
+					responseText = streamReader.ReadToEnd();
 					streamReader.Close();
 				}
 				responseStream.Close();
 				response.Close();
-				resp.Response = response2;
+				resp.Response = responseText;
 				resp.Success = true;
 			}
 			catch (System.Exception ex)
 			{
 				if (ex is WebException && ((WebException)ex).Response != null)
 				{
-					WebException ex2 = ex as WebException;
-					using (StreamReader streamReader = new StreamReader(ex2.Response.GetResponseStream()))
+					WebException webException = ex as WebException;
+					using (StreamReader streamReader = new StreamReader(webException.Response.GetResponseStream()))
 					{
 						streamReader.ReadToEnd();
 						streamReader.Close();
 						// Marks a 401 so the public wrapper knows a token refresh may help; other
 						// statuses leave Unauthorized false.
-						resp.Unauthorized = (((HttpWebResponse)ex2.Response).StatusCode == HttpStatusCode.Unauthorized);
+						resp.Unauthorized = (((HttpWebResponse)webException.Response).StatusCode == HttpStatusCode.Unauthorized);
 					}
 				}
 				resp.Success = false;
@@ -291,27 +291,27 @@ namespace Braverio.SeoManager.Logic.Helpers
                 httpWebRequest.Headers.Add(HttpRequestHeader.Authorization, "Bearer " + AccessToken);
                 WebResponse response = httpWebRequest.GetResponse();
                 Stream responseStream = response.GetResponseStream();
-                string response2 = "";
+                string responseText = "";
                 using (StreamReader streamReader = new StreamReader(responseStream))
                 {
-                    response2 = streamReader.ReadToEnd();
+                    responseText = streamReader.ReadToEnd();
                     streamReader.Close();
                 }
                 responseStream.Close();
                 response.Close();
-                resp.Response = response2;
+                resp.Response = responseText;
                 resp.Success = true;
             }
 			catch (System.Exception ex)
 			{
 				if (ex is WebException && ((WebException)ex).Response != null)
 				{
-					WebException ex2 = ex as WebException;
-					using (StreamReader streamReader = new StreamReader(ex2.Response.GetResponseStream()))
+					WebException webException = ex as WebException;
+					using (StreamReader streamReader = new StreamReader(webException.Response.GetResponseStream()))
 					{
 						streamReader.ReadToEnd();
 						streamReader.Close();
-						resp.Unauthorized = (((HttpWebResponse)ex2.Response).StatusCode == HttpStatusCode.Unauthorized);
+						resp.Unauthorized = (((HttpWebResponse)webException.Response).StatusCode == HttpStatusCode.Unauthorized);
 					}
 				}
 				resp.Success = false;
@@ -327,9 +327,9 @@ namespace Braverio.SeoManager.Logic.Helpers
 				// Clears two bits of the private flags field of Uri so that escaped characters in
 				// the path and query are sent as written; any failure leaves the Uri unchanged.
 				var fieldInfo = typeof(Uri).GetField("m_Flags", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-				var field = (ulong)fieldInfo.GetValue(uri);
-				field &= 0xffffffffffffffcf;
-				fieldInfo.SetValue(uri, field);
+				var flags = (ulong)fieldInfo.GetValue(uri);
+				flags &= 0xffffffffffffffcf;
+				fieldInfo.SetValue(uri, flags);
 			}
 			catch
 			{
