@@ -77,9 +77,9 @@ namespace Braverio.SeoManager.Logic.Core
         /// <summary>
         /// Initializes a new instance of the <see cref="UrlProvider"/> class.
         /// </summary>
-        public UrlProvider(IUrlRepository urlRepository, IContentService contentService, IContentRepository contentRepository, ISiteProvider siteProvider, IContentCoreDataLoader contentdataLoader, IConfiguration configuration)
+        public UrlProvider(IUrlRepository urlRepository, IContentService contentService, IContentRepository contentRepository, ISiteProvider siteProvider, IContentCoreDataLoader contentCoreDataLoader, IConfiguration configuration)
         {
-            _contentCoreDataLoader = contentdataLoader;
+            _contentCoreDataLoader = contentCoreDataLoader;
             _contentService = contentService;
             _contentRepository = contentRepository;
             _urlRepository = urlRepository;
@@ -246,7 +246,7 @@ namespace Braverio.SeoManager.Logic.Core
                             // Strips the leading language segment so that each fallback language
                             // can be prefixed in turn. For "/sv/products/" with segment "sv", this
                             // leaves "/products/".
-                            string nowebPath = Regex.Replace(urlString, "^/" + m.Groups[1].Value, "");
+                            string pathWithoutLanguage = Regex.Replace(urlString, "^/" + m.Groups[1].Value, "");
                             string foundLang = "";
 
                             foreach (string lang in fallbacks) {
@@ -254,7 +254,7 @@ namespace Braverio.SeoManager.Logic.Core
                                 // so it is looked up as the bare path; every other fallback
                                 // language is looked up as "/lang" plus that path.
                                 string path = defLang != null && defLang.Equals(lang, StringComparison.InvariantCultureIgnoreCase) ?
-                                 nowebPath : "/" + lang + nowebPath;
+                                 pathWithoutLanguage : "/" + lang + pathWithoutLanguage;
                                 urlData = _urlRepository.GetUrlDatas(new SearchUrlRequest { RequestUrl = path, SiteId = siteId, PageProvider = pageProvider, SpecifyPageProvider = true })
                                     .FirstOrDefault();
                                 if (urlData == null) {
@@ -1900,9 +1900,9 @@ namespace Braverio.SeoManager.Logic.Core
         public void DeleteGoneUrl(int urlDataId)
         {
             // Deletes any existing row; despite the warning text, the status is not checked.
-            UrlData modifyUrlData = _urlRepository.GetUrlData(urlDataId);
+            UrlData urlData = _urlRepository.GetUrlData(urlDataId);
 
-            if (modifyUrlData != null)
+            if (urlData != null)
             {
                 _urlRepository.DeleteUrl(urlDataId);
             }

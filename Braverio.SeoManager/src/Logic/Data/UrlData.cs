@@ -181,24 +181,24 @@ namespace Braverio.SeoManager.Logic.Data
         /// </summary>
         public override bool Equals(object obj)
         {
-            var x = obj as UrlData;
-            if (x == null) return false;
+            var other = obj as UrlData;
+            if (other == null) return false;
 
-            return ObjectId == x.ObjectId
-                   && CustomSetting.Equals(x.CustomSetting)
-                   && HttpStatus == x.HttpStatus
-                   && IsMaster.Equals(x.IsMaster)
-                   && string.Equals(Language, x.Language)
-                   && MasterId == x.MasterId
-                   && string.Equals(NodeId, x.NodeId)
-                   && string.Equals(NodeIdPath, x.NodeIdPath)
-                   && string.Equals(RequestUrl, x.RequestUrl)
-                   && string.Equals(RouteUrl, x.RouteUrl)
-                   && string.Equals(RedirectUrl, x.RedirectUrl)
-                   && CreatedAt.Equals(x.CreatedAt)
-                   && ModifiedAt.Equals(x.ModifiedAt)
-                   && string.Equals(PageProvider, x.PageProvider)
-                   && string.Equals(SiteId, x.SiteId);
+            return ObjectId == other.ObjectId
+                   && CustomSetting.Equals(other.CustomSetting)
+                   && HttpStatus == other.HttpStatus
+                   && IsMaster.Equals(other.IsMaster)
+                   && string.Equals(Language, other.Language)
+                   && MasterId == other.MasterId
+                   && string.Equals(NodeId, other.NodeId)
+                   && string.Equals(NodeIdPath, other.NodeIdPath)
+                   && string.Equals(RequestUrl, other.RequestUrl)
+                   && string.Equals(RouteUrl, other.RouteUrl)
+                   && string.Equals(RedirectUrl, other.RedirectUrl)
+                   && CreatedAt.Equals(other.CreatedAt)
+                   && ModifiedAt.Equals(other.ModifiedAt)
+                   && string.Equals(PageProvider, other.PageProvider)
+                   && string.Equals(SiteId, other.SiteId);
         }
 
         /// <summary>

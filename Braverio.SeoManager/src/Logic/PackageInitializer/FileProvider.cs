@@ -88,7 +88,7 @@ namespace Braverio.SeoManager.Logic.PackageInitializer
 
                 if (string.Compare("BraverioSeoManagerSitemap.aspx", "BraverioSeoManagerSitemap.aspx", true) == 0)
                 {
-                    string destinationPath = $"{serverPath}{"BraverioSeoManagerSitemap.aspx"}";
+                    string destinationPath = $"{serverPath}BraverioSeoManagerSitemap.aspx";
                     _log.Debug($"Deleting sitemap file {destinationPath} from site root");
                     File.Delete(destinationPath);
                 }

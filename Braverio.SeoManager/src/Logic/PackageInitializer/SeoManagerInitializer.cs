@@ -116,7 +116,7 @@ namespace Braverio.SeoManager.Logic.PackageInitializer
             _configSettingsHandler.PackagingConfiguration = ServiceLocator.Current.GetInstance<IPackagingConfiguration>();
             _config.BraverioConfigurationXDocument = _configSettingsHandler.GetBraverioConfigurationXDocument();
             _fileProvider.SeoManagerPath = _configSettingsHandler.GetSeoManagerPath();
-            _backupFilePath = $"{_configSettingsHandler.GetLocalRepositoryPath()}\\{"SEOManagerUrlDataBackup.xml"}";
+            _backupFilePath = $"{_configSettingsHandler.GetLocalRepositoryPath()}\\SEOManagerUrlDataBackup.xml";
         }
 
         public override void AfterUpdate()
