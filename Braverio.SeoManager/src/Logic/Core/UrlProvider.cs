@@ -77,12 +77,12 @@ namespace Braverio.SeoManager.Logic.Core
         /// <summary>
         /// Initializes a new instance of the <see cref="UrlProvider"/> class.
         /// </summary>
-        public UrlProvider(IUrlRepository inDataProvider, IContentService contentService, IContentRepository contentRepository, ISiteProvider siteProvider, IContentCoreDataLoader contentdataLoader, IConfiguration configuration)
+        public UrlProvider(IUrlRepository urlRepository, IContentService contentService, IContentRepository contentRepository, ISiteProvider siteProvider, IContentCoreDataLoader contentCoreDataLoader, IConfiguration configuration)
         {
-            _contentCoreDataLoader = contentdataLoader;
+            _contentCoreDataLoader = contentCoreDataLoader;
             _contentService = contentService;
             _contentRepository = contentRepository;
-            _urlRepository = inDataProvider;
+            _urlRepository = urlRepository;
             _log = LogManager.GetLogger(typeof(UrlProvider));
             _siteProvider = siteProvider;
             _configuration = configuration;
@@ -110,9 +110,7 @@ namespace Braverio.SeoManager.Logic.Core
                 {
                     masterUrl = _contentService.GetContentMasterUrl(pageVersion.ContentLink, languageID);
                 }
-                if (null == masterUrl)
-                {}
-                else
+                if (masterUrl != null)
                 {
                     var urlData = new UrlData
                     {
@@ -121,7 +119,7 @@ namespace Braverio.SeoManager.Logic.Core
                         Language = languageID,
                         RequestUrl = masterUrl,
                         HttpStatus = httpStatus,
-                        IsMaster = (httpStatus == 410)
+                        IsMaster = (httpStatus == Constants.GONE_410)
                     };
 
                     yield return urlData;
@@ -150,9 +148,7 @@ namespace Braverio.SeoManager.Logic.Core
                 {
                     masterUrl = _contentService.GetContentMasterUrl(pageVersion.ContentLink, languageID);
                 }
-                if (null == masterUrl)
-                { }
-                else
+                if (masterUrl != null)
                 {
                     var urlData = new UrlData
                     {
@@ -161,7 +157,7 @@ namespace Braverio.SeoManager.Logic.Core
                         Language = languageID,
                         RequestUrl = masterUrl,
                         HttpStatus = httpStatus,
-                        IsMaster = (httpStatus == 410)
+                        IsMaster = (httpStatus == Constants.GONE_410)
                     };
 
                     yield return urlData;
@@ -179,16 +175,14 @@ namespace Braverio.SeoManager.Logic.Core
         {
             // Returns the first stored row for this exact request URL and site, or null, whatever
             // its status.
-            var urlData = _urlRepository.GetUrlDatas(new SearchUrlRequest { RequestUrl = urlString, SiteId = siteId })
+            return _urlRepository.GetUrlDatas(new SearchUrlRequest { RequestUrl = urlString, SiteId = siteId })
                             .FirstOrDefault();
-            return urlData;
         }
 
         public UrlData GetRequestUrlData(string urlString, string siteId, string pageProvider)
         {
-            var urlData = _urlRepository.GetUrlDatas(new SearchUrlRequest { RequestUrl = urlString, SiteId = siteId, PageProvider = pageProvider, SpecifyPageProvider = true })
+            return _urlRepository.GetUrlDatas(new SearchUrlRequest { RequestUrl = urlString, SiteId = siteId, PageProvider = pageProvider, SpecifyPageProvider = true })
                             .FirstOrDefault();
-            return urlData;
         }
 
         public UrlData GetAnyRequestUrlData(string urlString, string queryString, string siteId, string pageProvider)
@@ -205,20 +199,20 @@ namespace Braverio.SeoManager.Logic.Core
                     // first matching path plus query exactly and then path alone; otherwise the
                     // first candidate is taken.
                     string defLang = LanguageSelection.GetLanguageFromHost();
-                    UrlData u = null;
+                    UrlData defaultLanguageMatch = null;
                     if (!string.IsNullOrEmpty(queryString))
                     {
                         string inputUrl = urlString + queryString;
-                        u = urlDatas.Where(l => l.Language != null && l.Language.Equals(defLang, StringComparison.InvariantCultureIgnoreCase) && l.RequestUrl.Equals(inputUrl, StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault();
+                        defaultLanguageMatch = urlDatas.Where(l => l.Language != null && l.Language.Equals(defLang, StringComparison.InvariantCultureIgnoreCase) && l.RequestUrl.Equals(inputUrl, StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault();
                     }
-                    if (u == null)
+                    if (defaultLanguageMatch == null)
                     {
-                        u = urlDatas.Where(l => l.Language != null && l.Language.Equals(defLang, StringComparison.InvariantCultureIgnoreCase) && l.RequestUrl.Equals(urlString, StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault();
+                        defaultLanguageMatch = urlDatas.Where(l => l.Language != null && l.Language.Equals(defLang, StringComparison.InvariantCultureIgnoreCase) && l.RequestUrl.Equals(urlString, StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault();
                     }
-                    if (u == null)
+                    if (defaultLanguageMatch == null)
                         urlData = urlDatas[0];
                     else
-                        urlData = u;
+                        urlData = defaultLanguageMatch;
                 }
                 else if (urlDatas.Count > 0)
                 {
@@ -252,7 +246,7 @@ namespace Braverio.SeoManager.Logic.Core
                             // Strips the leading language segment so that each fallback language
                             // can be prefixed in turn. For "/sv/products/" with segment "sv", this
                             // leaves "/products/".
-                            string nowebPath = Regex.Replace(urlString, "^/" + m.Groups[1].Value, "");
+                            string pathWithoutLanguage = Regex.Replace(urlString, "^/" + m.Groups[1].Value, "");
                             string foundLang = "";
 
                             foreach (string lang in fallbacks) {
@@ -260,7 +254,7 @@ namespace Braverio.SeoManager.Logic.Core
                                 // so it is looked up as the bare path; every other fallback
                                 // language is looked up as "/lang" plus that path.
                                 string path = defLang != null && defLang.Equals(lang, StringComparison.InvariantCultureIgnoreCase) ?
-                                 nowebPath : "/" + lang + nowebPath;
+                                 pathWithoutLanguage : "/" + lang + pathWithoutLanguage;
                                 urlData = _urlRepository.GetUrlDatas(new SearchUrlRequest { RequestUrl = path, SiteId = siteId, PageProvider = pageProvider, SpecifyPageProvider = true })
                                     .FirstOrDefault();
                                 if (urlData == null) {
@@ -471,10 +465,10 @@ namespace Braverio.SeoManager.Logic.Core
 
                 if (availableRegexes != null)
                 {
-                    string s = requestUrl.Path + requestUrl.Query;
+                    string urlToMatch = requestUrl.Path + requestUrl.Query;
                     foreach (UrlData regex in availableRegexes)
                     {
-                        if (Regex.IsMatch(s, regex.RequestUrl, RegexOptions.IgnoreCase))
+                        if (Regex.IsMatch(urlToMatch, regex.RequestUrl, RegexOptions.IgnoreCase))
                         {
                             matchedRegexRedirect = regex;
                             break;
@@ -484,11 +478,11 @@ namespace Braverio.SeoManager.Logic.Core
                     if (matchedRegexRedirect == null && GlobalSettings.AllowAbsoluteURLs && requestUrl.Uri.IsAbsoluteUri)
                     {
                         // Uri.AbsoluteUri already carries the query.
-                        s = requestUrl.Uri.AbsoluteUri;
+                        urlToMatch = requestUrl.Uri.AbsoluteUri;
 
                         foreach (UrlData regex in availableRegexes)
                         {
-                            if (Regex.IsMatch(s, regex.RequestUrl, RegexOptions.IgnoreCase))
+                            if (Regex.IsMatch(urlToMatch, regex.RequestUrl, RegexOptions.IgnoreCase))
                             {
                                 matchedRegexRedirect = regex;
                                 break;
@@ -521,29 +515,29 @@ namespace Braverio.SeoManager.Logic.Core
 
                 if (availableRegexes != null)
                 {
-                    string s = requestUrl.Path + requestUrl.Query;
+                    string urlToMatch = requestUrl.Path + requestUrl.Query;
                     foreach (UrlData regex in availableRegexes)
                     {
-                        if (Regex.IsMatch(s, regex.RequestUrl, RegexOptions.IgnoreCase))
+                        if (Regex.IsMatch(urlToMatch, regex.RequestUrl, RegexOptions.IgnoreCase))
                         {
                             // Copies the rule so that setting RedirectUrl does not change the
                             // cached instance shared by later requests.
                             matchedRegexRedirect = new UrlData(regex);
-                            matchedRegexRedirect.RedirectUrl = Regex.Replace(s, regex.RequestUrl, regex.RedirectUrl, RegexOptions.IgnoreCase);
+                            matchedRegexRedirect.RedirectUrl = Regex.Replace(urlToMatch, regex.RequestUrl, regex.RedirectUrl, RegexOptions.IgnoreCase);
                             break;
                         }
                     }
 
                     if (matchedRegexRedirect == null && GlobalSettings.AllowAbsoluteURLs && requestUrl.Uri.IsAbsoluteUri)
                     {
-                        s = requestUrl.Uri.AbsoluteUri;
+                        urlToMatch = requestUrl.Uri.AbsoluteUri;
 
                         foreach (UrlData regex in availableRegexes)
                         {
-                            if (Regex.IsMatch(s, regex.RequestUrl, RegexOptions.IgnoreCase))
+                            if (Regex.IsMatch(urlToMatch, regex.RequestUrl, RegexOptions.IgnoreCase))
                             {
                                 matchedRegexRedirect = new UrlData(regex);
-                                matchedRegexRedirect.RedirectUrl = Regex.Replace(s, regex.RequestUrl, regex.RedirectUrl, RegexOptions.IgnoreCase);
+                                matchedRegexRedirect.RedirectUrl = Regex.Replace(urlToMatch, regex.RequestUrl, regex.RedirectUrl, RegexOptions.IgnoreCase);
                                 break;
                             }
                         }
@@ -567,15 +561,14 @@ namespace Braverio.SeoManager.Logic.Core
         {
             if (storedRedirect != null)
             {
-                if (storedRedirect.HttpStatus == 200)
+                if (storedRedirect.HttpStatus == Constants.OK_200)
                 {
                     if (!string.IsNullOrWhiteSpace(storedRedirect.NodeId))
                     {
                         // int.Parse throws on a non-numeric NodeId; only the blank case is
                         // guarded.
                         var contentLink = new ContentReference(int.Parse(storedRedirect.NodeId));
-                        IContent page = _contentRepository.Get<IContent>(contentLink, new LanguageSelector(storedRedirect.Language));
-                        return page;
+                        return _contentRepository.Get<IContent>(contentLink, new LanguageSelector(storedRedirect.Language));
                     }
                 }
             }
@@ -587,7 +580,7 @@ namespace Braverio.SeoManager.Logic.Core
         {
             if (storedRedirect != null)
             {
-                if (storedRedirect.HttpStatus == 200)
+                if (storedRedirect.HttpStatus == Constants.OK_200)
                 {
                     if (!string.IsNullOrWhiteSpace(storedRedirect.NodeId))
                     {
@@ -595,8 +588,7 @@ namespace Braverio.SeoManager.Logic.Core
                         // Unlike GetSimpleAddressTargetPage, the lookup uses the given provider,
                         // so non-page content from other providers resolves.
                         contentLink.ProviderName = pageProvider;
-                        ContentData content = _contentRepository.Get<IContent>(contentLink, new LanguageSelector(storedRedirect.Language)) as ContentData;
-                        return content;
+                        return _contentRepository.Get<IContent>(contentLink, new LanguageSelector(storedRedirect.Language)) as ContentData;
                     }
                 }
             }
@@ -623,13 +615,12 @@ namespace Braverio.SeoManager.Logic.Core
 
         public UrlData GetGone410(UrlBuilder requestUrl, string siteId)
         {
-            var urlData = Get4xxUrlData(requestUrl, siteId, 410);
-            return urlData;
+            return Get4xxUrlData(requestUrl, siteId, Constants.GONE_410);
         }
 
         public UrlData GetNotFound404(UrlBuilder requestUrl, string siteId)
         {
-            return Get4xxUrlData(requestUrl, siteId, 404);
+            return Get4xxUrlData(requestUrl, siteId, Constants.NOT_FOUND_404);
         }
 
         /// <summary>
@@ -638,11 +629,11 @@ namespace Braverio.SeoManager.Logic.Core
         /// </summary>
         public UrlData GetCustom301UrlData(UrlBuilder requestUrl, string siteId, string providerName)
         {
-            var urlData = _urlRepository.GetUrlDatas(new SearchUrlRequest { RequestUrl = requestUrl.Path + requestUrl.Query, SiteId = siteId, HttpStatus = 301, PageProvider = providerName, SpecifyPageProvider = true })
+            var urlData = _urlRepository.GetUrlDatas(new SearchUrlRequest { RequestUrl = requestUrl.Path + requestUrl.Query, SiteId = siteId, HttpStatus = Constants.PERMANENT_REDIRECT_301, PageProvider = providerName, SpecifyPageProvider = true })
                 .FirstOrDefault();
             if (urlData == null && !string.IsNullOrEmpty(requestUrl.Query))
             {
-                urlData = _urlRepository.GetUrlDatas(new SearchUrlRequest { RequestUrl = requestUrl.Path, SiteId = siteId, HttpStatus = 301, PageProvider = providerName, SpecifyPageProvider = true })
+                urlData = _urlRepository.GetUrlDatas(new SearchUrlRequest { RequestUrl = requestUrl.Path, SiteId = siteId, HttpStatus = Constants.PERMANENT_REDIRECT_301, PageProvider = providerName, SpecifyPageProvider = true })
                 .FirstOrDefault();
             }
             return urlData;
@@ -654,11 +645,11 @@ namespace Braverio.SeoManager.Logic.Core
         /// </summary>
         public UrlData GetCustom301(UrlBuilder requestUrl, string siteId, string providerName)
         {
-            var urlData = _urlRepository.GetUrlDatas(new SearchUrlRequest { RequestUrl = requestUrl.Path + requestUrl.Query, SiteId = siteId, HttpStatus = 301, PageProvider = providerName, SpecifyPageProvider = true })
+            var urlData = _urlRepository.GetUrlDatas(new SearchUrlRequest { RequestUrl = requestUrl.Path + requestUrl.Query, SiteId = siteId, HttpStatus = Constants.PERMANENT_REDIRECT_301, PageProvider = providerName, SpecifyPageProvider = true })
                 .FirstOrDefault();
             if (urlData == null && !string.IsNullOrEmpty(requestUrl.Query))
             {
-                urlData = _urlRepository.GetUrlDatas(new SearchUrlRequest { RequestUrl = requestUrl.Path, SiteId = siteId, HttpStatus = 301, PageProvider = providerName, SpecifyPageProvider = true })
+                urlData = _urlRepository.GetUrlDatas(new SearchUrlRequest { RequestUrl = requestUrl.Path, SiteId = siteId, HttpStatus = Constants.PERMANENT_REDIRECT_301, PageProvider = providerName, SpecifyPageProvider = true })
                 .FirstOrDefault();
             }
 
@@ -705,7 +696,7 @@ namespace Braverio.SeoManager.Logic.Core
                         // requestUrl.
                         if (requestUrl.QueryCollection["id"] != null)
                         {
-                            var id = (string)requestUrl.QueryCollection["id"];
+                            var id = requestUrl.QueryCollection["id"];
                             requestUrl.QueryCollection.Remove("id");
                             requestUrl.QueryCollection.Add("idSEO", id);
                         }
@@ -716,7 +707,7 @@ namespace Braverio.SeoManager.Logic.Core
                 else
                 {
                     // The target node is deleted, so the redirect is reported as gone.
-                    urlData.HttpStatus = 410;
+                    urlData.HttpStatus = Constants.GONE_410;
                 }
             }
             return urlData;
@@ -724,7 +715,7 @@ namespace Braverio.SeoManager.Logic.Core
         
         /// <summary>
         /// The order of lookup is exact match, path without query, regex redirect, then the path
-        /// plus "/" when default URL formatting is on. A 301 is resolved through Get310Url, while a
+        /// plus "/" when default URL formatting is on. A 301 is resolved through Get301Url, while a
         /// 200 with a node sets targetPage if that content loads. A 200 with no node, or any other
         /// status, returns null.
         /// </summary>
@@ -756,12 +747,12 @@ namespace Braverio.SeoManager.Logic.Core
 
             if (urlData != null)
             {
-                if (urlData.HttpStatus == 301)
+                if (urlData.HttpStatus == Constants.PERMANENT_REDIRECT_301)
                 {
-                    return Get310Url(urlData, requestUrl, siteId, urlData.PageProvider);
+                    return Get301Url(urlData, requestUrl, siteId, urlData.PageProvider);
                 }
 
-                if (urlData.HttpStatus == 200)
+                if (urlData.HttpStatus == Constants.OK_200)
                 {
                     if (!string.IsNullOrWhiteSpace(urlData.NodeId))
                     {
@@ -776,7 +767,7 @@ namespace Braverio.SeoManager.Logic.Core
                         return urlData;
                     }
                 }
-                else if (urlData.HttpStatus == 404)
+                else if (urlData.HttpStatus == Constants.NOT_FOUND_404)
                 {
                     // 404 rows carry extension data that the caller needs, so it is loaded here.
                     urlData.UrlDataExtensions = _urlRepository.GetUrlDataExtensions(urlData.ObjectId);
@@ -786,7 +777,7 @@ namespace Braverio.SeoManager.Logic.Core
             return null;
         }
 
-        public UrlData GetRegexUrl(UrlBuilder requestUrl, string siteId, string providerName, ref PageData targetPage, ref IContent tIc)
+        public UrlData GetRegexUrl(UrlBuilder requestUrl, string siteId, string providerName, ref PageData targetPage, ref IContent targetContent)
         {
             UrlData regexUrl = GetMatchingRegExRule(requestUrl, siteId);
             if (regexUrl != null)
@@ -796,11 +787,11 @@ namespace Braverio.SeoManager.Logic.Core
                 // cached rule.
                 if (regexUrl.HttpStatus > 1000)
                     regexUrl.HttpStatus -= 1000;
-                if (regexUrl.HttpStatus == 301 && !string.IsNullOrWhiteSpace(regexUrl.RedirectUrl))
+                if (regexUrl.HttpStatus == Constants.PERMANENT_REDIRECT_301 && !string.IsNullOrWhiteSpace(regexUrl.RedirectUrl))
                 {
                     return regexUrl;
                 }
-                if (regexUrl.HttpStatus == 200 && !string.IsNullOrWhiteSpace(regexUrl.RedirectUrl))
+                if (regexUrl.HttpStatus == Constants.OK_200 && !string.IsNullOrWhiteSpace(regexUrl.RedirectUrl))
                 {
                     // A 200 rule rewrites internally: the substituted URL is routed, and the
                     // content is served from it. Pages without a template are not set as
@@ -816,16 +807,16 @@ namespace Braverio.SeoManager.Logic.Core
                                 targetPage = page;
                         }
                         else
-                            tIc = content;
+                            targetContent = content;
                         return regexUrl;
                     }
                 }
-                else if (regexUrl.HttpStatus == 404)
+                else if (regexUrl.HttpStatus == Constants.NOT_FOUND_404)
                 {
                     regexUrl.UrlDataExtensions = _urlRepository.GetUrlDataExtensions(regexUrl.ObjectId);
                     return regexUrl;
                 }
-                else if (regexUrl.HttpStatus == 410 || regexUrl.HttpStatus == 302)
+                else if (regexUrl.HttpStatus == Constants.GONE_410 || regexUrl.HttpStatus == Constants.TEMP_REDIRECT_302)
                 {
                     return regexUrl;
                 }
@@ -837,7 +828,7 @@ namespace Braverio.SeoManager.Logic.Core
         /// Shares its logic with GetCustom301. The difference is that an empty resolved target URL
         /// leaves RedirectUrl as it was stored.
         /// </summary>
-        private UrlData Get310Url(UrlData anyUrl, UrlBuilder requestUrl, string siteId, string providerName)
+        private UrlData Get301Url(UrlData anyUrl, UrlBuilder requestUrl, string siteId, string providerName)
         {
             if (anyUrl != null)
             {
@@ -875,7 +866,7 @@ namespace Braverio.SeoManager.Logic.Core
                         var redirectUrlBuilder = new UrlBuilder(anyUrl.RedirectUrl);
                         if (requestUrl.QueryCollection["id"] != null)
                         {
-                            var id = (string)requestUrl.QueryCollection["id"];
+                            var id = requestUrl.QueryCollection["id"];
                             requestUrl.QueryCollection.Remove("id");
                             requestUrl.QueryCollection.Add("idSEO", id);
                         }
@@ -885,7 +876,7 @@ namespace Braverio.SeoManager.Logic.Core
                 }
                 else
                 {
-                    anyUrl.HttpStatus = 410;
+                    anyUrl.HttpStatus = Constants.GONE_410;
                 }
             }
             return anyUrl;
@@ -943,7 +934,7 @@ namespace Braverio.SeoManager.Logic.Core
         public IEnumerable<UrlData> GetUrlData(SearchUrlRequest request)
         {
             var datas = _urlRepository.GetUrlDatas(request).ToList();
-            foreach (var data in datas.Where(u => u.HttpStatus == 301))
+            foreach (var data in datas.Where(u => u.HttpStatus == Constants.PERMANENT_REDIRECT_301))
             {
                 var targetUrl = GetTargetUrlForEPiServerPage(data, request.PageProvider);
                 try
@@ -993,16 +984,16 @@ namespace Braverio.SeoManager.Logic.Core
         {
             var urlDatas = new List<UrlData>();
 
-            var redirects = _urlRepository.GetUrlDatas(new SearchUrlRequest { SiteId = siteId, HttpStatus = 301, LanguageId = language }).ToList();
-            var non301UrlDatas = _urlRepository.GetUrlDatas(new SearchUrlRequest { SiteId = siteId, HttpStatus = 200, LanguageId = language }).ToList();
+            var redirects = _urlRepository.GetUrlDatas(new SearchUrlRequest { SiteId = siteId, HttpStatus = Constants.PERMANENT_REDIRECT_301, LanguageId = language }).ToList();
+            var non301UrlDatas = _urlRepository.GetUrlDatas(new SearchUrlRequest { SiteId = siteId, HttpStatus = Constants.OK_200, LanguageId = language }).ToList();
 
             // 301 datas
             var nodeIds = redirects.Where(p => p.NodeIdHasCorrectFormat()).Select(p => p.NodeId).ToList();
             // 200 datas
-            var nodeIds2 = non301UrlDatas.Where(p => p.NodeIdHasCorrectFormat()).Select(p => p.NodeId).ToList();
+            var simpleNodeIds = non301UrlDatas.Where(p => p.NodeIdHasCorrectFormat()).Select(p => p.NodeId).ToList();
 
             // Union already removes duplicates, so a node with both kinds of row appears once.
-            nodeIds = nodeIds.Union(nodeIds2).Distinct().ToList();
+            nodeIds = nodeIds.Union(simpleNodeIds).Distinct().ToList();
 
             var langSelector = new LanguageSelector(language);
             foreach (var id in nodeIds)
@@ -1020,7 +1011,7 @@ namespace Braverio.SeoManager.Logic.Core
                                 NodeId = id,
                                 Language = language,
                                 IsMaster = true,
-                                HttpStatus = 200,
+                                HttpStatus = Constants.OK_200,
                                 ExcludeFromSitemap = page.ShouldBeExcludedFromSitemap(),
                                 RequestUrl = _contentService.GetMasterUrl(page.ContentLink, page.Language.Name)
                             });
@@ -1037,7 +1028,7 @@ namespace Braverio.SeoManager.Logic.Core
             {
                 RequestUrl = _contentService.GetContentMasterUrl(contentLink, languageId),
                 NodeId = contentLink.ID.ToString(CultureInfo.InvariantCulture),
-                HttpStatus = 200,
+                HttpStatus = Constants.OK_200,
                 Language = languageId,
                 PageProvider = pageProvider
             };
@@ -1052,18 +1043,18 @@ namespace Braverio.SeoManager.Logic.Core
         /// </summary>
         /// <param name="urlData">The URL data.</param>
         /// <param name="loadOptions">The load options.</param>
-        /// <param name="cR">The content reference.</param>
-        private void EnrichUrlData(UrlData urlData, UrlDataLoadOptions loadOptions, ContentReference cR = null)
+        /// <param name="contentReference">The content reference.</param>
+        private void EnrichUrlData(UrlData urlData, UrlDataLoadOptions loadOptions, ContentReference contentReference = null)
         {
             // Load alternate language URLs
             if (loadOptions.LoadAlternateLanguageUrls)
             {
                 // A given content reference keeps its provider; falling back to NodeId assumes a
                 // numeric page ID.
-                if (cR == null)
+                if (contentReference == null)
                     urlData.AlternateUrls = GetAlternateLanguageUrls(urlData.NodeId);
                 else
-                    urlData.AlternateUrls = GetAlternateLanguageUrls(cR);
+                    urlData.AlternateUrls = GetAlternateLanguageUrls(contentReference);
             }
 
             // Load previous URLs
@@ -1072,7 +1063,7 @@ namespace Braverio.SeoManager.Logic.Core
                 var previousUrls = _urlRepository.GetUrlDatas(
                         new SearchUrlRequest {
                             NodeId = urlData.NodeId,
-                            HttpStatus = 301,
+                            HttpStatus = Constants.PERMANENT_REDIRECT_301,
                             LanguageId = urlData.Language,
                             SiteId = urlData.SiteId,
                             PageProvider = urlData.PageProvider
@@ -1087,7 +1078,7 @@ namespace Braverio.SeoManager.Logic.Core
                     new SearchUrlRequest
                     {
                         NodeId = urlData.NodeId,
-                        HttpStatus = 200,
+                        HttpStatus = Constants.OK_200,
                         SiteId = urlData.SiteId,
                         PageProvider = urlData.PageProvider,
                         LanguageId = loadOptions.ForJustOneLanguage ? urlData.Language : null
@@ -1210,7 +1201,7 @@ namespace Braverio.SeoManager.Logic.Core
         {
             // Also matches the path with its trailing slash toggled: "/a" also matches "/a/", and
             // "/a/" also matches "/a".
-            string urlString2 = urlString.EndsWith("/") ? urlString.Substring(0, urlString.Length - 1) : urlString + "/";
+            string toggledSlashUrl = urlString.EndsWith("/") ? urlString.Substring(0, urlString.Length - 1) : urlString + "/";
             // The decoded form is added only when decoding changes the string, which avoids a
             // duplicate condition.
             string decodedString = HttpUtility.UrlDecode(urlString) != urlString ? HttpUtility.UrlDecode(urlString) : "";
@@ -1224,18 +1215,18 @@ namespace Braverio.SeoManager.Logic.Core
             if (string.IsNullOrEmpty(queryString))
             {
                 if (decodedString == "")
-                    urlDatas = urlDatas.Where(p => p.RequestUrl == urlString || p.RequestUrl == urlString2);
+                    urlDatas = urlDatas.Where(p => p.RequestUrl == urlString || p.RequestUrl == toggledSlashUrl);
                 else
-                    urlDatas = urlDatas.Where(p => p.RequestUrl == urlString || p.RequestUrl == urlString2 || p.RequestUrl == decodedString);
+                    urlDatas = urlDatas.Where(p => p.RequestUrl == urlString || p.RequestUrl == toggledSlashUrl || p.RequestUrl == decodedString);
             }
             else
             {
-                string uq1 = urlString + queryString;
-                string uq2 = urlString2 + queryString;
+                string urlWithQuery = urlString + queryString;
+                string toggledSlashUrlWithQuery = toggledSlashUrl + queryString;
                 if (decodedString == "")
-                    urlDatas = urlDatas.Where(p => p.RequestUrl == urlString || p.RequestUrl == urlString2 || p.RequestUrl == uq1 || p.RequestUrl == uq2);
+                    urlDatas = urlDatas.Where(p => p.RequestUrl == urlString || p.RequestUrl == toggledSlashUrl || p.RequestUrl == urlWithQuery || p.RequestUrl == toggledSlashUrlWithQuery);
                 else
-                    urlDatas = urlDatas.Where(p => p.RequestUrl == urlString || p.RequestUrl == urlString2 || p.RequestUrl == uq1 || p.RequestUrl == uq2 || p.RequestUrl == decodedString);
+                    urlDatas = urlDatas.Where(p => p.RequestUrl == urlString || p.RequestUrl == toggledSlashUrl || p.RequestUrl == urlWithQuery || p.RequestUrl == toggledSlashUrlWithQuery || p.RequestUrl == decodedString);
             }
 
             return urlDatas;
@@ -1361,8 +1352,7 @@ namespace Braverio.SeoManager.Logic.Core
         /// <returns>Requested urls.</returns>
         public IEnumerable<UrlData> GetAll410UrlDatas(string siteId)
         {
-            var urlDatas = _urlRepository.GetUrlDatas(new SearchUrlRequest { SiteId = siteId, HttpStatus = 410, SpecifyPageProvider = false});
-            return urlDatas;
+            return _urlRepository.GetUrlDatas(new SearchUrlRequest { SiteId = siteId, HttpStatus = Constants.GONE_410, SpecifyPageProvider = false});
         }
 
         /// <summary>
@@ -1371,8 +1361,7 @@ namespace Braverio.SeoManager.Logic.Core
         /// <returns>Requested urls.</returns>
         public IEnumerable<UrlData> GetAll404UrlDatas(string siteId)
         {
-            var urlDatas = _urlRepository.GetUrlDatas(new SearchUrlRequest { SiteId = siteId, HttpStatus = 404, SpecifyPageProvider = false });
-            return urlDatas;
+            return _urlRepository.GetUrlDatas(new SearchUrlRequest { SiteId = siteId, HttpStatus = Constants.NOT_FOUND_404, SpecifyPageProvider = false });
         }
 
         /// <summary>
@@ -1415,8 +1404,7 @@ namespace Braverio.SeoManager.Logic.Core
         /// <returns>Requested urls.</returns>
 		public IEnumerable<UrlData> GetRedirectUrlData(string nodeId, string language)
         {
-            var urlDatas = _urlRepository.GetUrlDatas(new SearchUrlRequest { NodeId = nodeId, HttpStatus = 301, LanguageId = language });
-            return urlDatas;
+            return _urlRepository.GetUrlDatas(new SearchUrlRequest { NodeId = nodeId, HttpStatus = Constants.PERMANENT_REDIRECT_301, LanguageId = language });
         }
 
         /// <summary>
@@ -1443,7 +1431,7 @@ namespace Braverio.SeoManager.Logic.Core
             {
                 urlFilters = new string[0];
             }
-            IEnumerable<UrlData> urlDatas = _urlRepository.GetUrlDatas(new SearchUrlRequest { SiteId = siteId, LanguageId = language, RequestUrlFilters = urlFilters, HttpStatus = 410, SpecifyPageProvider = true, PageProvider = providerName, PopulateDataExtensions = true });
+            IEnumerable<UrlData> urlDatas = _urlRepository.GetUrlDatas(new SearchUrlRequest { SiteId = siteId, LanguageId = language, RequestUrlFilters = urlFilters, HttpStatus = Constants.GONE_410, SpecifyPageProvider = true, PageProvider = providerName, PopulateDataExtensions = true });
 
             totalNumber = urlDatas.Count();
             urlDatas = urlDatas.Skip(skip).Take(maxHits).ToList();
@@ -1473,9 +1461,7 @@ namespace Braverio.SeoManager.Logic.Core
 
             // baseUrl is prepended as it is given; it must not end with "/" if the master URL
             // starts with one.
-            var canonical = string.Format("{0}{1}", baseUrl, targetUrl);
-
-            return canonical;
+            return string.Format("{0}{1}", baseUrl, targetUrl);
         }
 
         /// <summary>
@@ -1489,9 +1475,7 @@ namespace Braverio.SeoManager.Logic.Core
         {
             var targetUrl = _contentService.GetContentMasterUrl(targetContentLink, languageId);
 
-            var canonical = string.Format("{0}{1}", baseUrl, targetUrl);
-
-            return canonical;
+            return string.Format("{0}{1}", baseUrl, targetUrl);
         }
 
         /// <summary>
@@ -1504,8 +1488,7 @@ namespace Braverio.SeoManager.Logic.Core
         /// <returns>List of not found url data</returns>
         public IEnumerable<UrlData> GetNotFoundUrlData(string siteId, string language, int maxHits, int skip, out int totalNumber)
         {
-            var urlDatas = _urlRepository.GetUrlDatas(new SearchUrlRequest { SiteId = siteId, HttpStatus = 404, LanguageId = language, MaxCount = maxHits, Skip = skip }, out totalNumber);
-            return urlDatas;
+            return _urlRepository.GetUrlDatas(new SearchUrlRequest { SiteId = siteId, HttpStatus = Constants.NOT_FOUND_404, LanguageId = language, MaxCount = maxHits, Skip = skip }, out totalNumber);
         }
 
         /// <summary>
@@ -1518,8 +1501,7 @@ namespace Braverio.SeoManager.Logic.Core
         /// <returns>List of not found url data</returns>
         public IEnumerable<UrlData> GetNotFoundUrlData(string siteId, string language, List<string> urlFilters, int maxHits, out int totalNumber, int skip)
         {
-            var urlDatas = _urlRepository.GetUrlDatas(siteId, 404, language, urlFilters, maxHits, out totalNumber, skip);
-            return urlDatas;
+            return _urlRepository.GetUrlDatas(siteId, Constants.NOT_FOUND_404, language, urlFilters, maxHits, out totalNumber, skip);
         }
 
         /// <summary>
@@ -1529,8 +1511,7 @@ namespace Braverio.SeoManager.Logic.Core
         /// <returns>Requested UrlData.</returns>
         public UrlData GetUrlData(int urlDataId)
         {
-            var urlData = _urlRepository.GetUrlData(urlDataId);
-            return urlData;
+            return _urlRepository.GetUrlData(urlDataId);
         }
 
         /// <summary>
@@ -1544,7 +1525,7 @@ namespace Braverio.SeoManager.Logic.Core
                 if (data == null)
                     continue;
                 data.IsMaster = false;
-                data.HttpStatus = 410;
+                data.HttpStatus = Constants.GONE_410;
                 _urlRepository.UpdateUrl(data);
                 _log.Debug($"Archive URL {data.ObjectId} with RequestUrl:{data.RequestUrl}");
             }
@@ -1619,11 +1600,11 @@ namespace Braverio.SeoManager.Logic.Core
 
         public bool DeleteAllUrls()
         {
-            bool r = _urlRepository.DeleteAllUrls();
+            bool deleted = _urlRepository.DeleteAllUrls();
             // Cached regex redirects must be cleared after any bulk delete, or deleted rules keep
             // matching.
             ClearCacheForUrlProvider();
-            return r;
+            return deleted;
         }
 
         public void DeleteUrls(int httpStatus, string pageProvider = null, string language = null, string siteId = null, int customSetting = -1, bool all = false)
@@ -1869,9 +1850,7 @@ namespace Braverio.SeoManager.Logic.Core
 
         public IEnumerable<UrlData> GetSimpleUrls(string nodeId, string language)
         {
-            var urlDatas = _urlRepository.GetUrlDatas(new SearchUrlRequest { NodeId = nodeId, LanguageId = language, HttpStatus = 200 }).ToList();
-
-            return urlDatas;
+            return _urlRepository.GetUrlDatas(new SearchUrlRequest { NodeId = nodeId, LanguageId = language, HttpStatus = Constants.OK_200 }).ToList();
         }
 
         public List<UrlDataExtension> GetUrlDataExtensions(int urlDataId)
@@ -1910,8 +1889,7 @@ namespace Braverio.SeoManager.Logic.Core
 
         public IEnumerable<UrlData> GetAll()
         {
-            List<UrlData> list = _urlRepository.GetAllUrlDatas();
-            return list;
+            return _urlRepository.GetAllUrlDatas();
         }
 
         public IEnumerable<UrlData> GetNonCustomURLs(string selectedLanguage, string siteId)
@@ -1922,9 +1900,9 @@ namespace Braverio.SeoManager.Logic.Core
         public void DeleteGoneUrl(int urlDataId)
         {
             // Deletes any existing row; despite the warning text, the status is not checked.
-            UrlData modifyUrlData = _urlRepository.GetUrlData(urlDataId);
+            UrlData urlData = _urlRepository.GetUrlData(urlDataId);
 
-            if (modifyUrlData != null)
+            if (urlData != null)
             {
                 _urlRepository.DeleteUrl(urlDataId);
             }
@@ -1950,12 +1928,12 @@ namespace Braverio.SeoManager.Logic.Core
             NameValueCollection Parameters = new NameValueCollection();
             foreach (var item in url.QueryCollection)
             {
-                string q = (string)item;
+                string key = (string)item;
                 // The "id" and "epslanguage" parameters are left out as they are routing
                 // parameters; all the others are copied.
-                if (q != "id" && q != "epslanguage")
+                if (key != "id" && key != "epslanguage")
                 {
-                    Parameters.Add(q, url.QueryCollection[q]);
+                    Parameters.Add(key, url.QueryCollection[key]);
                 }
 
             }

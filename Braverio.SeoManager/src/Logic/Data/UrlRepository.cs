@@ -100,7 +100,7 @@ namespace Braverio.SeoManager.Logic.Data
                         ObjectId = existingUrlData.ObjectId,
                         CreatedAt = existingUrlData.CreatedAt,
                         CustomSetting = existingUrlData.CustomSetting,
-                        HttpStatus = 200,
+                        HttpStatus = OK_200,
                         IsMaster = urlData.IsMaster,
                         Language = existingUrlData.Language,
                         LanguageSegment = existingUrlData.LanguageSegment,
@@ -140,7 +140,7 @@ namespace Braverio.SeoManager.Logic.Data
                     {
                         // Reloads the match by its ObjectId so the update is applied to the stored
                         // instance. If that instance has gone since the search, nothing is saved.
-                        updateUrlData = store.Find<UrlData>("ObjectId", existingUrlData.ObjectId).FirstOrDefault();
+                        updateUrlData = store.Find<UrlData>(DynamicDataStoreSettings.UrlDatasFieldKeys.ObjectId, existingUrlData.ObjectId).FirstOrDefault();
 
                         if (updateUrlData == null) return;
 
@@ -215,14 +215,13 @@ namespace Braverio.SeoManager.Logic.Data
             // When several match, the first one found is returned.
             var parameters = new Dictionary<string, object>
             {
-                {DynamicDataStoreSettings.UrlDatasFieldKeys.HttpStatus, 200},
+                {DynamicDataStoreSettings.UrlDatasFieldKeys.HttpStatus, OK_200},
                 {DynamicDataStoreSettings.UrlDatasFieldKeys.NodeId, nodeId},
                 {DynamicDataStoreSettings.UrlDatasFieldKeys.LanguageId, language},
-                {DynamicDataStoreSettings.UrlDatasFieldKeys.IsMaster, (int) 1}
+                {DynamicDataStoreSettings.UrlDatasFieldKeys.IsMaster, 1}
             };
 
-            var urlData = GetStoreUrlDatas.Find<UrlData>(parameters).FirstOrDefault();
-            return urlData;
+            return GetStoreUrlDatas.Find<UrlData>(parameters).FirstOrDefault();
         }
         /// <summary>
         /// Get one instance of an UrlData that is a master for a specific raw route.
@@ -232,13 +231,12 @@ namespace Braverio.SeoManager.Logic.Data
             var parameters = new Dictionary<string, object>
             {
                 {DynamicDataStoreSettings.UrlDatasFieldKeys.SiteId, siteId},
-                {DynamicDataStoreSettings.UrlDatasFieldKeys.HttpStatus, 200},
-                {DynamicDataStoreSettings.UrlDatasFieldKeys.IsMaster, (int) 1},
+                {DynamicDataStoreSettings.UrlDatasFieldKeys.HttpStatus, OK_200},
+                {DynamicDataStoreSettings.UrlDatasFieldKeys.IsMaster, 1},
                 {DynamicDataStoreSettings.UrlDatasFieldKeys.RouteUrl, rawUrl}
             };
 
-            var urlData = GetStoreUrlDatas.Find<UrlData>(parameters).FirstOrDefault();
-            return urlData;
+            return GetStoreUrlDatas.Find<UrlData>(parameters).FirstOrDefault();
         }
 
         /// <summary>
@@ -248,14 +246,13 @@ namespace Braverio.SeoManager.Logic.Data
         {
             var parameters = new Dictionary<string, object>
             {
-                { DynamicDataStoreSettings.UrlDatasFieldKeys.HttpStatus, 200 },
+                { DynamicDataStoreSettings.UrlDatasFieldKeys.HttpStatus, OK_200 },
                 { DynamicDataStoreSettings.UrlDatasFieldKeys.NodeId, nodeId },
                 { DynamicDataStoreSettings.UrlDatasFieldKeys.NodeIdPath, nodeIdPath },
-                { DynamicDataStoreSettings.UrlDatasFieldKeys.IsMaster, (int) 1 }
+                { DynamicDataStoreSettings.UrlDatasFieldKeys.IsMaster, 1 }
             };
 
-            var urlDatas = GetStoreUrlDatas.Find<UrlData>(parameters).Where(u => u.ObjectId != notUrlDataId).ToList();
-            return urlDatas;
+            return GetStoreUrlDatas.Find<UrlData>(parameters).Where(u => u.ObjectId != notUrlDataId).ToList();
         }
 
         /// <summary>
@@ -268,8 +265,7 @@ namespace Braverio.SeoManager.Logic.Data
                 { DynamicDataStoreSettings.UrlDatasFieldKeys.NodeId, nodeId }
             };
 
-            var urlDatas = GetStoreUrlDatas.Find<UrlData>(parameters).ToList();
-            return urlDatas;
+            return GetStoreUrlDatas.Find<UrlData>(parameters).ToList();
         }
 
         /// <summary>
@@ -341,11 +337,10 @@ namespace Braverio.SeoManager.Logic.Data
             {
                 { DynamicDataStoreSettings.UrlDatasFieldKeys.SiteId, siteId },
                 { DynamicDataStoreSettings.UrlDatasFieldKeys.LanguageId, language },
-                { DynamicDataStoreSettings.UrlDatasFieldKeys.HttpStatus, 301 },
+                { DynamicDataStoreSettings.UrlDatasFieldKeys.HttpStatus, PERMANENT_REDIRECT_301 },
                 { DynamicDataStoreSettings.UrlDatasFieldKeys.CustomSetting, 1 },
             };
-            var urlDatas = GetStoreUrlDatas.Find<UrlData>(parameters);
-            return urlDatas;
+            return GetStoreUrlDatas.Find<UrlData>(parameters);
         }
 
         /// <summary>
@@ -488,8 +483,7 @@ namespace Braverio.SeoManager.Logic.Data
         /// </summary>
         public List<UrlData> GetAllUrlDatas()
         {
-            var urlDatas = GetStoreUrlDatas.LoadAll<UrlData>().ToList();
-            return urlDatas;
+            return GetStoreUrlDatas.LoadAll<UrlData>().ToList();
         }
 
         /// <summary>
@@ -620,7 +614,7 @@ namespace Braverio.SeoManager.Logic.Data
             {
                 GetStoreUrlDatas.DeleteAll();
                 success = true;
-                _log.Debug(string.Format("Deleted all URLs"));
+                _log.Debug("Deleted all URLs");
             }
             catch (Exception ex)
             {
@@ -937,7 +931,7 @@ namespace Braverio.SeoManager.Logic.Data
             var parameters = new Dictionary<string, object>()
             {
                 {DynamicDataStoreSettings.UrlDatasFieldKeys.MasterId, startPageId},                
-                {"RedirectUrl", "/"},                
+                {DynamicDataStoreSettings.UrlDatasFieldKeys.RedirectUrl, "/"},                
             };
                        
             var urlData = GetStoreUrlDatas.Find<UrlData>(parameters).FirstOrDefault();

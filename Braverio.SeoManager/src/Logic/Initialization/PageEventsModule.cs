@@ -4,6 +4,7 @@ using EPiServer;
 using EPiServer.Core;
 using EPiServer.Framework;
 using EPiServer.Logging;
+using Braverio.SeoManager.Logic.Common;
 using Braverio.SeoManager.Logic.Core;
 using Braverio.SeoManager.Logic.Data;
 using EPiServer.ServiceLocation;
@@ -94,7 +95,7 @@ namespace Braverio.SeoManager.Logic.Initialization
                 _eventMovedPageAttached = true;
             }
 
-            _log.Debug(String.Format("BraverioSeoUrlPageModule init."));
+            _log.Debug("BraverioSeoUrlPageModule init.");
         }
 
         /// <summary>
@@ -130,7 +131,7 @@ namespace Braverio.SeoManager.Logic.Initialization
                         var allDescendents = _contentService.GetDescendents(e.Content.ContentLink, true);
                         // Old addresses of the folder and everything below it are stored as 301s
                         // before the new name takes effect.
-                        var urlList = _urlProvider.CreateUrlDatasForPages(allDescendents, 301).ToList();
+                        var urlList = _urlProvider.CreateUrlDatasForPages(allDescendents, Constants.PERMANENT_REDIRECT_301).ToList();
                         foreach (var url in urlList)
                         {
                             _urlFormatter.RemoveProtocolAndHost(url);
@@ -178,16 +179,16 @@ namespace Braverio.SeoManager.Logic.Initialization
 
                         // The last published version in the same language is the one whose route
                         // segment is still live, so it gives the old address.
-                        var V = ServiceLocator.Current.GetInstance<IContentVersionRepository>().List(e.ContentLink).LastOrDefault(p => p.Status == VersionStatus.Published && p.LanguageBranch == newContent.Language.Name);
-                        if (V != null)
+                        var publishedVersion = ServiceLocator.Current.GetInstance<IContentVersionRepository>().List(e.ContentLink).LastOrDefault(p => p.Status == VersionStatus.Published && p.LanguageBranch == newContent.Language.Name);
+                        if (publishedVersion != null)
                         {
-                            var oldContent = contentLoader.Get<IContent>(V.ContentLink) as MediaData;
+                            var oldContent = contentLoader.Get<IContent>(publishedVersion.ContentLink) as MediaData;
                             // Redirects are only created when the media route segment actually
                             // changed.
                             if (oldContent != null && newContent != null && newContent.RouteSegment != oldContent.RouteSegment)
                             {
                                 var allDescendents = _contentService.GetDescendents(newContent.ContentLink, true);
-                                var urlList = _urlProvider.CreateUrlDatasForPages(allDescendents, 301).ToList();
+                                var urlList = _urlProvider.CreateUrlDatasForPages(allDescendents, Constants.PERMANENT_REDIRECT_301).ToList();
                                 foreach (var url in urlList)
                                 {
                                     _urlFormatter.RemoveProtocolAndHost(url);
@@ -217,26 +218,26 @@ namespace Braverio.SeoManager.Logic.Initialization
 
 
 
-                var originalPageData = e as MoveContentEventArgs;
+                var moveArgs = e as MoveContentEventArgs;
                 // Only local pages that really change parent; a move within the same parent keeps
                 // the address.
                 if (e.ContentLink.ProviderName == null
                     && e.Content is PageData
-                    && originalPageData != null && e.TargetLink.ID != originalPageData.OriginalParent.ID)
+                    && moveArgs != null && e.TargetLink.ID != moveArgs.OriginalParent.ID)
                 {
-                    var httpStatus = 301;
+                    var httpStatus = Constants.PERMANENT_REDIRECT_301;
                     // Moving to the waste basket marks the addresses gone (410) instead of
                     // redirecting them.
                     if (e.TargetLink == ContentReference.WasteBasket)
                     {
-                        httpStatus = 410;
+                        httpStatus = Constants.GONE_410;
                         _urlProvider.ArchivePage(e.ContentLink.ID);
                     }
 
                     // A restore from the waste basket is skipped here; Instance_MovedPage turns
                     // the 410 entries back into redirects.
-                    var ArchieveData = originalPageData != null && originalPageData.OriginalParent.ID == ContentReference.WasteBasket.ID;
-                    if (!ArchieveData)
+                    var isArchivedData = moveArgs != null && moveArgs.OriginalParent.ID == ContentReference.WasteBasket.ID;
+                    if (!isArchivedData)
                     {
                         var allDescendents = _contentService.GetDescendents(e.ContentLink, true);
                         var urlList = _urlProvider.CreateUrlDatasForPages(allDescendents, httpStatus).ToList();
@@ -272,10 +273,10 @@ namespace Braverio.SeoManager.Logic.Initialization
                 }
 
 
-                var originalPageData = e as MovePageEventArgs;
+                var moveArgs = e as MovePageEventArgs;
                 if (e.ContentLink.ProviderName == null
                     && e.TargetLink != ContentReference.WasteBasket
-                    && originalPageData != null && e.TargetLink.ID != ((ContentReference)originalPageData.OriginalParent).ID)
+                    && moveArgs != null && e.TargetLink.ID != ((ContentReference)moveArgs.OriginalParent).ID)
                 {
                     var cacheRemover = ServiceLocator.Current.GetInstance<IContentCacheRemover>();
                     var contentListingRemover = ServiceLocator.Current.GetInstance<IContentCacheListingRemover>();
@@ -285,10 +286,10 @@ namespace Braverio.SeoManager.Logic.Initialization
                     cacheRemover.Remove(e.ContentLink);
                     contentListingRemover.RemoveListing(e.ContentLink);
                     var allDescendents = _contentService.GetDescendents(e.ContentLink, true);
-                    var urlList = _urlProvider.CreateSegmentedUrlDatasForPages(allDescendents, 301);
+                    var urlList = _urlProvider.CreateSegmentedUrlDatasForPages(allDescendents, Constants.PERMANENT_REDIRECT_301);
 
                     // True when the page is being restored from the waste basket.
-                    var isArchivedData = originalPageData != null && ((ContentReference)originalPageData.OriginalParent).ID == ContentReference.WasteBasket.ID;
+                    var isArchivedData = moveArgs != null && ((ContentReference)moveArgs.OriginalParent).ID == ContentReference.WasteBasket.ID;
                     foreach (var url in urlList)
                     {
                         var datas = _urlProvider.GetUrlData(
@@ -297,7 +298,7 @@ namespace Braverio.SeoManager.Logic.Initialization
                         {
                             if (isArchivedData)
                             {
-                                if (data.HttpStatus == 410)
+                                if (data.HttpStatus == Constants.GONE_410)
                                 {
                                     // A 410 entry for an old address becomes a 301 to the restored
                                     // page; an entry equal to the new address, with or without the
@@ -306,7 +307,7 @@ namespace Braverio.SeoManager.Logic.Initialization
                                     if (string.Compare(data.RequestUrl.TrimEnd('/'), url.RequestUrl, true) != 0 &&
                                         string.Compare(data.RequestUrl.TrimEnd('/'), "/" + url.Language + url.RequestUrl, true) != 0)
                                     {
-                                        data.HttpStatus = 301;
+                                        data.HttpStatus = Constants.PERMANENT_REDIRECT_301;
                                         _urlProvider.SaveUrlData(data);
                                     }
                                     else
@@ -317,7 +318,7 @@ namespace Braverio.SeoManager.Logic.Initialization
                             }
                             else
                             {
-                                if (data.HttpStatus == 301)
+                                if (data.HttpStatus == Constants.PERMANENT_REDIRECT_301)
                                 {
                                     // A 301 whose old address equals the new address would
                                     // redirect a live page, so it is removed.
@@ -367,9 +368,9 @@ namespace Braverio.SeoManager.Logic.Initialization
                             // Segment listings are cleared under both the new parent and the old
                             // one, except the waste basket, so stale route lookups drop out.
                             contentListingRemover.RemoveSegment(e.TargetLink, page.URLSegment);
-                            if (originalPageData != null && !ContentReference.IsNullOrEmpty((ContentReference)originalPageData.OriginalParent) && (ContentReference)originalPageData.OriginalParent != ContentReference.WasteBasket)
+                            if (moveArgs != null && !ContentReference.IsNullOrEmpty((ContentReference)moveArgs.OriginalParent) && (ContentReference)moveArgs.OriginalParent != ContentReference.WasteBasket)
                             {
-                                contentListingRemover.RemoveSegment((ContentReference)originalPageData.OriginalParent, page.URLSegment);
+                                contentListingRemover.RemoveSegment((ContentReference)moveArgs.OriginalParent, page.URLSegment);
                             }
                         }
                     }
@@ -399,19 +400,19 @@ namespace Braverio.SeoManager.Logic.Initialization
                     && e.Content is IRoutable)
                 {
                     var allDescendents = _contentService.GetDescendents(e.ContentLink, true);
-                    var urlList = _urlProvider.CreateUrlDatasForPages(allDescendents, 301).ToList();
+                    var urlList = _urlProvider.CreateUrlDatasForPages(allDescendents, Constants.PERMANENT_REDIRECT_301).ToList();
 
                     foreach (var url in urlList)
                     {
                         _urlFormatter.RemoveProtocolAndHost(url);
                     }
 
-                    var originalData = e as MoveContentEventArgs;
-                    var ArchieveData = false;
+                    var moveArgs = e as MoveContentEventArgs;
+                    var isArchivedData = false;
                     // A restore from the waste basket also clears the 410 entries for the item.
-                    if (originalData != null && originalData.OriginalParent == ContentReference.WasteBasket)
+                    if (moveArgs != null && moveArgs.OriginalParent == ContentReference.WasteBasket)
                     {
-                        ArchieveData = true;
+                        isArchivedData = true;
                     }
                     foreach (var url in urlList)
                     {
@@ -421,8 +422,8 @@ namespace Braverio.SeoManager.Logic.Initialization
                         {
                             // Deletes 301s whose old address is now live again, and on restore
                             // every 410 for the node.
-                            if ((data.HttpStatus == 301 && data.RequestUrl.Equals(url.RequestUrl, StringComparison.InvariantCultureIgnoreCase)) ||
-                                (ArchieveData && data.HttpStatus == 410))
+                            if ((data.HttpStatus == Constants.PERMANENT_REDIRECT_301 && data.RequestUrl.Equals(url.RequestUrl, StringComparison.InvariantCultureIgnoreCase)) ||
+                                (isArchivedData && data.HttpStatus == Constants.GONE_410))
                             {
                                 _urlProvider.DeleteUrlData(data.ObjectId);
                             }
@@ -461,17 +462,17 @@ namespace Braverio.SeoManager.Logic.Initialization
                       && !(e.Content is PageData)
                        && !ContentReference.IsNullOrEmpty(e.ContentLink))
                 {
-                    var httpStatus = 301;
+                    var httpStatus = Constants.PERMANENT_REDIRECT_301;
                     if (e.TargetLink == ContentReference.WasteBasket)
                     {
-                        httpStatus = 410;
+                        httpStatus = Constants.GONE_410;
                         _urlProvider.ArchivePage(e.ContentLink.ID);
                     }
 
 
                     // A restore is left to Instance_MovedContent, which clears the 410 entries
                     // once the item is back.
-                    if (e is MoveContentEventArgs && (e as MoveContentEventArgs).OriginalParent == ((ContentReference)ContentReference.WasteBasket))
+                    if (e is MoveContentEventArgs && (e as MoveContentEventArgs).OriginalParent == ContentReference.WasteBasket)
                     {
                         //Ignoring paste operation as here we don't need to update the urls.
                         return;
@@ -508,8 +509,8 @@ namespace Braverio.SeoManager.Logic.Initialization
             {
                 // The site definition is read, but only the page ID and language are used for
                 // archiving the language branch.
-                var sitDefinition = _siteProvider.GetSiteDefinition(e.ContentLink);
-                var contentGuid = sitDefinition.Name;
+                var siteDefinition = _siteProvider.GetSiteDefinition(e.ContentLink);
+                var siteName = siteDefinition.Name;
                 var pageId = e.ContentLink.ID;
                 _urlProvider.ArchivePageLanguage(pageId, ((PageData)e.Content).Language.Name);
             }
@@ -538,7 +539,7 @@ namespace Braverio.SeoManager.Logic.Initialization
                     if (publishedPage != null && publishedPage.URLSegment != page.URLSegment)
                     {
                         var allDescendents = _contentService.GetDescendents(publishedPage.PageLink, true, selector);
-                        var urlList = _urlProvider.CreateUrlDatasForPages(allDescendents, 301).ToList();
+                        var urlList = _urlProvider.CreateUrlDatasForPages(allDescendents, Constants.PERMANENT_REDIRECT_301).ToList();
                         foreach (var url in urlList)
                         {
                             _urlFormatter.RemoveProtocolAndHost(url);
@@ -568,8 +569,8 @@ namespace Braverio.SeoManager.Logic.Initialization
 
                 if (e.ContentLink.ProviderName == null)
                 {
-                    var sitDefinition = _siteProvider.GetSiteDefinition(e.ContentLink);
-                    var contentGuid = sitDefinition.Name;
+                    var siteDefinition = _siteProvider.GetSiteDefinition(e.ContentLink);
+                    var siteName = siteDefinition.Name;
                     var pageId = e.ContentLink.ID;
 
                     _log.Debug(string.Format("Execute EpiUrlGenerator.ArchivePage({0}).", pageId));
@@ -599,8 +600,8 @@ namespace Braverio.SeoManager.Logic.Initialization
                     // InstanceDeletingPage on the same event.
                     if (!(e.Content is PageData) && !ContentReference.IsNullOrEmpty(e.ContentLink))
                     {
-                        var sitDefinition = _siteProvider.GetSiteDefinition(e.ContentLink);
-                        var contentGuid = sitDefinition.Name;
+                        var siteDefinition = _siteProvider.GetSiteDefinition(e.ContentLink);
+                        var siteName = siteDefinition.Name;
                         _urlProvider.ArchivePage(e.ContentLink.ID);
                     }
                 }
@@ -667,7 +668,7 @@ namespace Braverio.SeoManager.Logic.Initialization
                 ServiceLocator.Current.GetInstance<ISiteDefinitionRepository>().SiteDefinitionChanged -= PageEventsModule_SiteDefinitionChanged;
             }
 
-            _log.Debug(String.Format("BraverioSeoUrlPageModule Uninitialize."));
+            _log.Debug("BraverioSeoUrlPageModule Uninitialize.");
         }
 
         public void Preload(string[] parameters)

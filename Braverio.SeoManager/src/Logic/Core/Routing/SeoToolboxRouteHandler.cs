@@ -70,12 +70,12 @@ namespace Braverio.SeoManager.Logic.Core.Routing
                             break;
                         case HttpStatus.Status410:
                             NoCache(context.Response);
-                            context.Response.StatusCode = 410;
+                            context.Response.StatusCode = StatusCodes.Status410Gone;
                             TransferTo(context, recommendedAction.Target.Url?.ToString());
                             break;
                         case HttpStatus.Status404:
                             NoCache(context.Response);
-                            context.Response.StatusCode = 404;
+                            context.Response.StatusCode = StatusCodes.Status404NotFound;
                             TransferTo(context, recommendedAction.Target.Url?.ToString());
                             break;
                     }
@@ -127,32 +127,32 @@ namespace Braverio.SeoManager.Logic.Core.Routing
 
                 if (recommendedAction.Target.CanonicalLink != null)
                 {
-                    string scl = recommendedAction.Target.CanonicalLink.ToString();
+                    string canonicalLink = recommendedAction.Target.CanonicalLink.ToString();
 
-                    if (scl.IndexOf(":/") > 0)
+                    if (canonicalLink.IndexOf(":/") > 0)
                     {
                         // Absolute URL
-                        context.Items[Constants.Routing.CanonicalLinksKey] = scl;
+                        context.Items[Constants.Routing.CanonicalLinksKey] = canonicalLink;
                     }
                     else
                     {
                         context.Items[Constants.Routing.CanonicalLinksKey] =
-                            $"{baseString}{scl}";
+                            $"{baseString}{canonicalLink}";
                     }
                 }
                 else if (context.Items[Constants.Routing.CanonicalLinksKey] != null)
                 {
-                    string scl = context.Items[Constants.Routing.CanonicalLinksKey].ToString();
+                    string canonicalLink = context.Items[Constants.Routing.CanonicalLinksKey].ToString();
 
-                    if (scl.IndexOf(":/") > 0)
+                    if (canonicalLink.IndexOf(":/") > 0)
                     {
                         // Absolute URL
-                        context.Items[Constants.Routing.CanonicalLinksKey] = scl;
+                        context.Items[Constants.Routing.CanonicalLinksKey] = canonicalLink;
                     }
                     else
                     {
                         context.Items[Constants.Routing.CanonicalLinksKey] =
-                            $"{baseString}{scl}";
+                            $"{baseString}{canonicalLink}";
                     }
                 }
 

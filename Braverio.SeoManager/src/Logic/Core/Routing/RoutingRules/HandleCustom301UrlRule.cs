@@ -1,5 +1,6 @@
 using System;
 using EPiServer;
+using Braverio.SeoManager.Logic.Common;
 using Braverio.SeoManager.Models.Domain;
 
 namespace Braverio.SeoManager.Logic.Core.Routing.RoutingRules
@@ -19,7 +20,7 @@ namespace Braverio.SeoManager.Logic.Core.Routing.RoutingRules
         /// </summary>
         public UrlRecommendedResponse GetRecommendedActionForRequest(UrlRequest request)
         {
-            var module = new UrlRecommendedResponse();
+            var response = new UrlRecommendedResponse();
 
             var formattedUrl = new UrlBuilder(request.Url);
 
@@ -63,8 +64,8 @@ namespace Braverio.SeoManager.Logic.Core.Routing.RoutingRules
 
             if (domainUrl != null)
             {
-                if (domainUrl.HttpStatus == 301 ||
-                    domainUrl.HttpStatus == 302)
+                if (domainUrl.HttpStatus == Constants.PERMANENT_REDIRECT_301 ||
+                    domainUrl.HttpStatus == Constants.TEMP_REDIRECT_302)
                 {
                     // Entries bound to a CMS page take the page's current address, so a moved page
                     // still redirects to where it now lives.
@@ -83,14 +84,14 @@ namespace Braverio.SeoManager.Logic.Core.Routing.RoutingRules
                         !domainUrl.RedirectUrl.Equals(request.Url.Path + request.Url.Query,
                             StringComparison.InvariantCultureIgnoreCase))
                     {
-                        module.Target.HttpStatus = domainUrl.HttpStatus == 301
+                        response.Target.HttpStatus = domainUrl.HttpStatus == Constants.PERMANENT_REDIRECT_301
                             ? HttpStatus.Status301
                             : HttpStatus.Status302;
 
                         if (domainUrl.RedirectUrl.StartsWith("/http:", StringComparison.InvariantCultureIgnoreCase) ||
                             domainUrl.RedirectUrl.StartsWith("/https:", StringComparison.InvariantCultureIgnoreCase))
                         {
-                            module.Target.Url = new UrlBuilder(domainUrl.RedirectUrl.Substring(1));
+                            response.Target.Url = new UrlBuilder(domainUrl.RedirectUrl.Substring(1));
                         }
                         else if (!domainUrl.RedirectUrl.StartsWith("http:", StringComparison.InvariantCultureIgnoreCase) &&
                                  !domainUrl.RedirectUrl.StartsWith("https:", StringComparison.InvariantCultureIgnoreCase) &&
@@ -98,11 +99,11 @@ namespace Braverio.SeoManager.Logic.Core.Routing.RoutingRules
                         {
                             // Relative targets without a leading slash are made root-relative so
                             // they do not resolve against the current folder.
-                            module.Target.Url = new UrlBuilder("/" + domainUrl.RedirectUrl);
+                            response.Target.Url = new UrlBuilder("/" + domainUrl.RedirectUrl);
                         }
                         else
                         {
-                            module.Target.Url = new UrlBuilder(domainUrl.RedirectUrl);
+                            response.Target.Url = new UrlBuilder(domainUrl.RedirectUrl);
                         }
 
                         //If this is a page version with a language segment, then no more language related meta data should be added to the url!
@@ -117,15 +118,15 @@ namespace Braverio.SeoManager.Logic.Core.Routing.RoutingRules
                         // www.mysite.com/page.aspx?epslanguage=en&epslanguage=en
                         //
                         if ((domainUrl.CustomSetting == false || domainUrl.LanguageSegment == "1") && request.Url.QueryCollection != null && request.Url.QueryCollection.Count > 0)
-                            module.Target.Url.MergeQueryCollection(request.Url.QueryCollection);
+                            response.Target.Url.MergeQueryCollection(request.Url.QueryCollection);
 
-                        module.RequestHasBeenResolved = true;
-                        module.ActionIsNeeded = true;
+                        response.RequestHasBeenResolved = true;
+                        response.ActionIsNeeded = true;
                     }
                 }
             }
 
-            return module;
+            return response;
         }
     }
 }
