@@ -9,6 +9,7 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Braverio.SeoManager.modules.BraverioSeoUrl;
+using Braverio.SeoManager.Logic.Common;
 
 namespace Braverio.SeoManager.Controllers
 {
@@ -72,7 +73,7 @@ namespace Braverio.SeoManager.Controllers
             ViewModel.BulkLoadId = id.ExternalId.ToString();
             ViewModel.UrlsPairs = result.UrlsPairs;
             ViewModel.UrlDataItems = ViewHandler.ConvertToUrlDatas(result.UrlsPairs, formState.Lang, SessionHandler.SelectedSite,
-                Request.Query["pn"], Request.Query["urltype"], ViewModel.chkImport2Checked, ViewModel.chkMapToExistingChecked, ViewModel.chkPreserveChecked);
+                Request.Query[Constants.ProviderNameKey], Request.Query["urltype"], ViewModel.chkImport2Checked, ViewModel.chkMapToExistingChecked, ViewModel.chkPreserveChecked);
 
             // Rows that start with the segment of another enabled language than the selected one
             // get the warning, e.g. "/sv/..." while English is selected.
@@ -103,7 +104,7 @@ namespace Braverio.SeoManager.Controllers
             }
 
             var listToShow = ViewHandler.ConvertToUrlDatas(result.UrlsPairs, SessionHandler.SelectedLanguage, SessionHandler.SelectedSite,
-                Request.Query["pn"], Request.Query["urltype"], ViewModel.chkImport2Checked, ViewModel.chkMapToExistingChecked, ViewModel.chkPreserveChecked);
+                Request.Query[Constants.ProviderNameKey], Request.Query["urltype"], ViewModel.chkImport2Checked, ViewModel.chkMapToExistingChecked, ViewModel.chkPreserveChecked);
             var committed = ViewHandler.CommitBulkLoad(listToShow);
             store.Delete(id);
 

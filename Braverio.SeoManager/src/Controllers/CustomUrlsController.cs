@@ -119,7 +119,7 @@ namespace Braverio.SeoManager.Controllers
         public ActionResult btnDeleteAllLanguage_Click()
         {
             if (NotHaveRights("301D")) return Forbid();
-            ViewHandler.DeleteAllCustom301URLsInSelectedLanguage((string)this.Request.Query["pn"], SessionHandler.SelectedLanguage, SessionHandler.SelectedSite);
+            ViewHandler.DeleteAllCustom301URLsInSelectedLanguage((string)this.Request.Query[Constants.ProviderNameKey], SessionHandler.SelectedLanguage, SessionHandler.SelectedSite);
             return RedirectToReferer();
         }
 
@@ -127,7 +127,7 @@ namespace Braverio.SeoManager.Controllers
         public ActionResult btnDeleteAll_Click()
         {
             if (NotHaveRights("301D")) return Forbid();
-            ViewHandler.DeleteAllCustom301URLs((string)this.Request.Query["pn"], SessionHandler.SelectedSite);
+            ViewHandler.DeleteAllCustom301URLs((string)this.Request.Query[Constants.ProviderNameKey], SessionHandler.SelectedSite);
             return RedirectToReferer();
         }
 
@@ -438,7 +438,7 @@ namespace Braverio.SeoManager.Controllers
                 SessionHandler.SelectedLanguage = languageFilter;
             }
             int totalHits = 0;
-            string providerName = (string)this.Request.Query["pn"];
+            string providerName = (string)this.Request.Query[Constants.ProviderNameKey];
             if (string.IsNullOrWhiteSpace(providerName))
             {
                 providerName = null;

@@ -268,7 +268,7 @@ namespace Braverio.SeoManager.Controllers
                             this.ViewModel.txthidSelectedNodeIdValue,
                             this.ViewModel.SelectedLanguage,
                             SessionHandler.SelectedSite,
-                            (string)this.Request.Query["pn"],
+                            (string)this.Request.Query[Constants.ProviderNameKey],
                             this.ViewModel.cbPreserveChecked);
                     }
                     else
@@ -279,7 +279,7 @@ namespace Braverio.SeoManager.Controllers
                              this.ViewModel.txthidSelectedNodeIdValue,
                              this.ViewModel.SelectedLanguage,
                              SessionHandler.SelectedSite,
-                             (string)this.Request.Query["pn"],
+                             (string)this.Request.Query[Constants.ProviderNameKey],
                              this.ViewModel.cbPreserveChecked);
                     }
                     successful = true;

@@ -8,6 +8,7 @@ using Braverio.SeoManager.modules.BraverioSeoUrl.UserControls;
 using Braverio.SeoManager.Logic.Presentation;
 using Braverio.SeoManager.modules.BraverioSeoUrl.Helper;
 using Braverio.SeoManager.Logic.Core;
+using Braverio.SeoManager.Logic.Common;
 
 using System.Net.Mime;
 using Microsoft.AspNetCore.Mvc;
@@ -99,7 +100,7 @@ namespace Braverio.SeoManager.Controllers
 
 			int totalHits = 0;
 
-			string providerName = (string)this.Request.Query["pn"];
+			string providerName = (string)this.Request.Query[Constants.ProviderNameKey];
 			if (string.IsNullOrWhiteSpace(providerName))
 				providerName = null;
 
@@ -190,7 +191,7 @@ namespace Braverio.SeoManager.Controllers
 		public ActionResult btnDeleteAllLanguage_Click()
 		{
 			if (NotHaveRights("410D")) return Forbid();
-			string providerName = (string)this.Request.Query["pn"];
+			string providerName = (string)this.Request.Query[Constants.ProviderNameKey];
 			ViewHandler.DeleteAll410URLsInSelectedLanguage(providerName, SessionHandler.SelectedLanguage, SessionHandler.SelectedSite);
 
 			string path = this.Request.GetTypedHeaders().Referer?.ToString() ?? this.Url.Action("Index");
@@ -206,7 +207,7 @@ namespace Braverio.SeoManager.Controllers
 		public ActionResult btnDeleteAll_Click()
 		{
 			if (NotHaveRights("410D")) return Forbid();
-			string providerName = (string)this.Request.Query["pn"];
+			string providerName = (string)this.Request.Query[Constants.ProviderNameKey];
 			ViewHandler.DeleteAll410URLs(providerName, SessionHandler.SelectedSite);
 
 			string path = this.Request.GetTypedHeaders().Referer?.ToString() ?? this.Url.Action("Index");

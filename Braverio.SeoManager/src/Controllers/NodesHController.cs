@@ -37,12 +37,12 @@ namespace Braverio.SeoManager.Controllers
         [ResponseCache(Location = ResponseCacheLocation.Any, Duration = 1)]
         public IActionResult Index()
         {
-            if (Request.Query["pn"].Count > 0)
+            if (Request.Query[Constants.ProviderNameKey].Count > 0)
             {
                 try
                 {
                     var tnHandlers = ServiceLocator.Current.GetAllInstances<ITreeNodesHandler>();
-                    var tnHandler = tnHandlers.Where(p => p.Name == Request.Query["pn"]).FirstOrDefault();
+                    var tnHandler = tnHandlers.Where(p => p.Name == Request.Query[Constants.ProviderNameKey]).FirstOrDefault();
 
                     if(tnHandler != null)
                     {

@@ -7,6 +7,7 @@ using System.Text;
 
 using EPiServer.ServiceLocation;
 
+using Braverio.SeoManager.Logic.Common;
 using Braverio.SeoManager.Logic.Core;
 using Braverio.SeoManager.Logic.Data;
 using Braverio.SeoManager.Logic.Presentation;
@@ -173,7 +174,7 @@ namespace Braverio.SeoManager.Controllers
             if (NotHaveRights("404D")) return Forbid();
             ViewHandler.
 
-                DeleteAll404URLsInSelectedLanguage((String)this.Request.Query["pn"],
+                DeleteAll404URLsInSelectedLanguage((String)this.Request.Query[Constants.ProviderNameKey],
                     SessionHandler.SelectedLanguage, SessionHandler.SelectedSite);
 
             var urlReference = Request.GetTypedHeaders().Referer?.ToString() ?? Url.Action("Index");
@@ -188,7 +189,7 @@ namespace Braverio.SeoManager.Controllers
         public ActionResult btnDeleteAll_Click()
         {
             if (NotHaveRights("404D")) return Forbid();
-            ViewHandler.DeleteAll404URLs((String)this.Request.Query["pn"], SessionHandler.SelectedSite);
+            ViewHandler.DeleteAll404URLs((String)this.Request.Query[Constants.ProviderNameKey], SessionHandler.SelectedSite);
 
             var urlReference = Request.GetTypedHeaders().Referer?.ToString() ?? Url.Action("Index");
 

@@ -6,6 +6,7 @@ using EPiServer.Shell;
 
 using Braverio.SeoManager.modules.BraverioSeoUrl;
 using Braverio.SeoManager.modules.BraverioSeoUrl.UserControls;
+using Braverio.SeoManager.Logic.Common;
 
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
@@ -79,7 +80,7 @@ namespace Braverio.SeoManager.Controllers
         {
             ISiteTreeViewHandler viewHandler = null;
             Regex regex = new Regex(@"pn\=(\w+)");
-            string providerName = (string)request.Query["pn"];
+            string providerName = (string)request.Query[Constants.ProviderNameKey];
 
             RequestHeaders headers = request.GetTypedHeaders();
             if (string.IsNullOrWhiteSpace(providerName) && headers.Referer != null)

@@ -89,7 +89,7 @@ namespace Braverio.SeoManager.Controllers
         public ActionResult btnDeleteAllLanguage_Click()
         {
             if (NotHaveRights("302D")) return Forbid();
-            ViewHandler.DeleteAllTemp302URLsInSelectedLanguage((string)Request.Query["pn"], SessionHandler.SelectedLanguage, SessionHandler.SelectedSite);
+            ViewHandler.DeleteAllTemp302URLsInSelectedLanguage((string)Request.Query[Constants.ProviderNameKey], SessionHandler.SelectedLanguage, SessionHandler.SelectedSite);
             UrlProvider.ClearCacheForUrlProvider();
             return RedirectToReferer();
         }
@@ -98,7 +98,7 @@ namespace Braverio.SeoManager.Controllers
         public ActionResult btnDeleteAll_Click()
         {
             if (NotHaveRights("302D")) return Forbid();
-            ViewHandler.DeleteAllTemp302URLs((string)Request.Query["pn"], SessionHandler.SelectedSite);
+            ViewHandler.DeleteAllTemp302URLs((string)Request.Query[Constants.ProviderNameKey], SessionHandler.SelectedSite);
             UrlProvider.ClearCacheForUrlProvider();
             return RedirectToReferer();
         }
@@ -205,7 +205,7 @@ namespace Braverio.SeoManager.Controllers
                 "pattern" => UrlFilterFacets.RegExPatternUrls,
                 _ => UrlFilterFacets.AllUrls
             };
-            string pn = Request.Query["pn"];
+            string pn = Request.Query[Constants.ProviderNameKey];
             if (string.IsNullOrWhiteSpace(pn))
                 pn = null;
 

@@ -45,7 +45,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl.UserControls
         {
             if (_pageProviders.Count() < 2) return null;
             var menuItems = _pageProviders.Select(p => p.GetProviderMenuItem()).ToList();
-            string pn = _httpContextAccessor.HttpContext?.Request.Query["pn"];
+            string pn = _httpContextAccessor.HttpContext?.Request.Query[Constants.ProviderNameKey];
             var selectedItem = menuItems.FirstOrDefault(m => m.ProviderName == (pn ?? ""));
             if (selectedItem != null) selectedItem.Selected = true;
             return menuItems;

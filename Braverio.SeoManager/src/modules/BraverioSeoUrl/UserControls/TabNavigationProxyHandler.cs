@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using EPiServer.ServiceLocation;
 using Microsoft.AspNetCore.Http;
+using Braverio.SeoManager.Logic.Common;
 
 namespace Braverio.SeoManager.modules.BraverioSeoUrl.UserControls
 {
@@ -23,7 +24,7 @@ namespace Braverio.SeoManager.modules.BraverioSeoUrl.UserControls
 
         public TabNavigationViewModel GetDefaultViewModel(string language, SelectedTab selectedTab)
         {
-            string pn = _httpContextAccessor.HttpContext?.Request.Query["pn"];
+            string pn = _httpContextAccessor.HttpContext?.Request.Query[Constants.ProviderNameKey];
             var handler = string.IsNullOrEmpty(pn) ? null : _handlers.FirstOrDefault(h => h.Name == pn);
             var model = (handler ?? _handlers.First(h => h.Name == "")).GetDefaultViewModel(language, selectedTab);
             model.PNQuery = handler == null ? "" : "?pn=" + handler.Name;
