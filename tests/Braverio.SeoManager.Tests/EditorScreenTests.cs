@@ -166,18 +166,22 @@ namespace Braverio.SeoManager.Tests
         public async Task BulkLoad_reads_each_column_by_its_header_with_blank_header_cells_kept()
         {
             await Get("BulkLoadNotFoundUrls?pn=&status=302");
-            var csv = "URL,Status,,URLS\n/editors-bulk-columns,404,,/en/about-us/\n";
-            var upload = new MultipartFormDataContent
+            // A header without a URLS column takes the target from the second cell.
+            foreach (var csv in new[] { "URL,Status,,URLS\n/editors-bulk-columns,404,,/en/about-us/\n", "URL,Target\n/editors-bulk-target,/en/products/\n" })
             {
-                { new ByteArrayContent(Encoding.UTF8.GetBytes(csv)), "fileUploadControl", "urls.csv" },
-                { new StringContent("true"), "chkImport2Checked" }
-            };
-            var response = await _client.PostAsync(Root + "BulkLoadNotFoundUrls/uploadFileButton_OnClick?pn=&status=302", upload);
-            var preview = await response.Content.ReadAsStringAsync();
-            var bulkLoadId = Regex.Match(preview, "name=\"BulkLoadId\" value=\"([^\"]+)\"").Groups[1].Value;
-            await Post("BulkLoadNotFoundUrls/commitFileImport_OnClick?pn=&status=302", ("BulkLoadId", bulkLoadId), ("chkImport2Checked", "true"));
+                var upload = new MultipartFormDataContent
+                {
+                    { new ByteArrayContent(Encoding.UTF8.GetBytes(csv)), "fileUploadControl", "urls.csv" },
+                    { new StringContent("true"), "chkImport2Checked" }
+                };
+                var response = await _client.PostAsync(Root + "BulkLoadNotFoundUrls/uploadFileButton_OnClick?pn=&status=302", upload);
+                var preview = await response.Content.ReadAsStringAsync();
+                var bulkLoadId = Regex.Match(preview, "name=\"BulkLoadId\" value=\"([^\"]+)\"").Groups[1].Value;
+                await Post("BulkLoadNotFoundUrls/commitFileImport_OnClick?pn=&status=302", ("BulkLoadId", bulkLoadId), ("chkImport2Checked", "true"));
+            }
 
             Assert.Equal("/en/about-us/", Row("/editors-bulk-columns").RedirectUrl);
+            Assert.Equal("/en/products/", Row("/editors-bulk-target").RedirectUrl);
         }
 
         [Fact]

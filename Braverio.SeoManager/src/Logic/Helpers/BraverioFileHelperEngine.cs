@@ -51,8 +51,12 @@ namespace Braverio.SeoManager.Logic.Helpers
 					var newRow = new CrawlErrorRow();
 					if (urlInd > -1 && cells.Count > urlInd)
 						newRow.URL = cells[urlInd].Groups[0].Value;
+					// URLS comes from the URLS column when the header has one, else from the second
+					// cell of a row with two or more cells.
 					if (urlsInd > -1 && cells.Count > urlsInd)
 						newRow.URLS = cells[urlsInd].Groups[0].Value;
+					else if (urlsInd < 0 && cells.Count > 1)
+						newRow.URLS = cells[1].Groups[0].Value;
 					if (addInd > -1 && cells.Count > addInd)
 						newRow.Address = cells[addInd].Groups[0].Value;
 					rows.Add(newRow);
